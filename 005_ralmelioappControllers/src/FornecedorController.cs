@@ -1,0 +1,33 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+
+namespace ralmelio.app.Controllers
+{
+    /// <summary>
+    /// Screens only; supplier data comes from the JSON actions on other controllers.
+    /// </summary>
+    [Authorize]
+    public class FornecedorController : Controller
+    {
+        public ActionResult Index()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Detail()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Add()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Edit()
+        {
+            return PartialView();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Web.Mvc;
+using Newtonsoft.Json;
+
+using ralmelio.app.Helper;
+
+using ralmelio.biz;
+
+namespace ralmelio.app.Controllers
+{
+    [Authorize]
+    public class HomeOperacaoController : Controller
+    {
+        public ActionResult Index()
+        {
+            return PartialView();
+        }
+    }
+}

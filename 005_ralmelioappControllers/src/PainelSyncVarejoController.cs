@@ -1,0 +1,16 @@
+using ralmelio.app.Filter;
+using System.Web;
+using System.Web.Mvc;
+
+namespace ralmelio.app.Controllers
+{
+    [Authorize]
+    public class PainelSyncVarejoController : Controller
+    {
+        // GET: PainelSyncVarejo
+        public ActionResult Index()
+        {
+            return PartialView();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ralmelio.app.Filter;
+using System.Web;
+using System.Web.Mvc;
+
+namespace ralmelio.app.Controllers
+{
+    [Authorize]
+    public class PainelTerceiroController : Controller
+    {
+        // GET: PainelTerceiro
+        public ActionResult Index()
+        {
+            return PartialView();
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using ralmelio.app.Helper;
+using ralmelio.biz;
+using ralmelio.entities;
+
+namespace ralmelio.app.Controllers
+{
+    [Authorize]
+    public class TemporadaController : Controller
+    {
+        public ActionResult Index()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Detail()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Add()
+        {
+            return PartialView();
+        }
+
+        public ActionResult Edit()
+        {
+            return PartialView();
+        }
+
+        [HttpPost]
+        public ActionResult Get(Guid id)
+        {
+            JsonResponse response = new JsonResponse();
+
+            try
+            {
+                DateTime inicio = DateTime.Now;
+
+                biz.Composicao biz = new biz.Composicao();
+                response.Data = biz.Get(id);
+
+                response.Status = JsonResponseStatus.Êxito;
+                response.Message = string.Concat(((TimeSpan)(DateTime.Now - inicio)).TotalSeconds.ToString("N2"), " segundos.");
+            }
+            catch (Exception ex)
+            {
+                response.Status = JsonResponseStatus.Falha;
+                response.Message = ex.Message;
+                response.Exception = ex;
+            }
+
+            var output = response.JsonSerialize();
+
+            return new ContentResult { Content = output, ContentType = "application/json" };
+        }
+
+        [HttpPost]
+        public ActionResult GetAll(string chaves,
+                                   bool? ativo,
+                                   string sortExpression,
+                                   int? skip,
+                                   int? take)
+        {
+            JsonResponse response = new JsonResponse();
+
+            try
+            {
+                DateTime inicio = DateTime.Now;
+
+                biz.Composicao biz = new biz.Composicao();
+                List<entities.Composicao> lista = biz.GetAll(chaves,
+                                                               ativo,
+                                                               sortExpression,
+                                                               skip ?? 0,
+                                                               take ?? 20);
+
+                response.Data = lista;
+
+                response.Status = JsonResponseStatus.Êxito;
+                response.Message = string.Concat(lista.Count.ToString("N0"), " registro(s) ", ((TimeSpan)(DateTime.Now - inicio)).TotalSeconds.ToString("N2"), " segundos.");
+            }
+            catch (Exception ex)
+            {
+                response.Status = JsonResponseStatus.Falha;
+                response.Message = ex.Message;
+                response.Exception = ex;
+            }
+            var output = response.JsonSerialize();
+            return new ContentResult { Content = output, ContentType = "application/json" };
+        }
+
+        [HttpPost]
+        public ActionResult Count(string chaves,
+                                   bool? ativo)
+        {
+            JsonResponse response = new JsonResponse();
+
+            try
+            {
+                DateTime inicio = DateTime.Now;
+
+                biz.Composicao biz = new biz.Composicao();
+                response.Data = biz.Count(chaves,
+                                          ativo);
+
+                response.Status = JsonResponseStatus.Êxito;
+                response.Message = string.Concat(((TimeSpan)(DateTime.Now - inicio)).TotalSeconds.ToString("N2"), " segundos.");
+            }
+            catch (Exception ex)
+            {
+                response.Status = JsonResponseStatus.Falha;
+                response.Message = ex.Message;
+                response.Exception = ex;
+            }
+            var output = response.JsonSerialize();
+            return new ContentResult { Content = output, ContentType = "application/json" };
+        }
+
+        [HttpPost]
+        public ActionResult Save(entities.Composicao item)
+        {
+            JsonResponse response = new JsonResponse();
+
+            try
+            {
+                DateTime inicio = DateTime.Now;
+
+                biz.Composicao biz = new biz.Composicao();
+                response.Data = biz.Save(item);
+
+                response.Status = JsonResponseStatus.Êxito;
+                response.Message = string.Concat(((TimeSpan)(DateTime.Now - inicio)).TotalSeconds.ToString("N2"), " segundos.");
+            }
+            catch (Exception ex)
+            {
+                response.Status = JsonResponseStatus.Falha;
+                response.Message = ex.Message;
+                response.Exception = ex;
+            }
+
+            var output = response.JsonSerialize();
+            return new ContentResult { Content = output, ContentType = "application/json" };
+        }
+
+        [HttpPost]
+        public ActionResult Delete(Guid id)
+        {
+            JsonResponse response = new JsonResponse();
+
+            try
+            {
+                DateTime inicio = DateTime.Now;
+
+                biz.Composicao biz = new biz.Composicao();
+                biz.Delete(id);
+
+                response.Status = JsonResponseStatus.Êxito;
+                response.Message = string.Concat(((TimeSpan)(DateTime.Now - inicio)).TotalSeconds.ToString("N2"), " segundos.");
+            }
+            catch (Exception ex)
+            {
+                response.Status = JsonResponseStatus.Falha;
+                response.Message = ex.Message;
+                response.Exception = ex;
+            }
+
+            var output = response.JsonSerialize();
+            return new ContentResult { Content = output, ContentType = "application/json" };
+        }
+    }
+}

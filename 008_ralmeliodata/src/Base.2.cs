@@ -1,0 +1,13 @@
+using System;
+
+namespace ralmelio.data
+{
+    public class Base
+    {
+        public Guid Credentials { get; set; } = new Guid("00000000-0000-0000-0000-000000000000");
+
+        public Base()
+        {
+        }
+    }
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ralmelio.entities;
+using static ralmelio.data.Classe;
+
+namespace ralmelio.data
+{
+
+    public class TipoCliente : BaseObject<entities.TipoCliente>
+    {
+
+        #region Costructors
+        public TipoCliente(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider)
+            : base(commandBuilder, syncTaskProvider, Default.TipoCliente)
+        {
+        }
+
+        public TipoCliente()
+            : base(Default.TipoCliente)
+        {
+        }
+
+        #endregion
+
+        #region Queries
+
+        protected override string GetQuery()
+        {
+            return string.Format(@"select a.*
+                        from [CTipoCliente] a
+                            join dbo.GetItem('{0}') ai on a.ID = ai.ID
+                    ", Credentials);
+        }
+
+        protected override List<entities.TipoCliente> ConvertData(List<Dictionary<string, object>> data)
+        {
+            var result = data.Select(item => new entities.TipoCliente()
+            {
+                ID = item["ID"].ToGuid(),
+                Codigo = item["Codigo"]?.ToString(),
+                Nome = item["Nome"]?.ToString(),
+                Descricao = item["Descricao"]?.ToString(),
+                Ativo = item["Ativo"].ToBoolean(),
+                CriadoEm = item["CriadoEm"].ToDateTime(),
+                CriadoPor = new Usuario()
+                {
+                    ID = item["CriadoPor.ID"].ToGuid(),
+                }
+                ,
+                ModificadoEm = item["ModificadoEm"].ToDateTime(),
+                ModificadoPor = new Usuario()
+                {
+                    ID = item["ModificadoPor.ID"].ToGuid(),
+                },
+                GrupoFiscal = new GrupoFiscalEmpresa()
+                {
+                    ID = item["GrupoFiscal.ID"].ToGuid(),
+                    Codigo = item["GrupoFiscal.Codigo"].ToString(),
+                    Nome = item["GrupoFiscal.Nome"].ToString(),
+                },
+                Mercado = item["Mercado"].ToEnum<Mercado>()
+            }).ToList();
+            return result;
+        }
+
+        public string QueryAll(string chaves, bool? ativo)
+        {
+            var result = Query;
+
+            var append = string.Empty;
+
+            if (!string.IsNullOrWhiteSpace(chaves))
+                append += string.Format(" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey());
+
+            if (ativo.HasValue)
+                append += string.Format(" and Ativo = '{0}'", ativo);
+
+            if (!string.IsNullOrWhiteSpace(append)) result = string.Format("select * from ({0}) as sw where {1}", result, append.Substring(5));
+
+            return result;
+
+        }
+
+        public override List<entities.TipoCliente> GetAll(string sortExpression, int skip, int take)
+        {
+            return base.GetAll(sortExpression.ToDefault("ModificadoEm desc"), skip, take);
+        }
+
+        public List<entities.TipoCliente> GetAll(string chaves, bool? ativo)
+        {
+            var sql = QueryAll(chaves, ativo);
+
+            var data = Command.ExecuteReader(sql);
+
+            var result = ConvertData(data);
+
+            return result;
+
+        }
+
+        public List<entities.TipoCliente> GetAll(string chaves, bool? ativo, string sortExpression, int skip, int take)
+        {
+            var sql = QueryAll(chaves, ativo);
+
+            var data = Command.ExecuteReader(sql, sortExpression.ToDefault("ModificadoEm desc"), skip, take);
+
+            var result = ConvertData(data);
+
+            return result;
+
+        }
+
+        public int Count(string chaves, bool? ativo)
+        {
+            var sql = string.Format("select count(0) from ({0}) sc", QueryAll(chaves, ativo));
+
+            var data = Command.ExecuteScalar(sql).ToInt32(0);
+
+            return data;
+
+        }
+
+        #endregion
+
+        #region Commands
+
+        public override void BuildSaveCommand(entities.TipoCliente entity)
+        {
+            #region Validations
+            base.BuildSaveCommand(entity);
+            #endregion
+
+            var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
+
+            table.DataQuery.AddColumnItem("ID", entity.ID, forceOnInsert: true);
+            table.DataQuery.AddColumnItem("TaxGroupOfPartnerID", entity?.GrupoFiscal?.ID.ToNullIfEmpty());
+            table.DataQuery.AddColumnItem("TypeCode", (int)entity.Mercado);
+            table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
+        }
+
+
+        #endregion
+    }
+
+}

@@ -1,0 +1,12 @@
+using ralmelio.services.service.Infra;
+using ralmelio.entities;
+
+namespace ralmelio.services.service.Providers
+{
+    /// <summary>
+    /// Converter between identical BandeiraCartao types, declaring no members of its own.
+    /// </summary>
+    public class BandeiraCartaoDataConverte : SyncDataConverter<BandeiraCartao, BandeiraCartao>
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+using System.Net.Http;
+namespace ralmelio.services.service.Providers
+{
+    /// <summary>
+    /// Posts Inventario status back to the source with TokenSource.
+    /// </summary>
+    public class InventarioFinish : ApiSyncProvider<Inventario>
+    {
+        public InventarioFinish(ConfigProvider configprovider) => init(configprovider);
+
+        private void init(ConfigProvider configprovider)
+        {
+            this.GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino()
+            { Codigo = configprovider.OrigemCode, Tipo = configprovider.TypeCode, RegistrosPacote = configprovider.RegisterNumber };
+            this.GetChangesEndPointInfo.Url = configprovider.BaseSource + "/Inventario/SaveStatusAsync";
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
+            this.GetChangesEndPointInfo.Method = HttpMethod.Post;
+            this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using ralmelio.entities.core;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+using System.Net.Http;
+using System;
+
+namespace ralmelio.services.service.Providers
+{
+    public class OperacaoVendaCoreSource : ApiSyncProvider<OperacaoVenda>
+    {
+        public OperacaoVendaCoreSource(ConfigProvider configprovider)
+        {
+            // The batch size for each fetch comes from RegisterNumber in the configuration.
+            GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino
+            {
+                Codigo = configprovider.OrigemCode,
+                Tipo = configprovider.TypeCode,
+                RegistrosPacote = configprovider.RegisterNumber
+            };
+
+            GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
+            // Reads from the source. A null BaseSource leaves "/OperacaoVenda/GetTakeAsync".
+            GetChangesEndPointInfo.Url = configprovider.BaseSource + "/OperacaoVenda/GetTakeAsync";
+            GetChangesEndPointInfo.Method = HttpMethod.Post;
+            GetChangesEndPointInfo.Token = configprovider.TokenSource;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+using System.Net.Http;
+
+namespace ralmelio.services.service.Providers
+{
+    /// <summary>
+    /// Fetches pending PedidoCompra batches from the source.
+    /// </summary>
+    public class PedidoCompraCoreSource : ApiSyncProvider<PedidoCompra>
+    {
+        public PedidoCompraCoreSource(ConfigProvider configprovider) => init(configprovider);
+
+        private void init(ConfigProvider configprovider)
+        {
+            this.GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino()
+            { Codigo = configprovider.OrigemCode, Tipo = configprovider.TypeCode, RegistrosPacote = configprovider.RegisterNumber };
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
+            this.GetChangesEndPointInfo.Url = configprovider.BaseSource + "/PedidoCompra/GetTakeAsync";
+            this.GetChangesEndPointInfo.Method = HttpMethod.Post;
+            this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
+        }
+    }
+}

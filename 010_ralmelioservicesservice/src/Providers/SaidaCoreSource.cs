@@ -1,0 +1,24 @@
+using System;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+using System.Net.Http;
+namespace ralmelio.services.service.Providers
+{
+    /// <summary>
+    /// Fetches pending Saida batches from the source.
+    /// </summary>
+    public class SaidaCoreSource : ApiSyncProvider<Saida>
+    {
+        public SaidaCoreSource(ConfigProvider configprovider) => init(configprovider);
+
+        private void init(ConfigProvider configprovider)
+        {
+            this.GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino()
+            { Codigo = configprovider.OrigemCode, Tipo = configprovider.TypeCode, RegistrosPacote = configprovider.RegisterNumber };
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
+            this.GetChangesEndPointInfo.Url = configprovider.BaseSource + "/Saida/GetTakeAsync";
+            this.GetChangesEndPointInfo.Method = HttpMethod.Post;
+            this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+using System.Net.Http;
+namespace ralmelio.services.service.Providers
+{
+    /// <summary>
+    /// Fetches pending TipoCliente batches from the source.
+    /// </summary>
+    public class TipoClienteCoreSource : ApiSyncProvider<TipoCliente>
+    {
+        public TipoClienteCoreSource(ConfigProvider configprovider) => init(configprovider);
+
+        private void init(ConfigProvider configprovider)
+        {
+            this.GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino()
+            { Codigo = configprovider.OrigemCode, Tipo = configprovider.TypeCode, RegistrosPacote = configprovider.RegisterNumber };
+            this.GetChangesEndPointInfo.Url = configprovider.BaseSource + "/TipoCliente/GetTakeAsync";
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
+            this.GetChangesEndPointInfo.Method = HttpMethod.Post;
+            this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
+
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Net.Http;
+using ralmelio.entities;
+using ralmelio.services.service.Infra;
+
+namespace ralmelio.services.service.Providers
+{
+    public class VendaVarejoDestino : ApiSyncProvider<VendaVarejo>
+    {
+        public VendaVarejoDestino(ConfigProvider configprovider)
+        {
+            // Every VendaVarejo provider shares this origin code, type code and RegisterNumber
+            // batch size.
+            GetChangesEndPointInfo.SyncParameter = new ServicoIntegracaoOrigemDestino
+            {
+                Codigo = configprovider.OrigemCode,
+                Tipo = configprovider.TypeCode,
+                RegistrosPacote = configprovider.RegisterNumber
+            };
+
+            GetChangesEndPointInfo.UrlDelete =  configprovider.BaseDestino + "/VendaVarejo/DeleteAsync";
+            // Writes go to the destination API. A null BaseDestino leaves only
+            // "/VendaVarejo/SaveAsync", while UrlBase becomes "".
+            GetChangesEndPointInfo.Url = configprovider.BaseDestino + "/VendaVarejo/SaveAsync";
+            GetChangesEndPointInfo.UrlBase = configprovider.BaseDestino ?? "";            
+            GetChangesEndPointInfo.Method = HttpMethod.Post;
+            GetChangesEndPointInfo.Token = configprovider.TokenDestino;
+        }
+    }
+}

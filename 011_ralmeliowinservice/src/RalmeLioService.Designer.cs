@@ -1,0 +1,45 @@
+namespace ralmelio.winservice {
+    partial class RalmeLioService {
+        /// <summary> 
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing) {
+            if (disposing && (components != null)) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent() {
+            this.eventLogControl = new System.Diagnostics.EventLog();
+            ((System.ComponentModel.ISupportInitialize)(this.eventLogControl)).BeginInit();
+            // 
+            // eventLogControl
+            // 
+            this.eventLogControl.Log = "Application";
+            this.eventLogControl.Source = "ralmelio.winservice";
+            // 
+            // RalmeLioService
+            // 
+            this.AutoLog = false;
+            this.ServiceName = "ralmelio.winservice";
+            ((System.ComponentModel.ISupportInitialize)(this.eventLogControl)).EndInit();
+        }
+
+        #endregion
+
+        private System.Diagnostics.EventLog eventLogControl;
+    }
+}
