@@ -1,6 +1,13 @@
 #!/usr/bin/env bash
 # ralmelio: install what is missing, build, test and start the parts.
-#   ./run.sh test    installs the toolchain, builds the solution and runs the tests under Mono
+#   ./run.sh test    installs the toolchain, builds the solution, starts the SQL Server stand-in
+#                    (stubs/sqlserver/start.sh) and s3rver, and runs the tests under Mono
+#   ./run.sh app     builds the back office (005), starts the SQL Server stand-in with the core
+#                    database, s3rver on 127.0.0.1:4569 and the site on http://127.0.0.1:8080/
+#   ./run.sh api     builds the core API (003), starts the stand-in with the core database, s3rver
+#                    and the site on https://127.0.0.1:8443/ (token at /token, help at /Help)
+#   ./run.sh pos     builds the store/POS API (004), starts the stand-in with the store database
+#                    (ralmeliopos), s3rver and the site on https://127.0.0.1:8444/
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
@@ -33,7 +40,56 @@ run_tests() {
   return $rc
 }
 
+# s3rver (npm) for S3 on 127.0.0.1:4569, data in .run/s3rver, bucket of biz.infra.AmazonS3.
+start_s3rver() {
+  local dir=$ROOT/.run/s3rver
+  if [ -f "$dir.pid" ] && kill -0 "$(cat "$dir.pid")" 2>/dev/null; then return; fi
+  mkdir -p "$dir/data"
+  command -v npm >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq nodejs npm >/dev/null; }
+  [ -f "$dir/node_modules/s3rver/bin/s3rver.js" ] || npm install --silent --no-audit --no-fund --prefix "$dir" s3rver@3.7.1 >/dev/null
+  nohup node "$dir/node_modules/s3rver/bin/s3rver.js" -d "$dir/data" -a 127.0.0.1 -p 4569 \
+    --configure-bucket calvoza-core >"$dir.log" 2>&1 &
+  echo $! >"$dir.pid"
+  for _ in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/4569) 2>/dev/null && return; sleep 0.2; done
+  cat "$dir.log" >&2; return 1
+}
+
+# The back office: site folder .run/app/site (Web.config, Global.asax, Views/, bin/) on port 8080.
+start_app() {
+  local app=005_ralmelioappControllers site=$ROOT/.run/app/site
+  dotnet build $app/ralmelio.app.csproj -nologo -v q -clp:ErrorsOnly
+  stubs/sqlserver/start.sh ralmelio
+  008_ralmeliodata/Database/apply.sh --if-changed ralmelio
+  start_s3rver
+  stubs/owin/host-site.sh stop app
+  rm -rf "$site" && mkdir -p "$site/bin"
+  cp $app/Web.config $app/Global.asax "$site/" && cp -r $app/Views "$site/"
+  cp $app/bin/Debug/net48/*.dll $app/bin/Debug/net48/*.pdb "$site/bin/"
+  stubs/owin/host-site.sh start app "$site" 8080 >/dev/null
+  echo "back office: http://127.0.0.1:8080/"
+}
+
+# A Web API site (003, 004): site folder .run/<name>/site (Web.config, Global.asax, Views/, bin/),
+# its own database through the SQL Server stand-in, served over https on 127.0.0.1:<port>.
+start_api_site() {
+  local dir=$1 project=$2 name=$3 db=$4 port=$5 site=$ROOT/.run/$3/site
+  dotnet build $dir/$project -nologo -v q -clp:ErrorsOnly
+  stubs/sqlserver/start.sh $db
+  008_ralmeliodata/Database/apply.sh --if-changed $db
+  start_s3rver
+  stubs/owin/host-site.sh stop $name
+  rm -rf "$site" && mkdir -p "$site/bin"
+  cp $dir/Web.config $dir/Global.asax "$site/"
+  for views in Views Areas; do [ -d $dir/$views ] && cp -r $dir/$views "$site/"; done
+  cp $dir/bin/Debug/net48/*.dll $dir/bin/Debug/net48/*.pdb "$site/bin/"
+  stubs/owin/host-site.sh start $name "$site" $port https >/dev/null
+  echo "$name: https://127.0.0.1:$port/"
+}
+
 case "${1:-}" in
-  test) install_missing; build; run_tests ;;
-  *) echo "usage: $0 test"; exit 2 ;;
+  test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; run_tests ;;
+  app) install_missing; start_app ;;
+  api) install_missing; start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443 ;;
+  pos) install_missing; start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444 ;;
+  *) echo "usage: $0 test|app|api|pos"; exit 2 ;;
 esac

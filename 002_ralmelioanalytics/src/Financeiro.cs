@@ -46,7 +46,7 @@ namespace ralmelio.analytics
 
         public List<Dictionary<string, object>> GetBase()
         {
-            var command = new VendaVarejo();
+            var command = new data.VendaVarejo();
             string[] columns = { "*" };
             string[] filterColumns = { };
             string[] filterColumns0 = { };
@@ -484,7 +484,7 @@ namespace ralmelio.analytics
         /// </summary>
         public List<Dictionary<string, object>> GetDREReceber(string ano)
         {
-            var command = new VendaVarejo();
+            var command = new data.VendaVarejo();
             string[] columns = { "categoria", "subcategoria", "sum(valororiginal) as valororiginal",
                                 "sum(mes1) as mes1", "sum(mes2) as mes2", "sum(mes3) as mes3", "sum(mes4) as mes4",
                                 "sum(mes5) as mes5", "sum(mes6) as mes6", "sum(mes7) as mes7", "sum(mes8) as mes8",
@@ -553,7 +553,7 @@ namespace ralmelio.analytics
         /// </summary>
         public List<Dictionary<string, object>> GetFluxoCaixaPagar(string ano)
         {
-            var command = new VendaVarejo();
+            var command = new data.VendaVarejo();
             string[] columns = { "categoria", "subcategoria", "sum(valororiginal) as valororiginal",
                                 "sum(mes1) as mes1", "sum(mes2) as mes2", "sum(mes3) as mes3", "sum(mes4) as mes4",
                                 "sum(mes5) as mes5", "sum(mes6) as mes6", "sum(mes7) as mes7", "sum(mes8) as mes8",
@@ -749,7 +749,7 @@ namespace ralmelio.analytics
         /// </summary>
         public List<Dictionary<string, object>> GetFluxoCaixaReceber(string ano)
         {
-            var command = new VendaVarejo();
+            var command = new data.VendaVarejo();
             string[] columns = { "categoria", "subcategoria", "sum(valororiginal) as valororiginal",
                                 "sum(mes1) as mes1", "sum(mes2) as mes2", "sum(mes3) as mes3", "sum(mes4) as mes4",
                                 "sum(mes5) as mes5", "sum(mes6) as mes6", "sum(mes7) as mes7", "sum(mes8) as mes8",

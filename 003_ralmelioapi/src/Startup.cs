@@ -5,6 +5,7 @@ using Microsoft.Owin.Security.OAuth;
 using Owin;
 using System;
 using System.Web.Http;
+using System.Web.Http.Description;
 
 namespace ralmelio.api
 {
@@ -19,6 +20,9 @@ namespace ralmelio.api
             WebApiConfig.Register(config);
             app.UseCors(CorsOptions.AllowAll);
             app.UseWebApi(config);
+            // The help area reads the global configuration: its explorer lists this one's actions.
+            config.EnsureInitialized();
+            GlobalConfiguration.Configuration.Services.Replace(typeof(IApiExplorer), new ApiExplorer(config));
 
 
         }

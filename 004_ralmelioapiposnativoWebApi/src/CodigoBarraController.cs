@@ -13,6 +13,7 @@ using Biz = ralmelio.biz;
 using Classe = ralmelio.data.Classe;
 using CodigoBarra = ralmelio.entities.CodigoBarra;
 using Produto = ralmelio.biz.Produto;
+using SKU = ralmelio.entities.SKU;
 
 namespace ralmelio.apiposnativo.WebApi
 {

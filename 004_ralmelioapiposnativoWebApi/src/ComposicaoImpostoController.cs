@@ -237,7 +237,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                await Task.Run(() => _bizCoresSync.SetSincronize(item.EntityID, Classe.Get("TaxSituation"), item.ChangeKind));
+                await Task.Run(() => _bizCoresSync.SetSincronize(item.EntityID, Classe.Get("TaxComposition"), item.ChangeKind));
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
             catch (BusinessException ex)
@@ -263,9 +263,9 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Produto();
+                var biz = new ralmelio.biz.ComposicaoImposto();
                 biz.Credentials = User.GetCredentials();
-                await Task.Run(() => biz.DeleteVariante(item.EntityID));
+                await Task.Run(() => biz.Delete(item.EntityID));
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }

@@ -11,6 +11,7 @@ using ralmelio.data.infra;
 using ralmelio.entities;
 
 using Empresa = ralmelio.entities.Empresa;
+using Terminal = ralmelio.entities.Terminal;
 using ralmelio.apiposnativo.Models.Security;
 
 namespace ralmelio.apiposnativo.WebApi
@@ -91,7 +92,7 @@ namespace ralmelio.apiposnativo.WebApi
 
                     // Addresses already stored for this partner. The Unknow type is treated as the
                     // billing address, Entrega as delivery and Simples as the plain address.
-                    var lstEndereco = _bizEndereco.GetAll(Empresa: item.Entity.ID).ToList();
+                    var lstEndereco = _bizEndereco.GetAll("", null, null, item.Entity.ID).ToList();
                     var enderecoRemove = lstEndereco.FirstOrDefault(a => a.Tipo == EnderecoTipo.Unknow);
 
 
@@ -334,7 +335,7 @@ namespace ralmelio.apiposnativo.WebApi
                 {
                     Credentials = User.GetCredentials(),
                 };
-                var lstEndereco = _bizEndereco.GetAll(Empresa: item.Entity.ID).ToList();
+                var lstEndereco = _bizEndereco.GetAll("", null, null, item.Entity.ID).ToList();
                 var enderecoRemove = lstEndereco.FirstOrDefault(a => a.Tipo == EnderecoTipo.Unknow);
 
                 // Prepare runs on the incoming entity before any address or reference is resolved.

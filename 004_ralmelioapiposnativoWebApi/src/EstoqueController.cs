@@ -39,8 +39,8 @@ namespace ralmelio.apiposnativo.WebApi
             {
                 var biz = new ralmelio.biz.Estoque { Credentials = User.GetCredentials() };
                 // The batch size defaults to 100 when the terminal sends none. Pending changes are
-                // read under the RetailTicket class.
-                var items = await Task.Run(() => _bizCoresSync.GetItensToSync(ralmelio.data.Classe.Get("RetailTicket"), sync.RegistrosPacote ?? 100));
+                // read under the Stock class.
+                var items = await Task.Run(() => _bizCoresSync.GetItensToSync(ralmelio.data.Classe.Get("Stock"), sync.RegistrosPacote ?? 100));
                 foreach (var item in items)
                 {
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
@@ -134,9 +134,9 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                // The change is marked synced by entity id, the RetailTicket class and change
+                // The change is marked synced by entity id, the Stock class and change
                 // kind.
-                await Task.Run(() => _bizCoresSync.SetSincronize(item.EntityID, ralmelio.data.Classe.Get("RetailTicket"), item.ChangeKind));
+                await Task.Run(() => _bizCoresSync.SetSincronize(item.EntityID, ralmelio.data.Classe.Get("Stock"), item.ChangeKind));
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
             catch (BusinessException ex)

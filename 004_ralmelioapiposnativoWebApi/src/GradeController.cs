@@ -63,7 +63,7 @@ namespace ralmelio.apiposnativo.WebApi
                 // Tipo is always replaced by an object carrying only the looked-up ID, whatever
                 // the lookup returns. A request without Entity fails here and comes back as
                 // ProcessError.
-                item.Entity.Tipo = new ralmelio.entities.TipoVariante { ID = data.infra.Utils.GetIdByName(item.Entity.Codigo, "GridOfProductType", Classe.Get("GridOfProductType")) };
+                item.Entity.Tipo = new ralmelio.entities.TipoVariante { ID = data.infra.Utils.GetIdByName(item.Entity.Tipo?.Codigo, "GridOfProductType", Classe.Get("GridOfProductType")) };
 
                 var biz = new ralmelio.biz.Grade();
                 biz.Credentials = User.GetCredentials();

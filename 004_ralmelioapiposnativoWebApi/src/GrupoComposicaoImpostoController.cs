@@ -153,9 +153,9 @@ namespace ralmelio.apiposnativo.WebApi
             try
             {
 
-                var biz = new ralmelio.biz.Produto { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.GrupoComposicaoImposto { Credentials = User.GetCredentials() };
 
-                await Task.Run(() => biz.DeleteVariante(item.EntityID));
+                await Task.Run(() => biz.Delete(item.EntityID));
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }

@@ -1,7 +1,6 @@
 using ralmelio.apiposnativo.Models.Security;
 using ralmelio.biz;
 using ralmelio.data;
-using ralmelio.data.dao;
 using ralmelio.data.infra;
 using ralmelio.entities;
 using System;
@@ -63,7 +62,7 @@ namespace ralmelio.apiposnativo.WebApi
 
                 // Codes from the terminal are turned into server IDs. The business unit is
                 // resolved first because the terminal lookup below is scoped by its ID.
-                item.Entity.Filial.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Filial.Empresa.Codigo, "BusinessUnit", Classe.Get("businesspartner"));
+                item.Entity.Filial.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Filial.Empresa.Codigo, "BusinessUnit", Classe.Get("BusinessUnit"));
                 item.Entity.Tipo.ID = Utils.GetIdByCodeIsNull(item.Entity.Tipo.Codigo, "CashRegisterEntryType", Classe.Get("CashRegisterEntryType"));
                 Guid? idTerminal = Utils.GetIdByCodeAndBusinessPartner(item.Entity.Terminal.Codigo, "CashRegister", item.Entity.Filial.Empresa.ID);
                 item.Entity.OperadorCaixa.Contato.ID = Utils.GetIdByCodeIsNull(item.Entity.OperadorCaixa.Contato.Codigo, "Contact", Classe.Get("Contact")); 

@@ -1,7 +1,6 @@
 using ralmelio.apiposnativo.Models.Security;
 using ralmelio.biz;
 using ralmelio.data;
-using ralmelio.data.dao;
 using ralmelio.entities;
 using System;
 using System.Linq;

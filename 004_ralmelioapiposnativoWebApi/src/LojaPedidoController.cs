@@ -167,7 +167,7 @@ namespace ralmelio.apiposnativo.WebApi
             try
             {
                 // Task Create new Biz object and Delete
-                var biz = new ralmelio.biz.Contato { Credentials = AppExtentions.GetCredentials(this.User) };
+                var biz = new ralmelio.biz.PedidoVarejo { Credentials = AppExtentions.GetCredentials(this.User) };
                 await Task.Run(() => { biz.Delete(item.EntityID); });
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);

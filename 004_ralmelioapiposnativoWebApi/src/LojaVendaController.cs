@@ -171,7 +171,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato { Credentials = AppExtentions.GetCredentials(this.User) };
+                var biz = new ralmelio.biz.VendaVarejo { Credentials = AppExtentions.GetCredentials(this.User) };
 
                 await Task.Run(() => biz.Delete(item.EntityID));
 

@@ -155,7 +155,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato() { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.NotaFiscal() { Credentials = User.GetCredentials() };
                 await Task.Run(() => biz.Delete(item.EntityID));
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);

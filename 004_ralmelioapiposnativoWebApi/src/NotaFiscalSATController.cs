@@ -144,7 +144,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.NotaFiscal { Credentials = User.GetCredentials() };
 
                 await Task.Run(() => biz.Delete(item.EntityID));
 

@@ -122,7 +122,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato() { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.OperacaoVenda() { Credentials = User.GetCredentials() };
                 await Task.Run(() => biz.Delete(item.EntityID));
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);

@@ -9,6 +9,10 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
+using PrecoProduto = ralmelio.entities.PrecoProduto;
+using Produto = ralmelio.entities.Produto;
+using TabelaPreco = ralmelio.entities.TabelaPreco;
+using Variante = ralmelio.entities.Variante;
 
 namespace ralmelio.apiposnativo.WebApi
 {

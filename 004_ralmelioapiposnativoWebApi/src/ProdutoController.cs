@@ -9,6 +9,7 @@ using ralmelio.apiposnativo.Models.Security;
 using Biz = ralmelio.biz;
 using ralmelio.data;
 using ralmelio.entities;
+using Produto = ralmelio.entities.Produto;
 
 namespace ralmelio.apiposnativo.WebApi
 {

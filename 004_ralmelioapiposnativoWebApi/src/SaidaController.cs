@@ -9,6 +9,8 @@ using ralmelio.apiposnativo.Models.Security;
 using ralmelio.entities;
 using ralmelio.data;
 using ralmelio.biz;
+using ItemTransito = ralmelio.entities.ItemTransito;
+using PosicaoItemTransito = ralmelio.entities.PosicaoItemTransito;
 
 namespace ralmelio.apiposnativo.WebApi
 {
@@ -279,7 +281,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato() { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.Saida() { Credentials = User.GetCredentials() };
                 await System.Threading.Tasks.Task.Run(() => { biz.Delete(item.EntityID); });
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }

@@ -73,11 +73,11 @@ namespace ralmelio.apiposnativo.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ServicoAssincrono> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ServicoIntegracao> item)
         {
             try
             {
-                var biz = new ralmelio.biz.SerieNF();
+                var biz = new ralmelio.biz.ServicoIntegracao();
                 biz.Credentials = User.GetCredentials();
 
                 await Task.Run(() => biz.Delete(item.EntityID));

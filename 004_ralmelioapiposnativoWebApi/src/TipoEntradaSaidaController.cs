@@ -76,10 +76,10 @@ namespace ralmelio.apiposnativo.WebApi
 
                 //busca do codigo do cfop para trasnferir para o id 
                 if (!string.IsNullOrWhiteSpace(item.Entity.NaturezaOperacaoEstadual.Codigo))
-                    item.Entity.NaturezaOperacaoEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoEstadual.Codigo, "MovementType", Classe.Get("MovementType"));
+                    item.Entity.NaturezaOperacaoEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoEstadual.Codigo, "TaxOperation", Classe.Get("TaxOperation"));
 
                 if (!string.IsNullOrWhiteSpace(item.Entity.NaturezaOperacaoInterEstadual.Codigo))
-                    item.Entity.NaturezaOperacaoInterEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoInterEstadual.Codigo, "MovementType", Classe.Get("MovementType"));
+                    item.Entity.NaturezaOperacaoInterEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoInterEstadual.Codigo, "TaxOperation", Classe.Get("TaxOperation"));
 
 
                 var result = await Task.Run(() =>

@@ -137,11 +137,11 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Produto { Credentials = AppExtentions.GetCredentials(User) };
+                var biz = new ralmelio.biz.TipoLancamentoCaixa { Credentials = AppExtentions.GetCredentials(User) };
 
                 await Task.Run(() =>
                 {
-                    biz.DeleteVariante(item.EntityID);
+                    biz.Delete(item.EntityID);
                 });
 
                 return Request.CreateResponse(HttpStatusCode.OK, item);

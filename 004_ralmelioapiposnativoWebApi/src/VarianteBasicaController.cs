@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
 using VarianteBasica = ralmelio.entities.VarianteBasica;
+using TipoVariante = ralmelio.entities.TipoVariante;
 
 namespace ralmelio.apiposnativo.WebApi
 {
@@ -48,7 +49,7 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                item.Entity.Tipo = new TipoVariante() { ID = ralmelio.data.infra.Utils.GetIdByName(item.Entity.Descricao, "Variant", ralmelio.data.Classe.Get("Variant")) };
+                item.Entity.Tipo = new TipoVariante() { ID = ralmelio.data.infra.Utils.GetIdByName(item.Entity.Tipo?.Codigo, "Variant", ralmelio.data.Classe.Get("Variant")) };
                 item.Entity.Nome = item.Entity.Nome.Replace("'", "''");
                 item.Entity.Descricao = item.Entity.Descricao.Replace("'", "''");
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ConversionExtensionMethods;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;

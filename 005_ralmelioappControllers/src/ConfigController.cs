@@ -1,6 +1,6 @@
 using ralmelio.app.Helper;
 using ralmelio.biz;
-using ralmelio.biz.Security;
+using static ralmelio.biz.Security;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;
@@ -263,7 +263,7 @@ namespace ralmelio.app.Controllers
                 biz.Config bllConfig = new biz.Config();
                 bllConfig.Save(item);
 
-                response.Data = Get(true);
+                response.Data = GetFromSession(true);
                 response.Status = JsonResponseStatus.Êxito;
                 response.Message = (DateTime.Now - start).TotalSeconds.ToString("N2") + " segundos.";
             }

@@ -1,4 +1,3 @@
-using ralmelio.app.Filter;
 using System.Web;
 using System.Web.Mvc;
 

@@ -10,6 +10,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Xml;
 using Entrada = ralmelio.entities.Entrada;
+using PosicaoEntrada = ralmelio.entities.PosicaoEntrada;
 
 namespace ralmelio.app.Controllers
 {
@@ -206,7 +207,7 @@ namespace ralmelio.app.Controllers
                 doc.XmlResolver = null;
                 doc.Load(file.InputStream);
 
-                ret.Data = new biz.Entrada() { Credentials = User.GetCredentials() }.PrepareXml(item, doc);
+                ret.Data = TempData["Entrada"] = new biz.Entrada() { Credentials = User.GetCredentials() }.PrepareXml(item, doc);
                 ret.Status = JsonResponseStatus.Êxito;
                 ret.Message = string.Format("{0:N2} segundos.", (DateTime.Now - dtBegin).TotalSeconds);
             }
@@ -528,6 +529,7 @@ namespace ralmelio.app.Controllers
                     // The fiscal operation group follows the receipt's nature of operation. It
                     // stays null when that nature is null.
                     notaFiscal.GrupoFiscalOperacao = entrada.NaturezaOperacao?.GrupoFiscalOperacao;
+                    ret.Data = notaFiscal;
 
                     ret.Status = JsonResponseStatus.Êxito;
                     ret.Message = string.Format("{0:N2} segundos.", (DateTime.Now - dtBegin).TotalSeconds);

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.Mvc;
 using ralmelio.biz;
 using ralmelio.entities;
+using ServicoIntegracao = ralmelio.biz.ServicoIntegracao;
 
 namespace ralmelio.app.Controllers
 {

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.Mvc;
 using ralmelio.app;
 using ralmelio.app.App_Start;
-using ralmelio.app.Filters;
 
 namespace ralmelio.app.Controllers
 {

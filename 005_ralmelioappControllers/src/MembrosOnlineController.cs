@@ -1,7 +1,7 @@
 using ralmelio.app.Helper;
 
 using ralmelio.app.Model;
-using ralmelio.biz.Security;
+using static ralmelio.biz.Security;
 using System;
 using System.Collections.Generic;
 using System.Web;

@@ -1,7 +1,7 @@
 using System;
 using System.Web.Mvc;
 using ralmelio.app.Helper;
-using ralmelio.biz.Security;
+using static ralmelio.biz.Security;
 using ralmelio.entities;
 
 namespace ralmelio.app.Controllers

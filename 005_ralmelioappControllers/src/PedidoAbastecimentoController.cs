@@ -4,11 +4,7 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Web.Mvc;
 using ralmelio.entities;
-using ralmelio.app.App_Code.Attributes;
 using ralmelio.app.Helper;
-using ralmelio.app.Models.Globalsys;
-using ralmelio.app.Models.Vendas;
-using ralmelio.app.App_Code;
 
 namespace ralmelio.app.Controllers
 {

@@ -186,7 +186,7 @@ namespace ralmelio.app.Controllers
                 var biz = new ralmelio.biz.PedidoCompra();
                 // Prepare recalculates the order without saving it and, like the cash entry
                 // version, sets no success status or timing.
-                var re = biz.Calculate(pedidoCompra);
+                var re = biz.Calculate(pedidoCompra, true);
                 res.Data = re;
             }
             catch (Exception ex)

@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using ralmelio.entities;
 using ralmelio.biz;
-using ralmelio.biz.Security;
+using static ralmelio.biz.Security;
 using Newtonsoft.Json;
 
 using ralmelio.app.Helper;

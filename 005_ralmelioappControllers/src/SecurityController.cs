@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.Mvc;
 using ralmelio.biz;
 using ralmelio.entities;
-using Microsoft.AspNet.Identity;
 using Microsoft.Owin.Security;
 using ralmelio.app.Helper;
 using ralmelio.app;

@@ -1,6 +1,6 @@
 namespace ralmelio.app.Controllers
 {
-    using ralmelio.biz.Security;
+    using static ralmelio.biz.Security;
     using ralmelio.app.Helper;
     using System;
     using System.Web.Mvc;

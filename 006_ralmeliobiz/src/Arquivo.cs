@@ -3,6 +3,7 @@ using ralmelio.data;
 using System;
 using System.IO;
 using ralmelio.biz.infra;
+using MimeTypes;
 
 namespace ralmelio.biz
 {

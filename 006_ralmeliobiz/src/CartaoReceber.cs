@@ -47,7 +47,7 @@ namespace ralmelio.biz
             {
                 // The filter only sets the sale ID, so this loads all instalments of this sale.
                 ralmelio.entities.ParcelaCartaoReceber filtro = new ralmelio.entities.ParcelaCartaoReceber() { Cartao = new ralmelio.entities.CartaoReceber() { ID = item.ID } };
-                item.Parcelas = this._data.ParcelaCartaoReceber.GetAll(filtro: filtro);
+                item.Parcelas = this._data.ParcelaCartaoReceber.GetAll(null, filtro);
 
                 // Guards against GetAll returning null, so a sale without instalments still loads.
                 foreach (var parcela in item.Parcelas ?? new List<ralmelio.entities.ParcelaCartaoReceber>())

@@ -116,7 +116,7 @@ namespace ralmelio.biz
                             where a.[ObjectID] = '{entityID}' 
                                 and ClassID = '{classID}' 
                                 and ActionCode = '{(int)changeKind}' 
-                                and OriginTypeCode = 1 
+                                and OriginTypeCode = '{(int)origin.Tipo}' 
                                 and StatusCode = '0' 
                     )
                     begin
@@ -139,7 +139,7 @@ namespace ralmelio.biz
                             where a.[ObjectID] = '{entityID}' 
                                 and a.[ClassID] = '{classID}' 
                                 and a.[ActionCode] = '{(int)changeKind}' 
-                                and a.[OriginTypeCode] = 1 
+                                and a.[OriginTypeCode] = '{(int)origin.Tipo}' 
                                 and a.[StatusCode] = '0' 
                     )
                     begin

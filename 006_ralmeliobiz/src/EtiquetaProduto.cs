@@ -20,7 +20,7 @@ namespace ralmelio.biz
 
         public System.Collections.Generic.List<ralmelio.entities.EtiquetaProduto> GetAll(string chaves, ralmelio.entities.EtiquetaProduto filtro)
         {
-            var itens = _data.EtiquetaProduto.GetAll(chaves, filtro);
+            var itens = _data.EtiquetaProduto.GetAll(chaves, filtro, null);
             return itens;
         }
 

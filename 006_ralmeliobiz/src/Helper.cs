@@ -1,9 +1,6 @@
 using ClosedXML.Excel;
-using ralmelio.biz.Report;
-using ralmelio.businesslogic;
 using ralmelio.data;
 using ralmelio.entities;
-using ralmelio.entities.Report;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using System.Linq;
 using ralmelio.biz.infra.api;
 using ralmelio.entities;
 using Entity = ralmelio.entities.Entity;
+using Migrate = ralmelio.biz.infra.api.Migrate;
 
 
 namespace ralmelio.biz

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Categoria = ralmelio.entities.Categoria;
 using CodigoBarra = ralmelio.entities.CodigoBarra;
 using Colecao = ralmelio.entities.Colecao;
 using Fabricacao = ralmelio.entities.Fabricacao;
@@ -53,12 +52,12 @@ namespace ralmelio.biz
                     var gradeData = new data.Grade { Credentials = Credentials };
                     // Positions are ordered by their code read as a number, with 0 when it is not
                     // numeric, so "10" follows "9".
-                    result.Grade.Posicoes = gradeData.Posicao.GetAll(new Posicao { Grade = new ralmelio.entities.Grade { ID = result.Grade.ID } }, null, null, null)
+                    result.Grade.Posicoes = gradeData.Posicao.GetAll(new ralmelio.entities.Posicao { Grade = new ralmelio.entities.Grade { ID = result.Grade.ID } }, null, null, null)
                                                          .OrderBy(a => a.Codigo.ToInt32(0)).ToList();
                 }
 
                 var tabelaPrecoData = new data.TabelaPreco { Credentials = Credentials };
-                result.Precos = tabelaPrecoData.GetAllPrecoProduto(new PrecoProduto() { Produto = new ralmelio.entities.Produto { ID = result.ID } }).OrderBy(a => a.TabelaPreco.Codigo).ToList();
+                result.Precos = tabelaPrecoData.GetAllPrecoProduto(new ralmelio.entities.PrecoProduto() { Produto = new ralmelio.entities.Produto { ID = result.ID } }).OrderBy(a => a.TabelaPreco.Codigo).ToList();
             }
             return result;
         }
@@ -66,6 +65,10 @@ namespace ralmelio.biz
         {
             var result = _data.GetAll(chaves, filtro, filtroDe, filtroAte, filtroEm);
             return result;
+        }
+        public virtual List<ralmelio.entities.Produto> GetAll(string chaves, ralmelio.entities.Produto filtro, ralmelio.entities.Produto filtroDe = null, ralmelio.entities.Produto filtroAte = null)
+        {
+            return GetAll(chaves, filtro, filtroDe, filtroAte, null);
         }
         public virtual List<ralmelio.entities.Produto> GetAll(string chaves, ralmelio.entities.Produto filtro, ralmelio.entities.Produto filtroDe, ralmelio.entities.Produto filtroAte, List<ralmelio.entities.Produto> filtroEm
                                                                , string sortExpression, int skip, int take)
@@ -175,14 +178,14 @@ namespace ralmelio.biz
         {
 
             if (item.Precos == null)
-                item.Precos = new List<PrecoProduto>();
+                item.Precos = new List<ralmelio.entities.PrecoProduto>();
 
             item.Midias = item.Midias ?? new List<MidiaProduto>();
-            item.Precos.Add(new PrecoProduto()
+            item.Precos.Add(new ralmelio.entities.PrecoProduto()
             {
                 ID = Guid.NewGuid(),
                 Produto = new ralmelio.entities.Produto { ID = item.ID },
-                TabelaPreco = new TabelaPreco(),
+                TabelaPreco = new ralmelio.entities.TabelaPreco(),
                 Preco1 = 0,
                 Preco2 = 0,
                 Preco3 = 0,
@@ -224,7 +227,7 @@ namespace ralmelio.biz
             item.CodigosBarra.Add(new ralmelio.entities.CodigoBarra()
             {
                 ID = Guid.NewGuid(),
-                SKU = new SKU { Produto = new ralmelio.entities.Produto { ID = item.ID }, Variante = new Variante(), Posicao = new Posicao() },
+                SKU = new SKU { Produto = new ralmelio.entities.Produto { ID = item.ID }, Variante = new Variante(), Posicao = new ralmelio.entities.Posicao() },
                 Tipo = CodigoBarraTipo.EAN,
                 Codigo = string.Empty,
                 Ativo = true
@@ -395,13 +398,13 @@ namespace ralmelio.biz
                             Ativo = true,
                             Nome = "Unico",
                             ID = Guid.Parse("5507D713-59F8-4BA9-89AC-7AD1F9BFE567"),
-                            Tipo = new TipoVariante()
+                            Tipo = new ralmelio.entities.TipoVariante()
                             {
                                 ID = Guid.Parse("8C17A8A3-2F4A-4D91-83F6-3D08E416D1DC"),
                             },
-                            Posicoes = new List<Posicao>()
+                            Posicoes = new List<ralmelio.entities.Posicao>()
                         };
-                        grade.Posicoes.Add(new Posicao()
+                        grade.Posicoes.Add(new ralmelio.entities.Posicao()
                         {
                             Codigo = "1",
                             Nome = "UN",
@@ -469,37 +472,37 @@ namespace ralmelio.biz
                     if (!v.Nome.ToHasValue())
                         throw new BusinessException("A variante '" + v.Codigo + "' do produto precisa possuir um nome.");
 
-                    if (romneioBiz.ItemRomaneio.Count(new ItemRomaneio { Variante = fVariante }) > 0)
+                    if (romneioBiz.ItemRomaneio.Count(new ralmelio.entities.ItemRomaneio { Variante = fVariante }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem movimentações em romaneios.");
                     }
 
-                    if (vendaBiz.ItemVendaVarejo.Count(new ItemVendaVarejo { SKU = new SKU { Variante = fVariante } }) > 0)
+                    if (vendaBiz.ItemVendaVarejo.Count(new ralmelio.entities.ItemVendaVarejo { SKU = new SKU { Variante = fVariante } }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem movimentações em vendas de varejo.");
                     }
 
-                    if (pedVarBiz.ItemPedidoVarejo.Count(new ItemPedidoVarejo { SKU = new SKU { Variante = fVariante } }) > 0)
+                    if (pedVarBiz.ItemPedidoVarejo.Count(new ralmelio.entities.ItemPedidoVarejo { SKU = new SKU { Variante = fVariante } }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem em pedidos de varejo para ela.");
                     }
 
-                    if (pedCompBiz.ItemPedidoCompra.Count(new ItemPedidoCompra { Variante = fVariante }) > 0)
+                    if (pedCompBiz.ItemPedidoCompra.Count(new ralmelio.entities.ItemPedidoCompra { Variante = fVariante }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem pedidos de compra para ela.");
                     }
 
-                    if (entradaBiz.ItemEntrada.Count(new ItemEntrada { Variante = fVariante }) > 0)
+                    if (entradaBiz.ItemEntrada.Count(new ralmelio.entities.ItemEntrada { Variante = fVariante }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem entradas lógicas para ela.");
                     }
 
-                    if (saidaBiz.ItemSaida.Count(new ItemSaida { Variante = fVariante }) > 0)
+                    if (saidaBiz.ItemSaida.Count(new ralmelio.entities.ItemSaida { Variante = fVariante }) > 0)
                     {
                         v.Deleted = false;
                         throw new BusinessException("Variação '" + v.Codigo + "' do produto '" + item.Codigo + "' não pode ser excluida pois já existem saídas lógicas para ela.");
@@ -906,12 +909,12 @@ namespace ralmelio.biz
 
             var biz = new Grade();
             string Codigo = Regex.Replace(item.Codigo, @"[^0-9a-zA-Z]+", "");
-            var posicoes = biz.Posicao.GetAll(new Posicao { Grade = new ralmelio.entities.Grade { ID = item.Grade.ID } });
+            var posicoes = biz.Posicao.GetAll(new ralmelio.entities.Posicao { Grade = new ralmelio.entities.Grade { ID = item.Grade.ID } });
 
             if (posicoes.Count == 0)
                 throw new BusinessException("Necessário cadastrar um tamanho para  gerar o codigo de barra.");
 
-            foreach (Posicao posicao in posicoes)
+            foreach (ralmelio.entities.Posicao posicao in posicoes)
                 foreach (Variante variante in item.Variantes)
                 {
 
@@ -975,7 +978,7 @@ namespace ralmelio.biz
             {
                 Produto = new ralmelio.entities.Produto { Codigo = codigoProduto },
                 Variante = new Variante { Codigo = codigoVariante },
-                Posicao = new Posicao { Codigo = codigoPosicao }
+                Posicao = new ralmelio.entities.Posicao { Codigo = codigoPosicao }
             };
             var result = _data.GetAllSKU(filtro);
             return result;
@@ -986,7 +989,7 @@ namespace ralmelio.biz
             {
                 Produto = new ralmelio.entities.Produto { ID = produtoID },
                 Variante = new Variante { ID = varianteID },
-                Posicao = new Posicao { ID = posicaoID }
+                Posicao = new ralmelio.entities.Posicao { ID = posicaoID }
             };
             var result = _data.GetAllSKU(filtro);
             return result;

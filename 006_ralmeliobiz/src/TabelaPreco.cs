@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ralmelio.entities;
 using ralmelio.data;
+using PrecoServico = ralmelio.entities.PrecoServico;
 
 namespace ralmelio.biz
 {
@@ -129,7 +130,7 @@ namespace ralmelio.biz
         public ralmelio.entities.PrecoProduto GetPrecoProduto(Guid id)
         {
             var data = new ralmelio.data.TabelaPreco { Credentials = Credentials };
-            PrecoProduto item = data.GetPrecoProduto(id);
+            ralmelio.entities.PrecoProduto item = data.GetPrecoProduto(id);
 
             return item;
         }
@@ -158,7 +159,7 @@ namespace ralmelio.biz
         /// Uses the same filtro as GetAllPrecoProduto so paging over product prices stays
         /// consistent.
         /// </summary>
-        public int CountPrecoProduto(PrecoProduto filtro)
+        public int CountPrecoProduto(ralmelio.entities.PrecoProduto filtro)
         {
             var data = new ralmelio.data.TabelaPreco { Credentials = Credentials };
             int count = data.CountPrecoProduto(filtro);

@@ -40,7 +40,7 @@ namespace ralmelio.data
                     if (item["Vendedor.ID"] != null)
                     {
                         var avaliacao = new entities.AvaliacaoVendedor();
-                        avaliacao.Vendedor.Contato = new Contato()
+                        avaliacao.Vendedor.Contato = new entities.Contato()
                         {
                             ID = item["Vendedor.ID"].ToGuid(),
                             Codigo = item["Vendedor.Codigo"]?.ToString(),

@@ -6,7 +6,6 @@ namespace ralmelio.data
     using System.Linq;
     
     using ralmelio.entities;
-    using sw.frame.persistence;
 
     public class BandeiraCartao : BaseObject<ralmelio.entities.BandeiraCartao>
     {

@@ -6,6 +6,8 @@ namespace ralmelio.data
     {
         public Guid Credentials { get; set; } = new Guid("00000000-0000-0000-0000-000000000000");
 
+        protected Command Command { get; } = new Command();
+
         public Base()
         {
         }

@@ -98,7 +98,7 @@ namespace ralmelio.data
             if (String.IsNullOrWhiteSpace(cmd)) throw new InvalidOperationException("Empty save command");
 
             if (this.CommandBuilder.ParametersList.Count > 0)
-                Command.ExecuteNonQuery(cmd, this.CommandBuilder.ParametersList);
+                Command.ExecuteNonQuery(cmd, this.CommandBuilder.ParametersList.ToArray());
             else
                 Command.ExecuteNonQuery(cmd);
 
@@ -118,7 +118,7 @@ namespace ralmelio.data
             if (String.IsNullOrWhiteSpace(cmd)) throw new InvalidOperationException("Empty save command");
 
             if (this.CommandBuilder.ParametersList.Count > 0)
-                Command.ExecuteNonQuery(cmd, this.CommandBuilder.ParametersList);
+                Command.ExecuteNonQuery(cmd, this.CommandBuilder.ParametersList.ToArray());
             else
                 Command.ExecuteNonQuery(cmd);
 
@@ -268,7 +268,7 @@ order by " + string.Join(",", ordem);
         }
 
         public virtual List<Dictionary<string, object>> GroupAll(string query
-            , ConsultaDinamica consultaDinamica)
+            , entities.ConsultaDinamica consultaDinamica)
         {
             if (consultaDinamica == null)
                 throw new DataAccessLayerException("Consulta dinâmica não pode ser reconhecida.");

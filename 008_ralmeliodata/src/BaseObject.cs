@@ -45,7 +45,7 @@ namespace ralmelio.data
         /// <summary>
         /// Obt‚m a entidade da classe em uso.
         /// </summary>
-        public ralmelio.entities.Classe Classe { get; }
+        private ralmelio.entities.Classe Classe { get; }
 
         /// <summary>
         /// Obt‚m a base principal da query.
@@ -53,7 +53,7 @@ namespace ralmelio.data
         /// <param name="chaves">Chaves de pesquisa para aplicar no filtro</param>
         /// <param name="filtro">Informa‡äes para filtro</param>
         /// <returns>A query base</returns>
-        private string QueryAllBase(string chaves, Base filtro, Base filtroDe, Base filtroAte, List<ralmelio.entities.Base> filtroEm)
+        private string QueryAllBase(string chaves, entities.Base filtro, entities.Base filtroDe, entities.Base filtroAte, List<ralmelio.entities.Base> filtroEm)
         {
             string query = this.Query;
 
@@ -81,10 +81,10 @@ namespace ralmelio.data
         /// </summary>
         /// <param name="data">Dados de query</param>
         /// <returns>A base convertida</returns>
-        private List<Base> ConvertBaseData(List<Dictionary<string, object>> data)
+        private List<entities.Base> ConvertBaseData(List<Dictionary<string, object>> data)
         {
-            List<Base> itens = data.Select(item =>
-                new Base
+            List<entities.Base> itens = data.Select(item =>
+                new entities.Base
                 {
                     ID = item.GetValue("ID").ToGuid(),
                     Codigo = item.GetValue("Codigo").ToString(),
@@ -92,26 +92,26 @@ namespace ralmelio.data
                     Descricao = item.GetValue("Descricao").ToString(),
                     Ativo = item.GetValue("Ativo").ToBoolean(),
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                    CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                     ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                    ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                    ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
                     Classe = new ralmelio.entities.Classe { ID = item.GetValue("Classe.ID").ToGuid() },
                     ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                     UltimoAcompanhamento = new Acompanhamento
                     {
-                        Responsavel = new Usuario
+                        Responsavel = new entities.Usuario
                         {
                             ID = item.GetValue("UltimoAcompanhamento.Responsavel.ID").ToGuid(),
                             Codigo = item.GetValue("UltimoAcompanhamento.Responsavel.Codigo").ToString(),
                             Nome = item.GetValue("UltimoAcompanhamento.Responsavel.Nome").ToString(),
-                            Departamento = new GrupoUsuario
+                            Departamento = new entities.GrupoUsuario
                             {
                                 ID = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.ID").ToGuid(),
                                 Codigo = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.Codigo").ToString(),
                                 Nome = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.Nome").ToString()
                             }
                         },
-                        Status = new ClasseStatus
+                        Status = new entities.ClasseStatus
                         {
                             ID = item.GetValue("UltimoAcompanhamento.Status.ID").ToGuid(),
                             Nome = item.GetValue("UltimoAcompanhamento.Status.Nome").ToString(),
@@ -125,7 +125,7 @@ namespace ralmelio.data
                         },
                         IndicaConcluido = item.GetValue("UltimoAcompanhamento.IndicaConcluido").ToBoolean()
                     },
-                    ModeloProcesso = new ModeloProcesso
+                    ModeloProcesso = new entities.ModeloProcesso
                     {
                         ID = item.GetValue("ModeloProcesso.ID").ToGuid(),
                         Sequencia = item.GetValue("ModeloProcesso.Sequencia").ToInt32(),
@@ -139,13 +139,13 @@ namespace ralmelio.data
         /// Obt‚m todos os itens.
         /// </summary>
         /// <returns>Retorna a lista de itens</returns>
-        public virtual List<Base> GetAll(string chaves, Base filtro, Base filtroDe, Base filtroAte, List<ralmelio.entities.Base> filtroEm)
+        public virtual List<entities.Base> GetAll(string chaves, entities.Base filtro, entities.Base filtroDe, entities.Base filtroAte, List<ralmelio.entities.Base> filtroEm)
         {
             var query = this.QueryAllBase(chaves, filtro, filtroDe, filtroAte, filtroEm);
 
             var data = this.Command.ExecuteReader(query);
 
-            List<Base> itens = this.ConvertBaseData(data);
+            List<entities.Base> itens = this.ConvertBaseData(data);
 
             return itens;
         }
@@ -162,13 +162,13 @@ namespace ralmelio.data
         /// <param name="skip">N§mero de registros para pular</param>
         /// <param name="take">N§mero de registros retornados</param>
         /// <returns>Retorna a lista de itens</returns>
-        public virtual List<Base> GetAll(string chaves, Base filtro, Base filtroDe, Base filtroAte, List<ralmelio.entities.Base> filtroEm, string sortExpression, int skip, int take)
+        public virtual List<entities.Base> GetAll(string chaves, entities.Base filtro, entities.Base filtroDe, entities.Base filtroAte, List<ralmelio.entities.Base> filtroEm, string sortExpression, int skip, int take)
         {
             var query = this.QueryAllBase(chaves, filtro, filtroDe, filtroAte, filtroEm);
 
             var data = this.Command.ExecuteReader(query, sortExpression, skip, take);
 
-            List<Base> itens = this.ConvertBaseData(data);
+            List<entities.Base> itens = this.ConvertBaseData(data);
 
             return itens;
         }
@@ -178,7 +178,7 @@ namespace ralmelio.data
         /// Obt‚m todos os itens conforme a contagem informada.
         /// </summary>
         /// <returns>Retorna a quantidade de itens encontrados</returns>
-        public virtual int Count(string chaves, Base filtro, Base filtroDe, Base filtroAte, List<ralmelio.entities.Base> filtroEm)
+        public virtual int Count(string chaves, entities.Base filtro, entities.Base filtroDe, entities.Base filtroAte, List<ralmelio.entities.Base> filtroEm)
         {
             var query = this.QueryAllBase(chaves, filtro, filtroDe, filtroAte, filtroEm);
             var result = $"select count(0) from ({query}) sc";
@@ -192,7 +192,7 @@ namespace ralmelio.data
         /// Gera a clausula 'Where' da query parcial.
         /// </summary>
         /// <returns>Retorna a clausula 'Where'</returns>
-        protected string BuildPartialWhereBase(Base filtro, Base filtroDe, Base filtroAte, List<ralmelio.entities.Base> filtroEm)
+        protected string BuildPartialWhereBase(entities.Base filtro, entities.Base filtroDe, entities.Base filtroAte, List<ralmelio.entities.Base> filtroEm = null)
         {
             string where = string.Empty;
 
@@ -336,7 +336,7 @@ namespace ralmelio.data
         /// Gera a clausula 'Where' da query parcial.
         /// </summary>
         /// <returns>Retorna a clausula 'Where'</returns>
-        protected string BuildPartialWhereBase(Base filtro)
+        protected string BuildPartialWhereBase(entities.Base filtro)
         {
             return BuildPartialWhereBase(filtro, null, null, null);
         }
@@ -393,10 +393,10 @@ namespace ralmelio.data
 
             if (this.ChangeKind == ChangeKind.Insert)
             {
-                entity.CriadoPor = new Usuario { ID = this.Credentials };
+                entity.CriadoPor = new entities.Usuario { ID = this.Credentials };
                 entity.CriadoEm = DateTime.Now;
             }
-            entity.ModificadoPor = new Usuario { ID = this.Credentials };
+            entity.ModificadoPor = new entities.Usuario { ID = this.Credentials };
             entity.ModificadoEm = DateTime.Now;
 
             var tableGenerator = this.CommandBuilder.AddTableFragment("Object", this.ChangeKind);
@@ -522,7 +522,7 @@ namespace ralmelio.data
                         ID = item.GetValue("Anterior.ID").ToGuid(),
                         Sequencia = item.GetValue("Anterior.Sequencia").ToInt32()
                     },
-                    Base = new ObjetoGenerico
+                    Base = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Base.ID").ToGuid(),
                         Codigo = item.GetValue("Base.Codigo").ToString(),
@@ -531,7 +531,7 @@ namespace ralmelio.data
                     Corpo = item.GetValue("Corpo").ToString(),
                     Correcao = new Acompanhamento.AcompanhamentoCorrecao
                     {
-                        Por = new Usuario
+                        Por = new entities.Usuario
                         {
                             ID = item.GetValue("Correcao.Por.ID").ToGuid(),
                             Codigo = item.GetValue("Correcao.Por.Codigo").ToString(),
@@ -540,13 +540,13 @@ namespace ralmelio.data
                         Em = item.GetValue("Correcao.Em").ToDateTimeNullable()
                     },
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario
+                    CriadoPor = new entities.Usuario
                     {
                         ID = item.GetValue("CriadoPor.ID").ToGuid(),
                         Codigo = item.GetValue("CriadoPor.Codigo").ToString(),
                         Nome = item.GetValue("CriadoPor.Nome").ToString()
                     },
-                    De = new Usuario
+                    De = new entities.Usuario
                     {
                         ID = item.GetValue("De.ID").ToGuid(),
                         Codigo = item.GetValue("De.Codigo").ToString(),
@@ -562,14 +562,14 @@ namespace ralmelio.data
                         TerminoEm = item.GetValue("Previsao.TerminoEm").ToDateTimeNullable()
                     },
                     Prioridade = item.GetValue("Prioridade").ToEnum(Prioridade.Normal),
-                    Responsavel = new Usuario
+                    Responsavel = new entities.Usuario
                     {
                         ID = item.GetValue("Responsavel.ID").ToGuid(),
                         Codigo = item.GetValue("Responsavel.Codigo").ToString(),
                         Nome = item.GetValue("Responsavel.Nome").ToString(),
                     },
                     Sequencia = item.GetValue("Sequencia").ToInt32(),
-                    Status = new ClasseStatus
+                    Status = new entities.ClasseStatus
                     {
                         ID = item.GetValue("Status.ID").ToGuid(),
                         Nome = item.GetValue("Status.Nome").ToString(),
@@ -983,7 +983,7 @@ namespace ralmelio.data
                 new Comentario
                 {
                     ID = item.GetValue("ID").ToGuid(),
-                    Base = new ObjetoGenerico
+                    Base = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Base.ID").ToGuid(),
                         Codigo = item.GetValue("Base.Codigo").ToString(),
@@ -991,14 +991,14 @@ namespace ralmelio.data
                     },
                     Corpo = item.GetValue("Corpo").ToString(),
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario
+                    CriadoPor = new entities.Usuario
                     {
                         ID = item.GetValue("CriadoPor.ID").ToGuid(),
                         Codigo = item.GetValue("CriadoPor.Codigo").ToString(),
                         Nome = item.GetValue("CriadoPor.Nome").ToString()
                     },
                     Avaliacao = item.GetValue("Avaliacao").ToInt32Nullable(),
-                    Por = new ObjetoGenerico
+                    Por = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Por.ID").ToGuid(),
                         Codigo = item.GetValue("Por.Codigo").ToString(),
@@ -1263,20 +1263,20 @@ namespace ralmelio.data
                 new Compartilhamento
                 {
                     ID = item.GetValue("ID").ToGuid(),
-                    Base = new ObjetoGenerico
+                    Base = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Base.ID").ToGuid(),
                         Codigo = item.GetValue("Base.Codigo").ToString(),
                         Nome = item.GetValue("Base.Nome").ToString(),
                     },
-                    Autorizado = new ObjetoGenerico
+                    Autorizado = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Autorizado.ID").ToGuid(),
                         Codigo = item.GetValue("Autorizado.Codigo").ToString(),
                         Nome = item.GetValue("Autorizado.Nome").ToString(),
                     },
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario
+                    CriadoPor = new entities.Usuario
                     {
                         ID = item.GetValue("CriadoPor.ID").ToGuid(),
                         Codigo = item.GetValue("CriadoPor.Codigo").ToString(),
@@ -1540,13 +1540,13 @@ namespace ralmelio.data
                 new Anexo
                 {
                     ID = item.GetValue("ID").ToGuid(),
-                    Base = new ObjetoGenerico
+                    Base = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Base.ID").ToGuid(),
                         Codigo = item.GetValue("Base.Codigo").ToString(),
                         Nome = item.GetValue("Base.Nome").ToString(),
                     },
-                    Arquivo = new Arquivo
+                    Arquivo = new entities.Arquivo
                     {
                         ID = item.GetValue("Arquivo.ID").ToGuid(),
                         Codigo = item.GetValue("Arquivo.Codigo").ToString(),
@@ -1555,7 +1555,7 @@ namespace ralmelio.data
                         Url = item.GetValue("Arquivo.Url").ToString()
                     },
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario
+                    CriadoPor = new entities.Usuario
                     {
                         ID = item.GetValue("CriadoPor.ID").ToGuid(),
                         Codigo = item.GetValue("CriadoPor.Codigo").ToString(),
@@ -1818,14 +1818,14 @@ namespace ralmelio.data
                 {
                     ID = item.GetValue("ID").ToGuid(),
                     Nome = item.GetValue("Nome").ToString(),
-                    Base = new ObjetoGenerico
+                    Base = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("Base.ID").ToGuid(),
                         Codigo = item.GetValue("Base.Codigo").ToString(),
                         Nome = item.GetValue("Base.Nome").ToString(),
                     },
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario
+                    CriadoPor = new entities.Usuario
                     {
                         ID = item.GetValue("CriadoPor.ID").ToGuid(),
                         Codigo = item.GetValue("CriadoPor.Codigo").ToString(),

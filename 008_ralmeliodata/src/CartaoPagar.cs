@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 
 namespace ralmelio.data
@@ -45,26 +45,26 @@ namespace ralmelio.data
                 Descricao = item["Descricao"]?.ToString(),
                 Ativo = item["Ativo"].ToBoolean(),
                 CriadoEm = item["CriadoEm"].ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item["CriadoPor.ID"].ToGuid()
                 },
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item["ModificadoPor.ID"].ToGuid()
                 },
                 ChaveExterna = item["ChaveExterna"].ToString(),
                 Fornecedor = new Fornecedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item["Fornecedor.Empresa.ID"].ToGuid(),
                         Codigo = item["Fornecedor.Empresa.Codigo"].ToString(),
                         Nome = item["Fornecedor.Empresa.Nome"].ToString(),
                         CNPJ = item["Fornecedor.Empresa.CNPJ"].ToString()
                     },
-                    Contato = new Contato
+                    Contato = new entities.Contato
                     {
                         ID = item["Fornecedor.Contato.ID"].ToGuid(),
                         Codigo = item["Fornecedor.Contato.Codigo"].ToString(),
@@ -75,7 +75,7 @@ namespace ralmelio.data
                 Filial = new Filial
                 {
                     CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(),
@@ -92,13 +92,13 @@ namespace ralmelio.data
                 CodigoAutorizacao = item["CodigoAutorizacao"].ToString(),
                 CodigoTrancacao = item["CodigoTrancacao"].ToString(),
                 NumeroCartaoParcial = item["NumeroCartaoParcial"].ToString(),
-                Bandeira = new BandeiraCartao()
+                Bandeira = new entities.BandeiraCartao()
                 {
                     ID = item["Bandeira.ID"].ToGuid(),
                     Codigo = item["Bandeira.Codigo"].ToString(),
                     Nome = item["Bandeira.Nome"].ToString()
                 },
-                Origem = new ObjetoGenerico
+                Origem = new entities.ObjetoGenerico
                 {
                     ID = item.GetValue("Origem.ID").ToGuid(),
                     Codigo = item.GetValue("Origem.Codigo").ToString(),

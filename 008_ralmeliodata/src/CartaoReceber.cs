@@ -1,4 +1,4 @@
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;
@@ -29,26 +29,26 @@ namespace ralmelio.data
                 Descricao = item.GetValue("Descricao")?.ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("CriadoPor.ID").ToGuid()
                 },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("ModificadoPor.ID").ToGuid()
                 },
                 ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                 Cliente = new Cliente
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Cliente.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Cliente.Empresa.Codigo").ToString(),
                         Nome = item.GetValue("Cliente.Empresa.Nome").ToString(),
                         CNPJ = item.GetValue("Cliente.Empresa.CNPJ").ToString()
                     },
-                    Contato = new Contato
+                    Contato = new entities.Contato
                     {
                         ID = item.GetValue("Cliente.Contato.ID").ToGuid(),
                         Codigo = item.GetValue("Cliente.Contato.Codigo").ToString(),
@@ -59,7 +59,7 @@ namespace ralmelio.data
                 Filial = new Filial
                 {
                     CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(),
@@ -77,13 +77,13 @@ namespace ralmelio.data
                 CodigoAutorizacao = item.GetValue("CodigoAutorizacao").ToString(),
                 CodigoTransacao = item.GetValue("CodigoTrancacao").ToString(),
                 NumeroCartaoParcial = item.GetValue("NumeroCartaoParcial").ToString(),
-                Bandeira = new BandeiraCartao
+                Bandeira = new entities.BandeiraCartao
                 {
                     ID = item.GetValue("Bandeira.ID").ToGuid(),
                     Codigo = item.GetValue("Bandeira.Codigo").ToString(),
                     Nome = item.GetValue("Bandeira.Nome").ToString(),
                 },
-                Origem = new ObjetoGenerico
+                Origem = new entities.ObjetoGenerico
                 {
                     ID = item.GetValue("Origem.ID").ToGuid(),
                     Codigo = item.GetValue("Origem.Codigo").ToString(),

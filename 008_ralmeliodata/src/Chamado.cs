@@ -30,10 +30,10 @@ namespace ralmelio.data
                 Descricao = item.GetValue("Descricao").ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
-                Classe = new Classe { ID = item.GetValue("Classe.ID").ToGuid() },
+                ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                Classe = new entities.Classe { ID = item.GetValue("Classe.ID").ToGuid() },
                 ChaveExterna = item.GetValue("ChaveExterna").ToString()
             }).ToList();
             return result;
@@ -52,7 +52,7 @@ namespace ralmelio.data
 
             if (filtro != null)
             {
-                sql2 += BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm == null ? null : filtroEm.Select(a => (Base)a).ToList());
+                sql2 += BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm == null ? null : filtroEm.Select(a => (entities.Base)a).ToList());
             }
             if (!String.IsNullOrWhiteSpace(sql2))
                 query = "select * from (" + query + ") as sw where " + sql2.Substring(5);

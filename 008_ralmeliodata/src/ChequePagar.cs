@@ -40,20 +40,20 @@ namespace ralmelio.data
                         Descricao = item.GetValue("Descricao")?.ToString(),
                         Ativo = item.GetValue("Ativo").ToBoolean(),
                         CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                        CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                        CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                         ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                        ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                        ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
                         ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                         Fornecedor = new Fornecedor
                         {
-                            Empresa = new Empresa
+                            Empresa = new entities.Empresa
                             {
                                 ID = item.GetValue("Fornecedor.Empresa.ID").ToGuid(),
                                 Codigo = item.GetValue("Fornecedor.Empresa.Codigo").ToString(),
                                 Nome = item.GetValue("Fornecedor.Empresa.Nome").ToString(),
                                 CNPJ = item.GetValue("Fornecedor.Empresa.CNPJ").ToString()
                             },
-                            Contato = new Contato
+                            Contato = new entities.Contato
                             {
                                 ID = item.GetValue("Fornecedor.Contato.ID").ToGuid(),
                                 Codigo = item.GetValue("Fornecedor.Contato.Codigo").ToString(),
@@ -64,7 +64,7 @@ namespace ralmelio.data
                         Filial = new Filial
                         {
                             CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
-                            Empresa = new Empresa
+                            Empresa = new entities.Empresa
                             {
                                 ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
                                 Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(),
@@ -84,39 +84,39 @@ namespace ralmelio.data
                         ContaCorrente = item.GetValue("ContaCorrente").ToString(),
                         Numero = item.GetValue("Numero").ToString(),
                         CMC7 = item.GetValue("CMC7").ToString(),
-                        Banco = new Banco
+                        Banco = new entities.Banco
                         {
                             ID = item.GetValue("Banco.ID").ToGuid(),
                             Codigo = item.GetValue("Banco.Codigo").ToString(),
                             Nome = item.GetValue("Banco.Nome").ToString()
                         },
                         IndicaCruzado = item.GetValue("IndicaCruzado").ToBoolean(),
-                        Categoria = new CategoriaFinanceira
+                        Categoria = new entities.CategoriaFinanceira
                         {
                             ID = item.GetValue("Categoria.ID").ToGuid(),
                             Codigo = item.GetValue("Categoria.Codigo").ToString(),
                             Nome = item.GetValue("Categoria.Nome").ToString()
                         },
-                        Subcategoria = new CategoriaFinanceira
+                        Subcategoria = new entities.CategoriaFinanceira
                         {
                             ID = item.GetValue("Subcategoria.ID").ToGuid(),
                             Codigo = item.GetValue("Subcategoria.Codigo").ToString(),
                             Nome = item.GetValue("Subcategoria.Nome").ToString(),
                             IndicadorDRE = item.GetValue("Subcategoria.IndicadorDRE").ToEnumNullable<IndicadorDRE>()
                         },
-                        RateioCentroCusto = new RateioCentroCusto
+                        RateioCentroCusto = new entities.RateioCentroCusto
                         {
                             ID = item.GetValue("RateioCentroCusto.ID").ToGuid(),
                             Codigo = item.GetValue("RateioCentroCusto.Codigo").ToString(),
                             Nome = item.GetValue("RateioCentroCusto.Nome").ToString()
                         },
-                        ContaAnalitica = new ContaContabil
+                        ContaAnalitica = new entities.ContaContabil
                         {
                             ID = item.GetValue("ContaAnalitica.ID").ToGuid(),
                             Codigo = item.GetValue("ContaAnalitica.Codigo").ToString(),
                             Nome = item.GetValue("ContaAnalitica.Nome").ToString()
                         },
-                        MovimentacaoConta = new MovimentacaoConta
+                        MovimentacaoConta = new entities.MovimentacaoConta
                         {
                             ID = item.GetValue("MovimentacaoConta.ID").ToGuid(),
                             Codigo = item.GetValue("MovimentacaoConta.Codigo").ToString(),
@@ -124,7 +124,7 @@ namespace ralmelio.data
                             IndicaConciliado = item.GetValue("MovimentacaoConta.IndicaConciliado").ToBoolean()
 
                         },
-                        Origem = new ObjetoGenerico
+                        Origem = new entities.ObjetoGenerico
                         {
                             ID = item.GetValue("Origem.ID").ToGuid(),
                             Codigo = item.GetValue("Origem.Codigo").ToString(),

@@ -41,26 +41,26 @@ namespace ralmelio.data
                                                     Descricao = item.GetValue("Descricao")?.ToString(),
                                                     Ativo = item.GetValue("Ativo").ToBoolean(),
                                                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-	                                                CriadoPor = new Usuario
+	                                                CriadoPor = new entities.Usuario
 						                                            {
 						                                                ID = item.GetValue("CriadoPor.ID").ToGuid()
 						                                            },
 	                                                ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-	                                                ModificadoPor = new Usuario
+	                                                ModificadoPor = new entities.Usuario
                                                                         {
                                                                             ID = item.GetValue("ModificadoPor.ID").ToGuid()
                                                                         },
                                                     ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                                                     Cliente = new Cliente
                                                                     {
-	                                                                    Empresa = new Empresa
+	                                                                    Empresa = new entities.Empresa
 	                                                                                  {
 		                                                                                  ID = item.GetValue("Cliente.Empresa.ID").ToGuid(),
 		                                                                                  Codigo = item.GetValue("Cliente.Empresa.Codigo").ToString(),
 		                                                                                  Nome = item.GetValue("Cliente.Empresa.Nome").ToString(),
 		                                                                                  CNPJ = item.GetValue("Cliente.Empresa.CNPJ").ToString()
 	                                                                                  },
-	                                                                    Contato = new Contato
+	                                                                    Contato = new entities.Contato
 					                                                                  {
 						                                                                  ID = item.GetValue("Cliente.Contato.ID").ToGuid(),
 						                                                                  Codigo = item.GetValue("Cliente.Contato.Codigo").ToString(),
@@ -71,7 +71,7 @@ namespace ralmelio.data
                                                     Filial = new Filial
                                                                 {
                                                                     CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
-                                                                    Empresa = new Empresa
+                                                                    Empresa = new entities.Empresa
                                                                                 {
                                                                                     ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
                                                                                     Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(),
@@ -91,20 +91,20 @@ namespace ralmelio.data
                                                     ContaCorrente = item.GetValue("ContaCorrente").ToString(),
                                                     Numero = item.GetValue("Numero").ToString(),
                                                     CMC7 = item.GetValue("CMC7").ToString(),
-                                                    Banco = new Banco
+                                                    Banco = new entities.Banco
                                                                 {
                                                                     ID = item.GetValue("Banco.ID").ToGuid(),
                                                                     Codigo = item.GetValue("Banco.Codigo").ToString(),
                                                                     Nome = item.GetValue("Banco.Nome").ToString()
                                                                 },
                                                     IndicaCruzado = item.GetValue("IndicaCruzado").ToBoolean(),
-	                                                Categoria = new CategoriaFinanceira
+	                                                Categoria = new entities.CategoriaFinanceira
 					                                                {
 						                                                ID = item.GetValue("Categoria.ID").ToGuid(),
 						                                                Codigo = item.GetValue("Categoria.Codigo").ToString(),
 						                                                Nome = item.GetValue("Categoria.Nome").ToString()
 					                                                },
-                                                    Subcategoria = new CategoriaFinanceira
+                                                    Subcategoria = new entities.CategoriaFinanceira
                                                                     {
                                                                         ID = item.GetValue("Subcategoria.ID").ToGuid(),
                                                                         Codigo = item.GetValue("Subcategoria.Codigo").ToString(),
@@ -117,20 +117,20 @@ namespace ralmelio.data
 						                                                            Codigo = item.GetValue("RateioCentroCusto.Codigo").ToString(),
 						                                                            Nome = item.GetValue("RateioCentroCusto.Nome").ToString()
 					                                                            },
-                                                    ContaAnalitica = new ContaContabil
+                                                    ContaAnalitica = new entities.ContaContabil
                                                                         {
                                                                             ID = item.GetValue("ContaAnalitica.ID").ToGuid(),
                                                                             Codigo = item.GetValue("ContaAnalitica.Codigo").ToString(),
                                                                             Nome = item.GetValue("ContaAnalitica.Nome").ToString()
 					                                                    },
-                                                    MovimentacaoConta = new MovimentacaoConta
+                                                    MovimentacaoConta = new entities.MovimentacaoConta
 	                                                                        {
 		                                                                        ID = item.GetValue("MovimentacaoConta.ID").ToGuid(),
 		                                                                        Codigo = item.GetValue("MovimentacaoConta.Codigo").ToString(),
 		                                                                        Data = item.GetValue("MovimentacaoConta.Data").ToDateTime(),
                                                                                 IndicaConciliado = item.GetValue("MovimentacaoConta.IndicaConciliado").ToBoolean(),
 	                                                                        },
-	                                                Origem = new ObjetoGenerico
+	                                                Origem = new entities.ObjetoGenerico
 		                                                            {
 			                                                            ID = item.GetValue("Origem.ID").ToGuid(),
 			                                                            Codigo = item.GetValue("Origem.Codigo").ToString(),
@@ -165,7 +165,7 @@ namespace ralmelio.data
                     where += " and [CMC7] like '" + filtro.CMC7.ToSqlWildcard() + "'";
                 if (filtro.IndicaCruzado.HasValue)
                     where += $" and [IndicaCruzado] = '{filtro.IndicaCruzado.Value}'";
-                if (filtro?.Cliente?.Empresa != default(Empresa))
+                if (filtro?.Cliente?.Empresa != default(entities.Empresa))
                 {
                     if (filtro.Cliente.Empresa.ID.ToHasValue())
                         where += $" and [Cliente.Empresa.ID] = '{filtro.Cliente.Empresa.ID}'";
@@ -179,7 +179,7 @@ namespace ralmelio.data
                         where += " and [Cliente.Empresa.CNPJ] in ('" + filtro.Cliente.Empresa.CNPJ + "', '" + Regex.Replace(filtro.Cliente.Empresa.CNPJ, @"[^\d]", "") + "')";
                     }
                 }
-                if (filtro?.Cliente?.Contato != default(Contato))
+                if (filtro?.Cliente?.Contato != default(entities.Contato))
                 {
                     if (filtro.Cliente.Contato.ID.ToHasValue())
                         where += $" and [Cliente.Contato.ID] = '{filtro.Cliente.Contato.ID}'";
@@ -193,7 +193,7 @@ namespace ralmelio.data
                         where += " and [Cliente.Contato.CPF] in ('" + filtro.Cliente.Contato.CPF + "', '" + Regex.Replace(filtro.Cliente.Contato.CPF, @"[^\d]", "") + "')";
                     }
                 }
-                if (filtro.Filial?.Empresa != default(Empresa))
+                if (filtro.Filial?.Empresa != default(entities.Empresa))
                 {
                     if (!string.IsNullOrWhiteSpace(filtro.Filial.CodigoLoja))
                         where += " and [Filial.CodigoLoja] like '" + filtro.Filial.CodigoLoja.ToSqlWildcard() + "'";
@@ -209,7 +209,7 @@ namespace ralmelio.data
                         where += " and [Filial.Empresa.CNPJ] in ('" + filtro.Filial.Empresa.CNPJ + "', '" + Regex.Replace(filtro.Filial.Empresa.CNPJ, @"[^\d]", "") + "')";
                     }
                 }
-                if (filtro.Banco != default(Banco))
+                if (filtro.Banco != default(entities.Banco))
                 {
                     if (filtro.Banco.ID.ToHasValue())
                         where += $" and [Banco.ID] = '{filtro.Banco.ID}'";
@@ -218,7 +218,7 @@ namespace ralmelio.data
                     if (filtro.Banco.Nome.ToHasValue())
                         where += " and [Banco.Nome] like '" + filtro.Banco.Nome.ToSqlWildcard() + "%'";
                 }
-                if (filtro.Categoria != default(CategoriaFinanceira))
+                if (filtro.Categoria != default(entities.CategoriaFinanceira))
                 {
                     if (filtro.Categoria.ID.ToHasValue())
                         where += $" and [Categoria.ID] = '{filtro.Categoria.ID}'";
@@ -227,7 +227,7 @@ namespace ralmelio.data
                     if (filtro.Categoria.Nome.ToHasValue())
                         where += " and [Categoria.Nome] like '" + filtro.Categoria.Nome.ToSqlWildcard() + "%'";
                 }
-                if (filtro.Subcategoria != default(CategoriaFinanceira))
+                if (filtro.Subcategoria != default(entities.CategoriaFinanceira))
                 {
                     if (filtro.Subcategoria.ID.ToHasValue())
                         where += $" and [Subcategoria.ID] = '{filtro.Subcategoria.ID}'";
@@ -245,7 +245,7 @@ namespace ralmelio.data
                     if (filtro.RateioCentroCusto.Nome.ToHasValue())
                         where += " and [RateioCentroCusto.Nome] like '" + filtro.RateioCentroCusto.Nome.ToSqlWildcard() + "%'";
                 }
-                if (filtro.ContaAnalitica != default(ContaContabil))
+                if (filtro.ContaAnalitica != default(entities.ContaContabil))
                 {
                     if (filtro.ContaAnalitica.ID.ToHasValue())
                         where += $" and [ContaAnalitica.ID] = '{filtro.ContaAnalitica.ID}'";
@@ -254,7 +254,7 @@ namespace ralmelio.data
                     if (filtro.ContaAnalitica.Nome.ToHasValue())
                         where += " and [ContaAnalitica.Nome] like '" + filtro.ContaAnalitica.Nome.ToSqlWildcard() + "%'";
                 }
-                if (filtro.Origem != default(ObjetoGenerico))
+                if (filtro.Origem != default(entities.ObjetoGenerico))
                 {
                     if (filtro.Origem.ID.ToHasValue())
                         where += $" and [Origem.ID] = '{filtro.Origem.ID}'";
@@ -401,14 +401,14 @@ namespace ralmelio.data
         {
             base.BuildSaveCommand(entity);
             var command = CommandBuilder.AddTableFragment(TableName, ChangeKind);
-            command.DataQuery.AddColumnItem("ID", entity.ID, isKey: true);
+            command.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             // Acrescentar manulamente as colunas do objeto a serem salvas
             var customerId = entity.Cliente?.Empresa?.ID.ToNullIfEmpty() ?? entity.Cliente?.Contato?.ID.ToNullIfEmpty();
             if (customerId.HasValue) command.DataQuery.AddColumnItem("CustomerID", customerId.Value);
-            if (entity.Filial?.Empresa != default(Empresa)) command.DataQuery.AddColumnItem("BusinessUnitID", entity.Filial.Empresa.ID.ToNullIfEmpty());
-            if (entity.Origem != default(ObjetoGenerico)) command.DataQuery.AddColumnItem("OriginID", entity.Origem.ID.ToNullIfEmpty());
+            if (entity.Filial?.Empresa != default(entities.Empresa)) command.DataQuery.AddColumnItem("BusinessUnitID", entity.Filial.Empresa.ID.ToNullIfEmpty());
+            if (entity.Origem != default(entities.ObjetoGenerico)) command.DataQuery.AddColumnItem("OriginID", entity.Origem.ID.ToNullIfEmpty());
             command.DataQuery.AddColumnItem("Payee", entity.Favorecido);
-            if (entity.Banco != default(Banco)) command.DataQuery.AddColumnItem("BankCode", entity.Banco.Codigo);
+            if (entity.Banco != default(entities.Banco)) command.DataQuery.AddColumnItem("BankCode", entity.Banco.Codigo);
             command.DataQuery.AddColumnItem("AgencyCode", entity.Agencia);
             command.DataQuery.AddColumnItem("AccountCode", entity.ContaCorrente);
             command.DataQuery.AddColumnItem("Number", entity.Numero);
@@ -421,10 +421,10 @@ namespace ralmelio.data
             command.DataQuery.AddColumnItem("Outstanding", entity.ValorEmAberto ?? default(decimal));
             command.DataQuery.AddColumnItem("PaidAmount", entity.ValorLiquidado ?? default(decimal));
             command.DataQuery.AddColumnItem("RebateAmount", entity.ValorAbatido ?? default(decimal));
-            if (entity.Subcategoria != default(CategoriaFinanceira)) command.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
+            if (entity.Subcategoria != default(entities.CategoriaFinanceira)) command.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
             if (entity.RateioCentroCusto != default(entities.RateioCentroCusto)) command.DataQuery.AddColumnItem("CostCenterSplittingID", entity.RateioCentroCusto.ID.ToNullIfEmpty());
-            if (entity.ContaAnalitica != default(ContaContabil)) command.DataQuery.AddColumnItem("AccountID", entity.ContaAnalitica.ID.ToNullIfEmpty());
-            if (entity.MovimentacaoConta != default(MovimentacaoConta)) command.DataQuery.AddColumnItem("AccountTransactionID", entity.MovimentacaoConta.ID.ToNullIfEmpty());
+            if (entity.ContaAnalitica != default(entities.ContaContabil)) command.DataQuery.AddColumnItem("AccountID", entity.ContaAnalitica.ID.ToNullIfEmpty());
+            if (entity.MovimentacaoConta != default(entities.MovimentacaoConta)) command.DataQuery.AddColumnItem("AccountTransactionID", entity.MovimentacaoConta.ID.ToNullIfEmpty());
 
             command.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
             foreach (var child in entity.Liquidacoes ?? new List<entities.LiquidacaoChequeReceber>())

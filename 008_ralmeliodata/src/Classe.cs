@@ -198,6 +198,7 @@ namespace ralmelio.data
             new ClasseEntity{ID = new Guid("01B929B1-402F-4FD4-B678-DBA90B4B3399"),Nome="IBPT",Titulo="Imposto Item Nota Fiscal"},
             new ClasseEntity{ID = new Guid("9054C60F-1F19-4326-A7FD-6E3FA67E9A5D"),Nome="NCM",Titulo="Natureza de mercadorias"},
             new ClasseEntity{ID = new Guid("B2B4E0B1-1AA9-48C4-B71B-C092213074E3"),Nome="ClassificacaoTributariaIBSCBS",Titulo="Classificacao Tributaria do IBSCBS"},
+            new ClasseEntity{ID = new Guid("357C1E2B-FEDC-488B-AA23-87BED5AEA0FA"),Nome="ConsumptionItem",Titulo="Itens de Consumo"},
             new ClasseEntity{ID = new Guid("73CA627E-DA22-49A0-9A4E-A66E3D142E17"),Nome="SupplyPlan",Titulo="Plano Abastecimento"},
             new ClasseEntity{ID = new Guid("C8C185B7-AE79-4A34-AD62-212516059692"),Nome="SupplyOrder",Titulo="Pedido Abastecimento"}
         };
@@ -265,7 +266,7 @@ namespace ralmelio.data
             public static ClasseEntity Romaneio => Get(new Guid("344B119A-919D-4226-B2C9-E696CFD43771"));
             public static ClasseEntity Variante => Get(new Guid("285EC203-1045-422D-A3BA-1A3AB65EDCC5"));
             public static ClasseEntity TipoLancamentoCaixa => Get(new Guid("13874F8A-CBB0-4877-A2D9-3C53EB8C17A6"));
-            public static ClasseEntity LancamentoCaixa => Get(new Guid("E9DA0E67-7836-4F2C-BD9B-405B3F6AE574"));
+            public static ClasseEntity LancamentoCaixa => Get(new Guid("B2108AC4-D430-44B1-A112-825880B799BA"));
             public static ClasseEntity ItemConsumo => Get(new Guid("357C1E2B-FEDC-488B-AA23-87BED5AEA0FA"));
             public static ClasseEntity Banco => Get(new Guid("F7456674-726F-4AA0-AEF9-4C892915F242"));
             public static ClasseEntity ContaContabil => Get(new Guid("71C15DDB-9394-49BA-9811-DBC1AC7CD14B"));

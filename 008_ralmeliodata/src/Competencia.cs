@@ -1,9 +1,7 @@
-using ralmelio.data.shared;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.tools;
 
 namespace ralmelio.data
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using ralmelio.entities;
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 
 namespace ralmelio.data
 {
@@ -38,9 +38,9 @@ namespace ralmelio.data
                 Descricao = item["Descricao"]?.ToString(),
                 Ativo = item["Ativo"].ToBoolean(),
                 CriadoEm = item["CriadoEm"].ToDateTime(),
-                CriadoPor = new Usuario { ID = item["CriadoPor.ID"].ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item["CriadoPor.ID"].ToGuid() },
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                ModificadoPor = new Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
+                ModificadoPor = new entities.Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
                 Vigencia = new Periodo()
                 {
                     Inicio = item["Vigencia.Inicio"].ToDateTimeNullable(),
@@ -48,10 +48,10 @@ namespace ralmelio.data
                 },
                 Criterios = new ComposticaoImpostoCriterios()
                 {
-                    NaturezaOperacao = new NaturezaOperacao()
+                    NaturezaOperacao = new entities.NaturezaOperacao()
                     {
                         ID = item["Criterios.NaturezaOperacao.ID"].ToGuid(),
-                        GrupoFiscalOperacao = new GrupoFiscalOperacao()
+                        GrupoFiscalOperacao = new entities.GrupoFiscalOperacao()
                         {
                             TipoMovimentacao = item["Criterios.NaturezaOperacao.GrupoFiscalOperacao.TipoMovimentacao"].ToEnum<IndicadorTipoMovimentacao>()
                         },
@@ -60,52 +60,52 @@ namespace ralmelio.data
                     },
                     Filial = new Filial()
                     {
-                        Empresa = new Empresa()
+                        Empresa = new entities.Empresa()
                         {
                             ID = item["Criterios.Filial.Empresa.ID"].ToGuid(),
                             Codigo = item["Criterios.Filial.Empresa.Codigo"].ToString(),
                             Nome = item["Criterios.Filial.Empresa.Nome"].ToString()
                         }
                     },
-                    CodigoFiscalOperacao = new CodigoFiscalOperacao
+                    CodigoFiscalOperacao = new entities.CodigoFiscalOperacao
                     {
                         ID = item["Criterios.CodigoFiscalOperacao.ID"].ToGuid(),
                         Codigo = item["Criterios.CodigoFiscalOperacao.Codigo"].ToString(),
                         Nome = item["Criterios.CodigoFiscalOperacao.Nome"].ToString()
                     },
-                    GrupoFiscalProduto = new GrupoFiscalProduto
+                    GrupoFiscalProduto = new entities.GrupoFiscalProduto
                     {
                         ID = item["Criterios.GrupoFiscalProduto.ID"].ToGuid(),
                         Codigo = item["Criterios.GrupoFiscalProduto.Codigo"].ToString(),
                         Nome = item["Criterios.GrupoFiscalProduto.Nome"].ToString()
                     },
-                    GrupoFiscalEmpresa = new GrupoFiscalEmpresa
+                    GrupoFiscalEmpresa = new entities.GrupoFiscalEmpresa
                     {
                         ID = item["Criterios.GrupoFiscalEmpresa.ID"].ToGuid(),
                         Codigo = item["Criterios.GrupoFiscalEmpresa.Codigo"].ToString(),
                         Nome = item["Criterios.GrupoFiscalEmpresa.Nome"].ToString(),
                     },
-                    EstadoEmpresa = new Estado
+                    EstadoEmpresa = new entities.Estado
                     {
                         Sigla = item["Criterios.EstadoEmpresa.Sigla"].ToString()
                     },
-                    EstadoFilial = new Estado
+                    EstadoFilial = new entities.Estado
                     {
                         Sigla = item["Criterios.EstadoFilial.Sigla"].ToString()
                     },
-                    OrigemTributo = new OrigemTributo
+                    OrigemTributo = new entities.OrigemTributo
                     {
                         ID = item["Criterios.OrigemTributo.ID"].ToGuid(),
                         Codigo = item["Criterios.OrigemTributo.Codigo"].ToString(),
                         Nome = item["Criterios.OrigemTributo.Nome"].ToString()
                     },
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item["Criterios.Empresa.ID"].ToGuid(),
                         Codigo = item["Criterios.Empresa.Codigo"].ToString(),
                         Nome = item["Criterios.Empresa.Nome"].ToString()
                     },
-                    Produto = new Produto
+                    Produto = new entities.Produto
                     {
                         ID = item["Criterios.Produto.ID"].ToGuid(),
                         Codigo = item["Criterios.Produto.Codigo"].ToString(),
@@ -116,7 +116,7 @@ namespace ralmelio.data
                         De = item["Criterios.FaixaNCM.De"].ToString(),
                         Ate = item["Criterios.FaixaNCM.Ate"].ToString()
                     },
-                    GrupoComposicaoImposto = new GrupoComposicaoImposto
+                    GrupoComposicaoImposto = new entities.GrupoComposicaoImposto
                     {
                         ID = item["Criterios.GrupoComposicaoImposto.ID"].ToGuid(),
                         Codigo = item["Criterios.GrupoComposicaoImposto.Codigo"].ToString(),
@@ -125,25 +125,25 @@ namespace ralmelio.data
                 },
                 Alteracao = new ComposicaoImpostoAlteracao
                 {
-                    SituacaoTributaria = new SituacaoTributaria
+                    SituacaoTributaria = new entities.SituacaoTributaria
                     {
                         ID = item["Alteracao.SituacaoTributaria.ID"].ToGuid(),
                         Codigo = item["Alteracao.SituacaoTributaria.Codigo"].ToString(),
                         Nome = item["Alteracao.SituacaoTributaria.Nome"].ToString()
                     },
-                    CodigoFiscalOperacao = new CodigoFiscalOperacao
+                    CodigoFiscalOperacao = new entities.CodigoFiscalOperacao
                     {
                         ID = item["Alteracao.CodigoFiscalOperacao.ID"].ToGuid(),
                         Codigo = item["Alteracao.CodigoFiscalOperacao.Codigo"].ToString(),
                         Nome = item["Alteracao.CodigoFiscalOperacao.Nome"].ToString()
                     },
-                    SituacaoTributariaIBSCBS = new ClassificacaoTributariaIBSCBS
+                    SituacaoTributariaIBSCBS = new entities.ClassificacaoTributariaIBSCBS
                     {
                         ID = item["Alteracao.SituacaoTributariaIBSCBS.ID"].ToGuid(),
                         Codigo = item["Alteracao.SituacaoTributariaIBSCBS.Codigo"].ToString(),
                         Descricao = item["Alteracao.SituacaoTributariaIBSCBS.Descricao"].ToString()
                     },
-                    ClassificacaoTributariaIBSCBS = new ClassificacaoTributariaIBSCBS
+                    ClassificacaoTributariaIBSCBS = new entities.ClassificacaoTributariaIBSCBS
                     {
                         ID = item["Alteracao.ClassificacaoTributariaIBSCBS.ID"].ToGuid(),
                         Codigo = item["Alteracao.ClassificacaoTributariaIBSCBS.Codigo"].ToString(),

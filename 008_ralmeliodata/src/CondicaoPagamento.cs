@@ -65,7 +65,7 @@ namespace ralmelio.data
             if (!string.IsNullOrWhiteSpace(chave))
                 filter += $" and (Codigo + Nome + Descricao like '{chave.ToSqlSearchKey()}')";
 
-            var filtroEmAsBase = (filtroEm != null ? filtroEm.Select(a => (Base)a).ToList() : null);
+            var filtroEmAsBase = (filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
             filter += BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEmAsBase);
 
             if (filtro != null)

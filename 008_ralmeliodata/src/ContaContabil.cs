@@ -43,10 +43,10 @@ namespace ralmelio.data
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
-                Banco = new Banco
+                ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                Banco = new entities.Banco
                 {
                     ID = item.GetValue("Banco.ID").ToGuid(),
                     Codigo = item.GetValue("Banco.Codigo").ToString(),

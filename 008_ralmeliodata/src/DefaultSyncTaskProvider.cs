@@ -26,7 +26,7 @@ namespace ralmelio.data
                 throw new ArgumentNullException("tableName");
 
             var command = @"INSERT INTO [dbo].[logsync]([tablename], [dateincluded], [action], [guid], [content], [user], [processed])
-                            VALUES(@p0, getdate(), @p1, '@p2', null, user_name(), 0)";
+                            VALUES(@p0, getdate(), @p1, @p2, null, user_name(), 0)";
 
             Command.ExecuteNonQuery(command, new object[] { tableName.ToUpper(), operation, changedRowID });
         }

@@ -1,4 +1,4 @@
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,36 +49,36 @@ namespace ralmelio.data
                 Descricao = item.GetValue("Descricao").ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("CriadoPor.ID").ToGuid(),
                 },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("ModificadoPor.ID").ToGuid(),
                 },
                 Categoria = item.GetValue("Categoria").ToString(),
                 CNPJ = item.GetValue("CNPJ").ToString(),
-                ContatoPrincipal = new Contato
+                ContatoPrincipal = new entities.Contato
                 {
                     ID = item.GetValue("ContatoPrincipal.ID").ToGuid(),
                     Codigo = item.GetValue("ContatoPrincipal.Codigo").ToString(),
                     Nome = item.GetValue("ContatoPrincipal.Nome").ToString()
                 },
-                SerieNFCE = new SerieNF
+                SerieNFCE = new entities.SerieNF
                 {
                     ID = item.GetValue("Filial.SerieNFCE.ID").ToGuid(),
                     Codigo = item.GetValue("Filial.SerieNFCE.Codigo").ToString(),
                     Nome = item.GetValue("Filial.SerieNFCE.Nome").ToString()
                 },
-                SerieNFE = new SerieNF
+                SerieNFE = new entities.SerieNF
                 {
                     ID = item.GetValue("Filial.SerieNFE.ID").ToGuid(),
                     Codigo = item.GetValue("Filial.SerieNFE.Codigo").ToString(),
                     Nome = item.GetValue("Filial.SerieNFE.Nome").ToString()
                 },
-                NaturezaOperacaoVenda = new NaturezaOperacao
+                NaturezaOperacaoVenda = new entities.NaturezaOperacao
                 {
                     ID = item.GetValue("NaturezaOperacaoVenda.ID").ToGuid(),
                     Codigo = item.GetValue("NaturezaOperacaoVenda.Codigo").ToString(),
@@ -101,7 +101,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoCobranca.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoCobranca.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoCobranca.Estado.Nome").ToString(),
                         Sigla = item.GetValue("EnderecoCobranca.Estado.Sigla").ToString(),
@@ -126,7 +126,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoEntrega.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoEntrega.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoEntrega.Estado.Nome").ToString(),
                         Sigla = item.GetValue("EnderecoEntrega.Estado.Sigla").ToString(),
@@ -143,7 +143,7 @@ namespace ralmelio.data
                 IndicaFornecedor = item.GetValue("IndicaFornecedor").ToBoolean(),
                 IndicaRepresentante = item.GetValue("IndicaRepresentante").ToBoolean(),
                 IndicaTransportadora = item.GetValue("IndicaTransportadora").ToBoolean(),
-                Marca = new Marca
+                Marca = new entities.Marca
                 {
                     ID = item.GetValue("Marca.ID").ToGuid(),
                     Codigo = item.GetValue("Marca.Codigo").ToString(),
@@ -189,13 +189,13 @@ namespace ralmelio.data
                 WebSite = item.GetValue("WebSite").ToString(),
                 Fisco = new EmpresaFisco
                 {
-                    GrupoFiscalEmpresa = new GrupoFiscalEmpresa
+                    GrupoFiscalEmpresa = new entities.GrupoFiscalEmpresa
                     {
                         ID = item.GetValue("Fisco.GrupoFiscalEmpresa.ID").ToGuid(),
                         Codigo = item.GetValue("Fisco.GrupoFiscalEmpresa.Codigo").ToString(),
                         Nome = item.GetValue("Fisco.GrupoFiscalEmpresa.Nome").ToString()
                     },
-                    GrupoComposicaoImposto = new GrupoComposicaoImposto
+                    GrupoComposicaoImposto = new entities.GrupoComposicaoImposto
                     {
                         ID = item.GetValue("Fisco.GrupoComposicaoImposto.ID").ToGuid(),
                         Codigo = item.GetValue("Fisco.GrupoComposicaoImposto.Codigo").ToString(),
@@ -221,7 +221,7 @@ namespace ralmelio.data
                         BloqueadoEm = item.GetValue("Cliente.BloqueioFaturamento.BloqueadoEm").ToDateTimeNullable(),
                         PossuiBloqueio = item.GetValue("Cliente.BloqueioFaturamento.PossuiBloqueio").ToBoolean()
                     },
-                    CondicaoPagamento = new CondicaoPagamento
+                    CondicaoPagamento = new entities.CondicaoPagamento
                     {
                         ID = item.GetValue("Cliente.CondicaoPagamento.ID").ToGuid(),
                         Codigo = item.GetValue("Cliente.CondicaoPagamento.Codigo").ToString(),
@@ -235,7 +235,7 @@ namespace ralmelio.data
                     PercentualDesconto4 = item.GetValue("Cliente.PercentualDesconto4").ToDouble(),
                     SemCredito = item.GetValue("Cliente.SemCredito").ToBoolean(),
                     Senha = item.GetValue("Cliente.Senha").ToString(),
-                    TabelaPreco = new TabelaPreco
+                    TabelaPreco = new entities.TabelaPreco
                     {
                         ID = item.GetValue("Cliente.TabelaPreco.ID").ToGuid(),
                         Codigo = item.GetValue("Cliente.TabelaPreco.Codigo").ToString(),
@@ -250,7 +250,7 @@ namespace ralmelio.data
                             Nome = item.GetValue("Cliente.Transportadora.Nome").ToString(),
                         }
                     },
-                    Tipo = new TipoCliente
+                    Tipo = new entities.TipoCliente
                     {
                         ID = item.GetValue("Cliente.TipoCliente.ID").ToGuid(),
                         Codigo = item.GetValue("Cliente.TipoCliente.Codigo").ToString(),
@@ -266,7 +266,7 @@ namespace ralmelio.data
                             Nome = item.GetValue("Cliente.Representante.Nome").ToString(),
                         }
                     },
-                    UltimoPedidoVarejo = new PedidoVarejo()
+                    UltimoPedidoVarejo = new entities.PedidoVarejo()
                 },
                 Fornecedor = new Fornecedor()
                 {
@@ -306,7 +306,7 @@ namespace ralmelio.data
                     IndicaLojaAutonoma = item.GetValue("Filial.IndicaLojaAutonoma").ToBoolean(),
                     CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
                     NivelAvaliacao = item.GetValue("Filial.NivelAvaliacao").ToInt32Nullable(),
-                    OperacaoVenda = new OperacaoVenda()
+                    OperacaoVenda = new entities.OperacaoVenda()
                     {
                         ID = item.GetValue("Filial.OperacaoVenda.ID").ToGuid(),
                         Codigo = item.GetValue("Filial.OperacaoVenda.Codigo").ToString(),
@@ -337,7 +337,7 @@ namespace ralmelio.data
         {
             var sql = Query;
             var where = "";
-            where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (Base)a).ToList() : null);
+            where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
             where += BuildChavesWhereBase(new[]
                                      {
                                          "coalesce(Codigo, '')",

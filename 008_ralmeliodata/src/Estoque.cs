@@ -284,7 +284,7 @@ namespace ralmelio.data
             var table = CommandBuilder
                 .AddTableFragment(TableName, ChangeKind);
 
-            table.DataQuery.AddColumnItem("ID", entity.ID, isUpdateIfExits: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddColumnItem("BusinessUnitID", entity.Filial?.Empresa?.ID);
             table.DataQuery.AddColumnItem("ProductID", entity.Produto?.ID);
             table.DataQuery.AddColumnItem("ProductVariantID", entity.Variante?.ID);

@@ -42,7 +42,7 @@ namespace ralmelio.data
                            Terminal = item["Terminal"]?.ToString(),
                            TipoTecido = item["Tecido"]?.ToString(),
                            Dimensao = item["Dimensao"].ToInt32(),
-                           PlanoImpressaoEtiqueta = new PlanoImpressaoEtiqueta { ID = item["LabelPrintJobID"].ToGuid() },
+                           PlanoImpressaoEtiqueta = new entities.PlanoImpressaoEtiqueta { ID = item["LabelPrintJobID"].ToGuid() },
                        }).ToList();
 
             return res;
@@ -164,7 +164,7 @@ namespace ralmelio.data
         /// Finds products by barcode and catalogue filters and returns them as unsaved label lines,
         /// each with qtde labels and a price from the chosen table.
         /// </summary>
-        public List<entities.EtiquetaProduto> GetProdutos(string codigoBarra, Produto filtro, Guid? priceTableID, int qtde)
+        public List<entities.EtiquetaProduto> GetProdutos(string codigoBarra, entities.Produto filtro, Guid? priceTableID, int qtde)
         {
 
             // The left join keeps products with no price in the table; isnull turns a missing

@@ -32,7 +32,7 @@ namespace ralmelio.data
             var retorno = data.Select(item => new entities.EventoServicoIntegracao
             {
                 ID = item["ID"].ToGuid(),
-                ServicoIntegracao = new ServicoIntegracao()
+                ServicoIntegracao = new entities.ServicoIntegracao()
                 {
                     ID = item["ServicoIntegracao.ID"].ToGuid(),
                     Codigo = item["ServicoIntegracao.Codigo"].ToString(),

@@ -212,7 +212,7 @@ namespace ralmelio.data
             base.BuildSaveCommand(entity);
 
             var table = this.CommandBuilder.AddTableFragment(this.TableName, this.ChangeKind);
-            table.DataQuery.AddColumnItem("ID", entity.ID, isRowIndex: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             var SupplierID = entity.Fornecedor?.Empresa?.ID.ToNullIfEmpty() ?? entity.Fornecedor?.Contato?.ID.ToNullIfEmpty();
             if (SupplierID != null) table.DataQuery.AddColumnItem("SupplierID", SupplierID.Value);
             if (entity.Filial?.Empresa != null) table.DataQuery.AddColumnItem("BusinessUnitID", entity.Filial.Empresa.ID.ToNullIfEmpty());

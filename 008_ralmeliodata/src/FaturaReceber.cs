@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ralmelio.entities;
-using ralmelio.Enums;
 
 namespace ralmelio.data
 {
@@ -286,7 +285,7 @@ namespace ralmelio.data
             base.BuildSaveCommand(entity);
             TableCommandFragmentGenerator cmd = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
-            cmd.DataQuery.AddColumnItem("ID", entity.ID, isNotNull: true);
+            cmd.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
 
             var empresaId = entity.Cliente?.Empresa?.ID.ToNullIfEmpty() ?? entity.Cliente?.Contato?.ID.ToNullIfEmpty();
 

@@ -26,7 +26,7 @@ namespace ralmelio.data
                 ID = item["ID"].ToGuid(),
                 Cliente = new Cliente
                 {
-                    Contato = new Contato
+                    Contato = new entities.Contato
                     {
                         ID = item["Cliente.Contato.ID"].ToGuid(),
                         Codigo = item["Cliente.Contato.Codigo"]?.ToString(),
@@ -37,7 +37,7 @@ namespace ralmelio.data
                 },
                 Vendedor = new Vendedor
                 {
-                    Contato = new Contato
+                    Contato = new entities.Contato
                     {
                         ID = item["Vendedor.Contato.ID"].ToGuid(),
                         Codigo = item["Vendedor.Contato.Codigo"]?.ToString(),
@@ -48,7 +48,7 @@ namespace ralmelio.data
                 },
                 Filial = new Filial
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item["Filial.Empresa.ID"].ToGuid(),
                         Codigo = item["Filial.Empresa.Codigo"]?.ToString(),
@@ -57,14 +57,14 @@ namespace ralmelio.data
                     },
                     NivelAvaliacao = item["Filial.NivelAvaliacao"].ToInt32Nullable(),
                 },
-                CampanhaCRM = new CampanhaCRM
+                CampanhaCRM = new entities.CampanhaCRM
                 {
                     ID = item["CampanhaCRM.ID"].ToGuid(),
                     Codigo = item["CampanhaCRM.Codigo"]?.ToString(),
                     Nome = item["CampanhaCRM.Nome"]?.ToString(),
                     NivelAvaliacao = item["CampanhaCRM.NivelAvaliacao"].ToInt32Nullable(),
                 },
-                Produto = new Produto
+                Produto = new entities.Produto
                 {
                     ID = item["Produto.ID"].ToGuid(),
                     Codigo = item["Produto.Codigo"]?.ToString(),
@@ -132,7 +132,7 @@ namespace ralmelio.data
         public List<entities.FeedbackConsumidor> GetAll(string chaves, string chavesVendedor, string chavesFilial, string chavesCampanhaCRM, string chavesProduto, Guid? clienteID, Guid? vendedorID, Guid? filialID, Guid? campanhaCRMID, Guid? produtoID, bool? indicaVendedor, bool? indicaFilial, bool? indicaCampanhaCRM, bool? indicaProduto, string sortExpression, int skip, int take)
         {
             var sqlQuery = QueryAll(chaves, chavesVendedor, chavesFilial, chavesCampanhaCRM, chavesProduto, clienteID, vendedorID, filialID, campanhaCRMID, produtoID, indicaVendedor, indicaFilial, indicaCampanhaCRM, indicaProduto);
-            var data = Command.ExecuteReader(sqlQuery, orderBy: sortExpression.ToDefault("CriadoEm desc"), skip: skip, take: take);
+            var data = Command.ExecuteReader(sqlQuery, sortExpression: sortExpression.ToDefault("CriadoEm desc"), skip: skip, take: take);
             var result = ConvertData(data);
 
             return result;
@@ -158,7 +158,7 @@ namespace ralmelio.data
             commandToTable.DataQuery.AddColumnItem("CRMCampaignID", entity?.CampanhaCRM.ID);
             commandToTable.DataQuery.AddColumnItem("ProductID", entity?.Produto.ID);
             commandToTable.DataQuery.AddColumnItem("Comment", entity.Comentario);
-            commandToTable.DataQuery.AddColumnItem("CreatedOn", "GETDATE()", isANull: false, isPartOfTheCommand: true);
+            commandToTable.DataQuery.AddColumnItem("CreatedOn", "GETDATE()", isPrimaryKey: false, isPartOfTheCommand: true);
             commandToTable.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }
         protected override ChangeKind GetChangeKindFor(entities.FeedbackConsumidor item)

@@ -14,12 +14,12 @@ namespace ralmelio.data
         /// <summary>
         /// Class Constructor
         /// </summary>
-        public Grupo(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider) : base(commandBuilder, syncTaskProvider, classData: Classe.Default.Grupo) { }
+        public Grupo(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider) : base(commandBuilder, syncTaskProvider, classe: Classe.Default.Grupo) { }
 
         /// <summary>
         /// Class Constructor
         /// </summary>
-        public Grupo() : base(classData : Classe.Default.Grupo) { }
+        public Grupo() : base(classe : Classe.Default.Grupo) { }
 
         /// <summary>
         /// Gets the base Query that should be used by all searching methods
@@ -57,12 +57,12 @@ namespace ralmelio.data
                 Descricao                           = item["Descricao"]     ?.ToString(),
                 Ativo                               = item["Ativo"]         .ToBoolean(),
                 CriadoEm                            = item["CriadoEm"]      .ToDateTime(),
-                CriadoPor                           = new Usuario
+                CriadoPor                           = new entities.Usuario
                                                       {
                                                          ID                    = item["CriadoPor.ID"]  .ToGuid(),
                                                       },
                 ModificadoEm                        = item["ModificadoEm"]  .ToDateTime(),
-                ModificadoPor                       = new Usuario
+                ModificadoPor                       = new entities.Usuario
                                                       {
                                                           ID                   = item["ModificadoPor.ID"].ToGuid(),
                                                       },

@@ -4,7 +4,7 @@ namespace ralmelio.data
     using System.Collections.Generic;
     using System.Linq;
     using ralmelio.entities;
-    using ralmelio.data.Classe;
+    using static ralmelio.data.Classe;
 
     /// <summary>
     /// Interação com o banco de dados para a entidade Grupo de composição de imposto.

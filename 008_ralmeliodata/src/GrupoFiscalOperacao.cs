@@ -1,4 +1,3 @@
-using ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
-using ralmelio.data.Classe;
-using ralmelio.data.shared;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.tools;
 
 namespace ralmelio.data
 {
@@ -95,7 +93,7 @@ namespace ralmelio.data
             base.BuildSaveCommand(entity);
 
             var tableGenerator = CommandBuilder.AddTableFragment(TableName, ChangeKind);
-            tableGenerator.DataQuery.AddColumnItem($"ID", entity.ID, keyColumn: true);
+            tableGenerator.DataQuery.AddColumnItem($"ID", entity.ID, isPrimaryKey: true);
             tableGenerator.DataQuery.AddWhereItem(new PairColumnValue($"ID", entity.ID));
 
             foreach (ralmelio.entities.ValorIndiceMonetario indicador in entity.Valores)
@@ -103,7 +101,7 @@ namespace ralmelio.data
 
                 var changeKind = GetChangeKindFor("IndexRate", indicador);
                 var valueTableGenerator = CommandBuilder.AddTableFragment("IndexRate", changeKind);
-                valueTableGenerator.DataQuery.AddColumnItem($"ID", indicador.ID, keyColumn: true);
+                valueTableGenerator.DataQuery.AddColumnItem($"ID", indicador.ID, isPrimaryKey: true);
                 valueTableGenerator.DataQuery.AddColumnItem("IndexID", entity.ID);
                 valueTableGenerator.DataQuery.AddColumnItem("Date", indicador.Data);
                 valueTableGenerator.DataQuery.AddColumnItem("Value", indicador.Valor);

@@ -203,7 +203,7 @@ namespace ralmelio.data
             if (this.ChangeKind == ChangeKind.Insert)
             {
                 if (!entity.Codigo.ToHasValue())
-                    entity.Codigo = data.Classe.GetNewCodigo(entity.Filial?.Empresa?.Codigo?.Trim() + "R", this.Classe.ID);
+                    entity.Codigo = data.Classe.GetNewCodigo(entity.Filial?.Empresa?.Codigo?.Trim() + "R", data.Classe.Default.Inventario.ID);
             }
             base.BuildSaveCommand(entity);
 

@@ -33,13 +33,13 @@ namespace ralmelio.data
             List<entities.ItemEntrada> result = data.Select(item => new entities.ItemEntrada
             {
                 ID = item.GetValue("ID").ToGuid(),
-                Entrada = new Entrada
+                Entrada = new entities.Entrada
                 {
                     ID = item.GetValue("Entrada.ID").ToGuid(),
                     Codigo = item.GetValue("Entrada.Codigo").ToString()
                 },
                 Sequencial = item.GetValue("Sequencial").ToInt32(0),
-                Produto = new Produto
+                Produto = new entities.Produto
                 {
                     ID = item.GetValue("Produto.ID").ToGuid(),
                     Codigo = item.GetValue("Produto.Codigo").ToString(),
@@ -66,10 +66,10 @@ namespace ralmelio.data
                 DescontoUnitario3 = item.GetValue("DescontoUnitario3").ToDecimal(),
                 DescontoUnitario4 = item.GetValue("DescontoUnitario4").ToDecimal(),
                 ValorTotal = item.GetValue("ValorTotal").ToDecimal(),
-                ItemPedidoCompra = new ItemPedidoCompra
+                ItemPedidoCompra = new entities.ItemPedidoCompra
                 {
                     ID = item.GetValue("ItemPedidoCompra.ID").ToGuid(),
-                    PedidoCompra = new PedidoCompra
+                    PedidoCompra = new entities.PedidoCompra
                     {
                         ID = item.GetValue("ItemPedidoCompra.PedidoCompra.ID").ToGuid(),
                         Codigo = item.GetValue("ItemPedidoCompra.PedidoCompra.Codigo").ToString()

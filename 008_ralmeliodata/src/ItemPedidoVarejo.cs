@@ -31,23 +31,23 @@ namespace ralmelio.data
                 ID = item["ID"].ToGuid(),
                 PedidoVarejo = new entities.PedidoVarejo() { ID = item["PedidoVarejo.ID"].ToGuid(), Codigo = item["PedidoVarejo.Codigo"].ToString(), Emissao = item["PedidoVarejo.Emissao"].ToDateTime() },
                 Sequencia = item["Sequencia"].ToInt32(0),
-                SKU = new SKU()
+                SKU = new entities.SKU()
                 {
                     ID = item["SKU.ID"].ToGuid(),
-                    Produto = new Produto()
+                    Produto = new entities.Produto()
                     {
                         ID = item["SKU.Produto.ID"].ToGuid(),
                         Codigo = item["SKU.Produto.Codigo"]?.ToString(),
                         Nome = item["SKU.Produto.Nome"]?.ToString(),
-                        Linha = new Linha() { ID = item.GetValue("SKU.Produto.Linha.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Linha.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Linha.Nome")?.ToString() },
-                        Tipo = new TipoProduto() { ID = item.GetValue("SKU.Produto.Tipo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Tipo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Tipo.Nome")?.ToString() },
-                        Colecao = new Colecao() { ID = item.GetValue("SKU.Produto.Colecao.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Colecao.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Colecao.Nome")?.ToString() },
-                        Grupo = new Grupo() { ID = item.GetValue("SKU.Produto.Grupo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Grupo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Grupo.Nome")?.ToString() },
-                        Subgrupo = new Grupo() { ID = item.GetValue("SKU.Produto.Subgrupo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Subgrupo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Subgrupo.Nome")?.ToString() },
-                        Marca = new Marca() { ID = item.GetValue("SKU.Produto.Marca.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Marca.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Marca.Nome")?.ToString() }
+                        Linha = new entities.Linha() { ID = item.GetValue("SKU.Produto.Linha.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Linha.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Linha.Nome")?.ToString() },
+                        Tipo = new entities.TipoProduto() { ID = item.GetValue("SKU.Produto.Tipo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Tipo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Tipo.Nome")?.ToString() },
+                        Colecao = new entities.Colecao() { ID = item.GetValue("SKU.Produto.Colecao.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Colecao.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Colecao.Nome")?.ToString() },
+                        Grupo = new entities.Grupo() { ID = item.GetValue("SKU.Produto.Grupo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Grupo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Grupo.Nome")?.ToString() },
+                        Subgrupo = new entities.Grupo() { ID = item.GetValue("SKU.Produto.Subgrupo.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Subgrupo.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Subgrupo.Nome")?.ToString() },
+                        Marca = new entities.Marca() { ID = item.GetValue("SKU.Produto.Marca.ID").ToGuid(), Codigo = item.GetValue("SKU.Produto.Marca.Codigo")?.ToString(), Nome = item.GetValue("SKU.Produto.Marca.Nome")?.ToString() }
                     },
-                    Variante = new Variante() { ID = item["SKU.Variante.ID"].ToGuid(), Codigo = item["SKU.Variante.Codigo"]?.ToString(), Nome = item["SKU.Variante.Nome"]?.ToString() },
-                    Posicao = new Posicao() { ID = item["SKU.Posicao.ID"].ToGuid(), Codigo = item["SKU.Posicao.Codigo"]?.ToString(), Nome = item["SKU.Posicao.Nome"]?.ToString() },
+                    Variante = new entities.Variante() { ID = item["SKU.Variante.ID"].ToGuid(), Codigo = item["SKU.Variante.Codigo"]?.ToString(), Nome = item["SKU.Variante.Nome"]?.ToString() },
+                    Posicao = new entities.Posicao() { ID = item["SKU.Posicao.ID"].ToGuid(), Codigo = item["SKU.Posicao.Codigo"]?.ToString(), Nome = item["SKU.Posicao.Nome"]?.ToString() },
                 },
                 PrecoUnitario = item["PrecoUnitario"].ToDecimal(),
                 PrecoLiquido = item["PrecoLiquido"].ToDecimal(),
@@ -58,7 +58,7 @@ namespace ralmelio.data
                 CustoUnitario = item["CustoUnitario"].ToDecimal(),        
                 Vendedor = new Vendedor()
                 {
-                    Contato = new Contato()
+                    Contato = new entities.Contato()
                     {
                         ID = item["Vendedor.Contato.ID"].ToGuid(), Codigo = item["Vendedor.Contato.Codigo"]?.ToString(), Nome = item["Vendedor.Contato.Nome"].ToString()
                     },

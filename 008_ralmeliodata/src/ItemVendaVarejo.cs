@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ralmelio.entities;
-using ralmelio.entities.interfaces;
 
 
 namespace ralmelio.data
@@ -31,14 +30,14 @@ namespace ralmelio.data
                 .Select(item => new entities.ItemVendaVarejo
                 {
                     ID = item.GetValue("ID").ToGuid(),
-                    VendaVarejo = new VendaVarejo
+                    VendaVarejo = new entities.VendaVarejo
                     {
                         ID = item.GetValue("VendaVarejo.ID").ToGuid(),
                         Codigo = item.GetValue("VendaVarejo.Codigo").ToString(),
                         Filial = new Filial
                         {
                             CodigoLoja = item.GetValue("VendaVarejo.Filial.CodigoLoja").ToString(),
-                            Empresa = new Empresa
+                            Empresa = new entities.Empresa
                             {
                                 ID = item.GetValue("VendaVarejo.Filial.Empresa.ID").ToGuid(),
                                 Codigo = item.GetValue("VendaVarejo.Filial.Empresa.Codigo").ToString(),
@@ -51,58 +50,58 @@ namespace ralmelio.data
                         Status = item.GetValue("VendaVarejo.Status").ToEnum<VendaVarejoStatus>()
                     },
                     Sequencia = item.GetValue("Sequencia").ToInt32(),
-                    SKU = new SKU
+                    SKU = new entities.SKU
                     {
                         ID = item.GetValue("SKU.ID").ToGuid(),
-                        Produto = new Produto
+                        Produto = new entities.Produto
                         {
                             ID = item.GetValue("SKU.Produto.ID").ToGuid(),
                             Codigo = item.GetValue("SKU.Produto.Codigo")?.ToString(),
                             Nome = item.GetValue("SKU.Produto.Nome")?.ToString(),
-                            Linha = new Linha
+                            Linha = new entities.Linha
                             {
                                 ID = item.GetValue("SKU.Produto.Linha.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Linha.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Linha.Nome")?.ToString()
                             },
-                            Tipo = new TipoProduto
+                            Tipo = new entities.TipoProduto
                             {
                                 ID = item.GetValue("SKU.Produto.Tipo.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Tipo.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Tipo.Nome")?.ToString()
                             },
-                            Colecao = new Colecao
+                            Colecao = new entities.Colecao
                             {
                                 ID = item.GetValue("SKU.Produto.Colecao.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Colecao.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Colecao.Nome")?.ToString()
                             },
-                            Grupo = new Grupo
+                            Grupo = new entities.Grupo
                             {
                                 ID = item.GetValue("SKU.Produto.Grupo.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Grupo.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Grupo.Nome")?.ToString()
                             },
-                            Subgrupo = new Grupo
+                            Subgrupo = new entities.Grupo
                             {
                                 ID = item.GetValue("SKU.Produto.Subgrupo.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Subgrupo.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Subgrupo.Nome")?.ToString()
                             },
-                            Marca = new Marca
+                            Marca = new entities.Marca
                             {
                                 ID = item.GetValue("SKU.Produto.Marca.ID").ToGuid(),
                                 Codigo = item.GetValue("SKU.Produto.Marca.Codigo")?.ToString(),
                                 Nome = item.GetValue("SKU.Produto.Marca.Nome")?.ToString()
                             }
                         },
-                        Variante = new Variante
+                        Variante = new entities.Variante
                         {
                             ID = item.GetValue("SKU.Variante.ID").ToGuid(),
                             Codigo = item.GetValue("SKU.Variante.Codigo")?.ToString(),
                             Nome = item.GetValue("SKU.Variante.Nome")?.ToString()
                         },
-                        Posicao = new Posicao
+                        Posicao = new entities.Posicao
                         {
                             ID = item.GetValue("SKU.Posicao.ID").ToGuid(),
                             Codigo = item.GetValue("SKU.Posicao.Codigo")?.ToString(),
@@ -118,7 +117,7 @@ namespace ralmelio.data
                     CustoUnitario = item.GetValue("CustoUnitario").ToDecimal(),
                     Vendedor = new Vendedor
                     {
-                        Contato = new Contato
+                        Contato = new entities.Contato
                         {
                             ID = item.GetValue("Vendedor.Contato.ID").ToGuid(),
                             Codigo = item.GetValue("Vendedor.Contato.Codigo")?.ToString(),
@@ -134,17 +133,17 @@ namespace ralmelio.data
                     {
                         ChaveReferenciada = item.GetValue("Troca.ChaveReferenciada").ToString(),
                         Motivo = item.GetValue("Troca.Motivo").ToString(),
-                        NotaFiscalDevolucao = new NotaFiscal()
+                        NotaFiscalDevolucao = new entities.NotaFiscal()
                         {
                             ID = item.GetValue("Troca.NotaFiscalDevolucao.ID").ToGuid(),
                             Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Codigo").ToString(),
-                            Serie = new SerieNF()
+                            Serie = new entities.SerieNF()
                             {
                                 Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Serie.Codigo").ToString()
                             },
                             NumeroModeloFiscal = item.GetValue("Troca.NotaFiscalDevolucao.NumeroModeloFiscal").ToString()
                         },
-                        VendaVarejoReferenciada = new VendaVarejo()
+                        VendaVarejoReferenciada = new entities.VendaVarejo()
                         {
                             Codigo = item.GetValue("Troca.VendaVarejoReferenciada.Codigo").ToString()
                         }

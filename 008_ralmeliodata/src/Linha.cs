@@ -11,12 +11,12 @@ namespace ralmelio.data
             : base(
                   commandBuilder: commandBuilder,
                   syncTaskProvider: syncTaskProvider,
-                  defaultClass: Classe.Linha)
+                  classe: data.Classe.Default.Linha)
         {
         }
 
         public Linha()
-            : base(Classe.Linha)
+            : base(data.Classe.Default.Linha)
         {
         }
 
@@ -35,7 +35,7 @@ namespace ralmelio.data
             return query;
         }
 
-        protected override List<entities.Linha> ConvertData(List<Dictionary<string, dynamic>> data)
+        protected override List<entities.Linha> ConvertData(List<Dictionary<string, object>> data)
         {
             var result = data.Select(item => new entities.Linha()
             {

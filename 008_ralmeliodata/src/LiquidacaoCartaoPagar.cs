@@ -110,9 +110,9 @@ namespace ralmelio.data
                     IndicaConciliado = item["MovimentacaoConta.IndicaConciliado"].ToBoolean()
                 },
                 Observacoes = item["Observacoes"].ToString(),
-                ModificadoPor = new Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
+                ModificadoPor = new entities.Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                CriadoPor = new Usuario { ID = item["CriadoPor.ID"].ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item["CriadoPor.ID"].ToGuid() },
                 CriadoEm = item["CriadoEm"].ToDateTime()
             });
 
@@ -321,7 +321,7 @@ namespace ralmelio.data
             //Prepara o comando de tabela
             var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
-            table.DataQuery.AddColumnItem("ID", entity, add: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             if (entity.Parcela != null) table.DataQuery.AddColumnItem("APCardDueID", entity.Parcela.ID.ToNullIfEmpty());
             table.DataQuery.AddColumnItem("PaidDue", entity.Data);
             table.DataQuery.AddColumnItem("Amount", entity.Valor);

@@ -125,9 +125,9 @@ namespace ralmelio.data
                                             IndicaConciliado = item.GetValue("MovimentacaoConta.IndicaConciliado").ToBoolean()
                                         },
                 Observacoes = item.GetValue("Observacoes").ToString(),
-                ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime()
             });
             return items.ToList();

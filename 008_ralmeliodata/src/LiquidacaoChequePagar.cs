@@ -102,12 +102,12 @@ namespace ralmelio.data
                     IndicaConciliado = item.GetValue("MovimentacaoConta.IndicaConciliado").ToBoolean()
                 },
                 Observacoes = item.GetValue("Observacoes").ToString(),
-                CriadoPor = new Usuario()
+                CriadoPor = new entities.Usuario()
                 {
                     ID = item.GetValue("CriadoPor").ToGuid()
                 },
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                ModificadoPor = new Usuario()
+                ModificadoPor = new entities.Usuario()
                 {
                     ID = item.GetValue("ModificadoPor").ToGuid()
                 },

@@ -27,14 +27,14 @@ namespace ralmelio.data
                 .Select(item => new ralmelio.entities.LiquidacaoTituloPagar
                 {
                     ID = item.GetValue("ID").ToGuid(),
-                    Titulo = new TituloPagar
+                    Titulo = new entities.TituloPagar
                     {
                         ID = item.GetValue("Titulo.ID").ToGuid(),
                         Codigo = item.GetValue("Titulo.Codigo").ToString(),
                         Nome = item.GetValue("Titulo.Nome").ToString(),
                         Vencimento = item.GetValue("Titulo.Vencimento").ToDateTime(),
                         VencimentoOriginal = item.GetValue("Titulo.VencimentoOriginal").ToDateTime(),
-                        Competencia = new Competencia
+                        Competencia = new entities.Competencia
                         {
                             ID = item.GetValue("Titulo.Competencia.ID").ToGuid(),
                             Codigo = item.GetValue("Titulo.Competencia.Codigo").ToString(),
@@ -42,20 +42,20 @@ namespace ralmelio.data
                             Inicio = item.GetValue("Titulo.Competencia.Inicio").ToDateTime(),
                             Termino = item.GetValue("Titulo.Competencia.Termino").ToDateTime(),
                         },
-                        Categoria = new CategoriaFinanceira
+                        Categoria = new entities.CategoriaFinanceira
                         {
                             ID = item.GetValue("Titulo.Categoria.ID").ToGuid(),
                             Codigo = item.GetValue("Titulo.Categoria.Codigo").ToString(),
                             Nome = item.GetValue("Titulo.Categoria.Nome").ToString(),
                         },
-                        Subcategoria = new CategoriaFinanceira
+                        Subcategoria = new entities.CategoriaFinanceira
                         {
                             ID = item.GetValue("Titulo.Subcategoria.ID").ToGuid(),
                             Codigo = item.GetValue("Titulo.Subcategoria.Codigo").ToString(),
                             Nome = item.GetValue("Titulo.Subcategoria.Nome").ToString(),
                             IndicadorDRE = item.GetValue("Titulo.Subcategoria.IndicadorDRE").ToEnumNullable<IndicadorDRE>()
                         },
-                        Fatura = new FaturaPagar
+                        Fatura = new entities.FaturaPagar
                         {
                             ID = item.GetValue("Titulo.Fatura.ID").ToGuid(),
                             Emissao = item.GetValue("Titulo.Fatura.Emissao").ToDateTime(),
@@ -63,14 +63,14 @@ namespace ralmelio.data
                             MultaPorAtraso = item.GetValue("Titulo.Fatura.MultaPorAtraso").ToFloat(0),
                             Fornecedor = new Fornecedor
                             {
-                                Empresa = new Empresa
+                                Empresa = new entities.Empresa
                                 {
                                     ID = item.GetValue("Titulo.Fatura.Fornecedor.Empresa.ID").ToGuid(),
                                     Codigo = item.GetValue("Titulo.Fatura.Fornecedor.Empresa.Codigo").ToString(),
                                     Nome = item.GetValue("Titulo.Fatura.Fornecedor.Empresa.Nome").ToString(),
                                     CNPJ = item.GetValue("Titulo.Fatura.Fornecedor.Empresa.CNPJ").ToString(),
                                 },
-                                Contato = new Contato
+                                Contato = new entities.Contato
                                 {
                                     ID = item.GetValue("Titulo.Fatura.Fornecedor.Contato.ID").ToGuid(),
                                     Codigo = item.GetValue("Titulo.Fatura.Fornecedor.Contato.Codigo").ToString(),
@@ -81,7 +81,7 @@ namespace ralmelio.data
                             Filial = new Filial
                             {
                                 CodigoLoja = item.GetValue("Titulo.Fatura.Filial.CodigoLoja").ToString(),
-                                Empresa = new Empresa
+                                Empresa = new entities.Empresa
                                 {
                                     ID = item.GetValue("Titulo.Fatura.Filial.Empresa.ID").ToGuid(),
                                     Codigo = item.GetValue("Titulo.Fatura.Filial.Empresa.Codigo").ToString(),
@@ -94,13 +94,13 @@ namespace ralmelio.data
                     Data = item.GetValue("Data").ToDateTime(),
                     Tipo = item.GetValue("Tipo").ToEnum<LiquidacaoTituloTipo>(),
                     Valor = item.GetValue("Valor").ToDecimal(),
-                    ContaLiquidacao = new ContaContabil
+                    ContaLiquidacao = new entities.ContaContabil
                     {
                         ID = item.GetValue("ContaLiquidacao.ID").ToGuid(),
                         Codigo = item.GetValue("ContaLiquidacao.Codigo").ToString(),
                         Nome = item.GetValue("ContaLiquidacao.Nome").ToString(),
                     },
-                    MovimentacaoConta = new MovimentacaoConta
+                    MovimentacaoConta = new entities.MovimentacaoConta
                     {
                         ID = item.GetValue("MovimentacaoConta.ID").ToGuid(),
                         Codigo = item.GetValue("MovimentacaoConta.Codigo").ToString(),

@@ -30,7 +30,7 @@ namespace ralmelio.data
                                                      Dado = item.GetValue("Dado").ToString(),
                                                      Cliente = new Cliente
                                                                    {
-                                                                       Empresa = new Empresa
+                                                                       Empresa = new entities.Empresa
                                                                                      {
                                                                                          ID = item.GetValue("Cliente.Empresa.ID").ToGuid(),
                                                                                          Codigo = item.GetValue("Cliente.Empresa.Codigo").ToString(),
@@ -38,7 +38,7 @@ namespace ralmelio.data
                                                                                          CNPJ = item.GetValue("Cliente.Empresa.CNPJ").ToString(),
                                                                                      }
                                                                    },
-                                                     CriadoPor = new Usuario
+                                                     CriadoPor = new entities.Usuario
                                                                      {
                                                                          ID = item.GetValue("CriadoPor.ID").ToGuid(),
                                                                          Codigo = item.GetValue("CriadoPor.Codigo").ToString(),

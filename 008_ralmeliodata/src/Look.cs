@@ -15,13 +15,13 @@ namespace ralmelio.data
             : base(
                   commandBuilder: commandBuilder,
                   syncTaskProvider: syncTaskProvider,
-                  defaultClass: Classe.Look)
+                  classe: data.Classe.Default.Look)
         {
             this._lookProduto = new LookProduto(CommandBuilder, SyncTaskProvider);
         }
 
         public Look()
-            : base(Classe.Look)
+            : base(data.Classe.Default.Look)
         {
             this._lookProduto = new LookProduto(CommandBuilder, SyncTaskProvider);
         }
@@ -42,7 +42,7 @@ namespace ralmelio.data
             return query;
         }
 
-        protected override List<entities.Look> ConvertData(List<Dictionary<string, dynamic>> data)
+        protected override List<entities.Look> ConvertData(List<Dictionary<string, object>> data)
         {
             var result = data.Select(item => new entities.Look()
             {

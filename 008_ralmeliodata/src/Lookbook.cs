@@ -15,13 +15,13 @@ namespace ralmelio.data
             : base(
                   commandBuilder: commandBuilder,
                   syncTaskProvider: syncTaskProvider,
-                  defaultClass: Classe.Lookbook)
+                  classe: data.Classe.Default.Lookbook)
         {
             this._look = new Look(CommandBuilder, SyncTaskProvider);
         }
 
         public Lookbook()
-            : base(Classe.Lookbook)
+            : base(data.Classe.Default.Lookbook)
         {
             this._look = new Look(CommandBuilder, SyncTaskProvider);
         }
@@ -42,7 +42,7 @@ namespace ralmelio.data
             return query;
         }
 
-        protected override List<entities.Lookbook> ConvertData(List<Dictionary<string, dynamic>> data)
+        protected override List<entities.Lookbook> ConvertData(List<Dictionary<string, object>> data)
         {
             var result = data.Select(item => new entities.Lookbook()
             {

@@ -12,12 +12,12 @@ namespace ralmelio.data
             : base(
                   commandBuilder: commandBuilder,
                   syncTaskProvider: syncTaskProvider,
-                  defaultClass: Classe.Marca)
+                  classe: data.Classe.Default.Marca)
         {
         }
 
         public Marca()
-            : base(Classe.Marca)
+            : base(data.Classe.Default.Marca)
         {
         }
 
@@ -36,7 +36,7 @@ namespace ralmelio.data
             return query;
         }
 
-        protected override List<entities.Marca> ConvertData(List<Dictionary<string, dynamic>> data)
+        protected override List<entities.Marca> ConvertData(List<Dictionary<string, object>> data)
         {
             var result = data.Select(item => new entities.Marca()
             {

@@ -30,7 +30,7 @@ namespace ralmelio.data
                 Sequencia = item.GetValue("Sequencia").ToInt32(),
                 Nome = item.GetValue("Nome").ToString(),
                 Descricao = item.GetValue("Descricao").ToString(),
-                Classe = new Classe
+                Classe = new entities.Classe
                 {
                     ID = item.GetValue("Classe.ID").ToGuid(),
                     Nome = item.GetValue("Classe.Nome").ToString(),
@@ -54,13 +54,13 @@ namespace ralmelio.data
                 {
                     Nome = item.GetValue("Tarefa.Nome").ToString(),
                     Corpo = item.GetValue("Tarefa.Corpo").ToString(),
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Tarefa.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Tarefa.Empresa.Codigo").ToString(),
                         Nome = item.GetValue("Tarefa.Empresa.Nome").ToString(),
                     },
-                    Categoria = new CategoriaTarefa
+                    Categoria = new entities.CategoriaTarefa
                     {
                         ID = item.GetValue("Tarefa.Categoria.ID").ToGuid(),
                         Codigo = item.GetValue("Tarefa.Categoria.Codigo").ToString(),
@@ -73,19 +73,19 @@ namespace ralmelio.data
                         Duracao = item.GetValue("Tarefa.Previsao.Duracao").ToDoubleNullable()
                     },
                     HorasPrevistas = item.GetValue("Tarefa.HorasPrevistas").ToInt32(),
-                    Solicitante = new Usuario
+                    Solicitante = new entities.Usuario
                     {
                         ID = item.GetValue("Tarefa.Solicitante.ID").ToGuid(),
                         Codigo = item.GetValue("Tarefa.Solicitante.Codigo").ToString(),
                         Nome = item.GetValue("Tarefa.Solicitante.Nome").ToString(),
                     },
-                    Responsavel = new Usuario
+                    Responsavel = new entities.Usuario
                     {
                         ID = item.GetValue("Tarefa.Responsavel.ID").ToGuid(),
                         Codigo = item.GetValue("Tarefa.Responsavel.Codigo").ToString(),
                         Nome = item.GetValue("Tarefa.Responsavel.Nome").ToString(),
                     },
-                    Projeto = new Projeto
+                    Projeto = new entities.Projeto
                     {
                         ID = item.GetValue("Tarefa.Projeto.ID").ToGuid(),
                         Codigo = item.GetValue("Tarefa.Projeto.Codigo").ToString(),

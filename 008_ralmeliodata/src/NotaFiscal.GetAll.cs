@@ -21,7 +21,7 @@ namespace ralmelio.data
             string where = BuildPartialWhereBase(filtro,
                                                  filtroDe,
                                                  filtroAte,
-                                                 filtroEm != null ? filtroEm.Select(a => (Base)a).ToList() : null);
+                                                 filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
 
             where += BuildChavesWhereBase(new string[]
             {

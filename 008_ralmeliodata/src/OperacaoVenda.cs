@@ -74,7 +74,7 @@ namespace ralmelio.data
         {
             string sql = this.Query;
 
-            string where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (Base)a).ToList() : null);
+            string where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
             if (chaves.ToHasValue()) where += " and (Codigo + Nome + coalesce(Descricao, '')) like '" + chaves.ToSqlSearchKey() + "'";
 
             if (filtro != null)

@@ -34,12 +34,12 @@ namespace ralmelio.data
             var result = data.Select(item => new entities.OrigemFaturaReceber
             {
                 ID = item.GetValue("ID").ToGuid(),
-                Fatura = new FaturaReceber
+                Fatura = new entities.FaturaReceber
                 {
                     ID = item.GetValue("Fatura.ID").ToGuid(),
                     Codigo = item.GetValue("Fatura.Codigo").ToString()
                 },
-                Origem = new ObjetoGenerico
+                Origem = new entities.ObjetoGenerico
                 {
                     ID = item.GetValue("Origem.ID").ToGuid(),
                     Codigo = item.GetValue("Origem.Codigo").ToString(),

@@ -40,7 +40,7 @@ namespace ralmelio.data
                         Filial = new Filial
                         {
                             CodigoLoja = item.GetValue("VendaVarejo.Filial.CodigoLoja").ToString(),
-                            Empresa = new Empresa
+                            Empresa = new entities.Empresa
                             {
                                 ID = item.GetValue("VendaVarejo.Filial.Empresa.ID").ToGuid(),
                                 Codigo = item.GetValue("VendaVarejo.Filial.Empresa.Codigo").ToString(),
@@ -59,7 +59,7 @@ namespace ralmelio.data
                     Valor = item.GetValue("Valor").ToDecimal(),
                     Cartao = new CartaoPagamento
                     {
-                        BandeiraCartao = new BandeiraCartao
+                        BandeiraCartao = new entities.BandeiraCartao
                         {
                             ID = item.GetValue("Cartao.BandeiraCartao.ID").ToGuid(),
                             Codigo = item.GetValue("Cartao.BandeiraCartao.Codigo").ToString(),

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using _Entity = ralmelio.entities.PedidoAbastecimento;
 
@@ -82,13 +82,13 @@ namespace ralmelio.data
 						TotalQtty = item["QuantidadeProdutos"].ToDouble(),
 						QuantidadeConferida = item["QuantidadeConferida"].ToDouble(),
 						TotalConferencia = item["TotalConferencia"].ToDouble(),
-						Conferente = new Usuario
+						Conferente = new entities.Usuario
 						{
 							ID = item["Conferente.ID"].ToGuid(),
 							Codigo = item["Conferente.Codigo"]?.ToString(),
 							Nome = item["Conferente.Nome"]?.ToString()
 						} ,
-						PlanoAbastecimento = new PlanoAbastecimento
+						PlanoAbastecimento = new entities.PlanoAbastecimento
 						{
 							ID = item["PlanoAbastecimento.ID"].ToGuid(),
 							Codigo = item["PlanoAbastecimento.Codigo"]?.ToString(),
@@ -100,7 +100,7 @@ namespace ralmelio.data
 							Codigo = item["Filial.Empresa.Codigo"]?.ToString(),
 							Nome = item["Filial.Empresa.Nome"]?.ToString(),
 							CodigoLoja = item["Filial.CodigoLoja"]?.ToString(),
-							Empresa = new Empresa
+							Empresa = new entities.Empresa
 							{
 								ID = item["Filial.Empresa.ID"].ToGuid(),
 								Codigo = item["Filial.Empresa.Codigo"]?.ToString(),
@@ -113,7 +113,7 @@ namespace ralmelio.data
 							Codigo = item["FilialOrigem.Empresa.Codigo"]?.ToString(),
 							Nome = item["FilialOrigem.Empresa.Nome"]?.ToString(),
 							CodigoLoja = item["FilialOrigem.CodigoLoja"]?.ToString(),
-							Empresa = new Empresa
+							Empresa = new entities.Empresa
 							{
 								ID = item["FilialOrigem.Empresa.ID"].ToGuid(),
 								Codigo = item["FilialOrigem.Empresa.Codigo"]?.ToString(),
@@ -223,7 +223,7 @@ namespace ralmelio.data
 		}
 
 		//!Busca cadastro base de produtos
-		public List<Produto> GetAllProdutos(string chaves, Produto filtro, Filial filialOrigem, Filial filial, PlanoAbastecimento planoAbastecimento)
+		public List<entities.Produto> GetAllProdutos(string chaves, entities.Produto filtro, Filial filialOrigem, Filial filial, entities.PlanoAbastecimento planoAbastecimento)
 		{
 			var sql = GetQueryProdutos(chaves, filtro, filialOrigem, filial, planoAbastecimento);
 			// Returns the first 600 rows from offset 0, sorted by ModificadoEm desc. There is no
@@ -259,12 +259,12 @@ namespace ralmelio.data
 		}
 		
 		//!Converte os dados do reader do Entity Produto
-		protected List<Produto> ConvertDataProdutos(List<Dictionary<string, object>> data)
+		protected List<entities.Produto> ConvertDataProdutos(List<Dictionary<string, object>> data)
 		{
 			// Saldo, SaldoOrigem, EstoqueCritico and EstoqueIdeal come from the columns built in
 			// GetQueryProdutos, so those aliases must stay in step with it.
 			var result = data.Select(
-				item => new Produto
+				item => new entities.Produto
 					{
 						ID = item["ID"].ToGuid(),
 						Codigo = item["Codigo"]?.ToString(),
@@ -276,56 +276,56 @@ namespace ralmelio.data
 						Descricao = item["Descricao"]?.ToString(),
 						Ativo = item["Ativo"].ToBoolean(),
 						CriadoEm = item["CriadoEm"].ToDateTime(),
-						CriadoPor = new Usuario { ID = item["CriadoPor.ID"].ToGuid() },
+						CriadoPor = new entities.Usuario { ID = item["CriadoPor.ID"].ToGuid() },
 						ModificadoEm = item["ModificadoEm"].ToDateTime(),
-						ModificadoPor = new Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
+						ModificadoPor = new entities.Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
 						NivelAvaliacao = item["NivelAvaliacao"].ToInt32Nullable(),
 						IndicaCadastroSimplificado = item["IndicaCadastroSimplificado"].ToBoolean(),
-						Imagem = new Arquivo { ID = item["Imagem.ID"].ToGuid(), Url = item["Imagem.Url"].ToString() },
-						Tipo = new TipoProduto
+						Imagem = new entities.Arquivo { ID = item["Imagem.ID"].ToGuid(), Url = item["Imagem.Url"].ToString() },
+						Tipo = new entities.TipoProduto
 						{
 							ID = item["Tipo.ID"].ToGuid(),
 							Codigo = item["Tipo.Codigo"]?.ToString(),
 							Nome = item["Tipo.Nome"]?.ToString()
 						} ,
 						CadastradoEm = item["CadastradoEm"].ToDateTime(),
-						Colecao = new Colecao
+						Colecao = new entities.Colecao
 						{
 							ID = item["Colecao.ID"].ToGuid(),
 							Codigo = item["Colecao.Codigo"]?.ToString(),
 							Nome = item["Colecao.Nome"]?.ToString()
 						} ,
-						Composicao = new Composicao
+						Composicao = new entities.Composicao
 						{
 							ID = item["Composicao.ID"].ToGuid(),
 							Codigo = item["Composicao.Codigo"]?.ToString(),
 							Nome = item["Composicao.Nome"]?.ToString()
 						} ,
-						Grupo = new Grupo
+						Grupo = new entities.Grupo
 						{
 							ID = item["Grupo.ID"].ToGuid(),
 							Codigo = item["Grupo.Codigo"]?.ToString(),
 							Nome = item["Grupo.Nome"]?.ToString()
 						} ,
-						Subgrupo = new Grupo
+						Subgrupo = new entities.Grupo
 						{
 							ID = item["Subgrupo.ID"].ToGuid(),
 							Codigo = item["Subgrupo.Codigo"]?.ToString(),
 							Nome = item["Subgrupo.Nome"]?.ToString()
 						} ,
-						Linha = new Linha
+						Linha = new entities.Linha
 						{
 							ID = item["Linha.ID"].ToGuid(),
 							Codigo = item["Linha.Codigo"]?.ToString(),
 							Nome = item["Linha.Nome"]?.ToString()
 						} ,
-						Marca = new Marca
+						Marca = new entities.Marca
 						{
 							ID = item["Marca.ID"].ToGuid(),
 							Codigo = item["Marca.Codigo"]?.ToString(),
 							Nome = item["Marca.Nome"]?.ToString()
 						} ,
-						Unidade = new Unidade
+						Unidade = new entities.Unidade
 						{
 							ID = item["Unidade.ID"].ToGuid(),
 							Codigo = item["Unidade.Codigo"]?.ToString(),
@@ -336,7 +336,7 @@ namespace ralmelio.data
 		}
 		
 		//!Query responsável por buscar os produtos disponíveis para montagem do pedido.
-		private string GetQueryProdutos(string chaves, Produto filtro, Filial filialOrigem, Filial filial, PlanoAbastecimento planoAbastecimento)
+		private string GetQueryProdutos(string chaves, entities.Produto filtro, Filial filialOrigem, Filial filial, entities.PlanoAbastecimento planoAbastecimento)
 		{
 			// Column order in the select matters: a.* first, then saldo, the stock levels and
 			// SaldoOrigem, with the commas added by each branch. SaldoOrigem is last and has no

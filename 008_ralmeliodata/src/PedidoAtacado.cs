@@ -1,8 +1,4 @@
-using dalmelin.common;
-using dalmelin.data;
-using dalmelin.entities;
-using dalmelin.Infrastructure.Sync.Provider;
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;
@@ -40,12 +36,12 @@ namespace ralmelio.data
                 Descricao = item.GetValue( "Descricao" ).ToString(),
                 Ativo = item.GetValue( "Ativo" ).ToBoolean(),
                 CriadoEm = item.GetValue( "CriadoEm" ).ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item.GetValue( "CriadoPor.ID" ).ToGuid()
                 },
                 ModificadoEm = item.GetValue( "ModificadoEm" ).ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item.GetValue( "ModificadoPor.ID" ).ToGuid()
                 },
@@ -53,14 +49,14 @@ namespace ralmelio.data
                 CodigoOrdemCompra = item.GetValue( "CodigoOrdemCompra" ).ToString(),
                 Cliente = new Cliente
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue( "Cliente.Empresa.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Cliente.Empresa.Codigo" ).ToString(),
                         Nome = item.GetValue( "Cliente.Empresa.Nome" ).ToString(),
                         CNPJ = item.GetValue( "Cliente.Empresa.CNPJ" ).ToString()
                     },
-                    Contato = new Contato
+                    Contato = new entities.Contato
                     {
                         ID = item.GetValue( "Cliente.Contato.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Cliente.Contato.Codigo" ).ToString(),
@@ -70,7 +66,7 @@ namespace ralmelio.data
                 },
                 Representante = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue( "Representante.Empresa.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Representante.Empresa.Codigo" ).ToString(),
@@ -80,7 +76,7 @@ namespace ralmelio.data
                 },
                 Gerente = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue( "Gerente.Empresa.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Gerente.Empresa.Codigo" ).ToString(),
@@ -90,7 +86,7 @@ namespace ralmelio.data
                 },
                 Filial = new Filial
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue( "Filial.Empresa.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Filial.Empresa.Codigo" ).ToString(),
@@ -99,25 +95,25 @@ namespace ralmelio.data
                     },
                     CodigoLoja = item.GetValue( "Filial.CodigoLoja" ).ToString()
                 },
-                OperacaoVenda = new OperacaoVenda
+                OperacaoVenda = new entities.OperacaoVenda
                 {
                     ID = item.GetValue( "OperacaoVenda.ID" ).ToGuid(),
                     Codigo = item.GetValue( "OperacaoVenda.Codigo" ).ToString(),
                     Nome = item.GetValue( "OperacaoVenda.Nome" ).ToString()
                 },
-                CondicaoPagamento = new CondicaoPagamento
+                CondicaoPagamento = new entities.CondicaoPagamento
                 {
                     ID = item.GetValue( "CondicaoPagamento.ID" ).ToGuid(),
                     Codigo = item.GetValue( "CondicaoPagamento.Codigo" ).ToString(),
                     Nome = item.GetValue( "CondicaoPagamento.Nome" ).ToString()
                 },
-                TabelaPreco = new TabelaPreco
+                TabelaPreco = new entities.TabelaPreco
                 {
                     ID = item.GetValue( "TabelaPreco.ID" ).ToGuid(),
                     Codigo = item.GetValue( "TabelaPreco.Codigo" ).ToString(),
                     Nome = item.GetValue( "TabelaPreco.Nome" ).ToString()
                 },
-                NaturezaOperacao = new NaturezaOperacao
+                NaturezaOperacao = new entities.NaturezaOperacao
                 {
                     ID = item.GetValue( "NaturezaOperacao.ID" ).ToGuid(),
                     Codigo = item.GetValue( "NaturezaOperacao.Codigo" ).ToString(),
@@ -125,20 +121,20 @@ namespace ralmelio.data
                 },
                 Transportadora = new Transportadora
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue( "Transportadora.Empresa.ID" ).ToGuid(),
                         Codigo = item.GetValue( "Transportadora.Empresa.Codigo" ).ToString(),
                         Nome = item.GetValue( "Transportadora.Empresa.Nome" ).ToString()
                     }
                 },
-                Colecao = new Colecao
+                Colecao = new entities.Colecao
                 {
                     ID = item.GetValue( "Colecao.ID" ).ToGuid(),
                     Codigo = item.GetValue( "Colecao.Codigo" ).ToString(),
                     Nome = item.GetValue( "Colecao.Nome" ).ToString(),
                 },
-                Tipo = new TipoPedidoAtacado
+                Tipo = new entities.TipoPedidoAtacado
                 {
                     ID = item.GetValue( "Tipo.ID" ).ToGuid(),
                     Codigo = item.GetValue( "Tipo.Codigo" ).ToString(),

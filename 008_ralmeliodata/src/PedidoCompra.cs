@@ -44,12 +44,12 @@ namespace ralmelio.data
                     Descricao = item.GetValue("Descricao").ToString(),
                     Ativo = item.GetValue("Ativo").ToBoolean(),
                     CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                    CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                    CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                     ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                    ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
-                    Classe = new Classe { ID = item.GetValue("Classe.ID").ToGuid() },
+                    ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                    Classe = new entities.Classe { ID = item.GetValue("Classe.ID").ToGuid() },
                     ChaveExterna = item.GetValue("ChaveExterna").ToString(),
-                    NaturezaOperacao = new NaturezaOperacao
+                    NaturezaOperacao = new entities.NaturezaOperacao
                     {
                         ID = item.GetValue("NaturezaOperacao.ID").ToGuid(),
                         Codigo = item.GetValue("NaturezaOperacao.Codigo").ToString(),
@@ -57,7 +57,7 @@ namespace ralmelio.data
                     },
                     Fornecedor = new Fornecedor
                     {
-                        Empresa = new Empresa
+                        Empresa = new entities.Empresa
                         {
                             ID = item.GetValue("Fornecedor.Empresa.ID").ToGuid(),
                             Nome = item.GetValue("Fornecedor.Empresa.Nome").ToString(),
@@ -67,7 +67,7 @@ namespace ralmelio.data
                     },
                     Filial = new Filial
                     {
-                        Empresa = new Empresa
+                        Empresa = new entities.Empresa
                         {
                             ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
                             Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(),
@@ -76,7 +76,7 @@ namespace ralmelio.data
                         },
                         CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
                     },
-                    CondicaoPagamento = new CondicaoPagamento
+                    CondicaoPagamento = new entities.CondicaoPagamento
                     {
                         ID = item.GetValue("CondicaoPagamento.ID").ToGuid(),
                         Nome = item.GetValue("CondicaoPagamento.Nome").ToString(),
@@ -101,7 +101,7 @@ namespace ralmelio.data
                         Desconto = item.GetValue("Valor.Desconto").ToDecimal(0M),
                         Subtotal = item.GetValue("Valor.Subtotal").ToDecimal(0M),
                     },
-                    TabelaPreco = new TabelaPreco
+                    TabelaPreco = new entities.TabelaPreco
                     {
                         ID = item.GetValue("TabelaPreco.ID").ToGuid(),
                         Codigo = item.GetValue("TabelaPreco.Codigo").ToString(),
@@ -122,7 +122,7 @@ namespace ralmelio.data
         public string QueryAll(string chaves, entities.PedidoCompra filtro, entities.PedidoCompra filtroDe, entities.PedidoCompra filtroAte, List<entities.PedidoCompra> filtroEm)
         {
             var query = GetQuery();
-            var where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (Base)a).ToList() : null);
+            var where = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
 
             if (chaves.ToHasValue())
                 where += @" and (Codigo + Nome + coalesce(Descricao, '') like '" + chaves.ToSqlSearchKey() + "')";

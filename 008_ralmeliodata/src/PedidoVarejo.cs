@@ -1,4 +1,4 @@
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;
@@ -87,13 +87,13 @@ namespace ralmelio.data
                              Ativo = item["Ativo"].ToBoolean(),
                              CriadoEm = item["CriadoEm"].ToDateTime(),
                              PeriodoFechamento = item["periodofechamento"].ToString(),
-                             CriadoPor = new Usuario { ID = item["CriadoPor.ID"].ToGuid() },
+                             CriadoPor = new entities.Usuario { ID = item["CriadoPor.ID"].ToGuid() },
                              ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                             ModificadoPor = new Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
+                             ModificadoPor = new entities.Usuario { ID = item["ModificadoPor.ID"].ToGuid() },
 
                              Cliente = new Cliente
                              {
-                                 Contato = new Contato
+                                 Contato = new entities.Contato
                                  {
                                      ID = item["Cliente.Contato.ID"].ToGuid(),
                                      Codigo = item["Cliente.Contato.Codigo"].ToString(),
@@ -107,7 +107,7 @@ namespace ralmelio.data
                              Filial = new Filial
                              {
                                  CodigoLoja = item["Filial.CodigoLoja"].ToString(),
-                                 Empresa = new Empresa
+                                 Empresa = new entities.Empresa
                                  {
                                      ID = item["Filial.Empresa.ID"].ToGuid(),
                                      Codigo = item["Filial.Empresa.Codigo"].ToString(),
@@ -117,7 +117,7 @@ namespace ralmelio.data
 
                              OperadorCaixa = new Vendedor
                              {
-                                 Contato = new Contato
+                                 Contato = new entities.Contato
                                  {
                                      ID = item["OperadorCaixa.Contato.ID"].ToGuid(),
                                      Codigo = item["OperadorCaixa.Contato.Codigo"].ToString(),
@@ -127,7 +127,7 @@ namespace ralmelio.data
 
                              Vendedor = new Vendedor
                              {
-                                 Contato = new Contato
+                                 Contato = new entities.Contato
                                  {
                                      ID = item["Vendedor.Contato.ID"].ToGuid(),
                                      Codigo = item["Vendedor.Contato.Codigo"].ToString(),
@@ -137,7 +137,7 @@ namespace ralmelio.data
 
                              Gerente = new Vendedor
                              {
-                                 Contato = new Contato
+                                 Contato = new entities.Contato
                                  {
                                      ID = item["Gerente.Contato.ID"].ToGuid(),
                                      Codigo = item["Gerente.Contato.Codigo"].ToString(),
@@ -145,26 +145,26 @@ namespace ralmelio.data
                                  }
                              },
 
-                             OperacaoVenda = new OperacaoVenda
+                             OperacaoVenda = new entities.OperacaoVenda
                              {
                                  ID = item["OperacaoVenda.ID"].ToGuid(),
                                  Codigo = item["OperacaoVenda.Codigo"].ToString(),
                                  Nome = item["OperacaoVenda.Nome"].ToString()
                              },
 
-                             TabelaPreco = new TabelaPreco
+                             TabelaPreco = new entities.TabelaPreco
                              {
                                  ID = item["TabelaPreco.ID"].ToGuid(),
                                  Codigo = item["TabelaPreco.Codigo"].ToString(),
                                  Nome = item["TabelaPreco.Nome"].ToString()
                              },
 
-                             Terminal = new Terminal
+                             Terminal = new entities.Terminal
                              {
                                  ID = item["Terminal.ID"].ToGuid(),
                                  Codigo = item["Terminal.Codigo"].ToString()
                              },
-                             CondicaoPagamento = new CondicaoPagamento
+                             CondicaoPagamento = new entities.CondicaoPagamento
                              {
                                  ID = item["CondicaoPagamento.ID"].ToGuid(),
                                  Codigo = item["CondicaoPagamento.Codigo"].ToString(),
@@ -173,7 +173,7 @@ namespace ralmelio.data
 
                              Transportadora = new Transportadora
                              {
-                                 Empresa = new Empresa
+                                 Empresa = new entities.Empresa
                                  {
                                      ID = item["Transportadora.Empresa.ID"].ToGuid(),
                                      Codigo = item["Transportadora.Empresa.Codigo"].ToString(),
@@ -181,7 +181,7 @@ namespace ralmelio.data
                                  }
                              },
 
-                             VendaVarejo = new VendaVarejo
+                             VendaVarejo = new entities.VendaVarejo
                              {
                                  ID = item["VendaVarejo.ID"].ToGuid(),
                                  Codigo = item["VendaVarejo.Codigo"].ToString()

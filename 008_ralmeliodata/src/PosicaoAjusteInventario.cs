@@ -5,10 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
-using ralmelio.data.shared;
 using ralmelio.data;
-using ralmelio.tools;
-using ralmelio.data.Classe;
 
 namespace ralmelio.data
 {

@@ -35,7 +35,7 @@ namespace ralmelio.data
             var response = data.Select(item => new entities.PosicaoEntrada()
             {
                 ID = item.GetValue("ID").ToGuid(),
-                Item = new ItemEntrada()
+                Item = new entities.ItemEntrada()
                 {
                     ID = item.GetValue("Item.ID").ToGuid(),
                     Sequencial = item.GetValue("Item.Sequencial").ToInt32(),
@@ -55,13 +55,13 @@ namespace ralmelio.data
                             }
                         }
                     },
-                    Produto = new Produto()
+                    Produto = new entities.Produto()
                     {
                         ID = item.GetValue("SKU.Produto.ID").ToGuid(),
                         Codigo = item.GetValue("SKU.Produto.Codigo").ToString(),
                         Nome = item.GetValue("SKU.Produto.Nome").ToString()
                     },
-                    Variante = new Variante()
+                    Variante = new entities.Variante()
                     {
                         ID = item.GetValue("SKU.Variante.ID").ToGuid(),
                         Codigo = item.GetValue("SKU.Variante.Codigo").ToString(),
@@ -72,19 +72,19 @@ namespace ralmelio.data
                 SKU = new entities.SKU()
                 {
                     ID = item.GetValue("SKU.ID").ToGuid(),
-                    Posicao = new Posicao()
+                    Posicao = new entities.Posicao()
                     {
                         ID = item.GetValue("SKU.Posicao.ID").ToGuid(),
                         Codigo = item.GetValue("SKU.Posicao.Codigo").ToString(),
                         Nome = item.GetValue("SKU.Posicao.Nome").ToString()
                     },
-                    Produto = new Produto()
+                    Produto = new entities.Produto()
                     {
                         ID = item.GetValue("SKU.Produto.ID").ToGuid(),
                         Codigo = item.GetValue("SKU.Produto.Codigo").ToString(),
                         Nome = item.GetValue("SKU.Produto.Nome").ToString()
                     },
-                    Variante = new Variante()
+                    Variante = new entities.Variante()
                     {
                         ID = item.GetValue("SKU.Variante.ID").ToGuid(),
                         Codigo = item.GetValue("SKU.Variante.cODIGO").ToString(),

@@ -28,8 +28,8 @@ namespace ralmelio.data
 			{
 				ID = item["ID"].ToGuid(),
 				TabelaPreco = new entities.TabelaPreco { ID = item["TabelaPreco.ID"].ToGuid(), Codigo = item["TabelaPreco.Codigo"].ToString(), Nome = item["TabelaPreco.Nome"].ToString() },
-				Produto = new Produto { ID = item["Produto.ID"].ToGuid(), Codigo = item["Produto.Codigo"].ToString(), Nome = item["Produto.Nome"].ToString() },
-				Variante = new Variante { ID = item["Variante.ID"].ToGuid(), Codigo = item["Variante.Codigo"].ToString(), Nome = item["Variante.Nome"].ToString() },
+				Produto = new entities.Produto { ID = item["Produto.ID"].ToGuid(), Codigo = item["Produto.Codigo"].ToString(), Nome = item["Produto.Nome"].ToString() },
+				Variante = new entities.Variante { ID = item["Variante.ID"].ToGuid(), Codigo = item["Variante.Codigo"].ToString(), Nome = item["Variante.Nome"].ToString() },
 				Preco1 = item["Preco1"].ToDecimal(),
 				Preco2 = item["Preco2"].ToDecimal(),
 				Preco3 = item["Preco3"].ToDecimal(),

@@ -28,7 +28,7 @@ namespace ralmelio.data
 			{
 				ID = item["ID"].ToGuid(),
 				TabelaPreco = new entities.TabelaPreco { ID = item["TabelaPreco.ID"].ToGuid(), Codigo = item["TabelaPreco.Codigo"].ToString(), Nome = item["TabelaPreco.Nome"].ToString() },
-				Servico = new Servico { ID = item["Servico.ID"].ToGuid(), Codigo = item["Servico.Codigo"].ToString(), Nome = item["Servico.Nome"].ToString() },
+				Servico = new entities.Servico { ID = item["Servico.ID"].ToGuid(), Codigo = item["Servico.Codigo"].ToString(), Nome = item["Servico.Nome"].ToString() },
 				Preco = item["Preco"].ToDecimal()
 			}).ToList();
 

@@ -3,10 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.data.Base;
-using ralmelio.data.Classes;
-using ralmelio.data.Classes.Query;
-using ralmelio.data.Ei;
 using ralmelio.entities;
 
 #endregion
@@ -50,7 +46,7 @@ namespace ralmelio.data
                 Codigo = item.GetValue("Codigo").ToString(),
                 Emitente = new Filial
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Emitente.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Emitente.Empresa.Codigo").ToString(),
@@ -59,14 +55,14 @@ namespace ralmelio.data
                     },
                     CodigoLoja = item.GetValue("Emitente.CodigoLoja").ToString()
                 },
-                Destinatario = new Empresa()
+                Destinatario = new entities.Empresa()
                 {
                     ID = item.GetValue("Destinatario.ID").ToGuid(),
                     Codigo = item.GetValue("Destinatario.Codigo").ToString(),
                     Nome = item.GetValue("Destinatario.Nome").ToString(),
                     CNPJ = item.GetValue("Destinatario.CNPJ").ToString()
                 },
-                Consumidor = new Contato
+                Consumidor = new entities.Contato
                 {
                     ID = item.GetValue("Consumidor.ID").ToGuid(),
                     Codigo = item.GetValue("Consumidor.Codigo").ToString(),
@@ -74,19 +70,19 @@ namespace ralmelio.data
                     CPF = item.GetValue("Consumidor.CPF").ToString()
                 },
                 IndicaConsumidor = item.GetValue("IndicaConsumidor").ToBoolean(),
-                NaturezaOperacao = new NaturezaOperacao
+                NaturezaOperacao = new entities.NaturezaOperacao
                 {
                     ID = item.GetValue("NaturezaOperacao.ID").ToGuid(),
                     Codigo = item.GetValue("NaturezaOperacao.Codigo").ToString(),
                     Nome = item.GetValue("NaturezaOperacao.Nome").ToString()
                 },
-                TabelaPreco = new TabelaPreco
+                TabelaPreco = new entities.TabelaPreco
                 {
                     ID = item.GetValue("TabelaPreco.ID").ToGuid(),
                     Codigo = item.GetValue("TabelaPreco.Codigo").ToString(),
                     Nome = item.GetValue("TabelaPreco.Nome").ToString()
                 },
-                CondicaoPagamento = new CondicaoPagamento
+                CondicaoPagamento = new entities.CondicaoPagamento
                 {
                     ID = item.GetValue("CondicaoPagamento.ID").ToGuid(),
                     Nome = item.GetValue("CondicaoPagamento.Nome").ToString(),
@@ -94,7 +90,7 @@ namespace ralmelio.data
                 },
                 Status = item.GetValue("Status").ToEnum(entities.SaidaStatus.Aberta),
                 Emissao = item.GetValue("Emissao").ToDateTime(),
-                EnderecoCobranca = new Endereco
+                EnderecoCobranca = new entities.Endereco
                 {
                     ID = item.GetValue("EnderecoCobranca.ID").ToGuid(),
                     Tipo = item.GetValue("EnderecoCobranca.Tipo").ToEnum(EnderecoTipo.Entrega),
@@ -108,7 +104,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoCobranca.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoCobranca.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoCobranca.Estado.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoCobranca.Estado.CodigoIBGE").ToString()
@@ -116,7 +112,7 @@ namespace ralmelio.data
                     Cep = item.GetValue("EnderecoCobranca.Cep").ToString(),
                     Pais = item.GetValue("EnderecoCobranca.Pais").ToString()
                 },
-                EnderecoEntrega = new Endereco
+                EnderecoEntrega = new entities.Endereco
                 {
                     ID = item.GetValue("EnderecoEntrega.ID").ToGuid(),
                     Tipo = item.GetValue("EnderecoEntrega.Tipo").ToEnum(EnderecoTipo.Entrega),
@@ -130,7 +126,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoEntrega.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoEntrega.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoEntrega.Estado.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoEntrega.Estado.CodigoIBGE").ToString()
@@ -147,7 +143,7 @@ namespace ralmelio.data
                 ValorTotal = item.GetValue("ValorTotal").ToDecimal(),
                 Gerente = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Gerente.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Gerente.Empresa.Codigo").ToString(),
@@ -158,7 +154,7 @@ namespace ralmelio.data
                 PercentualComissao = item.GetValue("PercentualComissao").ToFloat(),
                 Representante = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Representante.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Representante.Empresa.Codigo").ToString(),
@@ -188,7 +184,7 @@ namespace ralmelio.data
                     },
                     Transportadora = new Transportadora
                     {
-                        Empresa = new Empresa
+                        Empresa = new entities.Empresa
                         {
                             ID = item.GetValue("SugestaoNotaFiscal.Transportadora.Empresa.ID").ToGuid(),
                             Codigo = item.GetValue("SugestaoNotaFiscal.Transportadora.Empresa.Codigo").ToString(),
@@ -209,14 +205,14 @@ namespace ralmelio.data
                     Codigo = item.GetValue("Romaneio.Codigo").ToString(),
                     Status = item.GetValue("Romaneio.Status").ToEnum(RomaneioStatus.Aberta)
                 },
-                NotaFiscal = new NotaFiscal
+                NotaFiscal = new entities.NotaFiscal
                 {
                     ID = item.GetValue("NotaFiscal.ID").ToGuid(),
                     Codigo = item.GetValue("NotaFiscal.Codigo").ToString(),
-                    Serie = new SerieNF
+                    Serie = new entities.SerieNF
                     {
                         Codigo = item.GetValue("NotaFiscal.Serie.Codigo").ToString(),
-                        Especie = new EspecieSerie
+                        Especie = new entities.EspecieSerie
                         {
                             NumeroModeloFiscal = item.GetValue("NotaFiscal.Serie.Especie.NumeroModeloFiscal").ToString()
                         }
@@ -231,7 +227,7 @@ namespace ralmelio.data
                         Status = item.GetValue("NotaFiscal.Sefaz.Status").ToEnum(NotaFiscalSefazStatus.SemNfce),
                         Chave = item.GetValue("NotaFiscal.Sefaz.Chave").ToString(),
                         ProtocoloAutorizacao = item.GetValue("NotaFiscal.Sefaz.ProtocoloAutorizacao").ToString(),
-                        PDF = new Arquivo
+                        PDF = new entities.Arquivo
                         {
                             ID = item.GetValue("NotaFiscal.Sefaz.PDF.ID").ToGuid()
                         }
@@ -240,7 +236,7 @@ namespace ralmelio.data
                 IndicaDevolucao = item.GetValue("IndicaDevolucao").ToBoolean(),
                 IndicaTransferencia = item.GetValue("IndicaTransferencia").ToBoolean(),
                 IndicaPresencial = item.GetValue("IndicaPresencial").ToBoolean(),
-                TipoEntradaSaida = new TipoEntradaSaida
+                TipoEntradaSaida = new entities.TipoEntradaSaida
                 {
                     ID = item.GetValue("TipoEntradaSaida.ID").ToGuid(),
                     Codigo = item.GetValue("TipoEntradaSaida.Codigo").ToString(),
@@ -249,12 +245,12 @@ namespace ralmelio.data
                 Nome = item.GetValue("Nome").ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("CriadoPor.ID").ToGuid()
                 },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("ModificadoPor.ID").ToGuid()
                 },
@@ -736,7 +732,7 @@ namespace ralmelio.data
                 Codigo = item.GetValue("Codigo").ToString(),
                 Emitente = new Filial
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Emitente.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Emitente.Empresa.Codigo").ToString(),
@@ -745,20 +741,20 @@ namespace ralmelio.data
                     },
                     CodigoLoja = item.GetValue("Emitente.CodigoLoja").ToString()
                 },
-                Destinatario = new Empresa()
+                Destinatario = new entities.Empresa()
                 {
                     ID = item.GetValue("Destinatario.ID").ToGuid(),
                     Codigo = item.GetValue("Destinatario.Codigo").ToString(),
                     Nome = item.GetValue("Destinatario.Nome").ToString(),
                     CNPJ = item.GetValue("Destinatario.CNPJ").ToString()
                 },
-                NaturezaOperacao = new NaturezaOperacao
+                NaturezaOperacao = new entities.NaturezaOperacao
                 {
                     ID = item.GetValue("NaturezaOperacao.ID").ToGuid(),
                     Codigo = item.GetValue("NaturezaOperacao.Codigo").ToString(),
                     Nome = item.GetValue("NaturezaOperacao.Nome").ToString()
                 },
-                TabelaPreco = new TabelaPreco
+                TabelaPreco = new entities.TabelaPreco
                 {
                     ID = item.GetValue("TabelaPreco.ID").ToGuid(),
                     Codigo = item.GetValue("TabelaPreco.Codigo").ToString(),
@@ -766,7 +762,7 @@ namespace ralmelio.data
                 },
                 Status = item.GetValue("Status").ToEnum(SaidaStatus.Aberta),
                 Emissao = item.GetValue("Emissao").ToDateTime(),
-                EnderecoCobranca = new Endereco
+                EnderecoCobranca = new entities.Endereco
                 {
                     ID = item.GetValue("EnderecoCobranca.ID").ToGuid(),
                     Tipo = item.GetValue("EnderecoCobranca.Tipo").ToEnum(EnderecoTipo.Entrega),
@@ -780,7 +776,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoCobranca.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoCobranca.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoCobranca.Estado.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoCobranca.Estado.CodigoIBGE").ToString()
@@ -788,7 +784,7 @@ namespace ralmelio.data
                     Cep = item.GetValue("EnderecoCobranca.Cep").ToString(),
                     Pais = item.GetValue("EnderecoCobranca.Pais").ToString()
                 },
-                EnderecoEntrega = new Endereco
+                EnderecoEntrega = new entities.Endereco
                 {
                     ID = item.GetValue("EnderecoEntrega.ID").ToGuid(),
                     Tipo = item.GetValue("EnderecoEntrega.Tipo").ToEnum(EnderecoTipo.Entrega),
@@ -802,7 +798,7 @@ namespace ralmelio.data
                         Nome = item.GetValue("EnderecoEntrega.Cidade.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoEntrega.Cidade.CodigoIBGE").ToString()
                     },
-                    Estado = new Estado
+                    Estado = new entities.Estado
                     {
                         Nome = item.GetValue("EnderecoEntrega.Estado.Nome").ToString(),
                         CodigoIBGE = item.GetValue("EnderecoEntrega.Estado.CodigoIBGE").ToString()
@@ -819,7 +815,7 @@ namespace ralmelio.data
                 ValorTotal = item.GetValue("ValorTotal").ToDecimal(),
                 Gerente = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Gerente.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Gerente.Empresa.Codigo").ToString(),
@@ -830,7 +826,7 @@ namespace ralmelio.data
                 PercentualComissao = item.GetValue("PercentualComissao").ToFloat(),
                 Representante = new Vendedor
                 {
-                    Empresa = new Empresa
+                    Empresa = new entities.Empresa
                     {
                         ID = item.GetValue("Representante.Empresa.ID").ToGuid(),
                         Codigo = item.GetValue("Representante.Empresa.Codigo").ToString(),
@@ -859,7 +855,7 @@ namespace ralmelio.data
                     },
                     Transportadora = new Transportadora
                     {
-                        Empresa = new Empresa
+                        Empresa = new entities.Empresa
                         {
                             ID = item.GetValue("SugestaoNotaFiscal.Transportadora.Empresa.ID").ToGuid(),
                             Codigo = item.GetValue("SugestaoNotaFiscal.Transportadora.Empresa.Codigo").ToString(),
@@ -874,14 +870,14 @@ namespace ralmelio.data
                     ID = item.GetValue("Romaneio.ID").ToGuid(),
                     Codigo = item.GetValue("Romaneio.Codigo").ToString()
                 },
-                NotaFiscal = new NotaFiscal
+                NotaFiscal = new entities.NotaFiscal
                 {
                     ID = item.GetValue("NotaFiscal.ID").ToGuid(),
                     Codigo = item.GetValue("NotaFiscal.Codigo").ToString(),
-                    Serie = new SerieNF
+                    Serie = new entities.SerieNF
                     {
                         Codigo = item.GetValue("NotaFiscal.Serie.Codigo").ToString(),
-                        Especie = new EspecieSerie
+                        Especie = new entities.EspecieSerie
                         {
                             NumeroModeloFiscal = item.GetValue("NotaFiscal.Serie.Especie.NumeroModeloFiscal").ToString()
                         }
@@ -894,7 +890,7 @@ namespace ralmelio.data
                 },
                 IndicaDevolucao = item.GetValue("IndicaDevolucao").ToBoolean(),
                 IndicaTransferencia = item.GetValue("IndicaTransferencia").ToBoolean(),
-                TipoEntradaSaida = new TipoEntradaSaida
+                TipoEntradaSaida = new entities.TipoEntradaSaida
                 {
                     ID = item.GetValue("TipoEntradaSaida.ID").ToGuid(),
                     Codigo = item.GetValue("TipoEntradaSaida.Codigo").ToString(),
@@ -903,12 +899,12 @@ namespace ralmelio.data
                 Nome = item.GetValue("Nome").ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario
+                CriadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("CriadoPor.ID").ToGuid()
                 },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario
+                ModificadoPor = new entities.Usuario
                 {
                     ID = item.GetValue("ModificadoPor.ID").ToGuid()
                 },

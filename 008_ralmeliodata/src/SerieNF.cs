@@ -1,4 +1,4 @@
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;

@@ -40,9 +40,9 @@ namespace ralmelio.data
 				Descricao = item["Descricao"]?.ToString(),
 				Ativo = item["Ativo"].ToBoolean(),
 				CriadoEm = item["CriadoEm"].ToDateTime(),
-                CriadoPor = new Usuario{ID = item["CriadoPor.ID"].ToGuid()},
+                CriadoPor = new entities.Usuario{ID = item["CriadoPor.ID"].ToGuid()},
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                ModificadoPor = new Usuario{ID = item["ModificadoPor.ID"].ToGuid()},
+                ModificadoPor = new entities.Usuario{ID = item["ModificadoPor.ID"].ToGuid()},
 				Periodo = new Periodo
 				{
 					Inicio = item["Periodo.Inicio"].ToDateTimeNullable(),

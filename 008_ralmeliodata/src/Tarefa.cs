@@ -35,12 +35,12 @@ namespace ralmelio.data
                 Descricao = item.GetValue("Descricao").ToString(),
                 Ativo = true,
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario()
+                CriadoPor = new entities.Usuario()
                 {
                     ID = item.GetValue("CriadoPor.ID").ToGuid()
                 },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario()
+                ModificadoPor = new entities.Usuario()
                 {
                     ID = item.GetValue("ModificadoPor.ID").ToGuid()
                 },
@@ -51,32 +51,32 @@ namespace ralmelio.data
                 ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                 Corpo = item.GetValue("Corpo").ToString(),
                 HorasPrevistas = item.GetValue("HorasPrevistas").ToInt32Nullable(),
-                Categoria = new CategoriaTarefa
+                Categoria = new entities.CategoriaTarefa
                 {
                     ID = item.GetValue("Categoria.ID").ToGuid(),
                     Codigo = item.GetValue("Categoria.Codigo").ToString(),
                     Nome = item.GetValue("Categoria.Nome").ToString()
                 },
-                Contato = new Contato
+                Contato = new entities.Contato
                 {
                     ID = item.GetValue("Contato.ID").ToGuid(),
                     Codigo = item.GetValue("Contato.Codigo").ToString(),
                     Nome = item.GetValue("Contato.Nome").ToString()
                 },
-                Chamado = new Chamado
+                Chamado = new entities.Chamado
                 {
                     ID = item.GetValue("Chamado.ID").ToGuid(),
                     Codigo = item.GetValue("Chamado.Codigo").ToString(),
                     Nome = item.GetValue("Chamado.Nome").ToString()
                 },
-                Demanda = new Demanda
+                Demanda = new entities.Demanda
                 {
                     ID = item.GetValue("Demanda.ID").ToGuid(),
                     Codigo = item.GetValue("Demanda.Codigo").ToString(),
                     Nome = item.GetValue("Demanda.Nome").ToString(),
                     Cor = item.GetValue("Demanda.Cor").ToEnum(Cor.Amarela)
                 },
-                Empresa = new Empresa
+                Empresa = new entities.Empresa
                 {
                     ID = item.GetValue("Empresa.ID").ToGuid(),
                     Codigo = item.GetValue("Empresa.Codigo").ToString(),
@@ -92,14 +92,14 @@ namespace ralmelio.data
                         Codigo = item.GetValue("ObjetoContrato.Contrato.Codigo").ToString(),
                         Nome = item.GetValue("ObjetoContrato.Contrato.Nome").ToString()
                     },
-                    Objeto = new ObjetoGenerico
+                    Objeto = new entities.ObjetoGenerico
                     {
                         ID = item.GetValue("ObjetoContrato.Objeto.ID").ToGuid(),
                         Codigo = item.GetValue("ObjetoContrato.Objeto.Codigo").ToString(),
                         Nome = item.GetValue("ObjetoContrato.Objeto.Nome").ToString()
                     }
                 },
-                ObjetoRelacionado = new ObjetoGenerico
+                ObjetoRelacionado = new entities.ObjetoGenerico
                 {
                     ID = item.GetValue("ObjetoRelacionado.ID").ToGuid(),
                     Codigo = item.GetValue("ObjetoRelacionado.Codigo").ToString(),
@@ -116,13 +116,13 @@ namespace ralmelio.data
                     Codigo = item.GetValue("Predecessora.Codigo").ToString(),
                     Nome = item.GetValue("Predecessora.Nome").ToString()
                 },
-                Projeto = new Projeto
+                Projeto = new entities.Projeto
                 {
                     ID = item.GetValue("Projeto.ID").ToGuid(),
                     Codigo = item.GetValue("Projeto.Codigo").ToString(),
                     Nome = item.GetValue("Projeto.Nome").ToString()
                 },
-                Solicitante = new Usuario
+                Solicitante = new entities.Usuario
                 {
                     ID = item.GetValue("Solicitante.ID").ToGuid(),
                     Codigo = item.GetValue("Solicitante.Codigo").ToString(),
@@ -136,19 +136,19 @@ namespace ralmelio.data
                 },
                 UltimoAcompanhamento = new Acompanhamento
                 {
-                    Responsavel = new Usuario
+                    Responsavel = new entities.Usuario
                     {
                         ID = item.GetValue("UltimoAcompanhamento.Responsavel.ID").ToGuid(),
                         Codigo = item.GetValue("UltimoAcompanhamento.Responsavel.Codigo").ToString(),
                         Nome = item.GetValue("UltimoAcompanhamento.Responsavel.Nome").ToString(),
-                        Departamento = new GrupoUsuario
+                        Departamento = new entities.GrupoUsuario
                         {
                             ID = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.ID").ToGuid(),
                             Codigo = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.Codigo").ToString(),
                             Nome = item.GetValue("UltimoAcompanhamento.Responsavel.Departamento.Nome").ToString()
                         }
                     },
-                    Status = new ClasseStatus()
+                    Status = new entities.ClasseStatus()
                     {
                         ID = item.GetValue("UltimoAcompanhamento.Status.ID").ToGuid(),
                         Nome = item.GetValue("UltimoAcompanhamento.Status.Nome").ToString(),
@@ -162,7 +162,7 @@ namespace ralmelio.data
                     },
                     IndicaConcluido = item.GetValue("UltimoAcompanhamento.IndicaConcluido").ToBoolean()
                 },
-                ModeloProcesso = new ModeloProcesso
+                ModeloProcesso = new entities.ModeloProcesso
                 {
                     ID = item.GetValue("ModeloProcesso.ID").ToGuid(),
                     Sequencia = item.GetValue("ModeloProcesso.Sequencia").ToInt32(0),
@@ -181,7 +181,7 @@ namespace ralmelio.data
         public string QueryAll(string chaves, entities.Tarefa filtro, entities.Tarefa filtroDe, entities.Tarefa filtroAte, List<entities.Tarefa> filtroEm)
         {
             var result = Query;
-            var commandWhere = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm?.Select(a => (Base)a).ToList());
+            var commandWhere = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm?.Select(a => (entities.Base)a).ToList());
 
             commandWhere += BuildChavesWhereBase(new[]
             {
@@ -194,7 +194,7 @@ namespace ralmelio.data
                 "coalesce([UltimoAcompanhamento.De.Nome], '')",
                 "coalesce([ModeloProcesso.Nome], '')",
                 "coalesce(Corpo, '')"
-            }, chaves, useOrLike: true, alias: "sw");
+            }, chaves, pesquisarTags: true, subQueryWhereAlias: "sw");
 
             if (filtro != null)
             {

@@ -43,17 +43,17 @@ namespace ralmelio.data
                 Descricao = item["Descricao"]?.ToString(),
                 Ativo = item["Ativo"].ToBoolean(),
                 CriadoEm = item["CriadoEm"].ToDateTime(),
-                CriadoPor = new Usuario()
+                CriadoPor = new entities.Usuario()
                 {
                     ID = item["CriadoPor.ID"].ToGuid(),
                 }
                 ,
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                ModificadoPor = new Usuario()
+                ModificadoPor = new entities.Usuario()
                 {
                     ID = item["ModificadoPor.ID"].ToGuid(),
                 },
-                GrupoFiscal = new GrupoFiscalEmpresa()
+                GrupoFiscal = new entities.GrupoFiscalEmpresa()
                 {
                     ID = item["GrupoFiscal.ID"].ToGuid(),
                     Codigo = item["GrupoFiscal.Codigo"].ToString(),
@@ -133,7 +133,7 @@ namespace ralmelio.data
 
             var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
-            table.DataQuery.AddColumnItem("ID", entity.ID, forceOnInsert: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddColumnItem("TaxGroupOfPartnerID", entity?.GrupoFiscal?.ID.ToNullIfEmpty());
             table.DataQuery.AddColumnItem("TypeCode", (int)entity.Mercado);
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);

@@ -117,7 +117,7 @@ namespace ralmelio.data
         {
             base.BuildSaveCommand(entity);
             TableCommandFragmentGenerator table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
-            table.DataQuery.AddColumnItem("ID", entity.ID, primaryKey: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddColumnItem("DiscountRate", entity.PercentualDesconto.GetValueOrDefault());
             if (entity.OperacaoVenda != null)
             {
@@ -257,7 +257,7 @@ namespace ralmelio.data
         {
             base.BuildSaveCommand(entity);
             TableCommandFragmentGenerator table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
-            table.DataQuery.AddColumnItem("ID", entity.ID, primaryKey: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddColumnItem("DiscountRate", entity.PercentualDesconto.GetValueOrDefault());
             if (entity.OperacaoVenda != null)
             {
@@ -364,7 +364,7 @@ namespace ralmelio.data
         {
             base.BuildSaveCommand(entity);
             TableCommandFragmentGenerator table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
-            table.DataQuery.AddColumnItem("ID", entity.ID, primaryKey: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddColumnItem("ModelNumber", entity.NumeroModeloFiscal);
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }

@@ -41,13 +41,13 @@ namespace ralmelio.data
                 Descricao = item["Descricao"]?.ToString(),
                 Ativo = item["Ativo"].ToBoolean(),
                 CriadoEm = item["CriadoEm"].ToDateTime(),
-                CriadoPor = new Usuario()
+                CriadoPor = new entities.Usuario()
                 {
                     ID = item["CriadoPor.ID"].ToGuid(),
                 }
                 ,
                 ModificadoEm = item["ModificadoEm"].ToDateTime(),
-                ModificadoPor = new Usuario()
+                ModificadoPor = new entities.Usuario()
                 {
                     ID = item["ModificadoPor.ID"].ToGuid(),
                 }
@@ -124,7 +124,7 @@ namespace ralmelio.data
 
             var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
-            table.DataQuery.AddColumnItem("ID", entity.ID, forceOnInsert: true);
+            table.DataQuery.AddColumnItem("ID", entity.ID, isPrimaryKey: true);
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }
 

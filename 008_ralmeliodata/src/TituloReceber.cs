@@ -4,8 +4,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using ralmelio;
 using ralmelio.entities;
-using ralmelio.data.Classe;
-using ralmelio.data.Command;
+using static ralmelio.data.Classe;
 using System.Text.RegularExpressions;
 
 namespace ralmelio.data
@@ -44,23 +43,23 @@ namespace ralmelio.data
                 Descricao = item.GetValue("Descricao")?.ToString(),
                 Ativo = item.GetValue("Ativo").ToBoolean(),
                 CriadoEm = item.GetValue("CriadoEm").ToDateTime(),
-                CriadoPor = new Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
+                CriadoPor = new entities.Usuario { ID = item.GetValue("CriadoPor.ID").ToGuid() },
                 ModificadoEm = item.GetValue("ModificadoEm").ToDateTime(),
-                ModificadoPor = new Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
+                ModificadoPor = new entities.Usuario { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
                 ChaveExterna = item.GetValue("ChaveExterna").ToString(),
-                Fatura = new FaturaReceber {
+                Fatura = new entities.FaturaReceber {
                     ID = item.GetValue("Fatura.ID").ToGuid(),
                     Codigo = item.GetValue("Fatura.Codigo").ToString(),
                     Nome = item.GetValue("Fatura.Nome").ToString(),
                     Cliente = new Cliente 
                     {
-                        Empresa = new Empresa { 
+                        Empresa = new entities.Empresa { 
                             ID = item.GetValue("Fatura.Cliente.Empresa.ID").ToGuid(),
                             Codigo = item.GetValue("Fatura.Cliente.Empresa.Codigo").ToString(),
                             Nome = item.GetValue("Fatura.Cliente.Empresa.Nome").ToString(),
                             CNPJ = item.GetValue("Fatura.Cliente.Empresa.CNPJ").ToString(),
                         },
-                        Contato = new Contato
+                        Contato = new entities.Contato
                         {
                             ID = item.GetValue("Fatura.Cliente.Contato.ID").ToGuid(),
                             Codigo = item.GetValue("Fatura.Cliente.Contato.Codigo").ToString(),
@@ -71,7 +70,7 @@ namespace ralmelio.data
                     Filial = new Filial
                     {
                         CodigoLoja = item.GetValue("Fatura.Filial.CodigoLoja").ToString(),
-                        Empresa = new Empresa
+                        Empresa = new entities.Empresa
                         {
                             ID = item.GetValue("Fatura.Filial.Empresa.ID").ToGuid(),
                             Codigo = item.GetValue("Fatura.Filial.Empresa.Codigo").ToString(),
@@ -80,7 +79,7 @@ namespace ralmelio.data
                         },
                     },
                     Emissao = item.GetValue("Fatura.Emissao").ToDateTime(),
-                    Indice = new IndiceMonetario
+                    Indice = new entities.IndiceMonetario
                     {
                         ID = item.GetValue("Fatura.Indice.ID").ToGuid(),
                         Codigo = item.GetValue("Fatura.Indice.Codigo").ToString(),
@@ -96,7 +95,7 @@ namespace ralmelio.data
                 },
                 Vencimento = item.GetValue("Vencimento").ToDateTime(),
                 VencimentoOriginal = item.GetValue("VencimentoOriginal").ToDateTime(),
-                Competencia = new Competencia {
+                Competencia = new entities.Competencia {
                     ID = item.GetValue("Competencia.ID").ToGuid(),
                     Codigo = item.GetValue("Competencia.Codigo").ToString(),
                     Nome = item.GetValue("Competencia.Nome").ToString(),
@@ -111,25 +110,25 @@ namespace ralmelio.data
                 ValorJurosEmAberto = item.GetValue("ValorJurosEmAberto").ToDecimal(0),
                 ValorAtualizado = item.GetValue("ValorEmAberto").ToDecimal(0) + item.GetValue("ValorMultaEmAberto").ToDecimal(0) + item.GetValue("ValorJurosEmAberto").ToDecimal(0),
                 DiasEmAtraso = item.GetValue("DiasEmAtraso").ToInt32(0),
-                Categoria = new CategoriaFinanceira
+                Categoria = new entities.CategoriaFinanceira
                 {
                     ID = item.GetValue("Categoria.ID").ToGuid(),
                     Codigo = item.GetValue("Categoria.Codigo").ToString(),
                     Nome = item.GetValue("Categoria.Nome").ToString(),
                 },
-                Subcategoria = new CategoriaFinanceira
+                Subcategoria = new entities.CategoriaFinanceira
                 {
                     ID = item.GetValue("Subcategoria.ID").ToGuid(),
                     Codigo = item.GetValue("Subcategoria.Codigo").ToString(),
                     Nome = item.GetValue("Subcategoria.Nome").ToString(),
                     IndicadorDRE = item.GetValue("Subcategoria.IndicadorDRE").ToEnumNullable<IndicadorDRE>(),
                 },
-                ContaAnalitica = new ContaContabil {
+                ContaAnalitica = new entities.ContaContabil {
                     ID = item.GetValue("ContaAnalitica.ID").ToGuid(),
                     Codigo = item.GetValue("ContaAnalitica.Codigo").ToString(),
                     Nome = item.GetValue("ContaAnalitica.Nome").ToString(),
                 },
-                RateioCentroCusto = new RateioCentroCusto {
+                RateioCentroCusto = new entities.RateioCentroCusto {
                     ID = item.GetValue("RateioCentroCusto.ID").ToGuid(),
                     Codigo = item.GetValue("RateioCentroCusto.Codigo").ToString(),
                     Nome = item.GetValue("RateioCentroCusto.Nome").ToString(),
@@ -142,16 +141,16 @@ namespace ralmelio.data
                 {
                     CodigoBancario = item.GetValue("Boleto.CodigoBancario").ToString(),
                     CodigoBarras = item.GetValue("Boleto.CodigoBarras").ToString(),
-                    Carteira = new CarteiraCobranca {
+                    Carteira = new entities.CarteiraCobranca {
                         ID = item.GetValue("Boleto.Carteira.ID").ToGuid(),
                         Codigo = item.GetValue("Boleto.Carteira.Codigo").ToString(),
-                        Banco = new Banco
+                        Banco = new entities.Banco
                         {
                             ID = item.GetValue("Boleto.Carteira.Banco.ID").ToGuid(),
                             Codigo = item.GetValue("Boleto.Carteira.Banco.Codigo").ToString(),
                             Nome = item.GetValue("Boleto.Carteira.Banco.Nome").ToString(),
                         },
-                        ContaCorrente = new ContaContabil
+                        ContaCorrente = new entities.ContaContabil
                         {
                             ID = item.GetValue("Boleto.Carteira.ContaCorrente.ID").ToGuid(),
                             Codigo = item.GetValue("Boleto.Carteira.ContaCorrente.Codigo").ToString(),
@@ -177,7 +176,7 @@ namespace ralmelio.data
                         },
                     },
                 },
-                MovimentacaoConta = new MovimentacaoConta {
+                MovimentacaoConta = new entities.MovimentacaoConta {
                     ID = item.GetValue("MovimentacaoConta.ID").ToGuid(),
                     Codigo = item.GetValue("MovimentacaoConta.Codigo").ToString(),
                     Data = item.GetValue("MovimentacaoConta.Data").ToDateTime(),

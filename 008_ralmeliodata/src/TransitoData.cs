@@ -1,6 +1,6 @@
 #region Imports
 
-using ralmelio.data.Classe;
+using static ralmelio.data.Classe;
 using ralmelio.entities;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ralmelio.data.Helpers.SqlBuilders;
 using ralmelio.entities;
 
 namespace ralmelio.data
@@ -26,7 +25,7 @@ namespace ralmelio.data
                 select new entities.ValorIndiceMonetario()
                 {
                     ID = item["ID"].ToGuid(),
-                    IndiceMonetario = new IndiceMonetario() { 
+                    IndiceMonetario = new entities.IndiceMonetario() { 
                         ID = item["IndiceMonetario.ID"].ToGuid(),
                         Codigo = item["IndiceMonetario.Codigo"].ToString(),
                         Nome = item["IndiceMonetario.Nome"].ToString()

@@ -52,19 +52,19 @@ namespace ralmelio.data
                 ModificadoPor = new entities.Usuario() { ID = item.GetValue("ModificadoPor.ID").ToGuid() },
                 ChaveExterna = item.GetValue("ChaveExterna").ToString(),
                 IndicaRestrito = item.GetValue("IndicaRestrito").ToBoolean(),
-                Romaneio = new Romaneio() { ID = item.GetValue("Romaneio.ID").ToGuid() },
+                Romaneio = new entities.Romaneio() { ID = item.GetValue("Romaneio.ID").ToGuid() },
                 PeriodoFechamento = item.GetValue("periodofechamento").ToString(),
-                Cliente = new Cliente() { Contato = new Contato() { ID = item.GetValue("Cliente.Contato.ID").ToGuid(), Codigo = item.GetValue("Cliente.Contato.Codigo").ToString(), Nome = item.GetValue("Cliente.Contato.Nome").ToString(), CPF = item.GetValue("Cliente.Contato.CPF").ToString() } },
+                Cliente = new Cliente() { Contato = new entities.Contato() { ID = item.GetValue("Cliente.Contato.ID").ToGuid(), Codigo = item.GetValue("Cliente.Contato.Codigo").ToString(), Nome = item.GetValue("Cliente.Contato.Nome").ToString(), CPF = item.GetValue("Cliente.Contato.CPF").ToString() } },
                 CPF = item.GetValue("CPF").ToString(),
-                Filial = new ralmelio.entities.Filial() { Empresa = new Empresa() { ID = item.GetValue("Filial.Empresa.ID").ToGuid(), Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(), Nome = item.GetValue("Filial.Empresa.Nome").ToString() }, CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(), IndicaLoja = item.GetValue("Filial.IndicaLoja").ToBooleanNullable() },
-                OperadorCaixa = new Vendedor() { Contato = new Contato() { ID = item.GetValue("OperadorCaixa.Contato.ID").ToGuid(), Codigo = item.GetValue("OperadorCaixa.Contato.Codigo").ToString(), Nome = item.GetValue("OperadorCaixa.Contato.Nome").ToString() } },
-                Vendedor = new Vendedor() { Contato = new Contato() { ID = item.GetValue("Vendedor.Contato.ID").ToGuid(), Codigo = item.GetValue("Vendedor.Contato.Codigo").ToString(), Nome = item.GetValue("Vendedor.Contato.Nome").ToString() } },
-                Gerente = new Vendedor() { Contato = new Contato() { ID = item.GetValue("Gerente.Contato.ID").ToGuid(), Codigo = item.GetValue("Gerente.Contato.Codigo").ToString(), Nome = item.GetValue("Gerente.Contato.Nome").ToString() } },
-                OperacaoVenda = new OperacaoVenda() { ID = item.GetValue("OperacaoVenda.ID").ToGuid(), Codigo = item.GetValue("OperacaoVenda.Codigo").ToString(), Nome = item.GetValue("OperacaoVenda.Nome").ToString() },
-                TabelaPreco = new TabelaPreco() { ID = item.GetValue("TabelaPreco.ID").ToGuid(), Codigo = item.GetValue("TabelaPreco.Codigo").ToString(), Nome = item.GetValue("TabelaPreco.Nome").ToString() },
-                Terminal = new Terminal() { ID = item.GetValue("Terminal.ID").ToGuid(), Codigo = item.GetValue("Terminal.Codigo").ToString() },
-                CondicaoPagamento = new CondicaoPagamento() { ID = item.GetValue("CondicaoPagamento.ID").ToGuid(), Codigo = item.GetValue("CondicaoPagamento.Codigo").ToString(), Nome = item.GetValue("CondicaoPagamento.Nome").ToString() },
-                Transportadora = new Transportadora() { Empresa = new Empresa() { ID = item.GetValue("Transportadora.Empresa.ID").ToGuid(), Codigo = item.GetValue("Transportadora.Empresa.Codigo").ToString(), Nome = item.GetValue("Transportadora.Empresa.Nome").ToString() } },
+                Filial = new ralmelio.entities.Filial() { Empresa = new entities.Empresa() { ID = item.GetValue("Filial.Empresa.ID").ToGuid(), Codigo = item.GetValue("Filial.Empresa.Codigo").ToString(), Nome = item.GetValue("Filial.Empresa.Nome").ToString() }, CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(), IndicaLoja = item.GetValue("Filial.IndicaLoja").ToBooleanNullable() },
+                OperadorCaixa = new Vendedor() { Contato = new entities.Contato() { ID = item.GetValue("OperadorCaixa.Contato.ID").ToGuid(), Codigo = item.GetValue("OperadorCaixa.Contato.Codigo").ToString(), Nome = item.GetValue("OperadorCaixa.Contato.Nome").ToString() } },
+                Vendedor = new Vendedor() { Contato = new entities.Contato() { ID = item.GetValue("Vendedor.Contato.ID").ToGuid(), Codigo = item.GetValue("Vendedor.Contato.Codigo").ToString(), Nome = item.GetValue("Vendedor.Contato.Nome").ToString() } },
+                Gerente = new Vendedor() { Contato = new entities.Contato() { ID = item.GetValue("Gerente.Contato.ID").ToGuid(), Codigo = item.GetValue("Gerente.Contato.Codigo").ToString(), Nome = item.GetValue("Gerente.Contato.Nome").ToString() } },
+                OperacaoVenda = new entities.OperacaoVenda() { ID = item.GetValue("OperacaoVenda.ID").ToGuid(), Codigo = item.GetValue("OperacaoVenda.Codigo").ToString(), Nome = item.GetValue("OperacaoVenda.Nome").ToString() },
+                TabelaPreco = new entities.TabelaPreco() { ID = item.GetValue("TabelaPreco.ID").ToGuid(), Codigo = item.GetValue("TabelaPreco.Codigo").ToString(), Nome = item.GetValue("TabelaPreco.Nome").ToString() },
+                Terminal = new entities.Terminal() { ID = item.GetValue("Terminal.ID").ToGuid(), Codigo = item.GetValue("Terminal.Codigo").ToString() },
+                CondicaoPagamento = new entities.CondicaoPagamento() { ID = item.GetValue("CondicaoPagamento.ID").ToGuid(), Codigo = item.GetValue("CondicaoPagamento.Codigo").ToString(), Nome = item.GetValue("CondicaoPagamento.Nome").ToString() },
+                Transportadora = new Transportadora() { Empresa = new entities.Empresa() { ID = item.GetValue("Transportadora.Empresa.ID").ToGuid(), Codigo = item.GetValue("Transportadora.Empresa.Codigo").ToString(), Nome = item.GetValue("Transportadora.Empresa.Nome").ToString() } },
                 Emissao = item.GetValue("Emissao").ToDateTime(),
                 InicioEm = item.GetValue("InicioEm").ToDateTime(),
                 TerminoEm = item.GetValue("TerminoEm").ToDateTime(),
@@ -84,10 +84,10 @@ namespace ralmelio.data
                 ValorFrete = item.GetValue("ValorFrete").ToDecimal(),
                 CodigoTracking = item.GetValue("CodigoTracking").ToString(),
                 MensagemCartaoPresente = item.GetValue("MensagemCartaoPresente").ToString(),
-                Pedido = new PedidoVarejo() { ID = item.GetValue("PedidoVarejo.ID").ToGuid(), Codigo = item.GetValue("PedidoVarejo.Codigo").ToString() },
-                EnderecoEntrega = new Endereco() { ID = item.GetValue("EnderecoEntrega.ID").ToGuid() },
-                EnderecoCobranca = new Endereco() { ID = item.GetValue("EnderecoCobranca.ID").ToGuid() },
-                NotaFiscal = item.GetValue("NotaFiscal.ID") != null ? (new NotaFiscal()
+                Pedido = new entities.PedidoVarejo() { ID = item.GetValue("PedidoVarejo.ID").ToGuid(), Codigo = item.GetValue("PedidoVarejo.Codigo").ToString() },
+                EnderecoEntrega = new entities.Endereco() { ID = item.GetValue("EnderecoEntrega.ID").ToGuid() },
+                EnderecoCobranca = new entities.Endereco() { ID = item.GetValue("EnderecoCobranca.ID").ToGuid() },
+                NotaFiscal = item.GetValue("NotaFiscal.ID") != null ? (new entities.NotaFiscal()
                 {
                     ID = item.GetValue("NotaFiscal.ID").ToGuid(),
                     Sefaz = new SefazNotaFiscal()
@@ -98,12 +98,12 @@ namespace ralmelio.data
                         Status = item.GetValue("notafiscal.sefaz.Status").ToEnum(NotaFiscalSefazStatus.NaoEnviado)
                     },
                     Codigo = item.GetValue("NotaFiscal.Codigo").ToString(),
-                    Serie = item.GetValue("NotaFiscal.Serie.ID") != null ? (new SerieNF()
+                    Serie = item.GetValue("NotaFiscal.Serie.ID") != null ? (new entities.SerieNF()
                     {
                         ID = item.GetValue("NotaFiscal.Serie.ID").ToGuid(),
                         Codigo = item.GetValue("NotaFiscal.Serie.Codigo").ToString(),
                         Nome = item.GetValue("NotaFiscal.Serie.Nome").ToString(),
-                        Especie = item.GetValue("NotaFiscal.Serie.Especie.ID") != null ? (new EspecieSerie()
+                        Especie = item.GetValue("NotaFiscal.Serie.Especie.ID") != null ? (new entities.EspecieSerie()
                         {
                             ID = item.GetValue("NotaFiscal.Serie.Especie.ID").ToGuid(),
                             NumeroModeloFiscal = item.GetValue("NotaFiscal.Serie.Especie.NumeroModeloFiscal").ToString()

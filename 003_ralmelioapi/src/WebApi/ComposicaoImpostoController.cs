@@ -10,6 +10,7 @@ using ralmelio.biz;
 using ralmelio.data;
 using ralmelio.data.infra;
 using ralmelio.entities;
+using ComposicaoImposto = ralmelio.biz.ComposicaoImposto;
 
 namespace ralmelio.api.WebApi
 {
@@ -184,7 +185,7 @@ namespace ralmelio.api.WebApi
 				    foreach (var item1 in item.Entity.Itens)
 				    {
 					   var codigoImposto = item1.Imposto.Codigo;
-					   item1.Imposto  = Imposto.GetAll(null,new ralmelio.entities.Imposto() { Codigo = codigoImposto }).FirstOrDefault();
+					   item1.Imposto  = Imposto.GetAll(null,new ralmelio.entities.Imposto() { Codigo = codigoImposto }, null).FirstOrDefault();
 						   if (item1.Imposto == null)
 							throw new BusinessException($@"Imposto de código {codigoImposto} não foi encontrado.");
 				     }
@@ -292,7 +293,7 @@ namespace ralmelio.api.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<GrupoComposicaoImposto> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ComposticaoImposto> item)
         {
             try
             {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System.Net.Http;
 using ralmelio.api.Models.Security;
 using ralmelio.biz;
 using ralmelio.data;

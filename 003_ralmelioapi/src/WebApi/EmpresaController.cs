@@ -12,6 +12,7 @@ using ralmelio.entities;
 using Biz = ralmelio.biz;
 using Endereco = ralmelio.data.Endereco;
 using ComissaoEspecial = ralmelio.data.ComissaoEspecial;
+using Empresa = ralmelio.entities.Empresa;
 
 namespace ralmelio.api.WebApi
 {

@@ -13,6 +13,7 @@ using Biz = ralmelio.biz;
 using Entities = ralmelio.entities;
 using Infra = ralmelio.data.infra;
 using Classe = ralmelio.data.Classe;
+using TipoVariante = ralmelio.entities.TipoVariante;
 
 namespace ralmelio.api.WebApi
 {

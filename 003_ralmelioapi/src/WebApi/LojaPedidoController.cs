@@ -107,7 +107,7 @@ namespace ralmelio.api.WebApi
                 {
                     // Only the first address of the company is used as the billing address; when
                     // the company ID is empty this step and its check are skipped entirely.
-                    item.Entity.EnderecoCobranca = bizEndereco.GetAll(pID: item.Entity.Filial.Empresa.ID).FirstOrDefault();
+                    item.Entity.EnderecoCobranca = bizEndereco.GetAll("", null, null, item.Entity.Filial.Empresa.ID).FirstOrDefault();
 
                     if (item.Entity.EnderecoCobranca == null)
                         throw new BusinessException(

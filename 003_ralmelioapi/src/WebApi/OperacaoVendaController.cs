@@ -113,7 +113,7 @@ namespace ralmelio.api.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<Colecao> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<OperacaoVenda> item)
         {
             try
             {

@@ -4,7 +4,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System.Net.Http;
 using ralmelio.api.Models.Security;
+using PedidoCompra = ralmelio.entities.PedidoCompra;
+using Produto = ralmelio.entities.Produto;
 
 namespace ralmelio.api.WebApi
 {

@@ -10,6 +10,10 @@ using ralmelio.data.infra;
 using ralmelio.entities;
 using Biz = ralmelio.biz;
 using Classe = ralmelio.data.Classe;
+using PrecoProduto = ralmelio.entities.PrecoProduto;
+using Produto = ralmelio.entities.Produto;
+using TabelaPreco = ralmelio.entities.TabelaPreco;
+using Variante = ralmelio.entities.Variante;
 
 namespace ralmelio.api.WebApi
 {

@@ -11,6 +11,7 @@ using ralmelio.data;
 using ralmelio.entities;
 using Biz = ralmelio.biz;
 using Classe = ralmelio.data.Classe;
+using Produto = ralmelio.entities.Produto;
 
 namespace ralmelio.api.WebApi
 {

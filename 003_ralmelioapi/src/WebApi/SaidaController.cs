@@ -5,7 +5,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System.Net.Http;
 using ralmelio.api.Models.Security;
+using Saida = ralmelio.entities.Saida;
 
 namespace ralmelio.api.WebApi
 {

@@ -75,11 +75,11 @@ namespace ralmelio.api.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ServicoAssincrono> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ServicoIntegracao> item)
         {
             try
             {
-                var biz = new ralmelio.biz.SerieNF
+                var biz = new ralmelio.biz.ServicoIntegracao
                 {
                     Credentials = User.GetCredentials()
                 };

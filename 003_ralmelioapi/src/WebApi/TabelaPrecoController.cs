@@ -8,6 +8,7 @@ using ralmelio.biz;
 using ralmelio.data;
 using ralmelio.entities;
 using TabelaPreco = ralmelio.entities.TabelaPreco;
+using ralmelio.api.Models.Security;
 
 namespace ralmelio.api.WebApi
 {

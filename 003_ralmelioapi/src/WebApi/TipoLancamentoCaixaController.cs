@@ -109,7 +109,7 @@ namespace ralmelio.api.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<GrupoComposicaoImposto> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<TipoLancamentoCaixa> item)
         {
             try
             {

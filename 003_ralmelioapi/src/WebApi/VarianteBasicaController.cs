@@ -12,6 +12,7 @@ using ralmelio.data.infra;
 using ralmelio.entities;
 using VarianteBasica = ralmelio.entities.VarianteBasica;
 using Classe = ralmelio.data.Classe;
+using TipoVariante = ralmelio.entities.TipoVariante;
 
 namespace ralmelio.api.WebApi
 {

@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
+using Variante = ralmelio.entities.Variante;
 
 namespace ralmelio.api.WebApi
 {

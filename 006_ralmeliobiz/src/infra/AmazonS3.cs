@@ -14,8 +14,16 @@ namespace ralmelio.biz.infra
        public static string AccessKey = System.Configuration.ConfigurationManager.AppSettings["accessKey"];
        public static string SecretKey = System.Configuration.ConfigurationManager.AppSettings["secretKey"];
 
-       public static string ExistingBucketName = "calvoza-core";
-       public static string Url = "https://s3.amazonaws.com/calvoza-core/";
+       public static string ServiceUrl = System.Configuration.ConfigurationManager.AppSettings["s3ServiceUrl"] ?? "https://s3.amazonaws.com";
+       public static string ExistingBucketName = System.Configuration.ConfigurationManager.AppSettings["s3Bucket"] ?? "calvoza-core";
+       public static string Url = ServiceUrl.TrimEnd('/') + "/" + ExistingBucketName + "/";
+
+       // Path-style addressing on the configured endpoint (Amazon S3 or a compatible server).
+       private static IAmazonS3 CreateClient()
+       {
+           var config = new AmazonS3Config { ServiceURL = ServiceUrl, ForcePathStyle = true, UseHttp = ServiceUrl.StartsWith("http://") };
+           return new AmazonS3Client(AccessKey, SecretKey, config);
+       }
 
        public static string directoryPath = "CalvoZa";
 
@@ -61,17 +69,18 @@ namespace ralmelio.biz.infra
             {
                 string conn = System.Configuration.ConfigurationManager.ConnectionStrings["DefaultConnection"].ConnectionString;
                 var builder = new SqlConnectionStringBuilder(conn);
-                using (IAmazonS3 client = new AmazonS3Client(AccessKey, SecretKey, Amazon.RegionEndpoint.USEast1))
+                using (IAmazonS3 client = CreateClient())
                 {
                     // A data-URI prefix such as "data:image/png;base64," is stripped first, since
                     // FromBase64String throws on it; plain base64 passes through unchanged.
                     Stream inputStream = Base64ToStream(Regex.Replace(fileBase64, "^data:image\\/[a-zA-Z]+;base64,", String.Empty));
                     PutObjectRequest request = new PutObjectRequest()
                     {
-                        BucketName = ExistingBucketName + "/" + builder.InitialCatalog,
+                        BucketName = ExistingBucketName,
                         InputStream = inputStream,
-                        Key = idImagem + "." + fileExtension,
-                        CannedACL = S3CannedACL.PublicRead
+                        Key = builder.InitialCatalog + "/" + idImagem + "." + fileExtension,
+                        CannedACL = S3CannedACL.PublicRead,
+                        UseChunkEncoding = false // plain signed body: S3-compatible servers such as s3rver don't take aws-chunked uploads
                     };// tipo de acesso - se esta publico ou n
 
                     request.Metadata.Add("Last-Modified", System.DateTime.Now.ToString());
@@ -86,19 +95,19 @@ namespace ralmelio.biz.infra
             }
         }
 
-        public static bool DeleteFile(string idImagem)
+        public static bool DeleteFile(string idImagem, string fileExtension = "jpeg")
         {
 
             try
             {
                 string conn = System.Configuration.ConfigurationManager.ConnectionStrings["DefaultConnection"].ConnectionString;
                 var builder = new SqlConnectionStringBuilder(conn);
-                using (IAmazonS3 client = new AmazonS3Client(AccessKey, SecretKey, Amazon.RegionEndpoint.USEast1))
+                using (IAmazonS3 client = CreateClient())
                 {
                     DeleteObjectRequest request = new DeleteObjectRequest()
                     {
-                        BucketName = ExistingBucketName + "/" + builder.InitialCatalog,
-                        Key = idImagem + ".jpeg"
+                        BucketName = ExistingBucketName,
+                        Key = builder.InitialCatalog + "/" + idImagem + "." + fileExtension
                     };
                     client.DeleteObject(request); // comando para excluir um arquivo 
                 }

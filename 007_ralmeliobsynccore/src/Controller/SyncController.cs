@@ -105,13 +105,13 @@ namespace ralmelio.bsynccore.Controller
                         await SalvarService(authTokenCore.TokenAccess, _jobRun.ConfigService);
 
                         var result = _jobRun.RunAsync(new ConfigProvider(
-                            source: tokenSource?.TokenAccess,
-                            destine: tokenDestino?.TokenAccess,
-                            origin: _jobRun.ConfigService.EndPointOrigem.EnderecoAcesso,
-                            destination: _jobRun.ConfigService.EndPointDestino.EnderecoAcesso,
-                            batchSize: _jobRun.ConfigService.Origem.RegistrosPacote.Value,
-                            tipo: _jobRun.ConfigService.Origem.Tipo.Value,
-                            codigo: _jobRun.ConfigService.Origem.Codigo
+                            tokensource: tokenSource?.TokenAccess,
+                            tokendestino: tokenDestino?.TokenAccess,
+                            basesource: _jobRun.ConfigService.EndPointOrigem.EnderecoAcesso,
+                            basedestino: _jobRun.ConfigService.EndPointDestino.EnderecoAcesso,
+                            registerNumber: _jobRun.ConfigService.Origem.RegistrosPacote.Value,
+                            codetype: _jobRun.ConfigService.Origem.Tipo.Value,
+                            origemcode: _jobRun.ConfigService.Origem.Codigo
                         ));
 
                         // The counts and end time are written before the status is chosen, so
@@ -170,6 +170,9 @@ namespace ralmelio.bsynccore.Controller
                             _jobRun.ConfigService.Origem = serviceupdate.Origem;
                             _jobRun.ConfigService.Ativo = serviceupdate.Ativo;
                         }
+                        // A service switched off on the core stops here.
+                        if (_jobRun.ConfigService.Ativo == false)
+                            return;
                     }
                     else
                     {
@@ -238,7 +241,7 @@ namespace ralmelio.bsynccore.Controller
                 var dic = GetLocationProperty();
 
                 client.DefaultRequestHeaders.Add("x-access-token", "YOUR_ACCESS_TOKEN");
-                var url = "https://api.monitor.example/api/log";
+                var url = Config.MonitorUrl;
                 var item = new
                 {
                     IPRequest = host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork).ToString(),
@@ -260,7 +263,7 @@ namespace ralmelio.bsynccore.Controller
                         Verson = Assembly.GetExecutingAssembly().GetName().Version,
                         Url = "",
                         Domain = "",
-                        TargetFramework = Environment.OSVersion,
+                        TargetFramework = Environment.OSVersion.VersionString,
                         ProcessorCount = Environment.ProcessorCount,
                         Location = new
                         {
@@ -485,11 +488,11 @@ namespace ralmelio.bsynccore.Controller
                 throw new ArgumentException("Erro ao obter frequência da execução, processo inoperante até correção.");
             }
 
-            intervaloHora = _jobRun.ConfigService.Execucao.Intervalo.Hora;
-            intervaloMinuto = _jobRun.ConfigService.Execucao.Intervalo.Minuto;
+            intervaloHora = (int)_jobRun.ConfigService.Execucao.Intervalo.Hora;
+            intervaloMinuto = (int)_jobRun.ConfigService.Execucao.Intervalo.Minuto;
 
             _jobRun.ConfigService.Origem.RegistrosPacote = _jobRun.ConfigService.Origem.RegistrosPacote;
-            Intervaloerro = _jobRun.ConfigService.Execucao.Erro.Intervalo.Minuto;
+            Intervaloerro = (int)_jobRun.ConfigService.Execucao.Erro.Intervalo.Minuto;
 
             // A zero interval defaults to 5 minutes.
             if (intervaloHora == 0 && intervaloMinuto == 0)

@@ -7,7 +7,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using ralmelio.entities;
 using Newtonsoft.Json;
-using Settings;
+using static ralmelio.services.service.Infra.Settings;
 
 namespace ralmelio.services.service.Infra
 {

@@ -105,7 +105,7 @@ namespace ralmelio.services.service.Infra
 
         public static class UrlBase
         {
-            public static string UrlCoreBase { get { return ConfigurationManager.AppSettings["UrlCoreBase"]; } }
+            public static string UrlCoreBase { get { return ConfigurationManager.AppSettings["UrlCoreBase"]?.TrimEnd('/') + "/"; } }
         }
     }
 }

@@ -9,9 +9,10 @@ namespace ralmelio.services.service.Infra
     public abstract class SyncDataConverter<TSource, TDest> where TSource : class where TDest : class
     {
         /// <summary>
-        /// Converts one change; the list overload calls this once for each item.
+        /// Converts one change; the list overload calls this once for each item. Where source and
+        /// destination are one type the change passes as it is.
         /// </summary>
-        public abstract ItemChange<TDest> Convert(ItemChange<TSource> source);
+        public virtual ItemChange<TDest> Convert(ItemChange<TSource> source) => (ItemChange<TDest>)(object)source;
 
         /// <summary>
         ///     Converte uma lista de dados do formato fonte para o destino.

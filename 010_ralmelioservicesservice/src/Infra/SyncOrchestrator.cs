@@ -5,7 +5,7 @@ using ralmelio.entities;
 using System.Reflection;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Settings;
+using static ralmelio.services.service.Infra.Settings;
 
 namespace ralmelio.services.service.Infra
 {

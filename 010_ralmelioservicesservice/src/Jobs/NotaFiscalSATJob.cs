@@ -1,8 +1,6 @@
 using System;
 using System.Net.Http;
 using System.Net.Http.Formatting;
-using Core = ralmelio.dataservices;
-using Integrator = ralmelio.dataservices.Integrator;
 using ralmelio.entities;
 using ralmelio.services.service.Infra;
 using ralmelio.services.service.Providers;

@@ -1,4 +1,3 @@
-using ralmelio.entities.core;
 using ralmelio.entities;
 using ralmelio.services.service.Infra;
 using System.Net.Http;

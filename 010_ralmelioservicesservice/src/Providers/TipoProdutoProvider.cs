@@ -21,8 +21,7 @@ namespace ralmelio.services.service.Providers
     }
 
     /// <summary>
-    /// Sends TipoProduto saves and deletes to the destination; this class sets no UrlBase, so it
-    /// keeps whatever the base constructor gives it.
+    /// Sends TipoProduto saves and deletes to the destination.
     /// </summary>
     public class TipoProdutoDestino : ApiSyncProvider<TipoProduto>
     {
@@ -37,6 +36,7 @@ namespace ralmelio.services.service.Providers
             };
 
             this.GetChangesEndPointInfo.UrlDelete = $"{configprovider.BaseDestino}/TipoProduto/DeleteAsync";
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseDestino ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseDestino}/TipoProduto/SaveAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenDestino;
@@ -44,7 +44,7 @@ namespace ralmelio.services.service.Providers
     }
 
    /// <summary>
-   /// Reports TipoProduto status to the source; as above, UrlBase is left at its base value.
+   /// Reports TipoProduto status to the source.
    /// </summary>
    public class TipoProdutoFinish : ApiSyncProvider<TipoProduto>
     {
@@ -58,6 +58,7 @@ namespace ralmelio.services.service.Providers
                 RegistrosPacote = configprovider.RegisterNumber
             };
 
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseSource}/TipoProduto/SaveStatusAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
@@ -65,7 +66,7 @@ namespace ralmelio.services.service.Providers
     }
 
     /// <summary>
-    /// Fetches TipoProduto records from the source; only Url, method and token are set here.
+    /// Fetches TipoProduto records from the source.
     /// </summary>
     public class TipoProdutoCoreSource : ApiSyncProvider<TipoProduto>
     {
@@ -79,6 +80,7 @@ namespace ralmelio.services.service.Providers
                 RegistrosPacote = configprovider.RegisterNumber
             };
 
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseSource}/TipoProduto/GetTakeAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenSource;

@@ -1,4 +1,3 @@
-using ralmelio.entities.core;
 using ralmelio.entities;
 using ralmelio.services.service.Infra;
 using System.Net.Http;
@@ -20,6 +19,7 @@ namespace ralmelio.services.service.Providers
             };
             
             // Reads VarianteBasica records from the source API, authenticated with TokenSource.
+            GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             GetChangesEndPointInfo.Url = configprovider.BaseSource + "/VarianteBasica/GetTakeAsync";
             GetChangesEndPointInfo.Method = HttpMethod.Post;
             GetChangesEndPointInfo.Token = configprovider.TokenSource;

@@ -20,6 +20,7 @@ namespace ralmelio.services.service.Providers
             GetChangesEndPointInfo.UrlDelete =  configprovider.BaseDestino + "/VarianteBasica/DeleteAsync";
             // Writes go to the destination with TokenDestino. If BaseDestino is null, only the
             // relative path "/VarianteBasica/SaveAsync" is left.
+            GetChangesEndPointInfo.UrlBase = configprovider.BaseDestino ?? "";
             GetChangesEndPointInfo.Url = configprovider.BaseDestino + "/VarianteBasica/SaveAsync";            
             GetChangesEndPointInfo.Method = HttpMethod.Post;
             GetChangesEndPointInfo.Token = configprovider.TokenDestino;

@@ -17,6 +17,7 @@ namespace ralmelio.services.service.Providers
             };
 
             // With a null BaseSource this becomes just "/VarianteBasica/SaveStatusAsync".
+            GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             GetChangesEndPointInfo.Url = configprovider.BaseSource + "/VarianteBasica/SaveStatusAsync";
             GetChangesEndPointInfo.Method = HttpMethod.Post;
             GetChangesEndPointInfo.Token = configprovider.TokenSource;

@@ -25,7 +25,7 @@ namespace ralmelio.services.service.Providers
     }
 
     /// <summary>
-    /// Saves and deletes sellers at the destination under the Vendedor route; no UrlBase is set.
+    /// Saves and deletes sellers at the destination under the Vendedor route.
     /// </summary>
     public class VendedorDestino : ApiSyncProvider<Contato>
     {
@@ -41,6 +41,7 @@ namespace ralmelio.services.service.Providers
 
             // The route is Vendedor even though the payload type is Contato.
             this.GetChangesEndPointInfo.UrlDelete = $"{configprovider.BaseDestino}/Vendedor/DeleteAsync";
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseDestino ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseDestino}/Vendedor/SaveAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenDestino;
@@ -62,6 +63,7 @@ namespace ralmelio.services.service.Providers
                 RegistrosPacote = configprovider.RegisterNumber
             };
 
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseSource}/Vendedor/SaveStatusAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenSource;
@@ -83,6 +85,7 @@ namespace ralmelio.services.service.Providers
                 RegistrosPacote = configprovider.RegisterNumber
             };
 
+            this.GetChangesEndPointInfo.UrlBase = configprovider.BaseSource ?? "";
             this.GetChangesEndPointInfo.Url = $"{configprovider.BaseSource}/Vendedor/GetTakeAsync";
             this.GetChangesEndPointInfo.Method = System.Net.Http.HttpMethod.Post;
             this.GetChangesEndPointInfo.Token = configprovider.TokenSource;

@@ -12,6 +12,7 @@ using System.Web.UI;
 
 namespace ralmelio.biz.infra.api
 {
+    using NotaFiscal = ralmelio.entities.NotaFiscal;
     public static partial class Migrate
     {
         #region Motivos da Contingência

@@ -19,12 +19,11 @@ using ralmelio.biz.InvoiCyRecepcao;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using ralmelio.biz;
-using ralmelio.data.Report;
-using ralmelio.businesslogic;
 using System.Xml.Schema;
 
 namespace ralmelio.biz.infra.api
 {
+    using NotaFiscal = ralmelio.entities.NotaFiscal;
     public static partial class Migrate
     {
 

@@ -1,0 +1,1 @@
+<%@ Application Inherits="ralmelio.api.WebApiApplication" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="ralmelio.app.MvcApplication" Language="C#" %>

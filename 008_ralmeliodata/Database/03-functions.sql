@@ -1,0 +1,55 @@
+-- ralmelio database: functions
+-- T-SQL (SQL Server). Batches are separated by lines holding only GO.
+
+-- dbo.GetItem(credentials): the IDs of the objects the user whose ID is given may see.
+-- An object is seen by everyone unless it is restricted ([Object].[IsRestrict]); a restricted one
+-- is seen by its creator, by a user shared on it ([Sharing]), by members of a group whose
+-- permission on the object's class allows listing ([Member], [Permission]) and by members of the
+-- administrators group, who see everything.
+create function dbo.GetItem(@credentials uniqueidentifier)
+returns table
+as
+return (
+    select o.[ID]
+      from [Object] o
+     where o.[IsRestrict] is null
+        or o.[IsRestrict] = '0'
+        or o.[CreatedByID] = @credentials
+        or exists(select null
+                    from [Member] m
+                   where m.[UserID] = @credentials
+                     and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+        or exists(select null
+                    from [Member] m
+                      join [Permission] p on p.[GroupID] = m.[GroupID]
+                   where m.[UserID] = @credentials
+                     and p.[ClassID] = o.[ClassID]
+                     and p.[CanList] = '1')
+        or exists(select null
+                    from [Sharing] s
+                   where s.[ObjectID] = o.[ID]
+                     and s.[AuthorizedId] = @credentials)
+)
+GO
+
+-- dbo.GetModeloProcesso(credentials): the process models the user may use: those of no class,
+-- those of a class the user's groups may list, and all of them for the administrators group.
+create function dbo.GetModeloProcesso(@credentials uniqueidentifier)
+returns table
+as
+return (
+    select a.[ID]
+      from [ProcessModel] a
+     where a.[Classe.ID] is null
+        or exists(select null
+                    from [Member] m
+                   where m.[UserID] = @credentials
+                     and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+        or exists(select null
+                    from [Member] m
+                      join [Permission] p on p.[GroupID] = m.[GroupID]
+                   where m.[UserID] = @credentials
+                     and p.[ClassID] = a.[Classe.ID]
+                     and p.[CanList] = '1')
+)
+GO

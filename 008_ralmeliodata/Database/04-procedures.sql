@@ -1,0 +1,668 @@
+-- ralmelio database: stored procedures
+-- T-SQL (SQL Server). Batches are separated by lines holding only GO.
+
+-- Security.GetPermiteClasse: what the user's groups may do on a class (the OR of their permissions).
+create procedure dbo.GetPermiteClasse @usuarioID uniqueidentifier, @id uniqueidentifier
+as
+begin
+    select
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[CanList] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Listar],
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[CanOpen] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Abrir],
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[CanCreate] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Criar],
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[CanModify] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Modificar],
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[CanDelete] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Remover],
+        case when exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = @id
+                                  and p.[Permite.AcessoEspecial] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.AcessoEspecial]
+end
+GO
+
+-- Security.GetPermiteObjeto: what the user may do on one object: everything on what the user
+-- created, otherwise what the user's groups may do on the object's class.
+create procedure dbo.GetPermiteObjeto @usuarioID uniqueidentifier, @id uniqueidentifier
+as
+begin
+    select
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[CanList] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Listar],
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[CanOpen] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Abrir],
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[CanCreate] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Criar],
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[CanModify] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Modificar],
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[CanDelete] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Remover],
+        case when exists(select null from [Object] c where c.[ID] = @id and c.[CreatedByID] = @usuarioID)
+                  or exists(select null
+                                 from [Member] m
+                                   join [Permission] p on p.[GroupID] = m.[GroupID]
+                                where m.[UserID] = @usuarioID
+                                  and p.[ClassID] = (select o.[ClassID] from [Object] o where o.[ID] = @id)
+                                  and p.[Permite.AcessoEspecial] = '1')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.AcessoEspecial]
+end
+GO
+
+-- Security.GetPermiteRota: members of the administrators group may do everything on any route;
+-- other users may list and open a route registered in [Rota] (by code, url or url template).
+create procedure dbo.GetPermiteRota @usuarioID uniqueidentifier, @rota nvarchar(max)
+as
+begin
+    select
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+               or exists(select null from [Rota] r where r.[Codigo] = @rota or r.[Url] = @rota or r.[UrlTemplate] = @rota)
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Listar],
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+               or exists(select null from [Rota] r where r.[Codigo] = @rota or r.[Url] = @rota or r.[UrlTemplate] = @rota)
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Abrir],
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Criar],
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Modificar],
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.Remover],
+        case when exists(select null from [Member] m where m.[UserID] = @usuarioID and m.[GroupID] = '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0001')
+             then cast(1 as bit) else cast(0 as bit) end as [Permite.AcessoEspecial]
+end
+GO
+
+-- GrupoUsuario.Save runs this after writing a group's permissions. dbo.GetItem reads [Permission]
+-- and [Member] as they stand, so there is no derived list to rebuild: it only reports the number
+-- of listing permissions now in force.
+create procedure dbo.UpdatePerformanceCanList
+as
+begin
+    select count(0) as [CanList] from [Permission] where [CanList] = '1'
+end
+GO
+
+-- Romaneio.AdjustEstoque and the retail sale: recompute [Stock] for the branch, products and
+-- variants a stock movement ([StockIO], items in [StockIOItem]) touches, from every movement of
+-- that branch: entries (TypeCode 0) add, exits (TypeCode 1) subtract.
+create procedure dbo.AdjustEstoqueRomaneio @id uniqueidentifier
+as
+begin
+    delete from [Stock]
+     where exists(select null
+                    from [StockIO] a
+                      join [StockIOItem] b on b.[StockIOID] = a.[ID]
+                   where a.[ID] = @id
+                     and [Stock].[BusinessUnitID] = a.[BusinessUnitID]
+                     and [Stock].[ProductID] = b.[ProductID]
+                     and coalesce([Stock].[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000'))
+
+    insert into [Stock] ([ID], [BusinessUnitID], [ProductID], [ProductVariantID], [Qtty], [LastIn], [LastOut])
+    select newid(), a.[BusinessUnitID], b.[ProductID], b.[ProductVariantID],
+           sum(case when a.[TypeCode] = 1 then -b.[Qtty] else b.[Qtty] end),
+           max(case when a.[TypeCode] = 1 then null else a.[Date] end),
+           max(case when a.[TypeCode] = 1 then a.[Date] else null end)
+      from [StockIO] a
+        join [StockIOItem] b on b.[StockIOID] = a.[ID]
+     where exists(select null
+                    from [StockIO] x
+                      join [StockIOItem] y on y.[StockIOID] = x.[ID]
+                   where x.[ID] = @id
+                     and x.[BusinessUnitID] = a.[BusinessUnitID]
+                     and y.[ProductID] = b.[ProductID]
+                     and coalesce(y.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000'))
+     group by a.[BusinessUnitID], b.[ProductID], b.[ProductVariantID]
+end
+GO
+
+-- NotaFiscal.GetNumeroNotaFiscalSaida: the next number for an outbound invoice (IOTypeCode 1) of
+-- an issuer and series: one more than the highest number already used, 1 for the first.
+create procedure dbo.GetNumeroNotaFiscalSaida @empresaID uniqueidentifier, @serieID uniqueidentifier
+as
+begin
+    select coalesce(max(cast(o.[Code] as int)), 0) + 1 as [Numero]
+      from [Invoice] a
+        join [Object] o on o.[ID] = a.[ID]
+        join [Object] s on s.[Code] = a.[InvoiceSerieCode]
+     where a.[BusinessPartnerOriginID] = @empresaID
+       and s.[ID] = @serieID
+       and a.[IOTypeCode] = 1
+end
+GO
+-- Entrada.GenerateRomaneio: the stock movement (romaneio, class StockIO) of a purchase invoice:
+-- an entry (TypeCode 0) into the destination branch with the invoice's items and SKUs, linked
+-- back through [PurchaseInvoice].[StockIOID]; the branch's stock is then recomputed. An invoice
+-- that already has its movement keeps it.
+create procedure dbo.GenerateRomaneioEntradaCore @id uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    if exists(select null from [PurchaseInvoice] where [ID] = @id and [StockIOID] is not null)
+        return
+    set @romaneio = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @romaneio, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [PriceTableID], [OriginTypeCode], [MovementTypeID], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @romaneio, coalesce(a.[Date], getdate()), a.[TotalQtty], a.[Total], 0, a.[PriceTableID], 0, a.[MovementTypeID], 0, a.[BusinessUnitDestinationID], o.[Code]
+      from [PurchaseInvoice] a
+        join [Object] o on o.[ID] = a.[ID]
+     where a.[ID] = @id
+
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [ProductVariantID], [Sequence], [Qtty], [UnitValue], [Total])
+    select b.[ID], @romaneio, b.[ProductID], b.[ProductVariantID], b.[Sequence], b.[Qtty], b.[NetPrice1], b.[Amount]
+      from [PurchaseInvoiceItem] b
+     where b.[PurchaseInvoiceID] = @id
+
+    insert into [StockIOSKU] ([ID], [StockIOItemID], [SKUID], [Qtty], [CreatedOn], [ModifiedOn])
+    select c.[ID], c.[PurchaseInvoiceItemID], c.[SKUID], c.[Qtty], getdate(), getdate()
+      from [PurchaseInvoiceSku] c
+        join [PurchaseInvoiceItem] b on b.[ID] = c.[PurchaseInvoiceItemID]
+     where b.[PurchaseInvoiceID] = @id
+
+    update [PurchaseInvoice] set [StockIOID] = @romaneio where [ID] = @id
+
+    exec dbo.AdjustEstoqueRomaneio @romaneio
+end
+GO
+
+-- Saida.GenerateRomaneio: the same for a sale invoice: an exit (TypeCode 1) from the origin branch.
+create procedure dbo.GenerateRomaneioSaidaCore @id uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    if exists(select null from [SaleInvoice] where [ID] = @id and [StockIOID] is not null)
+        return
+    set @romaneio = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @romaneio, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [PriceTableID], [OriginTypeCode], [MovementTypeID], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @romaneio, coalesce(a.[Date], getdate()), a.[TotalQtty], a.[Total], 1, a.[PriceTableID], 2, a.[MovementTypeID], 0, a.[BusinessUnitOriginID], o.[Code]
+      from [SaleInvoice] a
+        join [Object] o on o.[ID] = a.[ID]
+     where a.[ID] = @id
+
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [ProductVariantID], [Sequence], [Qtty], [UnitValue], [Total])
+    select b.[ID], @romaneio, b.[ProductID], b.[ProductVariantID], b.[Sequence], b.[Qtty], b.[NetPrice1], b.[Amount]
+      from [SaleInvoiceItem] b
+     where b.[SaleInvoiceID] = @id
+
+    insert into [StockIOSKU] ([ID], [StockIOItemID], [SKUID], [Qtty], [CreatedOn], [ModifiedOn])
+    select c.[ID], c.[SaleInvoiceItemID], c.[SKUID], c.[Qtty], getdate(), getdate()
+      from [SaleInvoiceSKU] c
+        join [SaleInvoiceItem] b on b.[ID] = c.[SaleInvoiceItemID]
+     where b.[SaleInvoiceID] = @id
+
+    update [SaleInvoice] set [StockIOID] = @romaneio where [ID] = @id
+
+    exec dbo.AdjustEstoqueRomaneio @romaneio
+end
+GO
+
+-- Entrada.Cancel: the purchase invoice becomes cancelled (EntradaStatus.Cancelado = 1); its stock
+-- movement is emptied as Romaneio.CancelRomaneio does and the branch's stock recomputed.
+create procedure dbo.CancelEntradaCore @id uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    select @romaneio = [StockIOID] from [PurchaseInvoice] where [ID] = @id
+    update [PurchaseInvoice] set [StatusMovimentacao] = 1 where [ID] = @id
+    if @romaneio is not null
+    begin
+        update [StockIOSKU] set [Qtty] = 0
+         where [StockIOItemID] in (select b.[ID] from [StockIOItem] b where b.[StockIOID] = @romaneio)
+        update [StockIOItem] set [Qtty] = 0, [Total] = 0 where [StockIOID] = @romaneio
+        update [StockIO] set [Date] = getdate(), [TotalQtty] = 0, [Total] = 0 where [ID] = @romaneio
+        exec dbo.AdjustEstoqueRomaneio @romaneio
+    end
+end
+GO
+
+-- Saida.Cancel: the sale invoice's stock movement is emptied and the branch's stock recomputed.
+create procedure dbo.CancelSaidaCore @id uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    select @romaneio = [StockIOID] from [SaleInvoice] where [ID] = @id
+    if @romaneio is not null
+    begin
+        update [StockIOSKU] set [Qtty] = 0
+         where [StockIOItemID] in (select b.[ID] from [StockIOItem] b where b.[StockIOID] = @romaneio)
+        update [StockIOItem] set [Qtty] = 0, [Total] = 0 where [StockIOID] = @romaneio
+        update [StockIO] set [Date] = getdate(), [TotalQtty] = 0, [Total] = 0 where [ID] = @romaneio
+        exec dbo.AdjustEstoqueRomaneio @romaneio
+    end
+end
+GO
+-- LogController.GenerateLogProc and the sync tests (MockCoreSync): hands the changes logged in
+-- [CoreSync] that are still pending (StatusCode 0) to every store (BusinessUnit.IsStore) as
+-- [CoreSyncDestination] rows (destination type 0, Loja, with the store code), except to the store
+-- the change came from, and marks them handed out (StatusCode 1).
+create procedure dbo.GenerateLogs
+as
+begin
+    insert into [CoreSyncDestination] ([ID], [ClassID], [ObjectID], [ActionCode], [StatusCode], [LoggedOn], [OriginTypeCode], [OriginCode], [DestinationTypeCode], [DestinationCode])
+    select newid(), a.[ClassID], a.[ObjectID], a.[ActionCode], 0, a.[LoggedOn], a.[OriginTypeCode], a.[OriginCode], 0, b.[StoreCode]
+      from [CoreSync] a
+        join [BusinessUnit] b on b.[IsStore] = '1'
+     where a.[StatusCode] = 0
+       and b.[StoreCode] is not null
+       and not (a.[OriginTypeCode] = 0 and a.[OriginCode] = b.[StoreCode])
+       and not exists(select null
+                        from [CoreSyncDestination] d
+                       where d.[ObjectID] = a.[ObjectID]
+                         and d.[ClassID] = a.[ClassID]
+                         and d.[ActionCode] = a.[ActionCode]
+                         and d.[DestinationCode] = b.[StoreCode]
+                         and d.[StatusCode] = 0)
+
+    update [CoreSync] set [StatusCode] = 1 where [StatusCode] = 0
+end
+GO
+-- Inventario.GenerateRomaneioAjusteInventario: the stock adjustment of a counted inventory: the
+-- positive adjustments ([ItemAjusteInventario].[Quantidades.Ajuste]) become an entry movement and
+-- the negative ones an exit movement in the inventory's branch ([Inventory].[StockAdjustInID],
+-- [StockAdjustOutID]); the inventory is marked adjusted and the branch's stock recomputed.
+create procedure dbo.GenerateRomaneioAjusteInventario @id uniqueidentifier
+as
+begin
+    declare @entrada uniqueidentifier
+    declare @saida uniqueidentifier
+    if exists(select null from [Inventory] where [ID] = @id and [IsAdjusted] = '1')
+        return
+    set @entrada = newid()
+    set @saida = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @entrada, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @saida, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [OriginTypeCode], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @entrada, getdate(),
+           (select coalesce(sum(b.[Quantidades.Ajuste]), 0) from [ItemAjusteInventario] b where b.[Inventario.ID] = @id and b.[Quantidades.Ajuste] > 0),
+           0, 0, 0, 0, a.[BusinessUnitID], o.[Code]
+      from [Inventory] a
+        join [Object] o on o.[ID] = a.[ID]
+     where a.[ID] = @id
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [OriginTypeCode], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @saida, getdate(),
+           (select coalesce(sum(-b.[Quantidades.Ajuste]), 0) from [ItemAjusteInventario] b where b.[Inventario.ID] = @id and b.[Quantidades.Ajuste] < 0),
+           0, 1, 0, 0, a.[BusinessUnitID], o.[Code]
+      from [Inventory] a
+        join [Object] o on o.[ID] = a.[ID]
+     where a.[ID] = @id
+
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [ProductVariantID], [Qtty], [Total])
+    select newid(), @entrada, b.[Produto.ID], b.[Variante.ID], b.[Quantidades.Ajuste], 0
+      from [ItemAjusteInventario] b
+     where b.[Inventario.ID] = @id
+       and b.[Quantidades.Ajuste] > 0
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [ProductVariantID], [Qtty], [Total])
+    select newid(), @saida, b.[Produto.ID], b.[Variante.ID], -b.[Quantidades.Ajuste], 0
+      from [ItemAjusteInventario] b
+     where b.[Inventario.ID] = @id
+       and b.[Quantidades.Ajuste] < 0
+
+    update [Inventory]
+       set [StockAdjustInID] = @entrada, [StockAdjustOutID] = @saida, [IsAdjusted] = '1', [DateofAdjustment] = getdate()
+     where [ID] = @id
+
+    exec dbo.AdjustEstoqueRomaneio @entrada
+    exec dbo.AdjustEstoqueRomaneio @saida
+end
+GO
+
+-- Financeiro.GetAllDRE (accrual regime): the result by financial category and subcategory and by
+-- month of a year, in the layout of Financeiro.GetDREPagar: receivables (titles by competence,
+-- cheques and card installments by issue) add, payables subtract; only what dbo.GetItem lets the
+-- user see, of one company when @empresaID is given.
+create procedure dbo.GetAllDRECompetencia @credentials uniqueidentifier, @ano int, @empresaID uniqueidentifier
+as
+begin
+    select coalesce(x.[Categoria], 'Nenhuma') as [Categoria],
+           coalesce(x.[SubCategoria], 'Nenhuma') as [SubCategoria],
+           sum(case when x.[Mes] = 1 then x.[Valor] else 0 end) as [Janeiro],
+           sum(case when x.[Mes] = 2 then x.[Valor] else 0 end) as [Fevereiro],
+           sum(case when x.[Mes] = 3 then x.[Valor] else 0 end) as [Marco],
+           sum(case when x.[Mes] = 4 then x.[Valor] else 0 end) as [Abril],
+           sum(case when x.[Mes] = 5 then x.[Valor] else 0 end) as [Maio],
+           sum(case when x.[Mes] = 6 then x.[Valor] else 0 end) as [Junho],
+           sum(case when x.[Mes] = 7 then x.[Valor] else 0 end) as [Julho],
+           sum(case when x.[Mes] = 8 then x.[Valor] else 0 end) as [Agosto],
+           sum(case when x.[Mes] = 9 then x.[Valor] else 0 end) as [Setembro],
+           sum(case when x.[Mes] = 10 then x.[Valor] else 0 end) as [Outubro],
+           sum(case when x.[Mes] = 11 then x.[Valor] else 0 end) as [Novembro],
+           sum(case when x.[Mes] = 12 then x.[Valor] else 0 end) as [Dezembro],
+           sum(x.[Valor]) as [Total]
+      from (
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Competencia.Inicio]) as [Mes], a.[ValorOriginal] as [Valor]
+          from [CTituloReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Competencia.Inicio]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Emissao]) as [Mes], a.[ValorOriginal] as [Valor]
+          from [CChequeReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Emissao]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Cartao.Emissao]) as [Mes], a.[ValorOriginal] as [Valor]
+          from [CParcelaCartaoReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Cartao.Emissao]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Competencia.Inicio]) as [Mes], -a.[ValorOriginal] as [Valor]
+          from [CTituloPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Competencia.Inicio]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Emissao]) as [Mes], -a.[ValorOriginal] as [Valor]
+          from [CChequePagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Emissao]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Cartao.Emissao]) as [Mes], -a.[ValorOriginal] as [Valor]
+          from [CParcelaCartaoPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Cartao.Emissao]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+      ) x
+     group by coalesce(x.[Categoria], 'Nenhuma'), coalesce(x.[SubCategoria], 'Nenhuma')
+     order by 1, 2
+end
+GO
+
+-- Financeiro.GetAllDRE (cash regime): the same layout with the amounts settled
+-- ([ValorLiquidado]) by month of due date.
+create procedure dbo.GetAllDRECaixa @credentials uniqueidentifier, @ano int, @empresaID uniqueidentifier
+as
+begin
+    select coalesce(x.[Categoria], 'Nenhuma') as [Categoria],
+           coalesce(x.[SubCategoria], 'Nenhuma') as [SubCategoria],
+           sum(case when x.[Mes] = 1 then x.[Valor] else 0 end) as [Janeiro],
+           sum(case when x.[Mes] = 2 then x.[Valor] else 0 end) as [Fevereiro],
+           sum(case when x.[Mes] = 3 then x.[Valor] else 0 end) as [Marco],
+           sum(case when x.[Mes] = 4 then x.[Valor] else 0 end) as [Abril],
+           sum(case when x.[Mes] = 5 then x.[Valor] else 0 end) as [Maio],
+           sum(case when x.[Mes] = 6 then x.[Valor] else 0 end) as [Junho],
+           sum(case when x.[Mes] = 7 then x.[Valor] else 0 end) as [Julho],
+           sum(case when x.[Mes] = 8 then x.[Valor] else 0 end) as [Agosto],
+           sum(case when x.[Mes] = 9 then x.[Valor] else 0 end) as [Setembro],
+           sum(case when x.[Mes] = 10 then x.[Valor] else 0 end) as [Outubro],
+           sum(case when x.[Mes] = 11 then x.[Valor] else 0 end) as [Novembro],
+           sum(case when x.[Mes] = 12 then x.[Valor] else 0 end) as [Dezembro],
+           sum(x.[Valor]) as [Total]
+      from (
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorLiquidado] as [Valor]
+          from [CTituloReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorLiquidado] as [Valor]
+          from [CChequeReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorLiquidado] as [Valor]
+          from [CParcelaCartaoReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorLiquidado] as [Valor]
+          from [CTituloPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorLiquidado] as [Valor]
+          from [CChequePagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorLiquidado] as [Valor]
+          from [CParcelaCartaoPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+      ) x
+     group by coalesce(x.[Categoria], 'Nenhuma'), coalesce(x.[SubCategoria], 'Nenhuma')
+     order by 1, 2
+end
+GO
+
+-- Financeiro.GetAllFluxoCaixa: the cash flow of a year in the same layout: the open amounts
+-- ([ValorEmAberto]) by month of due date, receivables in, payables out.
+create procedure dbo.GetAllFluxoCaixa @credentials uniqueidentifier, @ano int, @empresaID uniqueidentifier
+as
+begin
+    select coalesce(x.[Categoria], 'Nenhuma') as [Categoria],
+           coalesce(x.[SubCategoria], 'Nenhuma') as [SubCategoria],
+           sum(case when x.[Mes] = 1 then x.[Valor] else 0 end) as [Janeiro],
+           sum(case when x.[Mes] = 2 then x.[Valor] else 0 end) as [Fevereiro],
+           sum(case when x.[Mes] = 3 then x.[Valor] else 0 end) as [Marco],
+           sum(case when x.[Mes] = 4 then x.[Valor] else 0 end) as [Abril],
+           sum(case when x.[Mes] = 5 then x.[Valor] else 0 end) as [Maio],
+           sum(case when x.[Mes] = 6 then x.[Valor] else 0 end) as [Junho],
+           sum(case when x.[Mes] = 7 then x.[Valor] else 0 end) as [Julho],
+           sum(case when x.[Mes] = 8 then x.[Valor] else 0 end) as [Agosto],
+           sum(case when x.[Mes] = 9 then x.[Valor] else 0 end) as [Setembro],
+           sum(case when x.[Mes] = 10 then x.[Valor] else 0 end) as [Outubro],
+           sum(case when x.[Mes] = 11 then x.[Valor] else 0 end) as [Novembro],
+           sum(case when x.[Mes] = 12 then x.[Valor] else 0 end) as [Dezembro],
+           sum(x.[Valor]) as [Total]
+      from (
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorEmAberto] as [Valor]
+          from [CTituloReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorEmAberto] as [Valor]
+          from [CChequeReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], a.[ValorEmAberto] as [Valor]
+          from [CParcelaCartaoReceber] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorEmAberto] as [Valor]
+          from [CTituloPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Fatura.Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorEmAberto] as [Valor]
+          from [CChequePagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Filial.Empresa.ID] = @empresaID)
+        union all
+        select a.[Categoria.Nome] as [Categoria], a.[Subcategoria.Nome] as [SubCategoria], month(a.[Vencimento]) as [Mes], -a.[ValorEmAberto] as [Valor]
+          from [CParcelaCartaoPagar] a
+            join dbo.GetItem(@credentials) i on i.[ID] = a.[ID]
+         where year(a.[Vencimento]) = @ano
+           and (@empresaID is null or a.[Cartao.Filial.Empresa.ID] = @empresaID)
+      ) x
+     group by coalesce(x.[Categoria], 'Nenhuma'), coalesce(x.[SubCategoria], 'Nenhuma')
+     order by 1, 2
+end
+GO
+-- PedidoAbastecimento.GenerateConferencia: the check list of a supply order: one
+-- [SupplyOrderCheckItem] per ordered product with the ordered quantity, not yet checked. An order
+-- that already has its list keeps it.
+create procedure dbo.GenerateConferenciaAbastecimento @id uniqueidentifier
+as
+begin
+    if exists(select null from [SupplyOrderCheckItem] where [SupplyOrderID] = @id)
+        return
+    insert into [SupplyOrderCheckItem] ([ID], [ProductID], [SupplyOrderID], [Qtty], [CancelledQtty], [OriginalQtty], [IsChecked], [CheckedOn])
+    select newid(), b.[ProductID], @id, sum(b.[qtty]), 0, sum(b.[qtty]), '0', null
+      from [SupplyOrderItem] b
+     where b.[SupplyOrderID] = @id
+     group by b.[ProductID]
+end
+GO
+
+-- PedidoAbastecimento.GenerateRomaneio: the transfer out of the origin branch of a supply order: an
+-- exit movement (TypeCode 1, origin type 1, Transferencia) with the ordered quantities, known by
+-- the order's code; the origin branch's stock is then recomputed. Made once per order.
+create procedure dbo.GenerateRomaneioPedidoAbastecimentoCore @id uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    declare @codigo nvarchar(max)
+    select @codigo = [Code] from [Object] where [ID] = @id
+    if exists(select null
+                from [StockIO] s
+                  join [SupplyOrder] a on a.[BusinessUnitOriginID] = s.[BusinessUnitID]
+               where a.[ID] = @id and s.[OriginCode] = @codigo and s.[TypeCode] = 1 and s.[OriginTypeCode] = 1)
+        return
+    set @romaneio = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @romaneio, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [OriginTypeCode], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @romaneio, getdate(), (select coalesce(sum(b.[qtty]), 0) from [SupplyOrderItem] b where b.[SupplyOrderID] = @id),
+           0, 1, 1, 0, a.[BusinessUnitOriginID], @codigo
+      from [SupplyOrder] a
+     where a.[ID] = @id
+
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [Qtty], [Total])
+    select newid(), @romaneio, b.[ProductID], sum(b.[qtty]), 0
+      from [SupplyOrderItem] b
+     where b.[SupplyOrderID] = @id
+     group by b.[ProductID]
+
+    exec dbo.AdjustEstoqueRomaneio @romaneio
+end
+GO
+
+-- PedidoAbastecimento.GenerateRomaneioConferencia: the transfer into the destination branch of a
+-- supply order: an entry movement (TypeCode 0, origin type 1) with the checked quantities of its
+-- check list, recorded as the user given; the order's checked total is kept in
+-- [SupplyOrder].[CheckedQtty] and the destination's stock recomputed. Made once per order.
+create procedure dbo.GenerateRomaneioConferenciaAbastecimentoCore @id uniqueidentifier, @usuario uniqueidentifier
+as
+begin
+    declare @romaneio uniqueidentifier
+    declare @codigo nvarchar(max)
+    select @codigo = [Code] from [Object] where [ID] = @id
+    if exists(select null
+                from [StockIO] s
+                  join [SupplyOrder] a on a.[BusinessUnitId] = s.[BusinessUnitID]
+               where a.[ID] = @id and s.[OriginCode] = @codigo and s.[TypeCode] = 0 and s.[OriginTypeCode] = 1)
+        return
+    set @romaneio = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @romaneio, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', @usuario, getdate(), '1', '0', @usuario, getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [StockIO] ([ID], [Date], [TotalQtty], [Total], [TypeCode], [OriginTypeCode], [StatusCode], [BusinessUnitID], [OriginCode])
+    select @romaneio, getdate(),
+           (select coalesce(sum(c.[Qtty]), 0) from [SupplyOrderCheckItem] c where c.[SupplyOrderID] = @id and c.[IsChecked] = '1'),
+           0, 0, 1, 0, a.[BusinessUnitId], @codigo
+      from [SupplyOrder] a
+     where a.[ID] = @id
+
+    insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [Qtty], [Total])
+    select newid(), @romaneio, c.[ProductID], sum(c.[Qtty]), 0
+      from [SupplyOrderCheckItem] c
+     where c.[SupplyOrderID] = @id
+       and c.[IsChecked] = '1'
+     group by c.[ProductID]
+
+    update [SupplyOrder]
+       set [CheckedQtty] = (select coalesce(sum(c.[Qtty]), 0) from [SupplyOrderCheckItem] c where c.[SupplyOrderID] = @id and c.[IsChecked] = '1')
+     where [ID] = @id
+
+    exec dbo.AdjustEstoqueRomaneio @romaneio
+end
+GO

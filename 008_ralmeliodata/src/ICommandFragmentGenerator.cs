@@ -1,0 +1,7 @@
+namespace ralmelio.data
+{
+    public interface ICommandFragmentGenerator
+    {
+        string GenerateCommandFragment();
+    }
+}

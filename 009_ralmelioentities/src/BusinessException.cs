@@ -1,0 +1,9 @@
+namespace System
+{
+    public class BusinessException : Exception
+    {
+        public BusinessException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class CampanhaCRMExcecaoProduto : Entity
+    {
+        public CampanhaCRM CampanhaCRM { get; set; }
+        public Produto Produto { get; set; }
+        public double ValorNivel1 { get; set; }
+        public double ValorNivel2 { get; set; }
+        public double ValorNivel3 { get; set; }
+    }
+}

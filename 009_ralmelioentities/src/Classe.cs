@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class Classe : Entity
+    {
+        public string Default { get; set; }
+        public string Descricao { get; set; }
+        public string Nome { get; set; }
+        public string NomeCompleto { get; set; }
+        public string Titulo { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class ClasseStatus : Entity
+    {
+        public Classe Classe { get; set; }
+        public DateTime? CriadoEm { get; set; }
+        public Usuario CriadoPor { get; set; }
+        public string Descricao { get; set; }
+        public DateTime? ModificadoEm { get; set; }
+        public Usuario ModificadoPor { get; set; }
+        public string Nome { get; set; }
+        public float PrevisaoConclusao { get; set; }
+        public ClasseStatusMestre? StatusMestre { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class GrupoFiscalOperacao : Entity
+    {
+        public bool? Ativo { get; set; }
+        public string Codigo { get; set; }
+        public string Descricao { get; set; }
+        public bool? GerarFinanceiro { get; set; }
+        public IndicadorOperacao? IndicadorOperacao { get; set; }
+        public string Nome { get; set; }
+        public IndicadorTipoMovimentacao? TipoMovimentacao { get; set; }
+    }
+}

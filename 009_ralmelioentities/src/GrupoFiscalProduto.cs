@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class GrupoFiscalProduto : Entity
+    {
+        public bool? Ativo { get; set; }
+        public string Codigo { get; set; }
+        public string Descricao { get; set; }
+        public string Nome { get; set; }
+    }
+}

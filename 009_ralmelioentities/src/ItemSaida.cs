@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class ItemSaida : Entity
+    {
+        public decimal? DescontoUnitario1 { get; set; }
+        public decimal? DescontoUnitario2 { get; set; }
+        public decimal? DescontoUnitario3 { get; set; }
+        public decimal? DescontoUnitario4 { get; set; }
+        public ItemPedidoAtacado ItemPedidoAtacado { get; set; }
+        public float? PercentualDesconto { get; set; }
+        public List<PosicaoSaida> Posicoes { get; set; }
+        public decimal? PrecoLiquido1 { get; set; }
+        public decimal? PrecoLiquido2 { get; set; }
+        public decimal? PrecoLiquido3 { get; set; }
+        public decimal? PrecoLiquido4 { get; set; }
+        public decimal? PrecoUnitario1 { get; set; }
+        public decimal? PrecoUnitario2 { get; set; }
+        public decimal? PrecoUnitario3 { get; set; }
+        public decimal? PrecoUnitario4 { get; set; }
+        public Produto Produto { get; set; }
+        public double? Quantidade { get; set; }
+        public Saida Saida { get; set; }
+        public int? Sequencial { get; set; }
+        public decimal? ValorTotal { get; set; }
+        public Variante Variante { get; set; }
+    }
+}

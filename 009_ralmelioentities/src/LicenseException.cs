@@ -1,0 +1,9 @@
+namespace System
+{
+    public class LicenseException : Exception
+    {
+        public LicenseException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace System
+{
+    public class LicenseWarningException : Exception
+    {
+        public LicenseWarningException(string message) : base(message)
+        {
+        }
+    }
+}

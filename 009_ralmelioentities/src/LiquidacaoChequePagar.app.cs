@@ -1,0 +1,8 @@
+namespace ralmelio.entities
+{
+    // Filtro dos relatórios de liquidações do back office (ReportFinanceiro), como nas liquidações de títulos.
+    public partial class LiquidacaoChequePagar
+    {
+        public bool? IndicaAbatimento { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class PosicaoSaida : Entity
+    {
+        public DateTime? CriadoEm { get; set; }
+        public ItemSaida Item { get; set; }
+        public DateTime? ModificadoEm { get; set; }
+        public double? Quantidade { get; set; }
+        public SKU SKU { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class ProdutoPack : Entity
+    {
+        public bool PossuiPack { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class Regiao : Entity
+    {
+        public string Nome { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class ServicoAssincronoIntervalo : Entity
+    {
+        public int? Hora { get; set; }
+        public int? Minuto { get; set; }
+    }
+}

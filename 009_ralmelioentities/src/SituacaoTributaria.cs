@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class SituacaoTributaria : Entity
+    {
+        public bool? Ativo { get; set; }
+        public string Codigo { get; set; }
+        public string Descricao { get; set; }
+        public Imposto Imposto { get; set; }
+        public string Nome { get; set; }
+    }
+}

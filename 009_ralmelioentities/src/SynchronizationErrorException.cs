@@ -1,0 +1,9 @@
+namespace System
+{
+    public class SynchronizationErrorException : Exception
+    {
+        public SynchronizationErrorException(string message) : base(message)
+        {
+        }
+    }
+}

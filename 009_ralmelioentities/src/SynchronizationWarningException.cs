@@ -1,0 +1,9 @@
+namespace System
+{
+    public class SynchronizationWarningException : Exception
+    {
+        public SynchronizationWarningException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace ralmelio.entities
+{
+    public partial class TipoProduto : Base
+    {
+    }
+}
