@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # ralmelio: install what is missing, build, test and start the parts.
 #   ./run.sh test    installs the toolchain, builds the solution, starts the SQL Server stand-in
-#                    (stubs/sqlserver/start.sh) and s3rver, and runs the tests under Mono
+#                    (stubs/sqlserver/start.sh), s3rver and the InvoiCy stand-in (stubs/invoicy/start.sh),
+#                    and runs the tests under Mono
 #   ./run.sh app     builds the back office (005), starts the SQL Server stand-in with the core
 #                    database, s3rver on 127.0.0.1:4569 and the site on http://127.0.0.1:8080/
 #   ./run.sh api     builds the core API (003), starts the stand-in with the core database, s3rver
@@ -61,10 +62,15 @@ start_app() {
   stubs/sqlserver/start.sh ralmelio
   008_ralmeliodata/Database/apply.sh --if-changed ralmelio
   start_s3rver
+  stubs/invoicy/start.sh
   stubs/owin/host-site.sh stop app
   rm -rf "$site" && mkdir -p "$site/bin"
-  cp $app/Web.config $app/Global.asax "$site/" && cp -r $app/Views "$site/"
+  cp $app/Web.config $app/Global.asax "$site/" && cp -r $app/Views $app/Scripts "$site/"
   cp $app/bin/Debug/net48/*.dll $app/bin/Debug/net48/*.pdb "$site/bin/"
+  # The shell's client libraries (package.json): AngularJS, ui-router, Highcharts, into Scripts/lib.
+  npm install --silent --no-audit --no-fund --prefix $app >/dev/null
+  mkdir -p "$site/Scripts/lib" && cp $app/node_modules/angular/angular.min.js \
+    $app/node_modules/@uirouter/angularjs/release/angular-ui-router.min.js $app/node_modules/highcharts/highcharts.js "$site/Scripts/lib/"
   stubs/owin/host-site.sh start app "$site" 8080 >/dev/null
   echo "back office: http://127.0.0.1:8080/"
 }
@@ -87,7 +93,7 @@ start_api_site() {
 }
 
 case "${1:-}" in
-  test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; run_tests ;;
+  test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; stubs/invoicy/start.sh; run_tests ;;
   app) install_missing; start_app ;;
   api) install_missing; start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443 ;;
   pos) install_missing; start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444 ;;

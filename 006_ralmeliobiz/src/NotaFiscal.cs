@@ -185,7 +185,7 @@ namespace ralmelio.biz
 
         public string GetXmlContentBase64Inutilizacao(Guid id)
         {
-            var result = _data.GetXmlContentBase64Cancelamento(id);
+            var result = _data.GetXmlContentBase64Inutilizacao(id);
             return result;
         }
 

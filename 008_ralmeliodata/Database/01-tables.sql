@@ -2039,7 +2039,7 @@ create table [RetailTicketPayment] (
     [BankCode] nvarchar(max),
     [AgencyCode] nvarchar(max),
     [BankAccountCode] nvarchar(max),
-    [IndicaFinanceiroGerado] bit
+    [IndicaFinanceiroGerado] bit default '0'
 )
 GO
 

@@ -49,7 +49,7 @@ namespace ralmelio.data
 
         public string InsertString()
         {
-            return $"INSERT INTO [{this.TableName}] ({string.Join(", ", this._columns.Select(c => $"[{c.Column}]"))}) VALUES ({string.Join(", ", this._columns.Select(ToSqlLiteral))})";
+            return $"INSERT INTO [{this.TableName}] ({string.Join(", ", this._columns.Select(c => Quote(c.Column)))}) VALUES ({string.Join(", ", this._columns.Select(ToSqlLiteral))})";
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace ralmelio.data
         public string UpdateString()
         {
             var columns = this._columns.Any(c => !c.PK) ? this._columns.Where(c => !c.PK) : this._columns;
-            return $"UPDATE [{this.TableName}] SET {string.Join(", ", columns.Select(c => $"[{c.Column}] = {ToSqlLiteral(c)}"))} WHERE {this.WhereString()}";
+            return $"UPDATE [{this.TableName}] SET {string.Join(", ", columns.Select(c => $"{Quote(c.Column)} = {ToSqlLiteral(c)}"))} WHERE {this.WhereString()}";
         }
 
         public string DeleteString()
@@ -81,10 +81,18 @@ namespace ralmelio.data
             {
                 if (i > 0)
                     where += $" {items[i - 1].Item3.ToString().ToUpper()} ";
-                where += items[i].Item1.Value == null ? $"[{items[i].Item1.Column}] IS NULL" : $"[{items[i].Item1.Column}] = {ToSqlLiteral(items[i].Item1)}";
+                where += items[i].Item1.Value == null ? $"{Quote(items[i].Item1.Column)} IS NULL" : $"{Quote(items[i].Item1.Column)} = {ToSqlLiteral(items[i].Item1)}";
             }
 
             return where;
+        }
+
+        /// <summary>
+        /// The column between brackets; callers that already bracket a dotted name ("[Migrate.Ativo]") keep theirs.
+        /// </summary>
+        private static string Quote(string column)
+        {
+            return column.StartsWith("[") ? column : $"[{column}]";
         }
 
         private static string ToSqlLiteral(PairColumnValue pair)

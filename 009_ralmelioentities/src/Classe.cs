@@ -5,7 +5,6 @@ namespace ralmelio.entities
 {
     public partial class Classe : Entity
     {
-        public string Default { get; set; }
         public string Descricao { get; set; }
         public string Nome { get; set; }
         public string NomeCompleto { get; set; }

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 /// </summary>
 public static class ConversionExtensionMethods
 {
-
     /// <summary>True when the value holds something: text not blank, a Guid not empty, anything else not null.</summary>
     public static bool ToHasValue(this object value)
     {

@@ -8,7 +8,7 @@ namespace ralmelio.entities
         public string CodigoBarra { get; set; }
         public string CodigoProduto { get; set; }
         public string Cor { get; set; }
-        public OperacaoVendaDesconto Desconto { get; set; }
+        public decimal? Desconto { get; set; }
         public int Dimensao { get; set; }
         public string Grade { get; set; }
         public string NomeProduto { get; set; }

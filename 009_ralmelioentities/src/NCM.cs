@@ -10,6 +10,5 @@ namespace ralmelio.entities
         public string Codigo { get; set; }
         public string Descricao { get; set; }
         public string Nome { get; set; }
-        public string Rate { get; set; }
     }
 }

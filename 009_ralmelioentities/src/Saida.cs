@@ -15,7 +15,7 @@ namespace ralmelio.entities
         public Vendedor Gerente { get; set; }
         public bool? IndicaConsumidor { get; set; }
         public bool? IndicaDevolucao { get; set; }
-        public bool IndicaPresencial { get; set; }
+        public bool? IndicaPresencial { get; set; }
         public bool? IndicaTransferencia { get; set; }
         public List<ItemSaida> Itens { get; set; }
         public NaturezaOperacao NaturezaOperacao { get; set; }

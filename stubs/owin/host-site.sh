@@ -19,6 +19,7 @@ stop() {
             pid="$(cat "$dir/$p.pid")"
             kill "$pid" 2>/dev/null || true
             for _ in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+            pkill -9 -P "$pid" 2>/dev/null || true; kill -9 "$pid" 2>/dev/null || true
             rm -f "$dir/$p.pid"
         fi
     done

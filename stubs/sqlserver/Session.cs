@@ -21,7 +21,6 @@ public sealed class Session
     public Catalog Catalog;
     public readonly HashSet<string> Savepoints = new();
     byte[] _txDescriptor = new byte[8];
-    string _database;
 
     public Session(Settings settings, Stream stream) { _settings = settings; _io = new TdsStream(stream); }
 
@@ -165,7 +164,6 @@ public sealed class Session
             w.Done(0xFD, Done.Error, 0);
             return false;
         }
-        _database = db;
         int size = Math.Clamp(packetSize <= 0 ? 4096 : packetSize, 512, 32767);
         w.EnvChange(1, db, "master");
         w.Message(false, 5701, 2, 0, $"Changed database context to '{db}'.", null, 1);
@@ -188,7 +186,6 @@ public sealed class Session
 
     public void TranBegun(TokenWriter w)
     {
-        var old = _txDescriptor;
         _txDescriptor = BitConverter.GetBytes(Interlocked.Increment(ref _nextTx));
         w.EnvChangeBytes(8, _txDescriptor, new byte[0]);
     }
@@ -370,7 +367,6 @@ public sealed class Session
                 args.Add((string.IsNullOrEmpty(name) ? null : name, value, (status & 2) != 0, (status & 1) != 0, null));
             }
             if (!r.End) r.Byte();
-            int status2 = 0;
             bool thisOk = Run(w, it =>
             {
                 if (proc == null && procId != 10) throw new TsqlError($"Procedure id {procId} is not supported by this server.", 2812);
@@ -382,7 +378,7 @@ public sealed class Session
                 else
                 {
                     var toks = Lexer.Tokenize(proc);
-                    status2 = it.Call(Translator.NameOf(toks, toks.Count > 2 && toks[0].Lower == "dbo" ? 0 : 0, out _), args);
+                    it.Call(Translator.NameOf(toks, 0, out _), args);
                 }
             });
             ok &= thisOk;

@@ -54,9 +54,10 @@ fi
 if (exec 3<>"/dev/tcp/127.0.0.1/$SQLPORT") 2>/dev/null; then
   exit 0   # a stand-in started otherwise already answers
 fi
-dotnet build "$HERE/sqlserver.csproj" -nologo -v q -clp:ErrorsOnly -c Release -o "$OUT" >/dev/null 9>&-
+dotnet build "$HERE/sqlserver.csproj" -nologo -v q -clp:ErrorsOnly -c Release -o "$OUT" >"$RUN/sqlserver-build.log" 2>&1 9>&- \
+  || { cat "$RUN/sqlserver-build.log" >&2; exit 1; }
 nohup dotnet "$OUT/sqlserver.dll" --port "$SQLPORT" --login sa:ralmelio --login ralmelio:ralmelio \
-  --postgres "Host=127.0.0.1;Port=$PGPORT;Username=postgres" >"$RUN/sqlserver.log" 2>&1 9>&- &
+  --postgres "Host=127.0.0.1;Port=$PGPORT;Username=postgres" </dev/null >"$RUN/sqlserver.log" 2>&1 9>&- &
 echo $! >"$RUN/sqlserver.pid"
 for _ in $(seq 1 120); do
   if (exec 3<>"/dev/tcp/127.0.0.1/$SQLPORT") 2>/dev/null; then exit 0; fi

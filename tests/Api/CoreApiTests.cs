@@ -88,6 +88,20 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void HelpPage_ListsTheApiActions()
+        {
+            var index = site.Send(HttpMethod.Get, "/Help", null, null);
+            var html = index.Content.ReadAsStringAsync().Result;
+            Assert.True(index.StatusCode == HttpStatusCode.OK, html);
+            Assert.Contains("/Help/Api/POST-BandeiraCartao-SaveAsync", html);
+            Assert.Contains("GET ServicoIntegracao/GetByBatchIdAsync/{id}", html);
+
+            var api = site.Send(HttpMethod.Get, "/Help/Api/POST-BandeiraCartao-SaveAsync", null, null);
+            Assert.Equal(HttpStatusCode.OK, api.StatusCode);
+            Assert.Contains("application/json", api.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
         public void ServicoIntegracao_GetByBatchIdAsync_ListsTheBatchsActiveServices()
         {
             var batch = Guid.NewGuid();

@@ -83,7 +83,7 @@ namespace ralmelio.tests.App
         // Runs once the schema gives RetailTicketPayment.IndicaFinanceiroGerado its default
         // ("bit default '0'" in 008_ralmeliodata/Database/01-tables.sql): the sale's payments are
         // saved without it, and GenerateFinanceiro selects only those whose flag is 0.
-        [Fact(Skip = "needs RetailTicketPayment.IndicaFinanceiroGerado bit default '0' in the schema")]
+        [Fact]
         public void VendaVarejo_SaleSaved_FinanceiroGeneratedIntoTheConfiguredCashAccount()
         {
             var context = new FakeHttpContext();

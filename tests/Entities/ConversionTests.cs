@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ralmelio.data;
 using Xunit;
 using entities = ralmelio.entities;
@@ -59,6 +60,28 @@ namespace ralmelio.tests.Entities
             Assert.Contains(" where [Codigo] like 'G%' and [ChaveExterna] like 'x''1'", sql);
             Assert.Contains(" and [CriadoEm] >= '2026/01/05 10:30:15.250'", sql);
             Assert.Contains(" and [CriadoEm] <= '2026/02/01 00:00:00.000'", sql);
+        }
+    }
+}
+
+namespace ralmelio.tests.Entities
+{
+    /// <summary>Identifier lists written into an SQL in (...) clause, against the seeded database.</summary>
+    [Collection("Database")]
+    public class InClauseTests
+    {
+        [Fact]
+        public void GetAll_ByIds_ReturnsExactlyTheListedRows()
+        {
+            var data = new ralmelio.data.Marca { Credentials = ralmelio.tests.Database.DatabaseFixture.Administrador };
+            var chave = "IN" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var primeira = data.Save(new entities.Marca { Nome = chave + " 1", Ativo = true });
+            var segunda = data.Save(new entities.Marca { Nome = chave + " 2", Ativo = true });
+            data.Save(new entities.Marca { Nome = chave + " 3", Ativo = true });
+
+            var lidas = data.GetAll(new List<Guid> { primeira.ID, segunda.ID });
+
+            Assert.Equal(new[] { primeira.ID, segunda.ID }.OrderBy(id => id), lidas.Select(a => a.ID).OrderBy(id => id));
         }
     }
 }

@@ -1,18 +1,65 @@
 namespace ralmelio.biz.InvoiCyRecepcao {
     using System.ComponentModel;
-    using System.Web.Services;
+    using System.Net;
+    using System.Text;
     using System.Web.Services.Protocols;
+    using System.Xml;
     using System.Xml.Serialization;
 
-    // SOAP client of the InvoiCy reception service (operation Execute), with the members Migrate.EnviarSefaz uses.
-    [WebServiceBinding(Name = "recepcaoSoapBinding", Namespace = "InvoiCy")]
-    public partial class recepcao : SoapHttpClientProtocol {
+    // SOAP client of the InvoiCy reception service (arecepcao.aspx), written from its callers: Migrate.EnviarSefaz
+    // sets Url, fills InvoiCy {Cabecalho, Dados/DadosItem {Documento, Parametros}, Informacoes} and calls Execute,
+    // which posts it as a document/literal SOAP 1.1 request (Execute/Invoicyrecepcao, namespace "InvoiCy") and reads
+    // Invoicyretorno {Mensagem/MensagemItem {Codigo, Descricao, Documentos/DocumentosItem {Documento}}} from the reply.
+    // The envelope is written and read with XmlSerializer over HttpWebRequest rather than SoapHttpClientProtocol:
+    // under Mono that class reads its settings through System.Web's configuration, which then takes
+    // ConfigurationManager over from the application's own configuration file outside a web site.
+    public partial class recepcao : Component {
+        const string Namespace = "InvoiCy";
+        const string Soap = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        [SoapDocumentMethod("InvoiCyaction/ARECEPCAO.Execute", RequestNamespace = "InvoiCy", ResponseNamespace = "InvoiCy", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
-        [return: XmlElement("Invoicyretorno")]
+        public string Url { get; set; }
+
+        public int Timeout { get; set; } = 100000;
+
         public Invoicyretorno Execute(InvoiCy Invoicyrecepcao) {
-            object[] results = this.Invoke("Execute", new object[] { Invoicyrecepcao });
-            return ((Invoicyretorno)(results[0]));
+            var envelope = new StringBuilder();
+            using (var writer = XmlWriter.Create(envelope, new XmlWriterSettings { OmitXmlDeclaration = true })) {
+                writer.WriteStartElement("soap", "Envelope", Soap);
+                writer.WriteStartElement("Body", Soap);
+                writer.WriteStartElement("Execute", Namespace);
+                new XmlSerializer(typeof(InvoiCy), new XmlRootAttribute("Invoicyrecepcao") { Namespace = Namespace }).Serialize(writer, Invoicyrecepcao);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+            }
+
+            var request = (HttpWebRequest)WebRequest.Create(this.Url);
+            request.Method = "POST";
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"InvoiCyaction/ARECEPCAO.Execute\"";
+            request.Timeout = this.Timeout;
+            var body = Encoding.UTF8.GetBytes(envelope.ToString());
+            using (var stream = request.GetRequestStream())
+                stream.Write(body, 0, body.Length);
+
+            XmlDocument reply = new XmlDocument();
+            try {
+                using (var response = request.GetResponse())
+                using (var stream = response.GetResponseStream())
+                    reply.Load(stream);
+            }
+            catch (WebException ex) when (ex.Response != null && (ex.Response.ContentType ?? "").Contains("xml")) {
+                using (var stream = ex.Response.GetResponseStream())
+                    reply.Load(stream);
+                var fault = reply.GetElementsByTagName("faultstring", "")[0];
+                throw new SoapException(fault?.InnerText ?? ex.Message, SoapException.ServerFaultCode, ex);
+            }
+
+            var retorno = reply.GetElementsByTagName("Invoicyretorno", Namespace)[0];
+            if (retorno == null)
+                throw new SoapException("Resposta sem Invoicyretorno.", SoapException.ServerFaultCode);
+            return (Invoicyretorno)new XmlSerializer(typeof(Invoicyretorno), new XmlRootAttribute("Invoicyretorno") { Namespace = Namespace })
+                .Deserialize(new XmlNodeReader(retorno));
         }
     }
 

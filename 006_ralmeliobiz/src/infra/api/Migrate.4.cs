@@ -219,7 +219,7 @@ namespace ralmelio.biz.infra.api
 
             try
             {
-                var path = "/temp";
+                var path = PastaXml;
 
                 if (!System.IO.Directory.Exists(path))
                     System.IO.Directory.CreateDirectory(path);

@@ -14,7 +14,7 @@ namespace ralmelio.biz.infra.api
 		{
 			get
 			{
-				return "https://app.invoicy.com.br/arecepcao.aspx";
+				return Configuracao("invoicy.UriProducao", "https://app.invoicy.com.br/arecepcao.aspx");
 			}
 		}
 
@@ -22,7 +22,7 @@ namespace ralmelio.biz.infra.api
 		{
 			get
 			{
-				return "https://homolog.invoicy.com.br/arecepcao.aspx";
+				return Configuracao("invoicy.UriHomolog", "https://homolog.invoicy.com.br/arecepcao.aspx");
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace ralmelio.biz.infra.api
 		{
 			get
 			{
-				return "https://migrate.info/desenvolvedores/web/BR/InvoiCy/Brasil/Documentos/InvoicyNFeNFCe_v400.xsd";
+				return UriXsd("https://migrate.info/desenvolvedores/web/BR/InvoiCy/Brasil/Documentos/InvoicyNFeNFCe_v400.xsd");
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace ralmelio.biz.infra.api
 			get
 			{
 				// The space in the file name is percent-encoded as %20; keep it encoded.
-				return "http://invoicy.com.br/BR/InvoiCy/Brasil/Documentos/EventosNFe%204.0.xsd";
+				return UriXsd("http://invoicy.com.br/BR/InvoiCy/Brasil/Documentos/EventosNFe%204.0.xsd");
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace ralmelio.biz.infra.api
 		{
 			get
 			{
-				return "http://invoicy.com.br/BR/InvoiCy/Brasil/Documentos/Inutilizacao_Envio_v4.00.xsd";
+				return UriXsd("http://invoicy.com.br/BR/InvoiCy/Brasil/Documentos/Inutilizacao_Envio_v4.00.xsd");
 			}
 		}
 
