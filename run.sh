@@ -31,7 +31,7 @@ run_tests() {
   runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
   results=$ROOT/tests/bin/results.xml
   set +e
-  mono "$runner" tests/bin/Debug/net48/ralmelio.tests.dll -noshadow -xml "$results"
+  mono "$runner" tests/bin/Debug/net48/ralmelio.tests.dll -noshadow -parallel none -xml "$results"
   local rc=$?
   set -e
   local total failed

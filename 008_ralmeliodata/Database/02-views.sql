@@ -3470,6 +3470,7 @@ select
     r2.[DateOfIssue] as [VendaVarejo.Emissao],
     r2.[FinishedOn] as [VendaVarejo.TerminoEm],
     r2.[StatusCode] as [VendaVarejo.Status],
+    coalesce(r2.[Total] / nullif(r2.[Subtotal], 0), 1) as [VendaVarejo.CoeficienteDesconto],
     t0.[Sequence] as [Sequencia],
     t0.[SKUID] as [SKU.ID],
     r6.[ProductID] as [SKU.Produto.ID],
@@ -4451,85 +4452,105 @@ GO
 
 create view [CNotaFiscal] as
 select
-    o.[ID] as [ID],
-    o.[Code] as [Codigo],
-    cast(null as uniqueidentifier) as [Serie.ID],
+    t1.[ID] as [ID],
+    (select o.[Code] from [Object] o where o.[ID] = t1.[ID]) as [Codigo],
+    (select top 1 sr.[ID] from (select so.[ID], so.[Code], so.[Name], ko.[Code] as [EspecieCodigo], ko.[Name] as [EspecieNome], ks.[ModelNumber]
+                 from [InvoiceSerie] s
+                   join [Object] so on so.[ID] = s.[ID]
+                   join [KindSerie] ks on ks.[ID] = s.[KindSerieID]
+                   join [Object] ko on ko.[ID] = ks.[ID]) sr where sr.[Code] = t1.[InvoiceSerieCode] and sr.[ModelNumber] = t1.[ModelNumber]) as [Serie.ID],
     t1.[InvoiceSerieCode] as [Serie.Codigo],
-    cast(null as nvarchar(max)) as [Serie.Nome],
-    cast(null as nvarchar(max)) as [Serie.Especie.Codigo],
-    cast(null as nvarchar(max)) as [Serie.Especie.Nome],
-    cast(null as nvarchar(max)) as [Serie.Especie.NumeroModeloFiscal],
+    (select top 1 sr.[Name] from (select so.[ID], so.[Code], so.[Name], ko.[Code] as [EspecieCodigo], ko.[Name] as [EspecieNome], ks.[ModelNumber]
+                 from [InvoiceSerie] s
+                   join [Object] so on so.[ID] = s.[ID]
+                   join [KindSerie] ks on ks.[ID] = s.[KindSerieID]
+                   join [Object] ko on ko.[ID] = ks.[ID]) sr where sr.[Code] = t1.[InvoiceSerieCode] and sr.[ModelNumber] = t1.[ModelNumber]) as [Serie.Nome],
+    (select top 1 sr.[EspecieCodigo] from (select so.[ID], so.[Code], so.[Name], ko.[Code] as [EspecieCodigo], ko.[Name] as [EspecieNome], ks.[ModelNumber]
+                 from [InvoiceSerie] s
+                   join [Object] so on so.[ID] = s.[ID]
+                   join [KindSerie] ks on ks.[ID] = s.[KindSerieID]
+                   join [Object] ko on ko.[ID] = ks.[ID]) sr where sr.[Code] = t1.[InvoiceSerieCode] and sr.[ModelNumber] = t1.[ModelNumber]) as [Serie.Especie.Codigo],
+    (select top 1 sr.[EspecieNome] from (select so.[ID], so.[Code], so.[Name], ko.[Code] as [EspecieCodigo], ko.[Name] as [EspecieNome], ks.[ModelNumber]
+                 from [InvoiceSerie] s
+                   join [Object] so on so.[ID] = s.[ID]
+                   join [KindSerie] ks on ks.[ID] = s.[KindSerieID]
+                   join [Object] ko on ko.[ID] = ks.[ID]) sr where sr.[Code] = t1.[InvoiceSerieCode] and sr.[ModelNumber] = t1.[ModelNumber]) as [Serie.Especie.Nome],
+    (select top 1 sr.[ModelNumber] from (select so.[ID], so.[Code], so.[Name], ko.[Code] as [EspecieCodigo], ko.[Name] as [EspecieNome], ks.[ModelNumber]
+                 from [InvoiceSerie] s
+                   join [Object] so on so.[ID] = s.[ID]
+                   join [KindSerie] ks on ks.[ID] = s.[KindSerieID]
+                   join [Object] ko on ko.[ID] = ks.[ID]) sr where sr.[Code] = t1.[InvoiceSerieCode] and sr.[ModelNumber] = t1.[ModelNumber]) as [Serie.Especie.NumeroModeloFiscal],
     t1.[BusinessPartnerOriginID] as [Emitente.ID],
-    r1.[Code] as [Emitente.Codigo],
-    r1.[Name] as [Emitente.Nome],
-    r2.[FederalIdentity] as [Emitente.CNPJ],
-    r2.[RegionalIdentity] as [Emitente.InscricaoEstadual],
-    r3.[StoreCode] as [Emitente.Filial.CodigoLoja],
-    r4.[Line1] as [Emitente.EnderecoCobranca.Linha1],
-    r4.[Line2] as [Emitente.EnderecoCobranca.Linha2],
-    r4.[Line3] as [Emitente.EnderecoCobranca.Linha3],
-    r4.[Region] as [Emitente.EnderecoCobranca.Bairro],
-    r4.[PostalCode] as [Emitente.EnderecoCobranca.Cep],
-    r4.[CityFederalCode] as [Emitente.EnderecoCobranca.Cidade.CodigoIBGE],
-    r4.[City] as [Emitente.EnderecoCobranca.Cidade.Nome],
-    r4.[StateFederalCode] as [Emitente.EnderecoCobranca.Estado.CodigoIBGE],
-    r4.[State] as [Emitente.EnderecoCobranca.Estado.Sigla],
+    (select r1.[Code] from [Object] r1 where r1.[ID] = t1.[BusinessPartnerOriginID]) as [Emitente.Codigo],
+    (select r1.[Name] from [Object] r1 where r1.[ID] = t1.[BusinessPartnerOriginID]) as [Emitente.Nome],
+    (select r2.[FederalIdentity] from [BusinessPartner] r2 where r2.[ID] = t1.[BusinessPartnerOriginID]) as [Emitente.CNPJ],
+    (select r2.[RegionalIdentity] from [BusinessPartner] r2 where r2.[ID] = t1.[BusinessPartnerOriginID]) as [Emitente.InscricaoEstadual],
+    (select r3.[StoreCode] from [BusinessUnit] r3 where r3.[ID] = t1.[BusinessPartnerOriginID]) as [Emitente.Filial.CodigoLoja],
+    (select r4.[Line1] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Linha1],
+    (select r4.[Line2] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Linha2],
+    (select r4.[Line3] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Linha3],
+    (select r4.[Region] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Bairro],
+    (select r4.[PostalCode] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Cep],
+    (select r4.[CityFederalCode] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Cidade.CodigoIBGE],
+    (select r4.[City] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Cidade.Nome],
+    (select r4.[StateFederalCode] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Estado.CodigoIBGE],
+    (select r4.[State] from [BusinessPartner] r2, [Address] r4 where r2.[ID] = t1.[BusinessPartnerOriginID] and r4.[ID] = r2.[BillToID]) as [Emitente.EnderecoCobranca.Estado.Sigla],
     t1.[BusinessPartnerDestinationID] as [Destinatario.ID],
-    r5.[Code] as [Destinatario.Codigo],
-    r5.[Name] as [Destinatario.Nome],
-    r6.[FederalIdentity] as [Destinatario.CNPJ],
-    r6.[RegionalIdentity] as [Destinatario.InscricaoEstadual],
-    r7.[StoreCode] as [Destinatario.Filial.CodigoLoja],
-    r8.[Line1] as [Destinatario.EnderecoCobranca.Linha1],
-    r8.[Line2] as [Destinatario.EnderecoCobranca.Linha2],
-    r8.[Line3] as [Destinatario.EnderecoCobranca.Linha3],
-    r8.[Region] as [Destinatario.EnderecoCobranca.Bairro],
-    r8.[PostalCode] as [Destinatario.EnderecoCobranca.Cep],
-    r8.[CityFederalCode] as [Destinatario.EnderecoCobranca.Cidade.CodigoIBGE],
-    r8.[City] as [Destinatario.EnderecoCobranca.Cidade.Nome],
-    r8.[StateFederalCode] as [Destinatario.EnderecoCobranca.Estado.CodigoIBGE],
-    r8.[State] as [Destinatario.EnderecoCobranca.Estado.Sigla],
+    (select r5.[Code] from [Object] r5 where r5.[ID] = t1.[BusinessPartnerDestinationID]) as [Destinatario.Codigo],
+    (select r5.[Name] from [Object] r5 where r5.[ID] = t1.[BusinessPartnerDestinationID]) as [Destinatario.Nome],
+    (select r6.[FederalIdentity] from [BusinessPartner] r6 where r6.[ID] = t1.[BusinessPartnerDestinationID]) as [Destinatario.CNPJ],
+    (select r6.[RegionalIdentity] from [BusinessPartner] r6 where r6.[ID] = t1.[BusinessPartnerDestinationID]) as [Destinatario.InscricaoEstadual],
+    (select r7.[StoreCode] from [BusinessUnit] r7 where r7.[ID] = t1.[BusinessPartnerDestinationID]) as [Destinatario.Filial.CodigoLoja],
+    (select r8.[Line1] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Linha1],
+    (select r8.[Line2] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Linha2],
+    (select r8.[Line3] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Linha3],
+    (select r8.[Region] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Bairro],
+    (select r8.[PostalCode] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Cep],
+    (select r8.[CityFederalCode] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Cidade.CodigoIBGE],
+    (select r8.[City] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Cidade.Nome],
+    (select r8.[StateFederalCode] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Estado.CodigoIBGE],
+    (select r8.[State] from [BusinessPartner] r6, [Address] r8 where r6.[ID] = t1.[BusinessPartnerDestinationID] and r8.[ID] = r6.[BillToID]) as [Destinatario.EnderecoCobranca.Estado.Sigla],
     t1.[CustomerID] as [Consumidor.ID],
-    r9.[Code] as [Consumidor.Codigo],
-    r9.[Name] as [Consumidor.Nome],
-    r10.[FederalIdentity] as [Consumidor.CPF],
-    r10.[DocumentIdentity] as [Consumidor.RG],
-    r10.[Email] as [Consumidor.Email],
-    r11.[Line1] as [Consumidor.EnderecoCobranca.Linha1],
-    r11.[Line2] as [Consumidor.EnderecoCobranca.Linha2],
-    r11.[Line3] as [Consumidor.EnderecoCobranca.Linha3],
-    r11.[Region] as [Consumidor.EnderecoCobranca.Bairro],
-    r11.[PostalCode] as [Consumidor.EnderecoCobranca.Cep],
-    r11.[CityFederalCode] as [Consumidor.EnderecoCobranca.Cidade.CodigoIBGE],
-    r11.[City] as [Consumidor.EnderecoCobranca.Cidade.Nome],
-    r11.[StateFederalCode] as [Consumidor.EnderecoCobranca.Estado.CodigoIBGE],
-    r11.[State] as [Consumidor.EnderecoCobranca.Estado.Sigla],
+    (select r9.[Code] from [Object] r9 where r9.[ID] = t1.[CustomerID]) as [Consumidor.Codigo],
+    (select r9.[Name] from [Object] r9 where r9.[ID] = t1.[CustomerID]) as [Consumidor.Nome],
+    (select r10.[FederalIdentity] from [Contact] r10 where r10.[ID] = t1.[CustomerID]) as [Consumidor.CPF],
+    (select r10.[DocumentIdentity] from [Contact] r10 where r10.[ID] = t1.[CustomerID]) as [Consumidor.RG],
+    (select r10.[Email] from [Contact] r10 where r10.[ID] = t1.[CustomerID]) as [Consumidor.Email],
+    (select r11.[Line1] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Linha1],
+    (select r11.[Line2] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Linha2],
+    (select r11.[Line3] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Linha3],
+    (select r11.[Region] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Bairro],
+    (select r11.[PostalCode] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Cep],
+    (select r11.[CityFederalCode] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Cidade.CodigoIBGE],
+    (select r11.[City] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Cidade.Nome],
+    (select r11.[StateFederalCode] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Estado.CodigoIBGE],
+    (select r11.[State] from [Contact] r10, [Address] r11 where r10.[ID] = t1.[CustomerID] and r11.[ID] = r10.[BillToID]) as [Consumidor.EnderecoCobranca.Estado.Sigla],
     t1.[ShipperID] as [Transportadora.Empresa.ID],
-    r12.[Code] as [Transportadora.Empresa.Codigo],
-    r12.[Name] as [Transportadora.Empresa.Nome],
-    r13.[FederalIdentity] as [Transportadora.Empresa.CNPJ],
-    r14.[Line1] as [Transportadora.EnderecoCobranca.Linha1],
-    r14.[Line2] as [Transportadora.EnderecoCobranca.Linha2],
-    r14.[Line3] as [Transportadora.EnderecoCobranca.Linha3],
-    r14.[Region] as [Transportadora.EnderecoCobranca.Bairro],
-    r14.[PostalCode] as [Transportadora.EnderecoCobranca.Cep],
-    r14.[CityFederalCode] as [Transportadora.EnderecoCobranca.Cidade.CodigoIBGE],
-    r14.[City] as [Transportadora.EnderecoCobranca.Cidade.Nome],
-    r14.[StateFederalCode] as [Transportadora.EnderecoCobranca.Estado.CodigoIBGE],
-    r14.[State] as [Transportadora.EnderecoCobranca.Estado.Sigla],
+    (select r12.[Code] from [Object] r12 where r12.[ID] = t1.[ShipperID]) as [Transportadora.Empresa.Codigo],
+    (select r12.[Name] from [Object] r12 where r12.[ID] = t1.[ShipperID]) as [Transportadora.Empresa.Nome],
+    (select r13.[FederalIdentity] from [BusinessPartner] r13 where r13.[ID] = t1.[ShipperID]) as [Transportadora.Empresa.CNPJ],
+    (select r14.[Line1] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Linha1],
+    (select r14.[Line2] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Linha2],
+    (select r14.[Line3] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Linha3],
+    (select r14.[Region] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Bairro],
+    (select r14.[PostalCode] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Cep],
+    (select r14.[CityFederalCode] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Cidade.CodigoIBGE],
+    (select r14.[City] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Cidade.Nome],
+    (select r14.[StateFederalCode] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Estado.CodigoIBGE],
+    (select r14.[State] from [BusinessPartner] r13, [Address] r14 where r13.[ID] = t1.[ShipperID] and r14.[ID] = r13.[BillToID]) as [Transportadora.EnderecoCobranca.Estado.Sigla],
     t1.[CPF] as [CPF],
     t1.[DateOfIssue] as [Emissao],
     t1.[MovementDate] as [DataMovimentacao],
     t1.[CancellationDate] as [DataCancelamento],
     t1.[TaxOperationTypeID] as [GrupoFiscalOperacao.ID],
-    r15.[Codigo] as [GrupoFiscalOperacao.Codigo],
-    r15.[Nome] as [GrupoFiscalOperacao.Nome],
-    r15.[TipoMovimentacao] as [GrupoFiscalOperacao.TipoMovimentacao],
-    r15.[IndicadorOperacao] as [GrupoFiscalOperacao.IndicadorOperacao],
+    (select r15.[Codigo] from [taxoperationtype] r15 where r15.[ID] = t1.[TaxOperationTypeID]) as [GrupoFiscalOperacao.Codigo],
+    (select r15.[Nome] from [taxoperationtype] r15 where r15.[ID] = t1.[TaxOperationTypeID]) as [GrupoFiscalOperacao.Nome],
+    (select r15.[TipoMovimentacao] from [taxoperationtype] r15 where r15.[ID] = t1.[TaxOperationTypeID]) as [GrupoFiscalOperacao.TipoMovimentacao],
+    (select r15.[IndicadorOperacao] from [taxoperationtype] r15 where r15.[ID] = t1.[TaxOperationTypeID]) as [GrupoFiscalOperacao.IndicadorOperacao],
     t1.[TaxOperationID] as [NaturezaOperacao.ID],
-    r16.[Code] as [NaturezaOperacao.Codigo],
-    r16.[Name] as [NaturezaOperacao.Nome],
-    cast(null as int) as [TipoMovimentacao],
+    (select r16.[Code] from [Object] r16 where r16.[ID] = t1.[TaxOperationID]) as [NaturezaOperacao.Codigo],
+    (select r16.[Name] from [Object] r16 where r16.[ID] = t1.[TaxOperationID]) as [NaturezaOperacao.Nome],
+    t1.[IOTypeCode] as [TipoMovimentacao],
     t1.[ModelNumber] as [NumeroModeloFiscal],
     t1.[OriginCode] as [Origem],
     t1.[FreightTypeCode] as [TipoFrete],
@@ -4561,14 +4582,14 @@ select
     t1.[eDocKey] as [Sefaz.Chave],
     t1.[eDocQRCode] as [Sefaz.QRCode],
     t1.[eDocPdfID] as [Sefaz.PDF.ID],
-    r17.[Url] as [Sefaz.PDF.Url],
+    (select r17.[Url] from [File] r17 where r17.[ID] = t1.[eDocPdfID]) as [Sefaz.PDF.Url],
     t1.[eDocAuthorizationTicket] as [Sefaz.ProtocoloAutorizacao],
     t1.[eDocAuthorizationDate] as [Sefaz.DataAutorizacao],
     t1.[eDocTypeCode] as [Sefaz.Finalidade],
     t1.[eDocIsStoredInCloud] as [Sefaz.IndicaArmazenadoNaNuvem],
-    cast(null as bit) as [Sefaz.PossuiXmlAutorizacao],
-    cast(null as bit) as [Sefaz.PossuiXmlCancelamento],
-    cast(null as bit) as [Sefaz.PossuiXmlInutilizacao],
+    cast(case when t1.[eDocXmlContentBase64] is not null and t1.[eDocAuthorizationTicket] is not null then 1 else 0 end as bit) as [Sefaz.PossuiXmlAutorizacao],
+    cast(case when t1.[eDocXmlCancelContentBase64] is not null and t1.[eDocCancellationTicket] is not null then 1 else 0 end as bit) as [Sefaz.PossuiXmlCancelamento],
+    cast(case when t1.[Sefaz.Inutilizacao.XMLBase64] is not null and t1.[Sefaz.Inutilizacao.Protocolo] is not null then 1 else 0 end as bit) as [Sefaz.PossuiXmlInutilizacao],
     t1.[eDocCancellationKey] as [Sefaz.Cancelamento.Chave],
     t1.[eDocCancellationTicket] as [Sefaz.Cancelamento.Protocolo],
     t1.[eDocCancellationDate] as [Sefaz.Cancelamento.DataAutorizacao],
@@ -4577,68 +4598,42 @@ select
     t1.[Sefaz.Inutilizacao.Data] as [Sefaz.Inutilizacao.Data],
     t1.[Sefaz.Inutilizacao.Motivo] as [Sefaz.Inutilizacao.Motivo],
     t1.[Sefaz.Inutilizacao.Protocolo] as [Sefaz.Inutilizacao.Protocolo],
-    o.[Active] as [Ativo],
-    o.[CreatedOn] as [CriadoEm],
-    o.[CreatedByID] as [CriadoPor.ID],
-    o.[ModifiedOn] as [ModificadoEm],
-    o.[ModifiedByID] as [ModificadoPor.ID],
-    o.[ExternalKey] as [ChaveExterna],
+    (select o.[Active] from [Object] o where o.[ID] = t1.[ID]) as [Ativo],
+    (select o.[CreatedOn] from [Object] o where o.[ID] = t1.[ID]) as [CriadoEm],
+    (select o.[CreatedByID] from [Object] o where o.[ID] = t1.[ID]) as [CriadoPor.ID],
+    (select o.[ModifiedOn] from [Object] o where o.[ID] = t1.[ID]) as [ModificadoEm],
+    (select o.[ModifiedByID] from [Object] o where o.[ID] = t1.[ID]) as [ModificadoPor.ID],
+    (select o.[ExternalKey] from [Object] o where o.[ID] = t1.[ID]) as [ChaveExterna],
     t1.[SATEquipmentNumber] as [SAT.NumeroEquipamento],
     t1.[SATErrorQtty] as [SAT.QuantidadeFalhas],
     t1.[Sefaz.Inutilizacao.XMLBase64] as [Sefaz.Inutilizacao.XMLBase64],
     cast(null as nvarchar(max)) as [Venda.NotaFiscal.ID],
-    o.[Name] as [Nome],
-    o.[Description] as [Descricao],
-    o.[ClassID] as [Classe.ID],
-    r18.[Name] as [Classe.Nome],
-    r18.[Title] as [Classe.Titulo],
-    o.[IsRestrict] as [IndicaRestrito],
-    o.[PictureID] as [Imagem.ID],
-    o.[Rate] as [NivelAvaliacao],
-    ua.[OwningID] as [UltimoAcompanhamento.Responsavel.ID],
-    r19.[Code] as [UltimoAcompanhamento.Responsavel.Codigo],
-    r19.[Name] as [UltimoAcompanhamento.Responsavel.Nome],
-    r20.[DepartmentID] as [UltimoAcompanhamento.Responsavel.Departamento.ID],
-    r21.[Code] as [UltimoAcompanhamento.Responsavel.Departamento.Codigo],
-    r21.[Name] as [UltimoAcompanhamento.Responsavel.Departamento.Nome],
-    r22.[Name] as [UltimoAcompanhamento.De.Nome],
-    ua.[StatusID] as [UltimoAcompanhamento.Status.ID],
-    r23.[Name] as [UltimoAcompanhamento.Status.Nome],
-    r23.[MasterStatus] as [UltimoAcompanhamento.Status.StatusMestre],
-    ua.[Priority] as [UltimoAcompanhamento.Prioridade],
-    ua.[StartOn] as [UltimoAcompanhamento.Previsao.InicioEm],
-    ua.[FinishOn] as [UltimoAcompanhamento.Previsao.TerminoEm],
-    ua.[IsComplete] as [UltimoAcompanhamento.IndicaConcluido],
+    (select o.[Name] from [Object] o where o.[ID] = t1.[ID]) as [Nome],
+    (select o.[Description] from [Object] o where o.[ID] = t1.[ID]) as [Descricao],
+    (select o.[ClassID] from [Object] o where o.[ID] = t1.[ID]) as [Classe.ID],
+    (select r18.[Name] from [Object] o, [Class] r18 where o.[ID] = t1.[ID] and r18.[ID] = o.[ClassID]) as [Classe.Nome],
+    (select r18.[Title] from [Object] o, [Class] r18 where o.[ID] = t1.[ID] and r18.[ID] = o.[ClassID]) as [Classe.Titulo],
+    (select o.[IsRestrict] from [Object] o where o.[ID] = t1.[ID]) as [IndicaRestrito],
+    (select o.[PictureID] from [Object] o where o.[ID] = t1.[ID]) as [Imagem.ID],
+    (select o.[Rate] from [Object] o where o.[ID] = t1.[ID]) as [NivelAvaliacao],
+    (select ua.[OwningID] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.Responsavel.ID],
+    (select r19.[Code] from [Object] o, [FollowUp] ua, [Object] r19 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r19.[ID] = ua.[OwningID]) as [UltimoAcompanhamento.Responsavel.Codigo],
+    (select r19.[Name] from [Object] o, [FollowUp] ua, [Object] r19 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r19.[ID] = ua.[OwningID]) as [UltimoAcompanhamento.Responsavel.Nome],
+    (select r20.[DepartmentID] from [Object] o, [FollowUp] ua, [User] r20 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r20.[ID] = ua.[OwningID]) as [UltimoAcompanhamento.Responsavel.Departamento.ID],
+    (select r21.[Code] from [Object] o, [FollowUp] ua, [User] r20, [Object] r21 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r20.[ID] = ua.[OwningID] and r21.[ID] = r20.[DepartmentID]) as [UltimoAcompanhamento.Responsavel.Departamento.Codigo],
+    (select r21.[Name] from [Object] o, [FollowUp] ua, [User] r20, [Object] r21 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r20.[ID] = ua.[OwningID] and r21.[ID] = r20.[DepartmentID]) as [UltimoAcompanhamento.Responsavel.Departamento.Nome],
+    (select r22.[Name] from [Object] o, [FollowUp] ua, [Object] r22 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r22.[ID] = ua.[FromID]) as [UltimoAcompanhamento.De.Nome],
+    (select ua.[StatusID] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.Status.ID],
+    (select r23.[Name] from [Object] o, [FollowUp] ua, [Status] r23 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r23.[ID] = ua.[StatusID]) as [UltimoAcompanhamento.Status.Nome],
+    (select r23.[MasterStatus] from [Object] o, [FollowUp] ua, [Status] r23 where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID]) and r23.[ID] = ua.[StatusID]) as [UltimoAcompanhamento.Status.StatusMestre],
+    (select ua.[Priority] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.Prioridade],
+    (select ua.[StartOn] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.Previsao.InicioEm],
+    (select ua.[FinishOn] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.Previsao.TerminoEm],
+    (select ua.[IsComplete] from [Object] o, [FollowUp] ua where o.[ID] = t1.[ID] and ua.[ObjectID] = o.[ID] and ua.[Sequence] = (select max(f.[Sequence]) from [FollowUp] f where f.[ObjectID] = o.[ID])) as [UltimoAcompanhamento.IndicaConcluido],
     cast(null as uniqueidentifier) as [ModeloProcesso.ID],
     cast(null as int) as [ModeloProcesso.Sequencia],
     cast(null as nvarchar(max)) as [ModeloProcesso.Nome]
-  from [Object] o
-    join [Invoice] t1 on t1.[ID] = o.[ID]
-    left join [Object] r1 on r1.[ID] = t1.[BusinessPartnerOriginID]
-    left join [BusinessPartner] r2 on r2.[ID] = t1.[BusinessPartnerOriginID]
-    left join [BusinessUnit] r3 on r3.[ID] = t1.[BusinessPartnerOriginID]
-    left join [Address] r4 on r4.[ID] = r2.[BillToID]
-    left join [Object] r5 on r5.[ID] = t1.[BusinessPartnerDestinationID]
-    left join [BusinessPartner] r6 on r6.[ID] = t1.[BusinessPartnerDestinationID]
-    left join [BusinessUnit] r7 on r7.[ID] = t1.[BusinessPartnerDestinationID]
-    left join [Address] r8 on r8.[ID] = r6.[BillToID]
-    left join [Object] r9 on r9.[ID] = t1.[CustomerID]
-    left join [Contact] r10 on r10.[ID] = t1.[CustomerID]
-    left join [Address] r11 on r11.[ID] = r10.[BillToID]
-    left join [Object] r12 on r12.[ID] = t1.[ShipperID]
-    left join [BusinessPartner] r13 on r13.[ID] = t1.[ShipperID]
-    left join [Address] r14 on r14.[ID] = r13.[BillToID]
-    left join [taxoperationtype] r15 on r15.[ID] = t1.[TaxOperationTypeID]
-    left join [Object] r16 on r16.[ID] = t1.[TaxOperationID]
-    left join [File] r17 on r17.[ID] = t1.[eDocPdfID]
-    left join [Class] r18 on r18.[ID] = o.[ClassID]
-    left join (select f.[ObjectID], max(f.[Sequence]) as [Sequence] from [FollowUp] f group by f.[ObjectID]) um on um.[ObjectID] = o.[ID]
-    left join [FollowUp] ua on ua.[ObjectID] = o.[ID] and ua.[Sequence] = um.[Sequence]
-    left join [Object] r19 on r19.[ID] = ua.[OwningID]
-    left join [User] r20 on r20.[ID] = ua.[OwningID]
-    left join [Object] r21 on r21.[ID] = r20.[DepartmentID]
-    left join [Object] r22 on r22.[ID] = ua.[FromID]
-    left join [Status] r23 on r23.[ID] = ua.[StatusID]
+  from [Invoice] t1
 GO
 
 create view [COperacaoVenda] as
@@ -4824,7 +4819,9 @@ select
     cast(null as bit) as [Confirmado],
     t0.[IndicaFinanceiroGerado] as [IndicaFinanceiroGerado],
     cast(null as nvarchar(max)) as [VendaVarejo.Vendedor.ID],
-    r7.[Code] as [VendaVarejo.Terminal.Codigo]
+    r7.[Code] as [VendaVarejo.Terminal.Codigo],
+    r2.[InvoiceID] as [Venda.NotaFiscal.ID],
+    cast(null as uniqueidentifier) as [TEF.ID]
   from [RetailTicketPayment] t0
     left join [Object] r1 on r1.[ID] = t0.[RetailTicketID]
     left join [RetailTicket] r2 on r2.[ID] = t0.[RetailTicketID]

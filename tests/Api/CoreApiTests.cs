@@ -14,7 +14,7 @@ namespace ralmelio.tests.Api
     /// /token, bearer authorization and one master entity's sync round.
     /// </summary>
     [Collection("Api")]
-    public class CoreApiTests : IClassFixture<CoreApiSite>
+    public class CoreApiTests
     {
         readonly CoreApiSite site;
 

@@ -14,7 +14,7 @@ namespace ralmelio.tests.Api
     /// entity received, and a delete reaching the entity it names.
     /// </summary>
     [Collection("Api")]
-    public class PosApiTests : IClassFixture<PosApiSite>
+    public class PosApiTests
     {
         static readonly Guid RetailTicket = ralmelio.data.Classe.Get("RetailTicket");
         readonly PosApiSite site;

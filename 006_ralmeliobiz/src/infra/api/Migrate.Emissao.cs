@@ -87,7 +87,7 @@ namespace ralmelio.biz.infra.api
             XElement dest = null;
             if ((item.Destinatario?.ID).ToHasValue())
                 dest = new XElement("dest",
-                    new XElement("CNPJ_dest", item.Destinatario.CNPJ?.ToJustNumbers()),
+                    new XElement(item.Destinatario.CNPJ?.ToJustNumbers().Length == 11 ? "CPF_dest" : "CNPJ_dest", item.Destinatario.CNPJ?.ToJustNumbers()),
                     new XElement("xNome", item.Destinatario.RazaoSocial.ToDefault(item.Destinatario.Nome)),
                     Endereco("enderDest", item.Destinatario.EnderecoCobranca),
                     new XElement("indIEDest", item.Destinatario.InscricaoEstadual.ToHasValue() ? 1 : 9),
