@@ -7,6 +7,10 @@
 #                    database, s3rver on 127.0.0.1:4569 and the site on http://127.0.0.1:8080/
 #   ./run.sh api     builds the core API (003), starts the stand-in with the core database, s3rver
 #                    and the site on https://127.0.0.1:8443/ (token at /token, help at /Help)
+#   ./run.sh sync    starts both APIs and the SMTP sink (maildev on 127.0.0.1:2525, .run/maildev.log), then runs the
+#                    sync runner (007) in the foreground with its batch of the core's seed
+#   ./run.sh service starts both APIs and the SMTP sink, then the service (011) under mono-service,
+#                    which starts and watches the runner
 #   ./run.sh pos     builds the store/POS API (004), starts the stand-in with the store database
 #                    (ralmeliopos), s3rver and the site on https://127.0.0.1:8444/
 set -euo pipefail
@@ -92,10 +96,35 @@ start_api_site() {
   echo "$name: https://127.0.0.1:$port/"
 }
 
+# maildev (npm) as the SMTP sink on 127.0.0.1:2525 (mail readable at http://127.0.0.1:1080/).
+start_smtp() {
+  local dir=$ROOT/.run/maildev
+  if [ -f "$dir.pid" ] && kill -0 "$(cat "$dir.pid")" 2>/dev/null; then return; fi
+  mkdir -p "$dir"
+  [ -f "$dir/node_modules/maildev/dist/bin/maildev.js" ] || npm install --silent --no-audit --no-fund --prefix "$dir" maildev@3.0.0 >/dev/null
+  nohup node "$dir/node_modules/maildev/dist/bin/maildev.js" --ip 127.0.0.1 --web-ip 127.0.0.1 --smtp 2525 --web 1080 >"$dir.log" 2>&1 &
+  echo $! >"$dir.pid"
+  for _ in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && return; sleep 0.2; done
+  cat "$dir.log" >&2; return 1
+}
+
+# The sync runner (007) and the service that watches it (011) need both APIs.
+start_apis() {
+  start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443
+  start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444
+  dotnet build 011_ralmeliowinservice/ralmelio.winservice.csproj -nologo -v q -clp:ErrorsOnly
+  start_smtp
+}
+
 case "${1:-}" in
   test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; stubs/invoicy/start.sh; run_tests ;;
   app) install_missing; start_app ;;
   api) install_missing; start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443 ;;
   pos) install_missing; start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444 ;;
-  *) echo "usage: $0 test|app|api|pos"; exit 2 ;;
+  sync) install_missing; start_apis
+    cd 011_ralmeliowinservice/bin/Debug/net48 && exec mono ralmelio.bsynccore.exe ;;
+  service) install_missing; start_apis
+    cd 011_ralmeliowinservice/bin/Debug/net48 && mono-service -l:"$ROOT/.run/winservice.lock" ralmelio.winservice.exe
+    echo "service: started (stop: kill \$(cat $ROOT/.run/winservice.lock)); mail received is logged in .run/maildev.log" ;;
+  *) echo "usage: $0 test|app|api|pos|sync|service"; exit 2 ;;
 esac

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -7,20 +6,14 @@ namespace ralmelio.api
 {
     /// <summary>
     /// The API's JSON contracts: members keep their names (clients read them without regard to
-    /// case), and, like nulls and default values (WebApiConfig), empty lists are left out.
+    /// case); nulls and default values are left out (WebApiConfig). Lists, empty ones too, are
+    /// written: the receiving side walks them (VendaVarejo's Itens and Pagamentos).
     /// </summary>
     public class SELROZOContractResolver : DefaultContractResolver
     {
         protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
         {
-            var property = base.CreateProperty(member, memberSerialization);
-            if (property.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(property.PropertyType) && property.ShouldSerialize == null)
-                property.ShouldSerialize = owner =>
-                {
-                    var list = property.ValueProvider.GetValue(owner) as IEnumerable;
-                    return list == null || list.GetEnumerator().MoveNext();
-                };
-            return property;
+            return base.CreateProperty(member, memberSerialization);
         }
     }
 }

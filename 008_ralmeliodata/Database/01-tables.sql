@@ -1040,6 +1040,16 @@ create table [IntegrationService] (
 )
 GO
 
+-- The endpoints an integration service reads from and writes to (IntegrationService.SourceEndPointID,
+-- DestinationEndPointID): the API's address and the user and password its /token is asked with.
+create table [IntegrationEndPoint] (
+    [ID] uniqueidentifier primary key,
+    [Address] nvarchar(max),
+    [AccessKey] nvarchar(max),
+    [SecretKey] nvarchar(max)
+)
+GO
+
 create table [IntegrationServiceEvent] (
     [ID] uniqueidentifier primary key,
     [Message] nvarchar(max),
@@ -1429,7 +1439,8 @@ create table [Period] (
     [Codigo] nvarchar(max),
     [Nome] nvarchar(max),
     [Inicio] datetime,
-    [Termino] datetime
+    [Termino] datetime,
+    [Ativo] bit default '1'
 )
 GO
 
@@ -1486,7 +1497,12 @@ create table [PrintTag] (
     [StatusImpressao] nvarchar(max),
     [Tecido] nvarchar(max),
     [Dimensao] int,
-    [LabelPrintJobID] uniqueidentifier
+    [LabelPrintJobID] uniqueidentifier,
+    [Codigo] nvarchar(max),
+    [Nome] nvarchar(max),
+    [Descricao] nvarchar(max),
+    [Ativo] bit default '1',
+    [ModificadoEm] datetime default getdate()
 )
 GO
 

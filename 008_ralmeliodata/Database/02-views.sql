@@ -1177,7 +1177,9 @@ select
     t0.[Codigo] as [Codigo],
     t0.[Nome] as [Nome],
     t0.[Inicio] as [Inicio],
-    t0.[Termino] as [Termino]
+    t0.[Termino] as [Termino],
+    t0.[Ativo] as [Ativo],
+    cast(null as datetime) as [ModificadoEm]
   from [Period] t0
 GO
 
@@ -1429,7 +1431,8 @@ create view [CConsultaDinamica] as
 select
     t0.[ID] as [ID],
     t0.[Titulo] as [Titulo],
-    t0.[View] as [View]
+    t0.[View] as [View],
+    cast(null as nvarchar(max)) as [Codigo]
   from [ConsultaDinamica] t0
 GO
 
@@ -1561,9 +1564,9 @@ select
     r4.[Longitude] as [EnderecoEntrega.Longitude],
     r4.[Country] as [EnderecoEntrega.Pais],
     t1.[DocumentIdentity] as [RG],
-    cast(null as bit) as [IndicaCliente],
-    cast(null as bit) as [IndicaFornecedor],
-    cast(null as bit) as [IndicaVendedor],
+    t1.[IsCustomer] as [IndicaCliente],
+    t1.[IsSupplier] as [IndicaFornecedor],
+    t1.[IsSeller] as [IndicaVendedor],
     t1.[AreaCodeMobile] as [Telefones.Celular.DDD],
     t1.[MobilePhone] as [Telefones.Celular.Numero],
     t1.[AreaCode1] as [Telefones.Comercial.DDD],
@@ -1684,7 +1687,8 @@ select
     t0.[Expressao] as [Expressao],
     t0.[OperadorComparativo] as [OperadorComparativo],
     t0.[Valor1] as [Valor1],
-    t0.[Valor2] as [Valor2]
+    t0.[Valor2] as [Valor2],
+    cast(null as int) as [Sequencia]
   from [ContendoConsultaDinamica] t0
     left join [ConsultaDinamica] r1 on r1.[ID] = t0.[ConsultaDinamica.ID]
 GO
@@ -1796,11 +1800,11 @@ select
     r6.[Longitude] as [EnderecoEntrega.Longitude],
     r6.[Country] as [EnderecoEntrega.Pais],
     t1.[RegionalIdentity] as [InscricaoEstadual],
-    cast(null as bit) as [IndicaCliente],
-    cast(null as bit) as [IndicaFilial],
-    cast(null as bit) as [IndicaFornecedor],
-    cast(null as bit) as [IndicaRepresentante],
-    cast(null as bit) as [IndicaTransportadora],
+    t1.[IsCustomer] as [IndicaCliente],
+    t1.[IsBusinessUnit] as [IndicaFilial],
+    t1.[IsSupplier] as [IndicaFornecedor],
+    t1.[IsSeller] as [IndicaRepresentante],
+    t1.[IsShipper] as [IndicaTransportadora],
     t1.[BrandID] as [Marca.ID],
     r7.[Code] as [Marca.Codigo],
     r7.[Name] as [Marca.Nome],
@@ -2244,7 +2248,8 @@ select
     r1.[Rota.Codigo] as [ConsultaDinamica.Rota.Codigo],
     t0.[Rotulo] as [Rotulo],
     t0.[Expressao] as [Valor],
-    t0.[Tipo] as [Tipo]
+    t0.[Tipo] as [Tipo],
+    t0.[Sequencia] as [Sequencia]
   from [ExpressaoConsultaDinamica] t0
     left join [ConsultaDinamica] r1 on r1.[ID] = t0.[ConsultaDinamica.ID]
 GO
@@ -2973,7 +2978,8 @@ select
     t0.[CancelledQtty] as [QuantidadeCancelada],
     t0.[OriginalQtty] as [QuantidadeOriginal],
     t0.[IsChecked] as [Conferido],
-    t0.[CheckedOn] as [DataConferido]
+    t0.[CheckedOn] as [DataConferido],
+    cast(null as int) as [Sequencia]
   from [SupplyOrderCheckItem] t0
     left join [Object] r1 on r1.[ID] = t0.[ProductID]
     left join [File] r2 on r2.[ID] = r1.[PictureID]
@@ -3182,7 +3188,8 @@ select
     t0.[Notes] as [Notas],
     t0.[GTIN] as [GTIN],
     cast(null as nvarchar(max)) as [NotaFiscal.Serie.ID],
-    cast(null as nvarchar(max)) as [NotaFiscal.Serie.Nome]
+    cast(null as nvarchar(max)) as [NotaFiscal.Serie.Nome],
+    cast(null as datetime) as [Vencimento]
   from [InvoiceItem] t0
     left join [Object] r1 on r1.[ID] = t0.[InvoiceID]
     left join [Invoice] r2 on r2.[ID] = t0.[InvoiceID]
@@ -3207,7 +3214,8 @@ select
     r3.[Name] as [PedidoAbastecimento.Nome],
     t0.[qtty] as [Quantidade],
     cast(null as float) as [PlanoReposicaoItem.EstoqueCritico],
-    cast(null as float) as [PlanoReposicaoItem.EstoqueIdeal]
+    cast(null as float) as [PlanoReposicaoItem.EstoqueIdeal],
+    cast(null as int) as [Sequencia]
   from [SupplyOrderItem] t0
     left join [Object] r1 on r1.[ID] = t0.[ProductID]
     left join [File] r2 on r2.[ID] = r1.[PictureID]
@@ -3373,7 +3381,8 @@ select
     cast(null as float) as [SaldoLoja],
     t0.[CriticalStock] as [EstoqueCritico],
     t0.[IdealStock] as [EstoqueIdeal],
-    cast(null as float) as [saldo]
+    cast(null as float) as [saldo],
+    cast(null as int) as [Sequencia]
   from [SupplyPlanItem] t0
     left join [Object] r1 on r1.[ID] = t0.[ProductID]
     left join [Product] r2 on r2.[ID] = t0.[ProductID]
@@ -4370,7 +4379,7 @@ select
     t0.[Name] as [Nome],
     t0.[Description] as [Descricao],
     t0.[Active] as [Ativo],
-    cast(null as float) as [AliquotaIPI]
+    t0.[Rate] as [AliquotaIPI]
   from [TaxClassification] t0
 GO
 
@@ -4852,7 +4861,7 @@ select
     t0.[ID] as [ID],
     t0.[Value] as [Valor],
     t0.[BusinessUnitID] as [Filial.ID],
-    cast(null as nvarchar(max)) as [Filial.CodigoLoja],
+    r2.[StoreCode] as [Filial.CodigoLoja],
     t0.[ParameterID] as [Parametro.ID],
     r1.[Code] as [Parametro.Codigo],
     r1.[Name] as [Parametro.Nome],
@@ -4862,9 +4871,14 @@ select
     r1.[CreatedByID] as [Parametro.CriadoPor.ID],
     r1.[CreatedOn] as [Parametro.CriadoEm],
     r1.[ModifiedByID] as [Parametro.ModificadoPor.ID],
-    r1.[ModifiedOn] as [Parametro.ModificadoEm]
+    r1.[ModifiedOn] as [Parametro.ModificadoEm],
+    r1.[Code] as [Codigo],
+    r1.[Name] as [Nome],
+    r1.[Description] as [Descricao],
+    r1.[SystemType] as [Tipo]
   from [ParameterBusinessUnit] t0
     left join [Parameter] r1 on r1.[ID] = t0.[ParameterID]
+    left join [BusinessUnit] r2 on r2.[ID] = t0.[BusinessUnitID]
 GO
 
 create view [CParcelaCartaoPagar] as
@@ -6800,13 +6814,13 @@ select
     t0.[Active] as [Ativo],
     t0.[DirectionCode] as [Direcao],
     t0.[DestinationEndPointID] as [EndPointDestino.ID],
-    cast(null as nvarchar(max)) as [EndPointDestino.ChaveAcesso],
-    cast(null as nvarchar(max)) as [EndPointDestino.ChaveSecreta],
-    cast(null as nvarchar(max)) as [EndPointDestino.EnderecoAcesso],
+    r2.[AccessKey] as [EndPointDestino.ChaveAcesso],
+    r2.[SecretKey] as [EndPointDestino.ChaveSecreta],
+    r2.[Address] as [EndPointDestino.EnderecoAcesso],
     t0.[SourceEndPointID] as [EndPointOrigem.ID],
-    cast(null as nvarchar(max)) as [EndPointOrigem.ChaveAcesso],
-    cast(null as nvarchar(max)) as [EndPointOrigem.ChaveSecreta],
-    cast(null as nvarchar(max)) as [EndPointOrigem.EnderecoAcesso],
+    r3.[AccessKey] as [EndPointOrigem.ChaveAcesso],
+    r3.[SecretKey] as [EndPointOrigem.ChaveSecreta],
+    r3.[Address] as [EndPointOrigem.EnderecoAcesso],
     t0.[BatchID] as [BatchID],
     t0.[JobID] as [JobID],
     r1.[Message] as [UltimoEvento.Mensagem],
@@ -6821,10 +6835,11 @@ select
     t0.[ExecutionDailyTimes] as [Execucao.Diaria.Horarios],
     t0.[OriginCode] as [Origem.Codigo],
     t0.[OriginTypeCode] as [Origem.Tipo],
-    t0.[OriginPackageRows] as [Origem.RegistrosPacote],
-    cast(null as nvarchar(max)) as [Filial.IndicaLoja]
+    t0.[OriginPackageRows] as [Origem.RegistrosPacote]
   from [IntegrationService] t0
     left join [IntegrationServiceEvent] r1 on r1.[ID] = t0.[IntegrationServiceEventId]
+    left join [IntegrationEndPoint] r2 on r2.[ID] = t0.[DestinationEndPointID]
+    left join [IntegrationEndPoint] r3 on r3.[ID] = t0.[SourceEndPointID]
 GO
 
 create view [CSimilaridadeProduto] as

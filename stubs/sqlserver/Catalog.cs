@@ -297,6 +297,20 @@ public sealed class Catalog
         create or replace function _tsql.text_pos(text) returns text language sql immutable as $$ select $1 $$;
         create or replace function _tsql.ts_add_days(timestamp, int) returns timestamp language sql immutable as $$ select $1 + make_interval(days => $2) $$;
         create or replace function _tsql.ts_sub_days(timestamp, int) returns timestamp language sql immutable as $$ select $1 - make_interval(days => $2) $$;
+        create or replace function _tsql.uuid_larger(uuid, uuid) returns uuid language sql immutable strict as $$ select case when $2 > $1 then $2 else $1 end $$;
+        create or replace function _tsql.uuid_smaller(uuid, uuid) returns uuid language sql immutable strict as $$ select case when $2 < $1 then $2 else $1 end $$;
+        create or replace aggregate max(uuid) (sfunc = _tsql.uuid_larger, stype = uuid);
+        create or replace aggregate min(uuid) (sfunc = _tsql.uuid_smaller, stype = uuid);
+        do $$ declare t text; begin
+            foreach t in array array['int2', 'int4', 'int8', 'numeric', 'float8', 'uuid'] loop
+                execute format('create or replace function _tsql.like_text(%s, text) returns bool language sql immutable as $f$ select $1::text ilike $2 $f$', t);
+                execute format('create or replace function _tsql.not_like_text(%s, text) returns bool language sql immutable as $f$ select $1::text not ilike $2 $f$', t);
+                if not exists (select 1 from pg_operator where oprname = '~~*' and oprleft = t::regtype and oprright = 'text'::regtype) then
+                    execute format('create operator ~~* (leftarg = %s, rightarg = text, function = _tsql.like_text)', t);
+                    execute format('create operator !~~* (leftarg = %s, rightarg = text, function = _tsql.not_like_text)', t);
+                end if;
+            end loop;
+        end $$;
         do $$ begin
             if not exists (select 1 from pg_operator where oprname = '+' and oprleft = 0 and oprright = 'text'::regtype) then
                 create operator + (rightarg = text, function = _tsql.text_pos);

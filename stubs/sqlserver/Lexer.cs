@@ -73,7 +73,7 @@ public static class Lexer
                     if (sql[i] == close) { if (i + 1 < n && sql[i + 1] == close) { sb.Append(close); i += 2; continue; } i++; break; }
                     sb.Append(sql[i++]);
                 }
-                t = new Token(TK.QIdent, sb.ToString());
+                t = new Token(TK.QIdent, sb.ToString().TrimEnd(' '));   // SQL Server compares names without trailing blanks
             }
             else if (c == '@')
             {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using ralmelio.bsynccore;
 using ralmelio.entities;
 using ralmelio.services.service.Infra;
 using ralmelio.services.service.Jobs;
@@ -28,13 +30,15 @@ namespace ralmelio.tests.Sync
 
         static string NewCode(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        [Fact]
-        public void Marca_SavedOnTheCore_ReachesTheStoreThroughMarcaJob_AndIsMarkedDoneAtTheSource()
+        /// <summary>
+        /// A brand saved on the core by the ERP (its SaveAsync, logged for the other destinations)
+        /// and handed to every store, among them <paramref name="store"/>, a new one.
+        /// </summary>
+        Guid BrandSavedOnTheCore(string store, out string code)
         {
-            var store = NewCode("S");
             core.Execute("insert into [BusinessUnit] ([ID], [StoreCode], [IsStore]) values (@p0, @p1, 1)", Guid.NewGuid(), store);
             var id = Guid.NewGuid();
-            var code = NewCode("M");
+            code = NewCode("M");
             core.Post<ItemChange<Marca>>("/Marca/SaveAsync", new ItemChange<Marca>
             {
                 EntityID = id,
@@ -43,6 +47,15 @@ namespace ralmelio.tests.Sync
                 SyncIdentification = new ServicoIntegracaoOrigemDestino { Codigo = "ERP", Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, RegistrosPacote = 10 },
             });
             core.Execute("exec dbo.GenerateLogs");
+            return id;
+        }
+
+        [Fact]
+        public void Marca_SavedOnTheCore_ReachesTheStoreThroughMarcaJob_AndIsMarkedDoneAtTheSource()
+        {
+            var store = NewCode("S");
+            string code;
+            var id = BrandSavedOnTheCore(store, out code);
 
             var stats = new MarcaJob(null).RunAsync(new ConfigProvider(core.Token, pos.Token, core.BaseUrl, pos.BaseUrl, 1000, ServicoIntegracaoTipoOrigemDestino.Loja, store));
 
@@ -51,6 +64,39 @@ namespace ralmelio.tests.Sync
             Assert.Equal(1, Convert.ToInt32(pos.Execute("select count(0) from [Object] where [ID] = @p0 and [Code] = @p1", id, code)));
             var forStore = new ServicoIntegracaoOrigemDestino { Codigo = store, Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, RegistrosPacote = 1000 };
             Assert.DoesNotContain(core.Post<List<ItemChange<Marca>>>("/Marca/GetTakeAsync", forStore), i => i.EntityID == id);
+        }
+
+        [Fact]
+        public void Runner_StartedWithABatch_RunsItsServiceBetweenTheApis_AndPostsTheEventsToTheCore()
+        {
+            var store = NewCode("S");
+            string code;
+            var id = BrandSavedOnTheCore(store, out code);
+            // The batch as the core holds it: one MarcaJob service from the core to the new store.
+            Guid batch = Guid.NewGuid(), servico = Guid.NewGuid(), source = Guid.NewGuid(), destination = Guid.NewGuid();
+            core.Execute("insert into [IntegrationEndPoint] ([ID], [Address], [AccessKey], [SecretKey]) values (@p0, @p1, 'admin', 'admin')", source, core.BaseUrl);
+            core.Execute("insert into [IntegrationEndPoint] ([ID], [Address], [AccessKey], [SecretKey]) values (@p0, @p1, 'admin', 'admin')", destination, pos.BaseUrl);
+            core.Execute("insert into [IntegrationService] ([ID], [Code], [Name], [Active], [BatchID], [JobID], [SourceEndPointID], [DestinationEndPointID], [OriginCode], [OriginTypeCode], [OriginPackageRows], "
+                + "[ExecutionDailyTimes], [ExecutionIntervalHour], [ExecutionIntervalMinute], [ExecutionErrorIntervalHour], [ExecutionErrorIntervalMinute]) values (@p0, @p1, @p1, 1, @p2, @p3, @p4, @p5, @p6, 0, 100, '', 0, 5, 0, 5)",
+                servico, "MARCA-" + store, batch, JobRegistry.All(null).First(b => b.Service is MarcaJob).Id, source, destination, store);
+
+            using (SyncJobTests.StartRunner(new Dictionary<string, string>
+            {
+                { "UrlCoreBase", core.BaseUrl + "/" }, { "UserNameCore", "admin" }, { "PasswordCore", "admin" }, { "BatchId", batch.ToString() }
+            }))
+            {
+                // The service's last event, as the runner posted it through ServicoIntegracao/SaveAsync.
+                Func<string, object> last = column => core.Execute("select e.[" + column + "] from [IntegrationService] s join [IntegrationServiceEvent] e on e.[ID] = s.[IntegrationServiceEventId] where s.[ID] = @p0", servico);
+                var until = DateTime.Now.AddSeconds(120);
+                while (DateTime.Now < until && !Equals(last("StatusCode"), (int)EventoServicoIntegracaoStatus.Concluido))
+                    Thread.Sleep(500);
+
+                Assert.Equal((int)EventoServicoIntegracaoStatus.Concluido, last("StatusCode"));
+                Assert.True(Convert.ToInt32(last("ProcessedRecords")) >= 1);
+                Assert.Equal(0, Convert.ToInt32(last("UnprocessedRecords")));
+                Assert.IsType<DateTime>(last("Startedon"));
+                Assert.Equal(1, Convert.ToInt32(pos.Execute("select count(0) from [Object] where [ID] = @p0 and [Code] = @p1", id, code)));
+            }
         }
 
         /// <summary>
@@ -99,7 +145,6 @@ namespace ralmelio.tests.Sync
 
             var stats = new VendaVarejoJob(null).RunAsync(StoreToCore(pos, core));
 
-            Assert.True(false, string.Join("\n", stats.ErrorItems.Where(i => i.Id == id).Select(i => i.ErroMsg)));
             Assert.DoesNotContain(stats.ErrorItems, i => i.Id == id);
             Assert.Contains(stats.SucessItems, i => i.Id == id);
             Assert.Equal(1, Convert.ToInt32(core.Execute("select count(0) from [RetailTicket] where [ID] = @p0 and [BusinessUnitID] = @p1", id, empresa)));

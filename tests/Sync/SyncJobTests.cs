@@ -121,25 +121,6 @@ namespace ralmelio.tests.Sync
         }
 
         [Fact]
-        public void Runner_loads_its_batch_from_the_core_runs_the_service_and_posts_the_events()
-        {
-            List<FakeApi.Request> requests;
-            var events = RunBatch(req => Ok(req.Body), out requests);
-
-            Assert.Equal((int)EventoServicoIntegracaoStatus.Iniciado, (int)events[0]["UltimoEvento"]["Status"]);
-            Assert.Equal((int)EventoServicoIntegracaoStatus.Concluido, (int)events[1]["UltimoEvento"]["Status"]);
-            Assert.Equal(1, (int)events[1]["UltimoEvento"]["RegistrosProcessados"]);
-            Assert.Equal(0, (int)events[1]["UltimoEvento"]["RegistrosNaoProcessados"]);
-
-            Assert.All(requests.Where(r => r.Path.StartsWith("/core/ServicoIntegracao/")), r => Assert.Equal("Bearer tk-admin", r.Authorization));
-            Assert.Equal("Bearer tk-core", Assert.Single(requests, r => r.Path == "/src/Marca/GetTakeAsync").Authorization);
-            Assert.Equal("Bearer tk-loja", Assert.Single(requests, r => r.Path == "/dst/Marca/SaveAsync").Authorization);
-            Assert.Equal("grant_type=password&username=loja-key&password=loja-secret", Assert.Single(requests, r => r.Path == "/dst/token").Body);
-            Assert.Single(requests, r => r.Path == "/src/Marca/SaveStatusAsync");
-            Assert.DoesNotContain(requests, r => r.Path == "/api/log");
-        }
-
-        [Fact]
         public void Runner_reports_a_destination_failure_as_critical_to_the_core_and_the_monitor()
         {
             List<FakeApi.Request> requests;
@@ -200,29 +181,13 @@ namespace ralmelio.tests.Sync
                 return Tuple.Create(404, "");
             });
 
-            var config = Path.Combine(Path.GetTempPath(), "ralmelio.bsynccore." + batch + ".config");
-            File.WriteAllText(config,
-                "<configuration><appSettings>" +
-                "<add key=\"UrlCoreBase\" value=\"" + api.Url + "/core\" />" +
-                "<add key=\"UserNameCore\" value=\"admin\" /><add key=\"PasswordCore\" value=\"admin\" />" +
-                "<add key=\"BatchId\" value=\"" + batch + "\" />" +
-                "<add key=\"Monitor.Url\" value=\"" + api.Url + "/api/log\" />" +
-                "</appSettings><runtime><assemblyBinding xmlns=\"urn:schemas-microsoft-com:asm.v1\"><dependentAssembly>" +
-                "<assemblyIdentity name=\"Newtonsoft.Json\" publicKeyToken=\"30ad4fe6b2a6aeed\" culture=\"neutral\" />" +
-                "<bindingRedirect oldVersion=\"0.0.0.0-13.0.0.0\" newVersion=\"13.0.0.0\" />" +
-                "</dependentAssembly></assemblyBinding></runtime></configuration>");
-            var domain = AppDomain.CreateDomain("bsynccore", null, new AppDomainSetup
+            var runner = StartRunner(new Dictionary<string, string>
             {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
+                { "UrlCoreBase", api.Url + "/core" }, { "UserNameCore", "admin" }, { "PasswordCore", "admin" },
+                { "BatchId", batch.ToString() }, { "Monitor.Url", api.Url + "/api/log" }
             });
-            var runner = new Thread(() =>
-            {
-                try { domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ralmelio.bsynccore.exe")); } catch { }
-            }) { IsBackground = true };
             try
             {
-                runner.Start();
                 var until = DateTime.Now.AddSeconds(60);
                 while (DateTime.Now < until && events.Count < 2)
                     Thread.Sleep(250);
@@ -234,10 +199,46 @@ namespace ralmelio.tests.Sync
             }
             finally
             {
-                try { AppDomain.Unload(domain); } catch { }
+                runner.Dispose();
                 api.Dispose();
-                File.Delete(config);
             }
+        }
+
+        /// <summary>
+        /// Starts ralmelio.bsynccore.exe (its Main, as the Windows service starts it) in its own
+        /// AppDomain with these appSettings; disposing it unloads the domain.
+        /// </summary>
+        internal static IDisposable StartRunner(Dictionary<string, string> appSettings)
+        {
+            var config = Path.Combine(Path.GetTempPath(), "ralmelio.bsynccore." + Guid.NewGuid() + ".config");
+            File.WriteAllText(config,
+                "<configuration><appSettings>" +
+                string.Concat(appSettings.Select(p => "<add key=\"" + p.Key + "\" value=\"" + p.Value + "\" />")) +
+                "</appSettings><runtime><assemblyBinding xmlns=\"urn:schemas-microsoft-com:asm.v1\"><dependentAssembly>" +
+                "<assemblyIdentity name=\"Newtonsoft.Json\" publicKeyToken=\"30ad4fe6b2a6aeed\" culture=\"neutral\" />" +
+                "<bindingRedirect oldVersion=\"0.0.0.0-13.0.0.0\" newVersion=\"13.0.0.0\" />" +
+                "</dependentAssembly></assemblyBinding></runtime></configuration>");
+            var domain = AppDomain.CreateDomain("bsynccore", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = config
+            });
+            new Thread(() =>
+            {
+                try { domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ralmelio.bsynccore.exe")); } catch { }
+            }) { IsBackground = true }.Start();
+            return new Runner(() =>
+            {
+                try { AppDomain.Unload(domain); } catch { }
+                File.Delete(config);
+            });
+        }
+
+        private sealed class Runner : IDisposable
+        {
+            private readonly Action _stop;
+            public Runner(Action stop) { _stop = stop; }
+            public void Dispose() => _stop();
         }
     }
 }

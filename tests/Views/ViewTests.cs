@@ -166,7 +166,8 @@ namespace ralmelio.tests.Views
             {
                 var response = site.Get(path);
                 Assert.True(response.StatusCode == HttpStatusCode.Found, path + ": " + (int)response.StatusCode);
-                Assert.Equal("/Security/Login?ReturnUrl=" + HttpUtility.UrlEncode(path), response.Headers.Location.OriginalString);
+                // Not HttpUtility: under Mono it starts System.Web's configuration, which hides the test's DefaultConnection from every later test.
+                Assert.Equal("/Security/Login?ReturnUrl=" + Uri.EscapeDataString(path), response.Headers.Location.OriginalString, ignoreCase: true);
             }
         }
     }
