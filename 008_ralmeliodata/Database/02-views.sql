@@ -2006,7 +2006,7 @@ select
     t1.[PriceTableID] as [TabelaPreco.ID],
     r9.[Code] as [TabelaPreco.Codigo],
     r9.[Name] as [TabelaPreco.Nome],
-    cast(null as int) as [Status],
+    t1.[StatusMovimentacao] as [Status],
     t1.[IndicaTransferencia] as [IndicaTransferencia],
     t1.[Date] as [Emissao],
     t1.[BillToID] as [EnderecoCobranca.ID],

@@ -666,3 +666,187 @@ begin
     exec dbo.AdjustEstoqueRomaneio @romaneio
 end
 GO
+
+-- Saida.GenerateNotaFiscal / GerarNotaFiscalSaida: the pre-invoice ([Invoice], class Invoice) of a
+-- sale invoice (stock-out): an outbound invoice (IOTypeCode 1, origin Saída = 3) from the origin
+-- branch to the destination, numbered 'PN#' + the stock-out's code until a number is assigned
+-- (IsDraft, eDocStatusCode Não enviada = 1), with series, freight and volumes from the stock-out's
+-- invoice suggestion and one [InvoiceItem] per item; linked back through [SaleInvoice].[InvoiceID].
+-- A pre-invoice still linked is made again from the current items and totals; an invoice that is
+-- no longer a draft is kept.
+create procedure dbo.GenerateNotaFiscalSaidaCore @id uniqueidentifier
+as
+begin
+    declare @nota uniqueidentifier
+    select @nota = [InvoiceID] from [SaleInvoice] where [ID] = @id
+    if @nota is not null
+    begin
+        if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
+            return
+        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
+        delete from [InvoiceItem] where [InvoiceID] = @nota
+        delete from [Invoice] where [ID] = @nota
+        delete from [Object] where [ID] = @nota
+    end
+    if @nota is null
+        set @nota = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @nota, 'F02587B8-9BDD-4488-83DA-C02572D74981', 'PN#' + o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [Invoice] ([ID], [InvoiceSerieCode], [ModelNumber], [BusinessPartnerOriginID], [BusinessPartnerDestinationID], [ShipperID], [IOTypeCode],
+                           [TaxOperationTypeID], [TaxOperationID], [DateOfIssue], [MovementDate], [OriginCode], [FreightTypeCode], [VolumeQuantity], [VolumeKind],
+                           [VolumeBrand], [GrossWeight], [NetWeight], [ItensAmount], [FreightAmount], [InsuranceAmount], [DiscountAmount], [ChargeAmount], [Amount],
+                           [Quantity], [Notes], [ComplementaryInfo], [IsPrinted], [IsCancelled], [IsConsumer], [IsDraft], [eDocIssuanceTypeCode], [eDocStatusCode])
+    select @nota, coalesce(a.[InvoiceSerieCode], s.[Code]), coalesce(a.[InvoiceSerieModelNumber], k.[ModelNumber]), a.[BusinessUnitOriginID], a.[BusinessPartnerDestinationID], a.[ShipperID], 1,
+           n.[TaxOperationTypeID], a.[TaxOperationID], getdate(), coalesce(a.[Date], getdate()), 3, a.[FreightTypeCode], a.[VolumeQuantity], a.[VolumeKind],
+           a.[VolumeBrand], a.[GrossWeight], a.[NetWeight], a.[Subtotal], a.[FreightAmount], 0, a.[TotalDiscount], a.[TotalCharges], a.[Total],
+           a.[TotalQtty], a.[Notes], a.[SugestaoNotaFiscal.InformacaoAdicional], '0', '0', coalesce(a.[IndicaConsumidor], '0'), '1', a.[SugestaoNotaFiscal.Sefaz.TipoEmissao], 1
+      from [SaleInvoice] a
+        left join [Object] s on s.[ID] = a.[InvoiceSerieID]
+        left join [InvoiceSerie] r on r.[ID] = a.[InvoiceSerieID]
+        left join [KindSerie] k on k.[ID] = r.[KindSerieID]
+        left join [TaxOperation] n on n.[ID] = a.[TaxOperationID]
+     where a.[ID] = @id
+
+    insert into [InvoiceItem] ([ID], [InvoiceID], [ProductVariantCode], [Code], [Name], [Quantity], [UnitPrice], [UnitDiscount], [NetPrice], [Amount],
+                               [Unit], [Reference], [Sequence], [TaxClassificationCode], [TaxOriginCode])
+    select newid(), @nota, v.[Code], p.[Code], p.[Name], b.[Qtty], b.[UnitPrice1], b.[UnitDiscount1], b.[NetPrice1], b.[Amount],
+           u.[Name], p.[Code], b.[Sequence], d.[TaxClassificationCode], d.[OriginCode]
+      from [SaleInvoiceItem] b
+        left join [Object] p on p.[ID] = b.[ProductID]
+        left join [Product] d on d.[ID] = b.[ProductID]
+        left join [Object] u on u.[ID] = d.[UnitID]
+        left join [ProductVariant] v on v.[ID] = b.[ProductVariantID]
+     where b.[SaleInvoiceID] = @id
+
+    update [SaleInvoice] set [InvoiceID] = @nota where [ID] = @id
+end
+GO
+
+-- Entrada.GenerateNotaFiscal: the same for a purchase invoice (stock-in): an inbound invoice
+-- (IOTypeCode 0, origin Entrada = 5) from the supplier to the destination branch, under the
+-- supplier's number, series and key when the entry has them (otherwise a pre-invoice numbered
+-- 'PN#' + the entry's code), linked back through [PurchaseInvoice].[InvoiceID].
+create procedure dbo.GenerateNotaFiscalEntradaCore @id uniqueidentifier
+as
+begin
+    declare @nota uniqueidentifier
+    select @nota = [InvoiceID] from [PurchaseInvoice] where [ID] = @id
+    if @nota is not null
+    begin
+        if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
+            return
+        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
+        delete from [InvoiceItem] where [InvoiceID] = @nota
+        delete from [Invoice] where [ID] = @nota
+        delete from [Object] where [ID] = @nota
+    end
+    if @nota is null
+        set @nota = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @nota, 'F02587B8-9BDD-4488-83DA-C02572D74981', coalesce(nullif(a.[InvoiceCode], ''), 'PN#' + o.[Code]), o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+        join [PurchaseInvoice] a on a.[ID] = o.[ID]
+     where o.[ID] = @id
+
+    insert into [Invoice] ([ID], [InvoiceSerieCode], [ModelNumber], [BusinessPartnerOriginID], [BusinessPartnerDestinationID], [CustomerID], [ShipperID], [IOTypeCode],
+                           [TaxOperationTypeID], [TaxOperationID], [DateOfIssue], [MovementDate], [OriginCode], [FreightTypeCode], [VolumeQuantity], [VolumeKind],
+                           [VolumeBrand], [GrossWeight], [NetWeight], [ItensAmount], [FreightAmount], [InsuranceAmount], [DiscountAmount], [ChargeAmount], [Amount],
+                           [Quantity], [Notes], [IsPrinted], [IsCancelled], [IsConsumer], [IsDraft], [eDocStatusCode], [eDocKey])
+    select @nota, a.[InvoiceSerieCode], a.[InvoiceSerieModelNumber], a.[BusinessPartnerOriginID], a.[BusinessUnitDestinationID], a.[ConsumerID], a.[ShipperID], 0,
+           n.[TaxOperationTypeID], a.[TaxOperationID], coalesce(a.[Date], getdate()), coalesce(a.[Date], getdate()), 5, a.[FreightTypeCode], a.[VolumeQuantity], a.[VolumeKind],
+           a.[VolumeBrand], a.[GrossWeight], a.[NetWeight], a.[Subtotal], a.[FreightAmount], 0, a.[TotalDiscount], a.[TotalCharges], a.[Total],
+           a.[TotalQtty], a.[Notes], '0', '0', case when a.[ConsumerID] is null then cast(0 as bit) else cast(1 as bit) end,
+           case when coalesce(a.[InvoiceCode], '') = '' then cast(1 as bit) else cast(0 as bit) end, 1, a.[InvoiceeDocKey]
+      from [PurchaseInvoice] a
+        left join [TaxOperation] n on n.[ID] = a.[TaxOperationID]
+     where a.[ID] = @id
+
+    insert into [InvoiceItem] ([ID], [InvoiceID], [ProductVariantCode], [Code], [Name], [Quantity], [UnitPrice], [UnitDiscount], [NetPrice], [Amount],
+                               [Unit], [Reference], [Sequence], [TaxClassificationCode], [TaxOriginCode])
+    select newid(), @nota, v.[Code], p.[Code], p.[Name], b.[Qtty], b.[UnitPrice1], b.[UnitDiscount1], b.[NetPrice1], b.[Amount],
+           u.[Name], p.[Code], b.[Sequence], d.[TaxClassificationCode], d.[OriginCode]
+      from [PurchaseInvoiceItem] b
+        left join [Object] p on p.[ID] = b.[ProductID]
+        left join [Product] d on d.[ID] = b.[ProductID]
+        left join [Object] u on u.[ID] = d.[UnitID]
+        left join [ProductVariant] v on v.[ID] = b.[ProductVariantID]
+     where b.[PurchaseInvoiceID] = @id
+
+    update [PurchaseInvoice] set [InvoiceID] = @nota where [ID] = @id
+end
+GO
+
+-- Saida.UpdateStatus, run by NotaFiscal after each answer from Sefaz: the stock-out follows its
+-- invoice: cancelled (1) once the invoice is cancelled or its number voided (eDocStatusCode
+-- Cancelada = 49, Inutilizada = 59), open (0) otherwise.
+create procedure dbo.UpdateSaidaStatus @id uniqueidentifier
+as
+begin
+    update [SaleInvoice]
+       set [StatusMovimentacao] = case when coalesce(n.[IsCancelled], '0') = '1' or n.[eDocStatusCode] in (49, 59) then 1 else 0 end
+      from [Invoice] n
+     where [SaleInvoice].[ID] = @id
+       and n.[ID] = [SaleInvoice].[InvoiceID]
+end
+GO
+
+-- Entrada.UpdateStatus: the same for a purchase invoice (EntradaStatus Aberta = 0, Cancelado = 1).
+create procedure dbo.UpdateEntradaStatus @id uniqueidentifier
+as
+begin
+    update [PurchaseInvoice]
+       set [StatusMovimentacao] = case when coalesce(n.[IsCancelled], '0') = '1' or n.[eDocStatusCode] in (49, 59) then 1 else 0 end
+      from [Invoice] n
+     where [PurchaseInvoice].[ID] = @id
+       and n.[ID] = [PurchaseInvoice].[InvoiceID]
+end
+GO
+
+-- Entrada.GenerateFinanceiroEntrada (after ValidateFinanceiroEntrada found boleto installments in
+-- the payment term): the payable of a purchase invoice: one [APInvoice] (class APInvoice) to the
+-- supplier for the destination branch, of the entry's total, with one [APBill] (class APBill) per
+-- installment of the payment term ([PaymentMethod]): due the entry's date plus the installment's
+-- days, of its share (ParcialRate, percent) of the total, under the entry's invoice number; the
+-- payable is linked to the entry through [APInvoiceOrigin]. Made once per entry.
+create procedure dbo.GenerateFinanceiroEntrada @id uniqueidentifier
+as
+begin
+    declare @fatura uniqueidentifier
+    if exists(select null from [APInvoiceOrigin] where [ObjectID] = @id)
+        return
+    set @fatura = newid()
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @fatura, '3C3F499E-B11C-4662-A9AE-98B44E43576D', o.[Code], 'Entrada: ' + o.[Code], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [APInvoice] ([ID], [SupplierID], [BusinessUnitID], [DateOfIssue], [BillCount], [Fine], [InterestOnArrears], [Amount], [Outstanding], [PaidAmount], [RebateAmount])
+    select @fatura, a.[BusinessPartnerOriginID], a.[BusinessUnitDestinationID], coalesce(a.[Date], getdate()),
+           (select count(0) from [PaymentMethod] p where p.[PaymentTermID] = a.[PaymentTermID]),
+           0, 0, a.[Total], a.[Total], 0, 0
+      from [PurchaseInvoice] a
+     where a.[ID] = @id
+
+    insert into [APBill] ([ID], [APInvoiceID], [OriginalDueDate], [DueDate], [Amount], [Outstanding], [PaidAmount], [RebateAmount], [InvoiceNumber], [IsReconciled], [IsForecast])
+    select newid(), @fatura, dateadd(day, coalesce(p.[TermInDays], 0), coalesce(a.[Date], getdate())), dateadd(day, coalesce(p.[TermInDays], 0), coalesce(a.[Date], getdate())),
+           round(a.[Total] * cast(p.[ParcialRate] as decimal(18,4)) / 100, 2), round(a.[Total] * cast(p.[ParcialRate] as decimal(18,4)) / 100, 2), 0, 0, a.[InvoiceCode], '0', '0'
+      from [PurchaseInvoice] a
+        join [PaymentMethod] p on p.[PaymentTermID] = a.[PaymentTermID]
+     where a.[ID] = @id
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select t.[ID], '8A2575F8-FEE7-4608-B23D-1A1D93662627', o.[Code] + '/' + cast(row_number() over (order by t.[DueDate]) as nvarchar(max)), 'Entrada: ' + o.[Code], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [APBill] t
+        join [Object] o on o.[ID] = @id
+     where t.[APInvoiceID] = @fatura
+
+    insert into [APInvoiceOrigin] ([ID], [APInvoiceID], [ObjectID])
+    values (newid(), @fatura, @id)
+end
+GO

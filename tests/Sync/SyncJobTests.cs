@@ -205,32 +205,32 @@ namespace ralmelio.tests.Sync
         }
 
         /// <summary>
-        /// Starts ralmelio.bsynccore.exe (its Main, as the Windows service starts it) in its own
-        /// AppDomain with these appSettings; disposing it unloads the domain.
+        /// Starts ralmelio.bsynccore.exe (its Main, as the Windows service starts it) as its own Mono
+        /// process, from a copy of its folder whose config holds these appSettings; disposing it ends it.
         /// </summary>
         internal static IDisposable StartRunner(Dictionary<string, string> appSettings)
         {
-            var config = Path.Combine(Path.GetTempPath(), "ralmelio.bsynccore." + Guid.NewGuid() + ".config");
-            File.WriteAllText(config,
+            var folder = Path.Combine(Path.GetTempPath(), "ralmelio.bsynccore." + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                if (file.EndsWith(".dll") || file.EndsWith(".exe"))
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(folder, "ralmelio.bsynccore.exe.config"),
                 "<configuration><appSettings>" +
                 string.Concat(appSettings.Select(p => "<add key=\"" + p.Key + "\" value=\"" + p.Value + "\" />")) +
                 "</appSettings><runtime><assemblyBinding xmlns=\"urn:schemas-microsoft-com:asm.v1\"><dependentAssembly>" +
                 "<assemblyIdentity name=\"Newtonsoft.Json\" publicKeyToken=\"30ad4fe6b2a6aeed\" culture=\"neutral\" />" +
                 "<bindingRedirect oldVersion=\"0.0.0.0-13.0.0.0\" newVersion=\"13.0.0.0\" />" +
                 "</dependentAssembly></assemblyBinding></runtime></configuration>");
-            var domain = AppDomain.CreateDomain("bsynccore", null, new AppDomainSetup
+            var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "ralmelio.bsynccore.exe")
             {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = config
+                UseShellExecute = false,
+                WorkingDirectory = folder
             });
-            new Thread(() =>
-            {
-                try { domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ralmelio.bsynccore.exe")); } catch { }
-            }) { IsBackground = true }.Start();
             return new Runner(() =>
             {
-                try { AppDomain.Unload(domain); } catch { }
-                File.Delete(config);
+                try { process.Kill(); process.WaitForExit(10000); } catch { }
+                try { Directory.Delete(folder, true); } catch { }
             });
         }
 
