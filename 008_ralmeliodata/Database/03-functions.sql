@@ -53,3 +53,23 @@ return (
                      and p.[CanList] = '1')
 )
 GO
+
+-- dbo.GetNewCodigoLancamentoCaixa(store code, terminal code, date): the code of a new cash entry
+-- (LancamentoCaixa): the store's code, the terminal's code and the day (yyyymmdd), then a
+-- four-digit sequence, one more than the entries that terminal of that store already has that day.
+create function dbo.GetNewCodigoLancamentoCaixa(@codigoLoja nvarchar(20), @codigoTerminal nvarchar(20), @data datetime)
+returns nvarchar(60)
+as
+begin
+    return (
+        select cast(@codigoLoja as nvarchar(20)) + cast(@codigoTerminal as nvarchar(20)) + convert(varchar(8), cast(@data as datetime), 112)
+               + right('0000' + cast(count(*) + 1 as varchar(10)), 4)
+          from [CashRegisterEntry] a
+            join [BusinessUnit] l on l.[ID] = a.[BusinessUnitID]
+            join [CashRegister] t on t.[ID] = a.[CashRegisterID]
+         where l.[StoreCode] = cast(@codigoLoja as nvarchar(20))
+           and t.[Code] = cast(@codigoTerminal as nvarchar(20))
+           and cast(a.[Date] as date) = cast(cast(@data as datetime) as date)
+    )
+end
+GO

@@ -186,6 +186,49 @@ begin
      where a.[BusinessPartnerOriginID] = @empresaID
        and s.[ID] = @serieID
        and a.[IOTypeCode] = 1
+       and isnumeric(o.[Code]) = 1
+end
+GO
+
+-- NotaFiscal.ReenviarNota, run by ReenviarEmissaoSefaz before an invoice is sent again: the
+-- invoices of an issuer (by its code) under a number and series go back to Não enviada
+-- (eDocStatusCode 1) without their stored XML, key and protocol, so that the XML is made again from
+-- the invoice as it stands. Authorized, cancelled and voided invoices (5, 49, 59) stay as they are.
+create procedure dbo.ReenviarNotaFiscalCore @codigo nvarchar(60), @serie nvarchar(20), @emitente nvarchar(60), @usuarioID uniqueidentifier = null
+as
+begin
+    update [Invoice]
+       set [eDocStatusCode] = 1, [eDocXmlContentBase64] = null, [eDocKey] = null, [eDocAuthorizationTicket] = null, [eDocAuthorizationDate] = null
+     where [ID] in (select a.[ID]
+                      from [Invoice] a
+                        join [Object] o on o.[ID] = a.[ID]
+                        join [Object] e on e.[ID] = a.[BusinessPartnerOriginID]
+                     where o.[Code] = @codigo
+                       and a.[InvoiceSerieCode] = @serie
+                       and e.[Code] = @emitente)
+       and coalesce([eDocStatusCode], 1) not in (5, 49, 59)
+end
+GO
+
+-- NotaFiscal.ConvertNotaFiscalEmissaoNFCe, run by ReenviarEmissaoSefaz for a pre-invoice (a code
+-- with PN): the invoice takes the next number of its issuer and series (nine digits, one more than
+-- the highest number among the issuer's outbound invoices of that series) and is no longer a draft,
+-- so that it is sent under that number.
+create procedure dbo.ConvertNotaFiscalEmissaoNFCe @id uniqueidentifier, @usuarioID uniqueidentifier = null
+as
+begin
+    declare @numero int
+    select @numero = coalesce(max(cast(o.[Code] as int)), 0) + 1
+      from [Invoice] n
+        join [Invoice] a on a.[BusinessPartnerOriginID] = n.[BusinessPartnerOriginID] and a.[InvoiceSerieCode] = n.[InvoiceSerieCode]
+        join [Object] o on o.[ID] = a.[ID]
+     where n.[ID] = @id
+       and a.[IOTypeCode] = 1
+       and isnumeric(o.[Code]) = 1
+    update [Object]
+       set [Code] = right('000000000' + cast(@numero as varchar(9)), 9), [ModifiedByID] = coalesce(@usuarioID, [ModifiedByID]), [ModifiedOn] = getdate()
+     where [ID] = @id
+    update [Invoice] set [IsDraft] = '0' where [ID] = @id
 end
 GO
 -- Entrada.GenerateRomaneio: the stock movement (romaneio, class StockIO) of a purchase invoice:
@@ -848,5 +891,135 @@ begin
 
     insert into [APInvoiceOrigin] ([ID], [APInvoiceID], [ObjectID])
     values (newid(), @fatura, @id)
+end
+GO
+
+-- VendaVarejo.GerarNota (the back office's "gerar nota" of a retail sale): the consumer invoice
+-- (NFC-e, origin Venda ao consumidor = 10) of a sale ([RetailTicket]), issued by the sale's store
+-- for the sale's customer, with one [InvoiceItem] per item not cancelled nor returned, linked back
+-- through [RetailTicket].[InvoiceID] (the sale's payments are read through it). The caller passes
+-- its options by position:
+--   @numero             the invoice number; 0 takes the next one of the store and series
+--   @indicaPreNota      1 makes a draft numbered 'PN#' + the sale's code ([IsDraft])
+--   @tipoMovimentacao   [IOTypeCode] (1 outbound)
+--   @serie              the series code; '' takes the store's NFC-e series
+--   @tipoFrete          [FreightTypeCode] (9 no freight)
+--   @observacao         [Notes]
+--   @finalidade         [eDocTypeCode] (1 normal)
+--   @indicaImpresso     [IsPrinted]
+-- An invoice already linked that is no longer a draft is kept; a draft is made again.
+create procedure dbo.GenerateNotaFiscalVendaVarejo @id uniqueidentifier, @numero int, @indicaPreNota bit, @tipoMovimentacao int, @serie nvarchar(20),
+    @tipoFrete int, @observacao nvarchar(max), @finalidade int, @indicaImpresso bit
+as
+begin
+    declare @nota uniqueidentifier, @serieID uniqueidentifier, @emitente uniqueidentifier, @codigo nvarchar(60)
+    select @nota = a.[InvoiceID], @emitente = a.[BusinessUnitID],
+           @serieID = case when coalesce(@serie, '') = '' then u.[InvoiceSerieNfceID]
+                           else (select top 1 s.[ID] from [Object] s join [InvoiceSerie] r on r.[ID] = s.[ID] where s.[Code] = @serie) end
+      from [RetailTicket] a
+        left join [BusinessUnit] u on u.[ID] = a.[BusinessUnitID]
+     where a.[ID] = @id
+    if @nota is not null
+    begin
+        if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
+            return
+        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
+        delete from [InvoiceItem] where [InvoiceID] = @nota
+        delete from [Invoice] where [ID] = @nota
+        delete from [Object] where [ID] = @nota
+    end
+    if @nota is null
+        set @nota = newid()
+    if @serie is null or @serie = ''
+        select @serie = [Code] from [Object] where [ID] = @serieID
+
+    if @indicaPreNota = 1
+        select @codigo = 'PN#' + [Code] from [Object] where [ID] = @id
+    else if @numero > 0
+        set @codigo = right('000000000' + cast(@numero as varchar(9)), 9)
+    else
+        select @codigo = right('000000000' + cast(coalesce(max(cast(o.[Code] as int)), 0) + 1 as varchar(9)), 9)
+          from [Invoice] a
+            join [Object] o on o.[ID] = a.[ID]
+         where a.[BusinessPartnerOriginID] = @emitente
+           and a.[InvoiceSerieCode] = @serie
+           and a.[IOTypeCode] = 1
+           and isnumeric(o.[Code]) = 1
+
+    insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
+    select @nota, 'F02587B8-9BDD-4488-83DA-C02572D74981', @codigo, o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
+      from [Object] o
+     where o.[ID] = @id
+
+    insert into [Invoice] ([ID], [InvoiceSerieCode], [ModelNumber], [BusinessPartnerOriginID], [CustomerID], [CPF], [ShipperID], [IOTypeCode],
+                           [TaxOperationTypeID], [TaxOperationID], [DateOfIssue], [MovementDate], [OriginCode], [FreightTypeCode],
+                           [ItensAmount], [FreightAmount], [InsuranceAmount], [DiscountAmount], [ChargeAmount], [Amount], [Quantity], [Notes],
+                           [IsPrinted], [IsCancelled], [IsConsumer], [IsDraft], [eDocIssuanceTypeCode], [eDocStatusCode], [eDocTypeCode])
+    select @nota, @serie, coalesce(k.[ModelNumber], '65'), a.[BusinessUnitID], a.[ContactID], a.[CPF], a.[ShipperID], @tipoMovimentacao,
+           n.[TaxOperationTypeID], u.[TaxOperationID], getdate(), coalesce(a.[DateOfIssue], getdate()), 10, @tipoFrete,
+           a.[Subtotal], coalesce(a.[TotalFreight], 0), 0, coalesce(a.[TotalDiscount], 0), 0, a.[Total], a.[TotalQtty], @observacao,
+           @indicaImpresso, '0', '1', @indicaPreNota, 1, 1, @finalidade
+      from [RetailTicket] a
+        left join [BusinessUnit] u on u.[ID] = a.[BusinessUnitID]
+        left join [TaxOperation] n on n.[ID] = u.[TaxOperationID]
+        left join [InvoiceSerie] r on r.[ID] = @serieID
+        left join [KindSerie] k on k.[ID] = r.[KindSerieID]
+     where a.[ID] = @id
+
+    insert into [InvoiceItem] ([ID], [InvoiceID], [ProductVariantCode], [Code], [Name], [Quantity], [UnitPrice], [UnitDiscount], [NetPrice], [Amount],
+                               [Unit], [Reference], [Sequence], [TaxClassificationCode], [TaxOriginCode], [GTIN])
+    select newid(), @nota, v.[Code], coalesce(p.[Code], b.[BarCode]), p.[Name], b.[Qtty], b.[UnitPrice], b.[UnitDiscount], b.[NetPrice], b.[Amount],
+           m.[Name], p.[Code], b.[Sequence], d.[TaxClassificationCode], d.[OriginCode], b.[BarCode]
+      from [RetailTicketItem] b
+        left join [SKU] s on s.[ID] = b.[SKUID]
+        left join [Object] p on p.[ID] = s.[ProductID]
+        left join [Product] d on d.[ID] = s.[ProductID]
+        left join [Object] m on m.[ID] = d.[UnitID]
+        left join [ProductVariant] v on v.[ID] = s.[ProductVariantID]
+     where b.[RetailTicketID] = @id
+       and coalesce(b.[IsCancelled], '0') = '0'
+       and coalesce(b.[IsReturned], '0') = '0'
+
+    update [RetailTicket] set [InvoiceID] = @nota where [ID] = @id
+end
+GO
+
+-- Navegacao.GenerateUpdate (the back office's "gerar updates"): the script that brings another
+-- installation's routes ([Rota]) or menu ([Navegacao]) to this one's, as a result set of T-SQL
+-- lines ([Script]), one per row in the order of the IDs. With @excluir 1 each row's insert is
+-- preceded by the delete of the row under that ID; with @seNaoExiste 1 the insert runs only where
+-- no row has that ID.
+create procedure dbo.GenerateSystemUpdateInsertScript @tabela nvarchar(128), @excluir bit, @seNaoExiste bit
+as
+begin
+    declare @antes nvarchar(max)
+    set @antes = case when @excluir = 1 then 'delete from [' + @tabela + '] where [ID] = ''{0}''; ' else '' end
+               + case when @seNaoExiste = 1 then 'if not exists(select null from [' + @tabela + '] where [ID] = ''{0}'') ' else '' end
+    if @tabela = 'Rota'
+        select replace(@antes, '{0}', cast(a.[ID] as nvarchar(36)))
+               + 'insert into [Rota] ([ID], [Codigo], [Url], [UrlTemplate], [Controlador]) values ('''
+               + cast(a.[ID] as nvarchar(36)) + ''', '
+               + coalesce('N''' + replace(a.[Codigo], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Url], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[UrlTemplate], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Controlador], '''', '''''') + '''', 'null') + ')' as [Script]
+          from [Rota] a
+         order by a.[ID]
+    else if @tabela = 'Navegacao'
+        select replace(@antes, '{0}', cast(a.[ID] as nvarchar(36)))
+               + 'insert into [Navegacao] ([ID], [Rota.Codigo], [Nome], [Descricao], [MaterialIcon], [Modulo], [ModuloPrincipal], [Grupo], [Tipo], [SequenciaEstruturada], [Ativo]) values ('''
+               + cast(a.[ID] as nvarchar(36)) + ''', '
+               + coalesce('N''' + replace(a.[Rota.Codigo], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Nome], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Descricao], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[MaterialIcon], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Modulo], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[ModuloPrincipal], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Grupo], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[Tipo], '''', '''''') + '''', 'null') + ', '
+               + coalesce('N''' + replace(a.[SequenciaEstruturada], '''', '''''') + '''', 'null') + ', '
+               + coalesce(cast(cast(a.[Ativo] as int) as varchar(1)), 'null') + ')' as [Script]
+          from [Navegacao] a
+         order by a.[ID]
 end
 GO

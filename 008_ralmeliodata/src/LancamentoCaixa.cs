@@ -223,7 +223,7 @@ namespace ralmelio.data
 
         public string GetNewCodigo(string codigoLoja, string codigoTerminal, DateTime data)
         {
-            var query = "select dbo.GetNewCodigoLancamentoCaixa '" + SqlEscape(codigoLoja) + "','" + SqlEscape(codigoTerminal) + "','" + data.ToSqlString() + "',";
+            var query = "select dbo.GetNewCodigoLancamentoCaixa('" + SqlEscape(codigoLoja) + "','" + SqlEscape(codigoTerminal) + "','" + data.ToSqlString() + "')";
             var result = Command.ExecuteScalar(query).ToString();
             return result;
 

@@ -249,11 +249,15 @@ static class Program
         var itens = Filho(doc, "det")?.Elements().Where(a => a.Name.LocalName == "detItem").ToList() ?? new List<XElement>();
         if (itens.Count == 0) throw new Falha(302, "Documento sem itens (det).");
 
+        var chave43 = cUF + emissao.ToString("yyMM") + cnpj + modelo + serie.PadLeft(3, '0') + numero.PadLeft(9, '0') + tpEmis + cNF;
+        var chave = chave43 + DigitoChave(chave43);
+        // A number already used: the same key is a duplicate (204), another key a duplicate with a different key (539).
         var numeroChave = $"{cnpj}|{modelo}|{serie}|{numero}";
         if (Numeros.TryGetValue(numeroChave, out var usado))
             return usado == "INUT"
                 ? Rejeicao(modelo, numero, serie, 206, "Rejeição: NF-e já está inutilizada na Base de dados da SEFAZ")
-                : Rejeicao(modelo, numero, serie, 204, $"Rejeição: Duplicidade de NF-e [chNFe:{usado}]");
+                : usado == chave ? Rejeicao(modelo, numero, serie, 204, $"Rejeição: Duplicidade de NF-e [chNFe:{usado}]")
+                : Rejeicao(modelo, numero, serie, 539, $"Rejeição: Duplicidade de NF-e com diferença na Chave de Acesso [chNFe:{usado}]");
 
         // Totals: the products' sum, then the invoice total from its parts.
         var total = Filho(Filho(doc, "total"), "ICMStot");
@@ -265,8 +269,6 @@ static class Program
         if (vNF != Decimal(total, "vNF"))
             return Rejeicao(modelo, numero, serie, 610, "Rejeição: Total da NF difere do somatório dos Valores compõe o valor Total da NF.");
 
-        var chave43 = cUF + emissao.ToString("yyMM") + cnpj + modelo + serie.PadLeft(3, '0') + numero.PadLeft(9, '0') + tpEmis + cNF;
-        var chave = chave43 + DigitoChave(chave43);
         var nota = new Nota
         {
             Chave = chave, Modelo = modelo, Numero = numero, Serie = serie,

@@ -17,7 +17,7 @@ public sealed class RParam
 public sealed class Routine
 {
     public string Name;      // as written
-    public string Kind;      // P procedure, IF inline table-valued function
+    public string Kind;      // P procedure, IF inline table-valued function, FN scalar function returning one expression
     public List<RParam> Params = new();
     public string Body;      // T-SQL
 
@@ -59,10 +59,11 @@ public sealed class Routine
             }
         i = parens ? end + 1 : end;
         if (r.Kind == "IF")
-        {   // returns table [with ...] as return ( select ... )
+        {   // returns table [with ...] as return ( select ... ), or returns <type> as begin return ( ... ) end
+            if (i + 1 < t.Count && !t[i + 1].IsWord("table")) r.Kind = "FN";
             int ret = t.FindIndex(i, x => x.IsWord("return"));
             var body = t.Skip(ret + 1).ToList();
-            while (body.Count > 0 && body[^1].Kind == TK.Semi) body.RemoveAt(body.Count - 1);
+            while (body.Count > 0 && (body[^1].Kind == TK.Semi || (r.Kind == "FN" && body[^1].IsWord("end")))) body.RemoveAt(body.Count - 1);
             if (body.Count > 1 && body[0].Kind == TK.LParen && Lexer.Close(body, 0) == body.Count - 1)
                 body = body.GetRange(1, body.Count - 2);
             r.Body = Source(body);
@@ -249,6 +250,7 @@ public sealed class Catalog
         create or replace function month(timestamp) returns int language sql immutable as $$ select extract(month from $1)::int $$;
         create or replace function day(timestamp) returns int language sql immutable as $$ select extract(day from $1)::int $$;
         create or replace function len(text) returns int language sql immutable as $$ select length(rtrim($1)) $$;
+        create or replace function isnumeric(text) returns int language sql immutable as $$ select case when trim($1) ~ '^[-+]?[0-9]+([.][0-9]*)?$' then 1 else 0 end $$;
         create or replace function charindex(text, text) returns int language sql immutable as $$ select strpos(lower($2), lower($1)) $$;
         create or replace function charindex(text, text, int) returns int language sql immutable as
             $$ select case when strpos(lower(substr($2, $3)), lower($1)) = 0 then 0 else strpos(lower(substr($2, $3)), lower($1)) + greatest($3, 1) - 1 end $$;

@@ -101,7 +101,7 @@ public sealed class Translator
                 if (!t[i].IsIdent || t[i].Raw || t[i + 1].Kind != TK.LParen) continue;
                 if (i > 0 && t[i - 1].Kind == TK.Dot) continue;
                 var fn = _catalog.GetRoutine(t[i].Text);
-                if (fn == null || fn.Kind != "IF") continue;
+                if (fn == null || fn.Kind == "P") continue;
                 int c = Lexer.Close(t, i + 1);
                 var args = c > i + 2 ? Lexer.SplitCommas(t, i + 2, c) : new List<List<Token>>();
                 var body = Lexer.Tokenize(fn.Body);
@@ -118,7 +118,7 @@ public sealed class Translator
                 rep.Insert(0, new Token(TK.LParen, "(", t[i].Space));
                 rep.Add(new Token(TK.RParen, ")", false));
                 bool aliased = c + 1 < t.Count && (t[c + 1].IsWord("as") || t[c + 1].Kind == TK.QIdent || (t[c + 1].Kind == TK.Word && !NotAlias.Contains(t[c + 1].Text)));
-                if (!aliased) rep.Add(new Token(TK.QIdent, fn.Name));
+                if (!aliased && fn.Kind == "IF") rep.Add(new Token(TK.QIdent, fn.Name));
                 t.RemoveRange(i, c - i + 1);
                 t.InsertRange(i, rep);
                 changed = true;

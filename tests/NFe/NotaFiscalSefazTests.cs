@@ -251,6 +251,23 @@ namespace ralmelio.tests.NFe
         }
 
         [Fact]
+        public void ReenviarEmissaoSefaz_NumeroUsadoPorOutraChave_ViraPreNotaEReenviaComONumeroSeguinte()
+        {
+            var numero = Acaso.Next(1, 999998);
+            _biz.EnviarEmissaoSefaz(NotaDaVenda(numero));
+            var recusada = _biz.EnviarEmissaoSefaz(NotaDaVenda(numero));
+            Assert.Equal(entities.NotaFiscalSefazStatus.Validada, recusada.Sefaz.Status);
+            Assert.Equal("PN#00000000", recusada.Codigo);
+
+            var reenviada = _biz.ReenviarEmissaoSefaz(recusada);
+
+            Assert.Equal(entities.NotaFiscalSefazStatus.Autorizada, reenviada.Sefaz.Status);
+            Assert.Equal((numero + 1).ToString("000000000"), reenviada.Codigo);
+            Assert.False(reenviada.IndicaPreNota);
+            Assert.Equal((numero + 1).ToString("000000000"), NotaFiscal.GetInfoChaveNFe(reenviada.Sefaz.Chave)["Numero"]);
+        }
+
+        [Fact]
         public void EnviarCancelamentoSefaz_NotaAutorizada_CancelaEConsultaTrazOEvento()
         {
             var nota = _biz.EnviarEmissaoSefaz(NotaDaVenda(Acaso.Next(1, 999999)));
