@@ -179,14 +179,13 @@ GO
 create procedure dbo.GetNumeroNotaFiscalSaida @empresaID uniqueidentifier, @serieID uniqueidentifier
 as
 begin
-    select coalesce(max(cast(o.[Code] as int)), 0) + 1 as [Numero]
+    select coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1 as [Numero]
       from [Invoice] a
         join [Object] o on o.[ID] = a.[ID]
         join [Object] s on s.[Code] = a.[InvoiceSerieCode]
      where a.[BusinessPartnerOriginID] = @empresaID
        and s.[ID] = @serieID
        and a.[IOTypeCode] = 1
-       and isnumeric(o.[Code]) = 1
 end
 GO
 
@@ -218,13 +217,12 @@ create procedure dbo.ConvertNotaFiscalEmissaoNFCe @id uniqueidentifier, @usuario
 as
 begin
     declare @numero int
-    select @numero = coalesce(max(cast(o.[Code] as int)), 0) + 1
+    select @numero = coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1
       from [Invoice] n
         join [Invoice] a on a.[BusinessPartnerOriginID] = n.[BusinessPartnerOriginID] and a.[InvoiceSerieCode] = n.[InvoiceSerieCode]
         join [Object] o on o.[ID] = a.[ID]
      where n.[ID] = @id
        and a.[IOTypeCode] = 1
-       and isnumeric(o.[Code]) = 1
     update [Object]
        set [Code] = right('000000000' + cast(@numero as varchar(9)), 9), [ModifiedByID] = coalesce(@usuarioID, [ModifiedByID]), [ModifiedOn] = getdate()
      where [ID] = @id
@@ -938,13 +936,12 @@ begin
     else if @numero > 0
         set @codigo = right('000000000' + cast(@numero as varchar(9)), 9)
     else
-        select @codigo = right('000000000' + cast(coalesce(max(cast(o.[Code] as int)), 0) + 1 as varchar(9)), 9)
+        select @codigo = right('000000000' + cast(coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1 as varchar(9)), 9)
           from [Invoice] a
             join [Object] o on o.[ID] = a.[ID]
          where a.[BusinessPartnerOriginID] = @emitente
            and a.[InvoiceSerieCode] = @serie
            and a.[IOTypeCode] = 1
-           and isnumeric(o.[Code]) = 1
 
     insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
     select @nota, 'F02587B8-9BDD-4488-83DA-C02572D74981', @codigo, o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
