@@ -73,3 +73,30 @@ begin
     )
 end
 GO
+
+-- dbo.GetProximoNumeroNotaFiscal(issuer, series code): the next number of an issuer's outbound
+-- invoices (IOTypeCode 1) in a series: one more than the highest numeric code already used (codes
+-- of pre-invoices, 'PN#...', are skipped), 1 for the first.
+create function dbo.GetProximoNumeroNotaFiscal(@emitenteID uniqueidentifier, @serie nvarchar(20))
+returns int
+as
+begin
+    return (
+        select coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1
+          from [Invoice] a
+            join [Object] o on o.[ID] = a.[ID]
+         where a.[BusinessPartnerOriginID] = @emitenteID
+           and a.[InvoiceSerieCode] = @serie
+           and a.[IOTypeCode] = 1
+    )
+end
+GO
+
+-- dbo.GetLiteralSql(value): the value as a T-SQL string literal (N'...', quotes doubled), or null.
+create function dbo.GetLiteralSql(@valor nvarchar(max))
+returns nvarchar(max)
+as
+begin
+    return coalesce('N''' + replace(@valor, '''', '''''') + '''', 'null')
+end
+GO

@@ -179,13 +179,7 @@ GO
 create procedure dbo.GetNumeroNotaFiscalSaida @empresaID uniqueidentifier, @serieID uniqueidentifier
 as
 begin
-    select coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1 as [Numero]
-      from [Invoice] a
-        join [Object] o on o.[ID] = a.[ID]
-        join [Object] s on s.[Code] = a.[InvoiceSerieCode]
-     where a.[BusinessPartnerOriginID] = @empresaID
-       and s.[ID] = @serieID
-       and a.[IOTypeCode] = 1
+    select dbo.GetProximoNumeroNotaFiscal(@empresaID, (select [Code] from [Object] where [ID] = @serieID)) as [Numero]
 end
 GO
 
@@ -216,15 +210,10 @@ GO
 create procedure dbo.ConvertNotaFiscalEmissaoNFCe @id uniqueidentifier, @usuarioID uniqueidentifier = null
 as
 begin
-    declare @numero int
-    select @numero = coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1
-      from [Invoice] n
-        join [Invoice] a on a.[BusinessPartnerOriginID] = n.[BusinessPartnerOriginID] and a.[InvoiceSerieCode] = n.[InvoiceSerieCode]
-        join [Object] o on o.[ID] = a.[ID]
-     where n.[ID] = @id
-       and a.[IOTypeCode] = 1
+    declare @emitente uniqueidentifier, @serie nvarchar(20)
+    select @emitente = [BusinessPartnerOriginID], @serie = [InvoiceSerieCode] from [Invoice] where [ID] = @id
     update [Object]
-       set [Code] = right('000000000' + cast(@numero as varchar(9)), 9), [ModifiedByID] = coalesce(@usuarioID, [ModifiedByID]), [ModifiedOn] = getdate()
+       set [Code] = right('000000000' + cast(dbo.GetProximoNumeroNotaFiscal(@emitente, @serie) as varchar(9)), 9), [ModifiedByID] = coalesce(@usuarioID, [ModifiedByID]), [ModifiedOn] = getdate()
      where [ID] = @id
     update [Invoice] set [IsDraft] = '0' where [ID] = @id
 end
@@ -708,6 +697,18 @@ begin
 end
 GO
 
+-- A pre-invoice made again by the Generate*NotaFiscal* procedures below: its taxes, items, invoice
+-- and object rows are removed.
+create procedure dbo.DeletePreNotaFiscal @nota uniqueidentifier
+as
+begin
+    delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
+    delete from [InvoiceItem] where [InvoiceID] = @nota
+    delete from [Invoice] where [ID] = @nota
+    delete from [Object] where [ID] = @nota
+end
+GO
+
 -- Saida.GenerateNotaFiscal / GerarNotaFiscalSaida: the pre-invoice ([Invoice], class Invoice) of a
 -- sale invoice (stock-out): an outbound invoice (IOTypeCode 1, origin Saída = 3) from the origin
 -- branch to the destination, numbered 'PN#' + the stock-out's code until a number is assigned
@@ -724,10 +725,7 @@ begin
     begin
         if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
             return
-        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
-        delete from [InvoiceItem] where [InvoiceID] = @nota
-        delete from [Invoice] where [ID] = @nota
-        delete from [Object] where [ID] = @nota
+        exec dbo.DeletePreNotaFiscal @nota
     end
     if @nota is null
         set @nota = newid()
@@ -780,10 +778,7 @@ begin
     begin
         if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
             return
-        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
-        delete from [InvoiceItem] where [InvoiceID] = @nota
-        delete from [Invoice] where [ID] = @nota
-        delete from [Object] where [ID] = @nota
+        exec dbo.DeletePreNotaFiscal @nota
     end
     if @nota is null
         set @nota = newid()
@@ -921,10 +916,7 @@ begin
     begin
         if exists(select null from [Invoice] where [ID] = @nota and coalesce([IsDraft], '0') = '0')
             return
-        delete from [InvoiceTax] where [InvoiceItemID] in (select b.[ID] from [InvoiceItem] b where b.[InvoiceID] = @nota)
-        delete from [InvoiceItem] where [InvoiceID] = @nota
-        delete from [Invoice] where [ID] = @nota
-        delete from [Object] where [ID] = @nota
+        exec dbo.DeletePreNotaFiscal @nota
     end
     if @nota is null
         set @nota = newid()
@@ -936,12 +928,7 @@ begin
     else if @numero > 0
         set @codigo = right('000000000' + cast(@numero as varchar(9)), 9)
     else
-        select @codigo = right('000000000' + cast(coalesce(max(case when isnumeric(o.[Code]) = 1 then cast(o.[Code] as int) end), 0) + 1 as varchar(9)), 9)
-          from [Invoice] a
-            join [Object] o on o.[ID] = a.[ID]
-         where a.[BusinessPartnerOriginID] = @emitente
-           and a.[InvoiceSerieCode] = @serie
-           and a.[IOTypeCode] = 1
+        set @codigo = right('000000000' + cast(dbo.GetProximoNumeroNotaFiscal(@emitente, @serie) as varchar(9)), 9)
 
     insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
     select @nota, 'F02587B8-9BDD-4488-83DA-C02572D74981', @codigo, o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
@@ -996,25 +983,25 @@ begin
         select replace(@antes, '{0}', cast(a.[ID] as nvarchar(36)))
                + 'insert into [Rota] ([ID], [Codigo], [Url], [UrlTemplate], [Controlador]) values ('''
                + cast(a.[ID] as nvarchar(36)) + ''', '
-               + coalesce('N''' + replace(a.[Codigo], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Url], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[UrlTemplate], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Controlador], '''', '''''') + '''', 'null') + ')' as [Script]
+               + dbo.GetLiteralSql(a.[Codigo]) + ', '
+               + dbo.GetLiteralSql(a.[Url]) + ', '
+               + dbo.GetLiteralSql(a.[UrlTemplate]) + ', '
+               + dbo.GetLiteralSql(a.[Controlador]) + ')' as [Script]
           from [Rota] a
          order by a.[ID]
     else if @tabela = 'Navegacao'
         select replace(@antes, '{0}', cast(a.[ID] as nvarchar(36)))
                + 'insert into [Navegacao] ([ID], [Rota.Codigo], [Nome], [Descricao], [MaterialIcon], [Modulo], [ModuloPrincipal], [Grupo], [Tipo], [SequenciaEstruturada], [Ativo]) values ('''
                + cast(a.[ID] as nvarchar(36)) + ''', '
-               + coalesce('N''' + replace(a.[Rota.Codigo], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Nome], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Descricao], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[MaterialIcon], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Modulo], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[ModuloPrincipal], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Grupo], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[Tipo], '''', '''''') + '''', 'null') + ', '
-               + coalesce('N''' + replace(a.[SequenciaEstruturada], '''', '''''') + '''', 'null') + ', '
+               + dbo.GetLiteralSql(a.[Rota.Codigo]) + ', '
+               + dbo.GetLiteralSql(a.[Nome]) + ', '
+               + dbo.GetLiteralSql(a.[Descricao]) + ', '
+               + dbo.GetLiteralSql(a.[MaterialIcon]) + ', '
+               + dbo.GetLiteralSql(a.[Modulo]) + ', '
+               + dbo.GetLiteralSql(a.[ModuloPrincipal]) + ', '
+               + dbo.GetLiteralSql(a.[Grupo]) + ', '
+               + dbo.GetLiteralSql(a.[Tipo]) + ', '
+               + dbo.GetLiteralSql(a.[SequenciaEstruturada]) + ', '
                + coalesce(cast(cast(a.[Ativo] as int) as varchar(1)), 'null') + ')' as [Script]
           from [Navegacao] a
          order by a.[ID]
