@@ -428,12 +428,12 @@ namespace ralmelio.biz
             if (!(empTransportador?.CNPJ).ToHasValue())
                 empTransportador = new entities.Empresa { CNPJ = cnpjTransportador };
 
-            // ID is left empty so a later Prepare assigns a new one. The imported invoice is
+            // The ID is given here so the items can name their invoice. The imported invoice is
             // always an inbound, authorized and printed invoice, and the whole source XML is kept
             // in Base64.
             var nfe = new entities.NotaFiscal
             {
-                ID = Guid.Empty,
+                ID = Guid.NewGuid(),
                 Codigo = codigo,
                 Nome = "Nota Fiscal",
                 Descricao = "Nota importada do XML.",
@@ -533,6 +533,8 @@ namespace ralmelio.biz
 
                 var item = new entities.ItemNotaFiscal
                 {
+                    ID = Guid.NewGuid(),
+                    NotaFiscal = new entities.NotaFiscal { ID = nfe.ID },
                     Sequencia = sequencia
                 };
 
@@ -580,8 +582,7 @@ namespace ralmelio.biz
                 var xmlImposto = (System.Xml.XmlElement) xmlDet.GetElementsByTagName("imposto")[0];
 
                 // Every element with a matching tag adds one tax line, so one item can carry
-                // several lines per tax. Item is linked by product code only, because the item has
-                // no ID yet.
+                // several lines per tax. Item is linked by the item's ID and product code.
                 foreach (System.Xml.XmlElement impICMS in xmlImposto.GetElementsByTagName("ICMS"))
                 {
                     var cstICMS = impICMS.GetElementsByTagName("CST")[0]?.InnerText;
@@ -597,7 +598,7 @@ namespace ralmelio.biz
                         Aliquota = aliqICMS,
                         Valor = valorICMS,
                         BaseCalculo = baseICMS,
-                        Item = new entities.ItemNotaFiscal { Codigo = item.Codigo },
+                        Item = new entities.ItemNotaFiscal { ID = item.ID, Codigo = item.Codigo },
                         AgregarAposDescontos = fac0.AgregarAposDescontos,
                         AgregarAposEncargos = fac0.AgregarAposEncargos,
                     });
@@ -618,7 +619,7 @@ namespace ralmelio.biz
                         Aliquota = aliqIPI,
                         Valor = valorIPI,
                         BaseCalculo = baseIPI,
-                        Item = new entities.ItemNotaFiscal { Codigo = item.Codigo },
+                        Item = new entities.ItemNotaFiscal { ID = item.ID, Codigo = item.Codigo },
                         AgregarAposDescontos = fac1.AgregarAposDescontos,
                         AgregarAposEncargos = fac1.AgregarAposEncargos,
                     });
@@ -639,7 +640,7 @@ namespace ralmelio.biz
                         Aliquota = aliqPIS,
                         Valor = valorPIS,
                         BaseCalculo = basePIS,
-                        Item = new entities.ItemNotaFiscal { Codigo = item.Codigo },
+                        Item = new entities.ItemNotaFiscal { ID = item.ID, Codigo = item.Codigo },
                         AgregarAposDescontos = fac2.AgregarAposDescontos,
                         AgregarAposEncargos = fac2.AgregarAposEncargos,
                     });
@@ -660,7 +661,7 @@ namespace ralmelio.biz
                         Aliquota = aliqCOFINS,
                         Valor = valorCOFINS,
                         BaseCalculo = baseCOFINS,
-                        Item = new entities.ItemNotaFiscal { Codigo = item.Codigo },
+                        Item = new entities.ItemNotaFiscal { ID = item.ID, Codigo = item.Codigo },
                         AgregarAposDescontos = fac3.AgregarAposDescontos,
                         AgregarAposEncargos = fac3.AgregarAposEncargos,
                     });

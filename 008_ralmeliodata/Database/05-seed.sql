@@ -201,3 +201,35 @@ insert into [Parameter] ([ID], [Code], [Name], [Description], [SystemType], [Val
 insert into [Parameter] ([ID], [Code], [Name], [Description], [SystemType], [Value], [ModifiedByID], [ModifiedOn], [CreatedByID], [CreatedOn]) values ('12A36AC1-0C74-464E-A780-583121D95CE3', N'001190', N'Core.ModoMiniMercado', N'Ativar módulo e configurações para mini mercados autônomos.', N'System.Boolean', N'false', '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate(), '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate());
 insert into [Parameter] ([ID], [Code], [Name], [Description], [SystemType], [Value], [ModifiedByID], [ModifiedOn], [CreatedByID], [CreatedOn]) values ('874B315F-FD52-4F98-A972-4B52FD3B3C8C', N'001191', N'Core.ContratoMiniMercado', N'Ativar módulo e configurações para mini mercados autônomos.', N'System.String', N'', '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate(), '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate());
 GO
+
+-- the fiscal operation groups (taxoperationtype, GrupoFiscalOperacao; TipoMovimentacao 0 entrada, 1 saída): the group
+-- NotaFiscal.PrepareNew gives an invoice imported from XML (5E7681ED-...), and one group for each IndicadorOperacao the
+-- code tests, per direction: Entrada (9) marks an entry as a return (Entrada.Prepare), ENTRADA (10) an exit
+-- (Saida.Prepare), TRANSFERENCIA (7) is the transfer Saida.Validate checks
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('5E7681ED-3F2F-4C0E-B66A-0094B2547DC1', N'1', N'Compra', N'Entrada de mercadorias compradas de fornecedor', '1', '1', 0, 0);
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('DB1D6037-D74D-4A41-A17E-046317ADA872', N'2', N'Devolução de venda', N'Entrada de mercadorias devolvidas pelo cliente', '1', '1', 0, 9);
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('C0D4A2FA-74AC-46A0-960E-3BDD06660AF3', N'3', N'Transferência de entrada', N'Entrada de mercadorias transferidas de outra filial', '1', '0', 0, 7);
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('4199DA4B-0B43-407D-BCB1-9EE9688FA4E4', N'4', N'Venda', N'Saída de mercadorias vendidas ao cliente', '1', '1', 1, 8);
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('8DEBECAA-29EE-4E6A-A927-FB1ED96DBFAB', N'5', N'Devolução de compra', N'Saída de mercadorias devolvidas ao fornecedor', '1', '1', 1, 10);
+insert into [taxoperationtype] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [GerarFinanceiro], [TipoMovimentacao], [IndicadorOperacao]) values ('4179A6D4-127D-4A14-84A0-98B7D2F51D14', N'6', N'Transferência de saída', N'Saída de mercadorias transferidas para outra filial', '1', '0', 1, 7);
+GO
+
+-- the taxes (tax, Imposto) NotaFiscal.PrepareNew and Migrate.Emissao name by code: 1 ICMS, 2 IPI, 5 PIS, 6 COFINS
+-- (Incidencia: 1 agregar ao valor total da NF, 5 embutir e destacar valor do imposto)
+insert into [tax] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [AliquotaPadrao], [AliquotaFixa], [Incidencia], [TributarNaEntrada], [TributarNaSaida], [TributarNaLoja], [AgregarAposDescontos], [AgregarAposEncargos], [ValorMinimoArrecadacao]) values ('26C10095-8BD4-454B-AA55-9F99E09A7218', N'1', N'ICMS', N'Imposto sobre Circulação de Mercadorias e Serviços', '1', 18, '0', 5, '1', '1', '1', '1', '1', 0);
+insert into [tax] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [AliquotaPadrao], [AliquotaFixa], [Incidencia], [TributarNaEntrada], [TributarNaSaida], [TributarNaLoja], [AgregarAposDescontos], [AgregarAposEncargos], [ValorMinimoArrecadacao]) values ('28E0387F-557B-4D78-9D28-8F9536955BF0', N'2', N'IPI', N'Imposto sobre Produtos Industrializados', '1', 0, '0', 1, '1', '1', '0', '1', '1', 0);
+insert into [tax] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [AliquotaPadrao], [AliquotaFixa], [Incidencia], [TributarNaEntrada], [TributarNaSaida], [TributarNaLoja], [AgregarAposDescontos], [AgregarAposEncargos], [ValorMinimoArrecadacao]) values ('77E84E41-F553-4255-A93F-63E41D79B802', N'5', N'PIS', N'Programa de Integração Social', '1', 1.65, '0', 5, '1', '1', '1', '1', '1', 0);
+insert into [tax] ([ID], [Codigo], [Nome], [Descricao], [Ativo], [AliquotaPadrao], [AliquotaFixa], [Incidencia], [TributarNaEntrada], [TributarNaSaida], [TributarNaLoja], [AgregarAposDescontos], [AgregarAposEncargos], [ValorMinimoArrecadacao]) values ('BC18C687-8556-4B79-994B-8DE2F252536B', N'6', N'COFINS', N'Contribuição para o Financiamento da Seguridade Social', '1', 7.6, '0', 5, '1', '1', '1', '1', '1', 0);
+GO
+
+-- the accounting periods (Period, Competencia): every month from 2000 to 2050, code yyyy/MM, from its first to its
+-- last day (Competencia.GetMes finds a title's month by the month and year of Inicio)
+declare @inicio datetime = '20000101';
+while @inicio < '20510101'
+begin
+    insert into [Period] ([ID], [Codigo], [Nome], [Inicio], [Termino], [Ativo])
+    values (newid(), cast(year(@inicio) as nvarchar(4)) + N'/' + right(N'0' + cast(month(@inicio) as nvarchar(2)), 2),
+        right(N'0' + cast(month(@inicio) as nvarchar(2)), 2) + N'/' + cast(year(@inicio) as nvarchar(4)), @inicio, eomonth(@inicio), '1');
+    set @inicio = dateadd(month, 1, @inicio);
+end
+GO

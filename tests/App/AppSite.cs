@@ -110,7 +110,7 @@ namespace ralmelio.tests.App
         {
             var request = new HttpRequestMessage(HttpMethod.Post, BaseUrl + path)
             {
-                Content = new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")
+                Content = body as HttpContent ?? new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")
             };
             request.Headers.Add("Cookie", cookie);
             request.Headers.Add("X-Requested-With", "XMLHttpRequest");

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ralmelio.tests.App
+{
+    /// <summary>
+    /// The jobs that read the seed's reference rows (05-seed.sql), through the back office over
+    /// http: entries and exits by their nature's fiscal operation group, the NF-e import by the
+    /// taxes coded 1, 2, 5 and 6, and the accrual DRE by the titles' accounting periods.
+    /// </summary>
+    [Collection("App")]
+    public class ReferenceSeedTests
+    {
+        static readonly Random Acaso = new Random();
+        readonly AppSite site;
+
+        public ReferenceSeedTests(AppSite site)
+        {
+            this.site = site;
+        }
+
+        static string Cnpj()
+        {
+            var cnpj = string.Concat(Enumerable.Range(0, 8).Select(_ => Acaso.Next(10))) + "0001";
+            foreach (var pesos in new[] { new[] { 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 }, new[] { 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 } })
+            {
+                var resto = cnpj.Select((c, i) => (c - '0') * pesos[i]).Sum() % 11;
+                cnpj += resto < 2 ? 0 : 11 - resto;
+            }
+            return cnpj;
+        }
+
+        // Products are catalogue rows these jobs only read (their register is another job's).
+        static Guid[] ProdutoSku(string codigo)
+        {
+            Guid produto = Guid.NewGuid(), sku = Guid.NewGuid();
+            var conexao = new SqlConnectionStringBuilder("Data Source=127.0.0.1,14330;User ID=sa;Password=ralmelio") { InitialCatalog = AppSite.Database };
+            using (var conexaoSql = new SqlConnection(conexao.ConnectionString))
+            using (var comando = new SqlCommand("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, 'D8D8B0D9-37CD-4BB6-8119-40B62FBF7CE7', @p2, @p2, '1'); "
+                + "insert into [Product] ([ID]) values (@p0); insert into [SKU] ([ID], [ProductID]) values (@p1, @p0)", conexaoSql))
+            {
+                comando.Parameters.AddWithValue("@p0", produto);
+                comando.Parameters.AddWithValue("@p1", sku);
+                comando.Parameters.AddWithValue("@p2", codigo);
+                conexaoSql.Open();
+                comando.ExecuteNonQuery();
+            }
+            return new[] { produto, sku };
+        }
+
+        /// <summary>A company saved as the register screen saves it (PrepareNewFornecedor, PrepareNewFilial...), as a lookup gives it.</summary>
+        JObject Empresa(string prepareNew, string cnpj)
+        {
+            var empresa = site.Ok("/Empresa/" + prepareNew);
+            empresa["Codigo"] = "E" + cnpj;
+            empresa["Nome"] = empresa["RazaoSocial"] = "Empresa " + cnpj;
+            empresa["CNPJ"] = cnpj;
+            var salva = site.Ok("/Empresa/Save", new { item = empresa });
+            return new JObject { ["ID"] = salva["ID"], ["Codigo"] = salva["Codigo"], ["CNPJ"] = salva["CNPJ"] };
+        }
+
+        /// <summary>A nature of operation in the seeded fiscal operation group of that name, as Get answers it.</summary>
+        JToken Natureza(string grupo)
+        {
+            var grupoFiscal = ((JArray)site.Ok("/GrupoFiscalOperacao/GetAll", new { filtro = new { Nome = grupo } })).Single();
+            var natureza = site.Ok("/NaturezaOperacao/PrepareNew");
+            natureza["Codigo"] = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            natureza["Nome"] = grupo;
+            natureza["GrupoFiscalOperacao"] = grupoFiscal;
+            return site.Ok("/NaturezaOperacao/Get", new { id = site.Ok("/NaturezaOperacao/Save", new { item = natureza })["ID"] });
+        }
+
+        /// <summary>Two lines (2 x 20.00 and 3 x 30.00) shaped as PrepareNewItem gives them, linked to the document.</summary>
+        static JArray Itens(string chave, string documento, JToken id) => JArray.FromObject(new[] { 2, 3 }.Select(n =>
+        {
+            var ids = ProdutoSku(chave + n);
+            var item = Guid.NewGuid();
+            return new Dictionary<string, object>
+            {
+                ["ID"] = item,
+                [documento] = new { ID = id },
+                ["Sequencial"] = n - 1,
+                ["Produto"] = new { ID = ids[0], Codigo = chave + n, VariacaoPreco = 0 },
+                ["PercentualDesconto"] = 0,
+                ["PrecoUnitario1"] = 10m * n, ["PrecoUnitario2"] = 10m * n, ["PrecoUnitario3"] = 10m * n, ["PrecoUnitario4"] = 10m * n,
+                ["PrecoLiquido1"] = 10m * n, ["PrecoLiquido2"] = 10m * n, ["PrecoLiquido3"] = 10m * n, ["PrecoLiquido4"] = 10m * n,
+                ["Posicoes"] = new[] { new { ID = Guid.NewGuid(), Item = new { ID = item }, SKU = new { ID = ids[1] }, Quantidade = n } },
+            };
+        }));
+
+        [Fact]
+        public void EntradaAndSaida_SavedWithAReturnNatureAndTwoItems_AreMarkedReturns()
+        {
+            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var fornecedor = Empresa("PrepareNewFornecedor", Cnpj());
+            var filial = Empresa("PrepareNewFilial", Cnpj());
+
+            var entrada = site.Ok("/Entrada/PrepareNew");
+            entrada["NaturezaOperacao"] = Natureza("Devolução de venda");
+            entrada["Emitente"] = fornecedor;
+            entrada["Destinatario"] = new JObject { ["Empresa"] = filial };
+            entrada["Emissao"] = DateTime.Today;
+            entrada["Itens"] = Itens("E" + chave, "Entrada", entrada["ID"]);
+            entrada = site.Ok("/Entrada/Get", new { id = site.Ok("/Entrada/Save", new { item = entrada })["ID"] });
+            Assert.True(entrada.Value<bool>("IndicaDevolucao"));
+            Assert.Equal(2, ((JArray)entrada["Itens"]).Count);
+            Assert.Equal(130m, entrada.Value<decimal>("ValorTotal"));
+
+            var saida = site.Ok("/Saida/PrepareNew");
+            saida["NaturezaOperacao"] = Natureza("Devolução de compra");
+            saida["Emitente"] = new JObject { ["Empresa"] = filial };
+            saida["Destinatario"] = fornecedor;
+            saida["Itens"] = Itens("S" + chave, "Saida", saida["ID"]);
+            saida = site.Ok("/Saida/Save", new { item = saida });
+            Assert.True(saida.Value<bool>("IndicaDevolucao"));
+            Assert.False(saida.Value<bool>("IndicaTransferencia"));
+            Assert.Equal(2, ((JArray)saida["Itens"]).Count);
+            Assert.Equal(130m, saida.Value<decimal>("ValorTotal"));
+        }
+
+        [Fact]
+        public void Entrada_PrepareXml_ImportsBothLinesWithTheirFourTaxes()
+        {
+            var numero = Acaso.Next(100000, 999999).ToString();
+            string emitente = Cnpj(), destinatario = Cnpj();
+            Empresa("PrepareNewFornecedor", emitente);
+            Empresa("PrepareNewFilial", destinatario);
+            Func<int, string> det = n => $@"<det nItem=""{n}""><prod><cProd>C{numero}{n}</cProd><cEAN>SEM GTIN</cEAN><xProd>Camiseta {n}</xProd><NCM>61091000</NCM><CFOP>5102</CFOP>
+                <uCom>UN</uCom><qCom>{n}</qCom><vUnCom>50</vUnCom><vProd>{50 * n}</vProd><cEANTrib>SEM GTIN</cEANTrib><uTrib>UN</uTrib><qTrib>{n}</qTrib><vUnTrib>50</vUnTrib></prod>
+                <imposto><ICMS><ICMS00><orig>0</orig><CST>00</CST><vBC>{50 * n}</vBC><pICMS>18</pICMS><vICMS>{9 * n}</vICMS></ICMS00></ICMS>
+                <IPI><cEnq>999</cEnq><IPINT><CST>53</CST></IPINT></IPI><PIS><PISNT><CST>07</CST></PISNT></PIS><COFINS><COFINSNT><CST>07</CST></COFINSNT></COFINS></imposto></det>";
+            var xml = $@"<?xml version=""1.0"" encoding=""UTF-8""?><nfeProc xmlns=""http://www.portalfiscal.inf.br/nfe"" versao=""4.00""><NFe><infNFe Id=""NFe{numero}"" versao=""4.00"">
+                <ide><cNF>{numero}</cNF><natOp>Venda</natOp><mod>55</mod><serie>1</serie><nNF>{numero}</nNF><dhEmi>{DateTime.Today:yyyy-MM-dd}T10:00:00-03:00</dhEmi><tpNF>1</tpNF><cMunFG>3550308</cMunFG><tpImp>1</tpImp><tpEmis>1</tpEmis><tpAmb>2</tpAmb><finNFe>1</finNFe><indFinal>0</indFinal></ide>
+                <emit><CNPJ>{emitente}</CNPJ><xNome>Fornecedor</xNome><CRT>3</CRT></emit><dest><CNPJ>{destinatario}</CNPJ><xNome>Loja</xNome></dest>{det(1)}{det(2)}
+                <total><ICMSTot><vBC>150</vBC><vICMS>27</vICMS><vProd>150</vProd><vFrete>0</vFrete><vSeg>0</vSeg><vDesc>0</vDesc><vNF>150</vNF></ICMSTot></total>
+                <transp><modFrete>9</modFrete><transporta><xNome>Transportadora</xNome></transporta><vol><qVol>1</qVol><esp>Caixa</esp><marca>M</marca><pesoL>1</pesoL><pesoB>1</pesoB></vol></transp>
+                </infNFe></NFe><protNFe versao=""4.00""><infProt><tpAmb>2</tpAmb><chNFe>3526{emitente}55001{numero.PadLeft(9, '0')}1{numero.PadLeft(8, '0')}0</chNFe><dhRecbto>{DateTime.Today:yyyy-MM-dd}T10:01:00-03:00</dhRecbto><nProt>1{numero}</nProt><cStat>100</cStat></infProt></protNFe></nfeProc>";
+
+            // The entry screen posts the chosen nature with the XML file (multipart form, as a file input sends it).
+            var natureza = Natureza("Compra");
+            var resposta = site.Send("/Entrada/PrepareXml", new MultipartFormDataContent
+            {
+                { new StringContent(natureza.Value<string>("ID")), "item.NaturezaOperacao.ID" },
+                { new StringContent(natureza["GrupoFiscalOperacao"].Value<string>("ID")), "item.NaturezaOperacao.GrupoFiscalOperacao.ID" },
+                { new StringContent(natureza["GrupoFiscalOperacao"].Value<string>("Codigo")), "item.NaturezaOperacao.GrupoFiscalOperacao.Codigo" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes(xml)), "file", "nfe" + numero + ".xml" },
+            });
+            var json = JObject.Parse(resposta.Content.ReadAsStringAsync().Result);
+            Assert.True(resposta.StatusCode == HttpStatusCode.OK && json.Value<int>("Status") == 0, json.ToString());
+
+            var nota = site.Ok("/NotaFiscal/Get", new { id = json["Data"]["NotaFiscal"]["ID"] });
+            Assert.Equal(2, ((JArray)nota["Itens"]).Count);
+            foreach (var item in nota["Itens"])
+                Assert.Equal(new[] { "1:5", "2:1", "5:5", "6:5" },
+                    item["Impostos"].Select(a => a["Imposto"].Value<string>("Codigo") + ":" + a.Value<int>("Incidencia")).OrderBy(a => a));
+        }
+
+        [Fact]
+        public void DRE_AccrualRegime_CountsTheMonthsReceivablesCardsAndPayables()
+        {
+            var filial = new JObject { ["Empresa"] = new JObject { ["ID"] = Empresa("PrepareNewFilial", Cnpj())["ID"] } };
+            var empresa = new JObject { ["Empresa"] = filial["Empresa"] };
+            Action<string, decimal, string, JObject> salva = (classe, valor, parte, quem) =>
+            {
+                var fatura = site.Ok("/" + classe + "/PrepareNew");
+                fatura["Nome"] = classe;
+                fatura["ValorOriginal"] = valor;
+                fatura["Filial"] = filial;
+                fatura[parte] = quem;
+                site.Ok("/" + classe + "/Save", new { item = fatura });
+            };
+            salva("FaturaReceber", 100m, "Cliente", empresa);
+            salva("CartaoReceber", 120.50m, "Cliente", empresa);
+            salva("FaturaPagar", 300.11m, "Fornecedor", empresa);
+
+            var dre = (JArray)site.Ok("/DRE/GetAll", new { regime = 0, ano = DateTime.Today.Year, filial });
+            Assert.Equal(-79.61m, dre.Sum(a => a.Value<decimal>("Total")));
+        }
+    }
+}
