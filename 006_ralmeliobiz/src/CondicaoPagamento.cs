@@ -313,6 +313,7 @@ namespace ralmelio.biz
             // including those marked Deleted.
             foreach (var parcela in parcelas)
             {
+                parcela.CondicaoPagamento = new entities.CondicaoPagamento { ID = item.ID };
                 data.SaveParcelaPagamento(parcela);
             }
 

@@ -28,6 +28,8 @@ namespace ralmelio.biz
         public entities.IndiceMonetario Get(Guid id)
         {
             var item = this._data.Get(id);
+            if (item != null)
+                item.Valores = this._data.ValorIndiceMonetario.GetAll(new entities.ValorIndiceMonetario { IndiceMonetario = new entities.IndiceMonetario { ID = item.ID } });
             return item;
         }
 

@@ -4395,7 +4395,7 @@ select
     r1.[Nome] as [GrupoFiscalOperacao.Nome],
     r1.[TipoMovimentacao] as [GrupoFiscalOperacao.TipoMovimentacao],
     r1.[IndicadorOperacao] as [GrupoFiscalOperacao.IndicadorOperacao],
-    cast(null as int) as [Mercado],
+    t1.[MarketCode] as [Mercado],
     t1.[SelfReferenceCode] as [Loja.CodigoAutoReferencia],
     t1.[InState] as [Loja.IndicaDentroEstado],
     o.[CreatedOn] as [CriadoEm],
@@ -8032,8 +8032,8 @@ select
     r1.[Code] as [IndiceMonetario.Codigo],
     r1.[Name] as [IndiceMonetario.Nome],
     t0.[Date] as [Data],
-    t0.[Rate] as [Valor]
-  from [BankPortfolio] t0
+    t0.[Value] as [Valor]
+  from [IndexRate] t0
     left join [Object] r1 on r1.[ID] = t0.[IndexID]
 GO
 

@@ -173,7 +173,7 @@ namespace ralmelio.data
             command.DataQuery.AddColumnItem("NSUType", 0);
             command.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
 
-            (entity.Parcelamento ?? new List<ralmelio.entities.ParcelamentoBandeiraCartao>()).ForEach(q => ParcelamentoBandeiraCartao.BuildSaveCommand(q));
+            (entity.Parcelamento ?? new List<ralmelio.entities.ParcelamentoBandeiraCartao>()).ForEach(q => { q.BandeiraCartao = new ralmelio.entities.BandeiraCartao { ID = entity.ID }; ParcelamentoBandeiraCartao.BuildSaveCommand(q); });
         }
         
         ParcelamentoBandeiraCartao _parcelamentoBandeiraCartao;

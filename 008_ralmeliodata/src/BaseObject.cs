@@ -432,7 +432,7 @@ namespace ralmelio.data
             var query = $@"
                         update Product set TaxCompositionGroupID = null where TaxCompositionGroupID = '{entity.ID}'
                         update TaxComposition set CriteriaTaxCompositionGroupID = null where CriteriaTaxCompositionGroupID = '{entity.ID}'
-                        delete from [TaxCompositionGroup] where ID = '{entity.ID}'
+                        delete from [{TableName}] where ID = '{entity.ID}'
                         delete from [object] where ID = '{entity.ID}'";
 
             CommandBuilder.AddConstantFragment(query);

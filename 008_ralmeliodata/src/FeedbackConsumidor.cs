@@ -153,16 +153,17 @@ namespace ralmelio.data
             TableCommandFragmentGenerator commandToTable = CommandBuilder.AddTableFragment(this.TableName, ChangeKind);
             commandToTable.DataQuery.AddColumnItem("ID", entity.ID, true);
             commandToTable.DataQuery.AddColumnItem("CustomerID", entity.Cliente.Contato.ID);
-            commandToTable.DataQuery.AddColumnItem("SellerID", entity?.Vendedor.Contato.ID);
-            commandToTable.DataQuery.AddColumnItem("BusinessUnitID", entity?.Filial.Empresa.ID);
-            commandToTable.DataQuery.AddColumnItem("CRMCampaignID", entity?.CampanhaCRM.ID);
-            commandToTable.DataQuery.AddColumnItem("ProductID", entity?.Produto.ID);
+            commandToTable.DataQuery.AddColumnItem("SellerID", entity?.Vendedor?.Contato?.ID);
+            commandToTable.DataQuery.AddColumnItem("BusinessUnitID", entity?.Filial?.Empresa?.ID);
+            commandToTable.DataQuery.AddColumnItem("CRMCampaignID", entity?.CampanhaCRM?.ID);
+            commandToTable.DataQuery.AddColumnItem("ProductID", entity?.Produto?.ID);
             commandToTable.DataQuery.AddColumnItem("Comment", entity.Comentario);
             commandToTable.DataQuery.AddColumnItem("CreatedOn", "GETDATE()", isPrimaryKey: false, isPartOfTheCommand: true);
             commandToTable.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }
         protected override ChangeKind GetChangeKindFor(entities.FeedbackConsumidor item)
         {
+            if (item.ID == Guid.Empty) item.ID = Guid.NewGuid();
             return ChangeKind.Insert;
         }
     }

@@ -117,7 +117,10 @@ namespace ralmelio.data
 
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
             foreach (var posicao in entity.Posicoes ?? new List<ralmelio.entities.Posicao>())
+            {
+                posicao.Grade = new ralmelio.entities.Grade { ID = entity.ID };
                 Posicao.BuildSaveCommand(posicao);
+            }
         }
 
         public override void Delete(Guid id)

@@ -52,9 +52,9 @@ namespace ralmelio.data
                     if (filtro.Romaneio.Codigo.ToHasValue())
                         where += " and [Romaneio.Codigo] like '" + filtro.Romaneio.Codigo.ToSqlString(true) + "'";
                     if (filtro.Romaneio.Tipo.HasValue)
-                        where += $" and [Romaneio.Tipo] = '{filtro.Romaneio.Tipo}'";
+                        where += $" and [Romaneio.Tipo] = '{(int)filtro.Romaneio.Tipo}'";
                     if (filtro.Romaneio.Status.HasValue)
-                        where += $" and [Romaneio.Status] = '{filtro.Romaneio.Status}'";
+                        where += $" and [Romaneio.Status] = '{(int)filtro.Romaneio.Status}'";
 
                     if (filtro.Romaneio.Filial != null)
                     {

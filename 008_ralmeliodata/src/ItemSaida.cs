@@ -98,7 +98,7 @@ namespace ralmelio.data
 						whereSQL += " and [Saida.Codigo] like '" + filtro.Saida.Codigo.ToSqlString(true) + "'";
 
 					if (filtro.Saida.Status != null)
-						whereSQL += string.Format(" and [Saida.Status] = '{0}'", filtro.Saida.Status.ToString().Replace("'", "''"));
+						whereSQL += string.Format(" and [Saida.Status] = '{0}'", (int)filtro.Saida.Status);
 
 					if (filtro.Saida.Emitente != null)
 					{

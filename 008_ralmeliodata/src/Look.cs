@@ -174,19 +174,23 @@ namespace ralmelio.data
                 table.DataQuery.AddColumnItem("Active", true);
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID));
 
-            foreach (var value in entity.Produtos)
+            CommandBuilder.AddTableFragment(_lookProduto.TableName, entities.ChangeKind.Delete).DataQuery.AddWhereItem("LookID", entity.ID);
+            foreach (var value in entity.Produtos.Where(a => !a.Deleted))
             {
                 var Value = value;
 
-                Value.ID = (value.ID == Guid.Empty) ? Guid.NewGuid() : value.ID;
-
-                var valTable = CommandBuilder.AddTableFragment(_lookProduto.TableName, ChangeKind);
-                valTable.DataQuery.AddColumnItem("ID", Value.ID, true);
+                var valTable = CommandBuilder.AddTableFragment(_lookProduto.TableName, entities.ChangeKind.Insert);
+                valTable.DataQuery.AddColumnItem("ID", Guid.NewGuid(), true);
                 valTable.DataQuery.AddColumnItem("LookID", entity.ID);
                 valTable.DataQuery.AddColumnItem("ProductID", Value.ID);
                 valTable.DataQuery.AddColumnItem("Active", Value.Ativo);
-                valTable.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID));
             }
+        }
+
+        public override void BuildDeleteCommand(entities.Look entity)
+        {
+            CommandBuilder.AddTableFragment(_lookProduto.TableName, entities.ChangeKind.Delete).DataQuery.AddWhereItem("LookID", entity.ID);
+            base.BuildDeleteCommand(entity);
         }
 
         public entities.Produto GetProduto(Guid lookProdutoID)

@@ -68,7 +68,7 @@ namespace ralmelio.data
                     where += string.Format(" and [GrupoFiscalOperacao.TipoMovimentacao] = '{0}'", (int)filtro.GrupoFiscalOperacao.TipoMovimentacao.Value);
 
                 if (filtro.Mercado.HasValue)
-                    where += string.Format(" and [Mercado] = '{0}'", filtro.Mercado.Value);
+                    where += string.Format(" and [Mercado] = '{0}'", (int)filtro.Mercado.Value);
             }
 
             if (!string.IsNullOrWhiteSpace(where))

@@ -234,7 +234,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += $" and (Codigo + Nome + Descricao + [Cliente.Contato.Codigo] + [Cliente.Contato.Nome] + [Cliente.Contato.CPF] like '{chaves.ToSqlSearchKey()}')";
+                where += $" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Cliente.Contato.Codigo], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CPF], '') like '{chaves.ToSqlSearchKey()}')";
             if (filtro != null)
             {
                 if (filtro.Filial != null)

@@ -949,6 +949,14 @@ namespace ralmelio.data
             }
         }
 
+        public override void BuildDeleteCommand(ralmelio.entities.Produto entity)
+        {
+            _codigoBarra.GetAll(new ralmelio.entities.CodigoBarra { SKU = new ralmelio.entities.SKU { Produto = new ralmelio.entities.Produto { ID = entity.ID } } })
+                .ForEach(a => this.CommandBuilder.AddTableFragment("BarCode", ChangeKind.Delete).DataQuery.AddWhereItem("ID", a.ID));
+            this.CommandBuilder.AddTableFragment("SKU", ChangeKind.Delete).DataQuery.AddWhereItem("ProductID", entity.ID);
+            base.BuildDeleteCommand(entity);
+        }
+
         #endregion
 
         #region Sub-Entidades

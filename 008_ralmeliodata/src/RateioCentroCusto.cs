@@ -102,6 +102,15 @@ namespace ralmelio.data
             RateioCentroCusto.DataQuery.AddColumnItem("ID", entity.ID, true);
             RateioCentroCusto.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
 
+            foreach (var item in entity.Itens ?? new List<entities.ItemRateioCentroCusto>())
+            {
+                var ItemRateioCentroCusto = CommandBuilder.AddTableFragment("CostCenterSplittingItem", GetChangeKindFor("CostCenterSplittingItem", item));
+                ItemRateioCentroCusto.DataQuery.AddColumnItem("ID", item.ID, true);
+                ItemRateioCentroCusto.DataQuery.AddColumnItem("CostCenterSplittingID", entity.ID);
+                ItemRateioCentroCusto.DataQuery.AddColumnItem("CostCenterID", item.CentroCusto?.ID.ToNullIfEmpty());
+                ItemRateioCentroCusto.DataQuery.AddColumnItem("Rate", item.PercentualRateio);
+                ItemRateioCentroCusto.DataQuery.AddWhereItem(new PairColumnValue("ID", item.ID), Conditional.Equal);
+            }
         }
 
         #endregion

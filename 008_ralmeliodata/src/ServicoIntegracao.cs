@@ -94,7 +94,7 @@ namespace ralmelio.data
             var cond = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                cond += string.Format(" and (codigo + nome + descricao + coalesce([Origem.Codigo], '') + (case [UltimoEvento.Status] when 0 then 'Normal' when 1 then 'Em Execução' when 2 then 'Aguardando próxima execução' when 3 then 'Crítico' else 'Normal' end ) ) like '{0}'", chaves.ToSqlSearchKey());
+                cond += string.Format(" and (codigo + nome + coalesce(descricao, '') + coalesce([Origem.Codigo], '') + (case [UltimoEvento.Status] when 0 then 'Normal' when 1 then 'Em Execução' when 2 then 'Aguardando próxima execução' when 3 then 'Crítico' else 'Normal' end ) ) like '{0}'", chaves.ToSqlSearchKey());
 
             if (filtro != null)
             {

@@ -7,10 +7,10 @@ namespace ralmelio.data
 {
     public class ValorIndiceMonetario : Base<entities.ValorIndiceMonetario>
     {
-        public ValorIndiceMonetario(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider) : base("BankPortfolio", commandBuilder, syncTaskProvider)
+        public ValorIndiceMonetario(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider) : base("IndexRate", commandBuilder, syncTaskProvider)
         {
         }
-        public ValorIndiceMonetario() : base("BankPortfolio")
+        public ValorIndiceMonetario() : base("IndexRate")
         { }
         protected override string GetQuery()
         {
@@ -127,7 +127,7 @@ namespace ralmelio.data
             var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
             table.DataQuery.AddColumnItem("ID", entity.ID, true);
             table.DataQuery.AddColumnItem("Date", entity.Data);
-            table.DataQuery.AddColumnItem("Rate", entity.Valor);
+            table.DataQuery.AddColumnItem("Value", entity.Valor);
             if(entity.IndiceMonetario != null)
                 table.DataQuery.AddColumnItem("IndexID", entity.IndiceMonetario.ID.ToNullIfEmpty());
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);

@@ -129,7 +129,7 @@ namespace ralmelio.data
 
             if (chaves.ToHasValue())
                 condicao += " and " +
-                                "(Codigo + Nome + Descricao + [Cliente.Contato.Codigo] + [Cliente.Contato.Nome] + [Cliente.Contato.CPF]" +
+                                "(Codigo + Nome + coalesce(Descricao, '') + coalesce([Cliente.Contato.Codigo], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CPF], '')" +
                                 " like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
