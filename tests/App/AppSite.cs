@@ -1,9 +1,11 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web.Configuration;
@@ -68,6 +70,9 @@ namespace ralmelio.tests.App
                     Thread.Sleep(500);
                 }
             // System.Web's MachineKey reads no test configuration here: it is given the site's keys.
+            // System.Web takes ConfigurationManager over on the way; the tests' own is put back after.
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var configuracao = sistema.GetValue(null);
             var key = XDocument.Load(Path.Combine(dir.FullName, "005_ralmelioappControllers", "Web.config")).Descendants("machineKey").Single();
             var section = (MachineKeySection)WebConfigurationManager.GetSection("system.web/machineKey");
             section.ValidationKey = (string)key.Attribute("validationKey");
@@ -75,6 +80,7 @@ namespace ralmelio.tests.App
             section.Validation = (MachineKeyValidation)Enum.Parse(typeof(MachineKeyValidation), (string)key.Attribute("validation"));
             section.Decryption = (string)key.Attribute("decryption");
             cookie = ".AspNet.ApplicationCookie=" + SignInCookie(ralmelio.tests.Database.DatabaseFixture.Administrador.ToString(), "Administrador");
+            sistema.SetValue(null, configuracao);
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
