@@ -130,7 +130,7 @@ namespace ralmelio.app.Controllers
                 var itens = new List<ItemPedidoCompra>();
 
                 foreach (var pedido in pedidoCompras)
-                    foreach (var item in pedido.Itens)
+                    foreach (var item in biz.Get(pedido.ID).Itens)
                     {
                         // Each item gets a link back to its order so the flat list can still show
                         // order data.
@@ -161,7 +161,7 @@ namespace ralmelio.app.Controllers
             {
                 var tempoInicial = DateTime.Now;
 
-                var biz = new ralmelio.biz.PedidoCompra();
+                var biz = new ralmelio.biz.PedidoCompra { Credentials = User.GetCredentials() };
                 res.Data = biz.PrepareNew();
                 res.Status = JsonResponseStatus.Êxito;
                 res.Message = $"{(DateTime.Now - tempoInicial).TotalSeconds:N2} segundos.";

@@ -884,7 +884,18 @@ namespace ralmelio.app.Controllers
       {
         var start = DateTime.Now;
         var biz = new ralmelio.analytics.ItemVendaVarejo { Credentials = User.GetCredentials() };
-        // The range filters are passed exactly as received. tipoPeriodo is not applied here.
+        filtroDe = filtroDe ?? new ItemVendaVarejo();
+        filtroAte = filtroAte ?? new ItemVendaVarejo();
+        filtroDe.VendaVarejo = filtroDe.VendaVarejo ?? new VendaVarejo();
+        filtroAte.VendaVarejo = filtroAte.VendaVarejo ?? new VendaVarejo();
+        var periodo = new FaixaDatas
+        {
+          De = filtroDe.VendaVarejo.Emissao,
+          Ate = filtroAte.VendaVarejo.Emissao,
+        };
+        periodo = AdjustPeriodo(tipoPeriodo, periodo);
+        filtroDe.VendaVarejo.Emissao = periodo.De;
+        filtroAte.VendaVarejo.Emissao = periodo.Ate;
         var result = biz.GroupAllGrupo(filtro, filtroDe, filtroAte);
         // Builds two column series keyed by Nome. One holds the value, shown; the other holds the
         // piece count, hidden at first. A duplicate Nome makes ToDictionary throw.

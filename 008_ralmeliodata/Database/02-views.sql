@@ -3245,7 +3245,7 @@ select
     t0.[ProductVariantID] as [Variante.ID],
     r9.[Code] as [Variante.Codigo],
     r9.[Name] as [Variante.Nome],
-    cast(null as float) as [Quantidade.Entregar],
+    t0.[DeliveringQtty] as [Quantidade.Entregar],
     t0.[DeliveredQtty] as [Quantidade.Entregue],
     t0.[CancelledQtty] as [Quantidade.Cancelada],
     t0.[Qtty] as [Quantidade.Total],
@@ -3754,7 +3754,7 @@ select
     left join [Object] r1 on r1.[ID] = t0.[ARCardDueID]
     left join [ARCardDue] r2 on r2.[ID] = t0.[ARCardDueID]
     left join [Object] r3 on r3.[ID] = r2.[ARCardID]
-    left join [ARCard] r4 on r4.[ID] = t0.[ARCardDueID]
+    left join [ARCard] r4 on r4.[ID] = r2.[ARCardID]
     left join [Object] r5 on r5.[ID] = r4.[CustomerID]
     left join [BusinessPartner] r6 on r6.[ID] = r4.[CustomerID]
     left join [Contact] r7 on r7.[ID] = r4.[CustomerID]
@@ -5095,7 +5095,7 @@ select
   from [Object] o
     join [ARCardDue] t1 on t1.[ID] = o.[ID]
     left join [Object] r1 on r1.[ID] = t1.[ARCardID]
-    left join [ARCard] t2 on t2.[ID] = o.[ID]
+    left join [ARCard] t2 on t2.[ID] = t1.[ARCardID]
     left join [Object] r2 on r2.[ID] = t2.[CustomerID]
     left join [BusinessPartner] r3 on r3.[ID] = t2.[CustomerID]
     left join [Contact] r4 on r4.[ID] = t2.[CustomerID]

@@ -278,7 +278,7 @@ order by " + string.Join(",", ordem);
             var expressoes = consultaDinamica.Expressoes.OrderBy(a => a.Sequencia).Select(a =>
                 "[" + a.Rotulo + "] = " + a.Expressao).ToArray();
 
-            var agrupamentos = consultaDinamica.Expressoes.Where(a => a.Tipo == ConsultaDinamicaTipoExpressao.Agregada).OrderBy(a => a.Sequencia).Select(a =>
+            var agrupamentos = consultaDinamica.Expressoes.Where(a => a.Tipo == ConsultaDinamicaTipoExpressao.Agrupamento).OrderBy(a => a.Sequencia).Select(a =>
                 a.Expressao ?? "").ToArray();
 
             var ordem = consultaDinamica?.Ordem?.OrderBy(a => a.Sequencia).Select(a =>

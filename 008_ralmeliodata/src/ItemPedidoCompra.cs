@@ -317,7 +317,7 @@ namespace ralmelio.data
             {
                 tableFragment.DataQuery.AddColumnItem("Qtty", entity.Quantidade.Total);
                 tableFragment.DataQuery.AddColumnItem("DeliveredQtty", entity.Quantidade.Entregue);
-                tableFragment.DataQuery.AddColumnItem("DeliveringQtty", entity.Quantidade.Entregue);
+                tableFragment.DataQuery.AddColumnItem("DeliveringQtty", entity.Quantidade.Entregar);
                 tableFragment.DataQuery.AddColumnItem("CancelledQtty", entity.Quantidade.Cancelada);
             }
             tableFragment.DataQuery.AddColumnItem("UnitCost", entity.PrecoLiquido);

@@ -552,34 +552,6 @@ namespace ralmelio.data
 				}
 			}
 			#endregion
-			#region Relação do objeto: Cartao [OneRelationship]
-			if (entity.Cartao != null && entity.Cartao.ID.ToNullIfEmpty() != null)
-			{
-				var cartaoChangeKind = this.GetChangeKindFor("ARCard", entity.Cartao.ID);
-				var cartaocf = this.CommandBuilder.AddTableFragment("ARCard", cartaoChangeKind);
-				cartaocf.DataQuery.AddColumnItem("ID", entity.ID, true);
-				var customerId = entity.Cartao.Cliente?.Empresa?.ID.ToNullIfEmpty() ?? entity.Cartao.Cliente?.Contato?.ID.ToNullIfEmpty();
-				if (customerId != null)
-					cartaocf.DataQuery.AddColumnItem("CustomerID", customerId.Value);
-				if (entity.Cartao.Filial?.Empresa != null)
-					cartaocf.DataQuery.AddColumnItem("BusinessUnitID", entity.Cartao.Filial.Empresa.ID.ToNullIfEmpty());
-				if (entity.Cartao.Origem != null)
-					cartaocf.DataQuery.AddColumnItem("OriginID", entity.Cartao.Origem.ID.ToNullIfEmpty());
-				if (entity.Cartao.Bandeira != null)
-					cartaocf.DataQuery.AddColumnItem("CardBrandID", entity.Cartao.Bandeira.ID.ToNullIfEmpty());
-				cartaocf.DataQuery.AddColumnItem("DateOfIssue", entity.Cartao.Emissao);
-				cartaocf.DataQuery.AddColumnItem("Amount", entity.Cartao.ValorOriginal.GetValueOrDefault());
-				cartaocf.DataQuery.AddColumnItem("Outstanding", entity.Cartao.ValorEmAberto.GetValueOrDefault());
-				cartaocf.DataQuery.AddColumnItem("PaidAmount", entity.Cartao.ValorLiquidado.GetValueOrDefault());
-				cartaocf.DataQuery.AddColumnItem("RebateAmount", entity.ValorAbatido.GetValueOrDefault());
-				cartaocf.DataQuery.AddColumnItem("TaxRate", entity.Cartao.PercentualTaxa.GetValueOrDefault());
-				cartaocf.DataQuery.AddColumnItem("Installment", entity.Cartao.NumeroParcelas);
-				cartaocf.DataQuery.AddColumnItem("PartialCardNumber", entity.Cartao.NumeroCartaoParcial);
-				cartaocf.DataQuery.AddColumnItem("AuthorizationCode", entity.Cartao.CodigoAutorizacao);
-				cartaocf.DataQuery.AddColumnItem("GatewayTransactionCode", entity.Cartao.CodigoTransacao);
-				cartaocf.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.Cartao.ID), Conditional.Equal);
-			}
-			#endregion
 		}
 
 		#endregion
