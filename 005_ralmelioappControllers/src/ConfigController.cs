@@ -342,17 +342,16 @@ namespace ralmelio.app.Controllers
                 if (User.GetCredentials() != DefaultCredentials.Sistema)
                     throw new UnauthorizedAccessException("Acesso negado.");
 
-                List<Rota> nomes = _allNavegacao.Select(a => a.Rota).Distinct().ToList();
-                List<Rota> comModuloPrincipal = _allNavegacao
-                    .Where(a => nomes.Contains(a.Rota))
-                    .Where(a => a.Modulo == a.ModuloPrincipal)
-                    .Select(a => a.Rota).ToList();
+                List<Rota> nomes = _allNavegacao.Select(a => a.Rota).GroupBy(a => a.Codigo).Select(g => g.First()).ToList();
+                List<Rota> comModuloPrincipal = nomes
+                    .Where(r => _allNavegacao.Any(a => a.Rota.Codigo == r.Codigo && a.Modulo == a.ModuloPrincipal))
+                    .ToList();
                 IEnumerable<Rota> semModuloPrincipal = nomes.Where(a => !comModuloPrincipal.Contains(a));
 
                 List<Rota> comNavegacaoDuplicada = _allNavegacao
                     .Where(a => a.Modulo == a.ModuloPrincipal)
-                    .GroupBy(a => a.Rota)
-                    .Select(g => new { Codigo = g.Key, Linhas = g.Count() })
+                    .GroupBy(a => a.Rota.Codigo)
+                    .Select(g => new { Codigo = g.First().Rota, Linhas = g.Count() })
                     .Where(a => a.Linhas > 1)
                     .Select(a => a.Codigo)
                     .ToList();

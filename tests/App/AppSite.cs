@@ -68,6 +68,10 @@ namespace ralmelio.tests.App
                     Thread.Sleep(500);
                 }
             // System.Web's MachineKey reads no test configuration here: it is given the site's keys.
+            // Reading its section puts System.Web's configuration in place of the tests' own for
+            // ConfigurationManager (whose connection strings the other tests read): that is put back.
+            var configSystem = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            var testsConfig = configSystem.GetValue(null);
             var key = XDocument.Load(Path.Combine(dir.FullName, "005_ralmelioappControllers", "Web.config")).Descendants("machineKey").Single();
             var section = (MachineKeySection)WebConfigurationManager.GetSection("system.web/machineKey");
             section.ValidationKey = (string)key.Attribute("validationKey");
@@ -75,10 +79,11 @@ namespace ralmelio.tests.App
             section.Validation = (MachineKeyValidation)Enum.Parse(typeof(MachineKeyValidation), (string)key.Attribute("validation"));
             section.Decryption = (string)key.Attribute("decryption");
             cookie = ".AspNet.ApplicationCookie=" + SignInCookie(ralmelio.tests.Database.DatabaseFixture.Administrador.ToString(), "Administrador");
+            configSystem.SetValue(null, testsConfig);
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
-        static string SignInCookie(string id, string nome)
+        internal static string SignInCookie(string id, string nome)
         {
             const string type = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/";
             using (var buffer = new MemoryStream())

@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ralmelio.tests.Database;
+using Xunit;
+using DefaultCredentials = ralmelio.biz.Security.DefaultCredentials;
+
+namespace ralmelio.tests.App
+{
+    /// <summary>
+    /// The back office's shell over http (Scripts/app.js): its routes and menus from the seed, the
+    /// screens they open, a screen's save of the whole item, the carrier screen and the module check.
+    /// </summary>
+    [Collection("App")]
+    public class ShellTests
+    {
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromMinutes(5) };
+        readonly AppSite site;
+
+        public ShellTests(AppSite site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>The text of a request with the sign-in cookie of the user given; the HTTP status must be 200.</summary>
+        static string Call(HttpMethod method, string path, Guid usuario, object body = null)
+        {
+            var request = new HttpRequestMessage(method, AppSite.BaseUrl + path);
+            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            request.Headers.Add("Cookie", ".AspNet.ApplicationCookie=" + AppSite.SignInCookie(usuario.ToString(), "Usuario"));
+            var response = client.SendAsync(request).Result;
+            var text = response.Content.ReadAsStringAsync().Result;
+            Assert.True(response.StatusCode == HttpStatusCode.OK, $"{path}: {(int)response.StatusCode} {text}");
+            return text;
+        }
+
+        /// <summary>The Data of an action called as the system account, which must answer Status 0.</summary>
+        static JToken Sistema(string path, object body = null)
+        {
+            var json = JObject.Parse(Call(HttpMethod.Post, path, DefaultCredentials.Sistema, body ?? new { }));
+            Assert.True(json.Value<int>("Status") == 0, $"{path}: {json}");
+            return json["Data"];
+        }
+
+        /// <summary>What a screen's partial hands the client controller (Views/Shared/_Tela.cshtml).</summary>
+        static JObject Tela(string partial)
+        {
+            var init = Regex.Match(Call(HttpMethod.Get, partial, DatabaseFixture.Administrador), "ng-init=\"inicia\\((.*?)\\)\"");
+            Assert.True(init.Success, partial);
+            return JObject.Parse(WebUtility.HtmlDecode(init.Groups[1].Value));
+        }
+
+        [Fact]
+        public void Shell_GetsRoutesAndMenus_AndEachEntryOpensItsScreen()
+        {
+            var rotas = site.Ok("/Config/GetAllRota").ToDictionary(r => (string)r["Codigo"]);
+            Assert.Equal("/empresa", (string)rotas["state-empresa"]["Url"]);
+            Assert.Equal("/Empresa/Index", (string)rotas["state-empresa"]["UrlTemplate"]);
+            Assert.Equal("EmpresaController", (string)rotas["state-empresa"]["Controlador"]);
+            Assert.Equal("/empresa/edit/:id", (string)rotas["state-empresa-edit"]["Url"]);
+
+            var modulos = site.Ok("/Config/GetAllNavegacaoModulo");
+            Assert.Equal(new[] { "Varejo", "Atacado", "Operação", "Financeiro", "Gerencial" }, modulos.Select(m => (string)m["Modulo"]));
+            foreach (var modulo in modulos)
+            {
+                var entradas = new[] { "Principal", "Secundario", "Report" }
+                    .SelectMany(tipo => site.Ok("/Config/GetAllNavegacao" + tipo, new { modulo = (string)modulo["Modulo"] })).ToList();
+                Assert.Contains(entradas, n => (string)n["Tipo"] == "Principal");
+                Assert.All(entradas, n => Assert.Contains((string)n["Rota"]["Codigo"], rotas.Keys));
+                // the module's page and its principal screens, as ui-router fetches their partials
+                foreach (var navegacao in entradas.Where(n => (string)n["Tipo"] == "Principal").Prepend(modulo))
+                    Call(HttpMethod.Get, (string)rotas[(string)navegacao["Rota"]["Codigo"]]["UrlTemplate"], DatabaseFixture.Administrador);
+            }
+            Assert.Equal("/Empresa/GetAll", (string)Tela("/Empresa/Index")["acoes"]["getAll"]);
+        }
+
+        [Fact]
+        public void Empresa_SaveOfTheWholeItem_OverAThousandMembers()
+        {
+            var nova = site.Ok("/Empresa/PrepareNew");
+            nova["RazaoSocial"] = nova["Nome"] = "Empresa " + Guid.NewGuid().ToString("N");
+            var id = (string)site.Ok("/Empresa/Save", new { item = nova })["ID"];
+
+            // The company as Get returns it, with addresses added on the form until MVC's default limit is passed.
+            var item = (JObject)site.Ok("/Empresa/Get", new { id });
+            for (var i = 0; item.Descendants().OfType<JValue>().Count() <= 1000; i++)
+            {
+                Assert.True(i < 10);
+                item = (JObject)site.Ok("/Empresa/PrepareNewEndereco", new { item });
+            }
+            Assert.Equal(id, (string)site.Ok("/Empresa/Save", new { item })["ID"]);
+        }
+
+        [Fact]
+        public void Transportadora_ListsOnlyCarriers_AndAddStartsACarrier()
+        {
+            var chave = Guid.NewGuid().ToString("N");
+            var empresa = site.Ok("/Empresa/PrepareNew");
+            empresa["RazaoSocial"] = empresa["Nome"] = "Empresa " + chave;
+            site.Ok("/Empresa/Save", new { item = empresa });
+
+            var add = Tela("/Transportadora/Add");
+            var transportadora = site.Ok((string)add["acoes"]["prepareNew"]);
+            Assert.True((bool)transportadora["IndicaTransportadora"]);
+            transportadora["RazaoSocial"] = transportadora["Nome"] = "Transportadora " + chave;
+            site.Ok((string)add["acoes"]["save"], new { item = transportadora });
+
+            var lista = Tela("/Transportadora/Index");
+            var filtro = new JObject { ["chaves"] = chave, ["skip"] = 0, ["take"] = 20 };
+            filtro.Merge(lista["parametros"]);
+            Assert.Equal(new[] { "Transportadora " + chave }, site.Ok((string)lista["acoes"]["getAll"], filtro).Select(e => (string)e["Nome"]));
+            Assert.Equal(1, (int)site.Ok((string)lista["acoes"]["count"], filtro));
+        }
+
+        [Fact]
+        public void CheckModulos_FindsARouteUnderSeveralMainModules()
+        {
+            var chave = Guid.NewGuid().ToString("N");
+            var rotas = new[] { "a", "b" }.Select(n =>
+            {
+                var rota = Sistema("/Rota/PrepareNew");
+                rota["Codigo"] = "state-" + n + chave;
+                rota["Url"] = "/" + n + chave;
+                rota["UrlTemplate"] = "/Home/Index";
+                rota["Controlador"] = "HomeController";
+                return Sistema("/Rota/Save", new { item = rota });
+            }).ToList();
+            // the first route under three main-module entries, the second only under another module
+            var modulos = new[] { "M1", "M2", "M3", "X" };
+            var navegacoes = modulos.Select(m =>
+            {
+                var navegacao = Sistema("/Navegacao/PrepareNew");
+                navegacao["Nome"] = m + chave;
+                navegacao["Modulo"] = m + chave;
+                navegacao["ModuloPrincipal"] = m == "X" ? "Y" + chave : m + chave;
+                navegacao["Rota"]["Codigo"] = rotas[m == "X" ? 1 : 0]["Codigo"];
+                return Sistema("/Navegacao/Save", new { item = navegacao });
+            }).ToList();
+            try
+            {
+                var check = Sistema("/Config/CheckModulos");
+                Func<string, string[]> nossas = lista => check[lista].Select(r => (string)r["Codigo"]).Where(c => c.EndsWith(chave)).ToArray();
+                Assert.Equal(new[] { "state-a" + chave }, nossas("comNavegacaoDuplicada"));
+                Assert.Equal(new[] { "state-a" + chave }, nossas("comModuloPrincipal"));
+                Assert.Equal(new[] { "state-b" + chave }, nossas("semModuloPrincipal"));
+            }
+            finally
+            {
+                navegacoes.ForEach(n => Sistema("/Navegacao/Delete", new { id = n["ID"] }));
+                rotas.ForEach(r => Sistema("/Rota/Delete", new { id = r["ID"] }));
+            }
+        }
+    }
+}
