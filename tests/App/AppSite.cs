@@ -84,7 +84,7 @@ namespace ralmelio.tests.App
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
-        static string SignInCookie(string id, string nome)
+        internal static string SignInCookie(string id, string nome)
         {
             const string type = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/";
             using (var buffer = new MemoryStream())
