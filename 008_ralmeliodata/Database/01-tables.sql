@@ -1684,23 +1684,6 @@ create table [ProductMedia] (
 )
 GO
 
-create table [ProductMidia] (
-    [ID] uniqueidentifier primary key,
-    [Sequence] int,
-    [Title] nvarchar(max),
-    [TypeCode] int,
-    [MediaHtml] nvarchar(max),
-    [MainMedia] bit,
-    [Active] bit,
-    [ProductID] uniqueidentifier,
-    [ProductVariantID] uniqueidentifier,
-    [MidiaID] uniqueidentifier,
-    [AllowedToB2B] nvarchar(max),
-    [AllowedToB2C] nvarchar(max),
-    [Url] nvarchar(max)
-)
-GO
-
 create table [ProductPrice] (
     [ID] uniqueidentifier primary key,
     [PriceTableID] uniqueidentifier,

@@ -1078,7 +1078,7 @@ select
     o.[CreatedByID] as [CriadoPor.ID],
     o.[ModifiedOn] as [ModificadoEm],
     o.[ModifiedByID] as [ModificadoPor.ID],
-    cast(null as int) as [Temporada],
+    t1.[Season] as [Temporada],
     t1.[StartedOn] as [Periodo.Inicio],
     t1.[FinishedOn] as [Periodo.Termino],
     t1.[AllowedToStore] as [CanalVenda.Loja],
@@ -2305,6 +2305,7 @@ select
     t1.[Amount] as [ValorOriginal],
     t1.[Outstanding] as [ValorEmAberto],
     t1.[PaidAmount] as [ValorLiquidado],
+    t1.[RebateAmount] as [ValorAbatido],
     cast(null as nvarchar(max)) as [Fatura.ID],
     cast(null as nvarchar(max)) as [Origem.Codigo],
     cast(null as nvarchar(max)) as [Origem.Nome],
@@ -2388,6 +2389,7 @@ select
     t1.[Amount] as [ValorOriginal],
     t1.[Outstanding] as [ValorEmAberto],
     t1.[PaidAmount] as [ValorLiquidado],
+    t1.[RebateAmount] as [ValorAbatido],
     cast(null as nvarchar(max)) as [Fatura.ID],
     cast(null as nvarchar(max)) as [Origem.Codigo],
     cast(null as nvarchar(max)) as [Origem.Nome],
@@ -4289,7 +4291,7 @@ select
     t0.[ProductVariantID] as [Variante.ID],
     r2.[Code] as [Variante.Codigo],
     r2.[Name] as [Variante.Nome],
-    t0.[MidiaID] as [Arquivo.ID],
+    t0.[MediaID] as [Arquivo.ID],
     r3.[Code] as [Arquivo.Codigo],
     r3.[Name] as [Arquivo.Nome],
     cast(null as nvarchar(max)) as [Arquivo.Url],
@@ -4299,10 +4301,10 @@ select
     cast(null as nvarchar(max)) as [Exibir.Catalogo],
     cast(null as nvarchar(max)) as [Exibir.Franquia],
     cast(null as nvarchar(max)) as [Exibir.Loja]
-  from [ProductMidia] t0
+  from [ProductMedia] t0
     left join [Object] r1 on r1.[ID] = t0.[ProductID]
     left join [Object] r2 on r2.[ID] = t0.[ProductVariantID]
-    left join [Object] r3 on r3.[ID] = t0.[MidiaID]
+    left join [Object] r3 on r3.[ID] = t0.[MediaID]
 GO
 
 create view [CModeloProcesso] as
@@ -4395,7 +4397,7 @@ select
     r1.[Nome] as [GrupoFiscalOperacao.Nome],
     r1.[TipoMovimentacao] as [GrupoFiscalOperacao.TipoMovimentacao],
     r1.[IndicadorOperacao] as [GrupoFiscalOperacao.IndicadorOperacao],
-    cast(null as int) as [Mercado],
+    t1.[MarketCode] as [Mercado],
     t1.[SelfReferenceCode] as [Loja.CodigoAutoReferencia],
     t1.[InState] as [Loja.IndicaDentroEstado],
     o.[CreatedOn] as [CriadoEm],
@@ -4789,7 +4791,7 @@ select
     cast(null as nvarchar(max)) as [Cheque.CMC7],
     cast(null as nvarchar(max)) as [Titulo.Numero],
     cast(null as bit) as [Confirmado]
-  from [RetailOrderItem] t0
+  from [RetailOrderPayment] t0
     left join [Object] r1 on r1.[ID] = t0.[RetailOrderID]
     left join [RetailOrder] r2 on r2.[ID] = t0.[RetailOrderID]
     left join [BusinessUnit] r3 on r3.[ID] = r2.[BusinessUnitID]
@@ -6210,8 +6212,8 @@ select
     t1.[UnitID] as [Unidade.ID],
     r14.[Code] as [Unidade.Codigo],
     r14.[Name] as [Unidade.Nome],
-    cast(null as int) as [VariacaoPreco],
-    cast(null as int) as [VariacaoCusto],
+    t1.[PriceVariationCode] as [VariacaoPreco],
+    t1.[CostVariationCode] as [VariacaoCusto],
     t1.[Cost1] as [Custo1],
     t1.[Cost2] as [Custo2],
     t1.[Cost3] as [Custo3],
@@ -7544,6 +7546,7 @@ select
     t1.[RebateAmount] as [ValorAbatido],
     cast(null as decimal(18,4)) as [ValorMultaEmAberto],
     cast(null as decimal(18,4)) as [ValorJurosEmAberto],
+    t1.[Outstanding] as [ValorAtualizado],
     cast(null as int) as [DiasEmAtraso],
     r11.[ParentID] as [Categoria.ID],
     r12.[Code] as [Categoria.Codigo],
@@ -7702,6 +7705,7 @@ select
     t1.[RebateAmount] as [ValorAbatido],
     cast(null as decimal(18,4)) as [ValorMultaEmAberto],
     cast(null as decimal(18,4)) as [ValorJurosEmAberto],
+    t1.[Outstanding] as [ValorAtualizado],
     cast(null as int) as [DiasEmAtraso],
     r11.[ParentID] as [Categoria.ID],
     r12.[Code] as [Categoria.Codigo],

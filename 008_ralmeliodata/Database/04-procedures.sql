@@ -143,10 +143,20 @@ GO
 
 -- Romaneio.AdjustEstoque and the retail sale: recompute [Stock] for the branch, products and
 -- variants a stock movement ([StockIO], items in [StockIOItem]) touches, from every movement of
--- that branch: entries (TypeCode 0) add, exits (TypeCode 1) subtract.
+-- that branch: entries (TypeCode 0) add, exits (TypeCode 1) subtract; and likewise [StockSKU], the
+-- stock per size (SKU) of each of those [Stock] rows, from the movements' sizes ([StockIOSKU]).
 create procedure dbo.AdjustEstoqueRomaneio @id uniqueidentifier
 as
 begin
+    delete from [StockSKU]
+     where [StockID] in (select s.[ID]
+                           from [Stock] s
+                             join [StockIO] a on a.[BusinessUnitID] = s.[BusinessUnitID]
+                             join [StockIOItem] b on b.[StockIOID] = a.[ID]
+                          where a.[ID] = @id
+                            and s.[ProductID] = b.[ProductID]
+                            and coalesce(s.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000'))
+
     delete from [Stock]
      where exists(select null
                     from [StockIO] a
@@ -171,6 +181,23 @@ begin
                      and y.[ProductID] = b.[ProductID]
                      and coalesce(y.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000'))
      group by a.[BusinessUnitID], b.[ProductID], b.[ProductVariantID]
+
+    insert into [StockSKU] ([ID], [StockID], [SKUID], [Qtty], [CreatedOn], [ModifiedOn])
+    select newid(), s.[ID], c.[SKUID], sum(case when a.[TypeCode] = 1 then -c.[Qtty] else c.[Qtty] end), getdate(), getdate()
+      from [Stock] s
+        join [StockIO] a on a.[BusinessUnitID] = s.[BusinessUnitID]
+        join [StockIOItem] b on b.[StockIOID] = a.[ID]
+        join [StockIOSKU] c on c.[StockIOItemID] = b.[ID]
+     where b.[ProductID] = s.[ProductID]
+       and coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(s.[ProductVariantID], '00000000-0000-0000-0000-000000000000')
+       and exists(select null
+                    from [StockIO] x
+                      join [StockIOItem] y on y.[StockIOID] = x.[ID]
+                   where x.[ID] = @id
+                     and x.[BusinessUnitID] = s.[BusinessUnitID]
+                     and y.[ProductID] = s.[ProductID]
+                     and coalesce(y.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(s.[ProductVariantID], '00000000-0000-0000-0000-000000000000'))
+     group by s.[ID], c.[SKUID]
 end
 GO
 
@@ -355,10 +382,16 @@ begin
     update [CoreSync] set [StatusCode] = 1 where [StatusCode] = 0
 end
 GO
--- Inventario.GenerateRomaneioAjusteInventario: the stock adjustment of a counted inventory: the
--- positive adjustments ([ItemAjusteInventario].[Quantidades.Ajuste]) become an entry movement and
--- the negative ones an exit movement in the inventory's branch ([Inventory].[StockAdjustInID],
--- [StockAdjustOutID]); the inventory is marked adjusted and the branch's stock recomputed.
+-- Inventario.GenerateRomaneioAjusteInventario: the stock adjustment of a counted inventory. First
+-- the adjustment is written, per product and variant ([ItemAjusteInventario]) and per size
+-- ([PosicaoAjusteInventario]): the branch's stock at the inventory's date (its movements up to that
+-- date), the quantity counted ([InventoryItem], [InventorySKU]) and the difference; the products
+-- counted, or with [AllProducts] also those in stock and not counted. Then the positive adjustments
+-- ([Quantidades.Ajuste]) become an entry movement and the negative ones an exit movement in the
+-- inventory's branch ([Inventory].[StockAdjustInID], [StockAdjustOutID]), with the sizes: a
+-- product's sizes go in the movement of its net adjustment (the entry when that is nil), signed so
+-- that each size gets its difference; the inventory is marked adjusted and the branch's stock
+-- recomputed.
 create procedure dbo.GenerateRomaneioAjusteInventario @id uniqueidentifier
 as
 begin
@@ -368,6 +401,51 @@ begin
         return
     set @entrada = newid()
     set @saida = newid()
+
+    delete from [PosicaoAjusteInventario]
+     where [ItemAjusteInventario.ID] in (select [ID] from [ItemAjusteInventario] where [Inventario.ID] = @id)
+    delete from [ItemAjusteInventario] where [Inventario.ID] = @id
+
+    insert into [ItemAjusteInventario] ([ID], [Inventario.ID], [Produto.ID], [Variante.ID], [Quantidades.EstoqueNaData], [Quantidades.Contagem], [Quantidades.Ajuste])
+    select newid(), @id, q.[ProductID], q.[ProductVariantID], cast(sum(q.[Estoque]) as int), cast(sum(q.[Contagem]) as int), cast(sum(q.[Contagem]) - sum(q.[Estoque]) as int)
+      from (select b.[ProductID], b.[ProductVariantID], case when a.[TypeCode] = 1 then -b.[Qtty] else b.[Qtty] end as [Estoque], 0 as [Contagem]
+              from [Inventory] i
+                join [StockIO] a on a.[BusinessUnitID] = i.[BusinessUnitID]
+                join [StockIOItem] b on b.[StockIOID] = a.[ID]
+             where i.[ID] = @id
+               and a.[Date] <= i.[Date]
+               and (i.[AllProducts] = '1'
+                    or exists(select null
+                                from [InventoryItem] c
+                               where c.[InventoryID] = @id
+                                 and c.[ProductID] = b.[ProductID]
+                                 and coalesce(c.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[ProductVariantID], '00000000-0000-0000-0000-000000000000')))
+            union all
+            select c.[ProductID], c.[ProductVariantID], 0, c.[Qtty]
+              from [InventoryItem] c
+             where c.[InventoryID] = @id) q
+     group by q.[ProductID], q.[ProductVariantID]
+
+    insert into [PosicaoAjusteInventario] ([ID], [ItemAjusteInventario.ID], [SKU.ID], [Quantidades.EstoqueNaData], [Quantidades.Contagem], [Quantidades.Ajuste], [CriadoPor.ID], [CriadoEm])
+    select newid(), t.[ID], q.[SKUID], cast(sum(q.[Estoque]) as int), cast(sum(q.[Contagem]) as int), cast(sum(q.[Contagem]) - sum(q.[Estoque]) as int),
+           (select [ModifiedByID] from [Object] where [ID] = @id), getdate()
+      from (select k.[SKUID], case when a.[TypeCode] = 1 then -k.[Qtty] else k.[Qtty] end as [Estoque], 0 as [Contagem]
+              from [Inventory] i
+                join [StockIO] a on a.[BusinessUnitID] = i.[BusinessUnitID]
+                join [StockIOItem] b on b.[StockIOID] = a.[ID]
+                join [StockIOSKU] k on k.[StockIOItemID] = b.[ID]
+             where i.[ID] = @id
+               and a.[Date] <= i.[Date]
+            union all
+            select k.[SKUID], 0, k.[Qtty]
+              from [InventorySKU] k
+                join [InventoryItem] c on c.[ID] = k.[InventoryItemID]
+             where c.[InventoryID] = @id) q
+        join [SKU] u on u.[ID] = q.[SKUID]
+        join [ItemAjusteInventario] t on t.[Inventario.ID] = @id
+                                     and t.[Produto.ID] = u.[ProductID]
+                                     and coalesce(t.[Variante.ID], '00000000-0000-0000-0000-000000000000') = coalesce(u.[ProductVariantID], '00000000-0000-0000-0000-000000000000')
+     group by t.[ID], q.[SKUID]
 
     insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn])
     select @entrada, '344B119A-919D-4226-B2C9-E696CFD43771', o.[Code], o.[Name], '', o.[ModifiedByID], getdate(), '1', '0', o.[ModifiedByID], getdate()
@@ -397,12 +475,23 @@ begin
     select newid(), @entrada, b.[Produto.ID], b.[Variante.ID], b.[Quantidades.Ajuste], 0
       from [ItemAjusteInventario] b
      where b.[Inventario.ID] = @id
-       and b.[Quantidades.Ajuste] > 0
+       and (b.[Quantidades.Ajuste] > 0
+            or (b.[Quantidades.Ajuste] = 0 and exists(select null from [PosicaoAjusteInventario] p where p.[ItemAjusteInventario.ID] = b.[ID] and p.[Quantidades.Ajuste] <> 0)))
     insert into [StockIOItem] ([ID], [StockIOID], [ProductID], [ProductVariantID], [Qtty], [Total])
     select newid(), @saida, b.[Produto.ID], b.[Variante.ID], -b.[Quantidades.Ajuste], 0
       from [ItemAjusteInventario] b
      where b.[Inventario.ID] = @id
        and b.[Quantidades.Ajuste] < 0
+
+    insert into [StockIOSKU] ([ID], [StockIOItemID], [SKUID], [Qtty], [CreatedOn], [ModifiedOn])
+    select newid(), c.[ID], p.[SKU.ID], case when c.[StockIOID] = @saida then -p.[Quantidades.Ajuste] else p.[Quantidades.Ajuste] end, getdate(), getdate()
+      from [PosicaoAjusteInventario] p
+        join [ItemAjusteInventario] b on b.[ID] = p.[ItemAjusteInventario.ID]
+        join [StockIOItem] c on c.[StockIOID] in (@entrada, @saida)
+                            and c.[ProductID] = b.[Produto.ID]
+                            and coalesce(c.[ProductVariantID], '00000000-0000-0000-0000-000000000000') = coalesce(b.[Variante.ID], '00000000-0000-0000-0000-000000000000')
+     where b.[Inventario.ID] = @id
+       and p.[Quantidades.Ajuste] <> 0
 
     update [Inventory]
        set [StockAdjustInID] = @entrada, [StockAdjustOutID] = @saida, [IsAdjusted] = '1', [DateofAdjustment] = getdate()

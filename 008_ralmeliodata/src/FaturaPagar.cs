@@ -82,6 +82,7 @@ namespace ralmelio.data
                 ValorOriginal = item.GetValue("ValorOriginal").ToDecimal(0),
                 ValorEmAberto = item.GetValue("ValorEmAberto").ToDecimal(0),
                 ValorLiquidado = item.GetValue("ValorLiquidado").ToDecimal(0),
+                ValorAbatido = item.GetValue("ValorAbatido").ToDecimal(0),
             }).ToList();
             return result;
         }

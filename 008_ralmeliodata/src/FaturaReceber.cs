@@ -89,7 +89,8 @@ namespace ralmelio.data
                 NumeroParcelas = item.GetValue("NumeroParcelas").ToInt32(),
                 ValorOriginal = item.GetValue("ValorOriginal").ToDecimal(),
                 ValorEmAberto = item.GetValue("ValorEmAberto").ToDecimal(),
-                ValorLiquidado = item.GetValue("ValorLiquidado").ToDecimal()
+                ValorLiquidado = item.GetValue("ValorLiquidado").ToDecimal(),
+                ValorAbatido = item.GetValue("ValorAbatido").ToDecimal()
             }).ToList();
         }
 

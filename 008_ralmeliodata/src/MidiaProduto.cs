@@ -177,15 +177,14 @@ namespace ralmelio.data
         }
 
         /// <summary>
-        /// Writes to the ProductMidia table, even though the read view and the constructor name
-        /// differ. The ID column is passed with true and is also the where key, so updates target
-        /// exactly one row.
+        /// Writes to the ProductMedia table. The ID column is passed with true and is also the
+        /// where key, so updates target exactly one row.
         /// </summary>
         public override void BuildSaveCommand(entities.MidiaProduto item)
         {
             base.BuildSaveCommand(item);
 
-            var table = CommandBuilder.AddTableFragment("ProductMidia", ChangeKind);
+            var table = CommandBuilder.AddTableFragment("ProductMedia", ChangeKind);
             table.DataQuery.AddColumnItem("ID", item.ID, true);
             table.DataQuery.AddColumnItem("Sequence", item.Sequencia);
             table.DataQuery.AddColumnItem("Title", item.Titulo);
@@ -197,7 +196,7 @@ namespace ralmelio.data
             // A null Produto, Variante or Arquivo writes a null foreign key rather than throwing.
             table.DataQuery.AddColumnItem("ProductID", item.Produto?.ID);
             table.DataQuery.AddColumnItem("ProductVariantID", item.Variante?.ID);
-            table.DataQuery.AddColumnItem("MidiaID", item.Arquivo?.ID);
+            table.DataQuery.AddColumnItem("MediaID", item.Arquivo?.ID);
             // Visibility columns are written only when they have a value, so an unset flag leaves
             // the stored column untouched. Only B2B and B2C are saved; the other Exibir flags are
             // read but never written.

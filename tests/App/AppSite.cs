@@ -67,14 +67,25 @@ namespace ralmelio.tests.App
                 {
                     Thread.Sleep(500);
                 }
+            // Once read, System.Web's configuration takes ConfigurationManager over in its AppDomain
+            // (the tests' connection strings are lost there): the cookie is made in an AppDomain of its own.
+            var domain = AppDomain.CreateDomain("AppSite", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("root", dir.FullName);
+            domain.DoCallBack(MakeCookie);
+            cookie = (string)domain.GetData("cookie");
+            AppDomain.Unload(domain);
+        }
+
+        static void MakeCookie()
+        {
             // System.Web's MachineKey reads no test configuration here: it is given the site's keys.
-            var key = XDocument.Load(Path.Combine(dir.FullName, "005_ralmelioappControllers", "Web.config")).Descendants("machineKey").Single();
+            var key = XDocument.Load(Path.Combine((string)AppDomain.CurrentDomain.GetData("root"), "005_ralmelioappControllers", "Web.config")).Descendants("machineKey").Single();
             var section = (MachineKeySection)WebConfigurationManager.GetSection("system.web/machineKey");
             section.ValidationKey = (string)key.Attribute("validationKey");
             section.DecryptionKey = (string)key.Attribute("decryptionKey");
             section.Validation = (MachineKeyValidation)Enum.Parse(typeof(MachineKeyValidation), (string)key.Attribute("validation"));
             section.Decryption = (string)key.Attribute("decryption");
-            cookie = ".AspNet.ApplicationCookie=" + SignInCookie(ralmelio.tests.Database.DatabaseFixture.Administrador.ToString(), "Administrador");
+            AppDomain.CurrentDomain.SetData("cookie", ".AspNet.ApplicationCookie=" + SignInCookie(ralmelio.tests.Database.DatabaseFixture.Administrador.ToString(), "Administrador"));
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
