@@ -16,6 +16,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
+# SQL Server Agent's job on the core database: the SQL Server stand-in runs dbo.GenerateLogs there every
+# 10 seconds, handing the changes logged in [CoreSync] to the stores (stubs/sqlserver/start.sh).
+export SQLSERVER_JOBS=${SQLSERVER_JOBS-ralmelio:dbo.GenerateLogs:10}
 
 install_missing() {
   local need=()

@@ -26,9 +26,9 @@ namespace ralmelio.apiposnativo.WebApi
             {
                 var biz = new biz.TipoCliente();
                 biz.Credentials = Models.Security.AppExtentions.GetCredentials(User);
-                // The whole sync request goes to CoreSync, so the batch size and any defaults are
-                // decided there.
-                var itens = await Task.Run(() => _bizCoresSync.GetItensToSync(sync, data.Classe.Get("CustomerType")));
+                // The store's own change log, by class; the batch size falls back to 100 when
+                // RegistrosPacote is null.
+                var itens = await Task.Run(() => _bizCoresSync.GetItensToSync(data.Classe.Get("CustomerType"), sync.RegistrosPacote ?? 100));
                 foreach (var item in itens)
                 {
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
@@ -85,9 +85,9 @@ namespace ralmelio.apiposnativo.WebApi
         {
             try
             {
-                // The whole item is passed, so CoreSync decides which of its fields identify the
-                // change being confirmed.
-                await Task.Run(() => _bizCoresSync.SetSincronize(item));
+                // Marks the customer type as synced for the item's ChangeKind under the
+                // CustomerType class.
+                await Task.Run(() => _bizCoresSync.SetSincronize(item.EntityID, data.Classe.Get("CustomerType"), item.ChangeKind));
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
             catch (BusinessException exBusiness)

@@ -284,7 +284,7 @@ namespace ralmelio.biz
 
             var linhas = new string[0] { };
             using (var stream = new StreamReader(fileStream.InputStream))
-                linhas = stream.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                linhas = stream.ReadToEnd().Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
             linhas = linhas.Where(a => a.ToHasValue()).ToArray();
 

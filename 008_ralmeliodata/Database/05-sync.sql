@@ -1,6 +1,12 @@
 -- ralmelio database: the integration batch of a local run
 -- T-SQL (SQL Server). Batches are separated by lines holding only GO.
 
+-- Store L1, the one the batch below serves: a branch (company) that is a store with store code L1,
+-- so that dbo.GenerateLogs hands the core's changes to it.
+insert into [Object] ([ID], [ClassID], [Code], [Name], [Description], [ModifiedByID], [ModifiedOn], [Active], [IsRestrict], [CreatedByID], [CreatedOn]) values ('8C1E2F4A-0B6D-4C3E-9A57-1D2E3F4A5B10', '507985C6-C3E7-4473-9BE7-C5D65AB5F854', N'L1', N'Loja L1', N'', '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate(), '1', '0', '2C5C3B5E-5A7A-4C61-9C39-6E1D5F0A0002', getdate());
+insert into [BusinessPartner] ([ID], [FullName], [IsBusinessUnit]) values ('8C1E2F4A-0B6D-4C3E-9A57-1D2E3F4A5B10', N'Loja L1', '1');
+insert into [BusinessUnit] ([ID], [StoreCode], [IsStore], [Active]) values ('8C1E2F4A-0B6D-4C3E-9A57-1D2E3F4A5B10', N'L1', '1', '1');
+
 -- The batch ralmelio.bsynccore.exe runs with its App.config (BatchId 3b5e7a1c-...): brands from the
 -- core API (https://127.0.0.1:8443) to the store API (https://127.0.0.1:8444) for store L1
 -- (MarcaJob), and the store's sales back to the core (VendaVarejoJob), every 5 minutes, both

@@ -197,17 +197,16 @@ namespace ralmelio.data
             tableFragment.DataQuery.AddColumnItem("ID", entity.ID, true);
             tableFragment.DataQuery.AddColumnItem("Name", entity.Nome);
             tableFragment.DataQuery.AddColumnItem("Description", entity.Descricao);
-            tableFragment.DataQuery.AddColumnItem("Description", entity.NomeAssembly);
             tableFragment.DataQuery.AddColumnItem("CreatedOn", entity.CriadoEm);
             tableFragment.DataQuery.AddColumnItem("Active", entity.Ativo);
-            tableFragment.DataQuery.AddColumnItem("LastEventID", entity.UltimoEvento.ID);
+            tableFragment.DataQuery.AddColumnItem("LastEventID", entity.UltimoEvento?.ID);
             tableFragment.DataQuery.AddColumnItem("Code", entity.Codigo);
-            tableFragment.DataQuery.AddColumnItem("ExecutionFrequenceCode", (int)entity.Execucao.Frequencia);
-            tableFragment.DataQuery.AddColumnItem("ExecutionDailyTimes", entity.Execucao.Diaria.Horarios);
-            tableFragment.DataQuery.AddColumnItem("ExecutionErrorIntervalHour", entity.Execucao.Erro.Intervalo.Hora);
-            tableFragment.DataQuery.AddColumnItem("ExecutionErrorIntervalMinute", entity.Execucao.Erro.Intervalo.Minuto);
-            tableFragment.DataQuery.AddColumnItem("ExecutionIntervalHour", entity.Execucao.Intervalo.Hora);
-            tableFragment.DataQuery.AddColumnItem("ExecutionIntervalMinute", entity.Execucao.Intervalo.Minuto);
+            tableFragment.DataQuery.AddColumnItem("ExecutionFrequenceCode", (int?)entity.Execucao?.Frequencia);
+            tableFragment.DataQuery.AddColumnItem("ExecutionDailyTimes", entity.Execucao?.Diaria?.Horarios);
+            tableFragment.DataQuery.AddColumnItem("ExecutionErrorIntervalHour", entity.Execucao?.Erro?.Intervalo?.Hora);
+            tableFragment.DataQuery.AddColumnItem("ExecutionErrorIntervalMinute", entity.Execucao?.Erro?.Intervalo?.Minuto);
+            tableFragment.DataQuery.AddColumnItem("ExecutionIntervalHour", entity.Execucao?.Intervalo?.Hora);
+            tableFragment.DataQuery.AddColumnItem("ExecutionIntervalMinute", entity.Execucao?.Intervalo?.Minuto);
             tableFragment.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }
 

@@ -190,7 +190,11 @@ public sealed class Interpreter
         if (inProc) _procDepth++;
         try
         {
-            foreach (var st in Parser.Parse(Lexer.Tokenize(text))) Exec(st);
+            var stmts = Parser.Parse(Lexer.Tokenize(text));
+            // A batch whose first statement names a procedure runs it, as EXEC would (SQL Server's rule)
+            if (stmts.Count > 0 && stmts[0] is SqlStmt first && first.T[0].IsIdent && Cat.GetRoutine(Translator.NameOf(first.T, 0, out _))?.Kind == "P")
+                first.T.Insert(0, new Token(TK.Word, "exec"));
+            foreach (var st in stmts) Exec(st);
         }
         finally { if (inProc) _procDepth--; }
     }

@@ -247,6 +247,7 @@ public sealed class Session
     public void SendError(TokenWriter w, TsqlError e)
     {
         if (Trace) Console.Error.WriteLine($"[spid {Spid}] error {e.Number}: {e.Message}");
+        _jobError ??= e.Message;
         w.Message(true, e.Number, e.State, e.Class, e.Message, e.Proc, 1);
     }
 
@@ -384,6 +385,26 @@ public sealed class Session
             ok &= thisOk;
             w.Done(0xFE, thisOk ? Done.Final : Done.Error, 0);
         }
+    }
+
+    string _jobError;
+
+    /// <summary>
+    /// A SQL Server Agent job step with no client: EXEC of the procedure on the database, in a transaction
+    /// of its own. Returns the first error, or null when it ran.
+    /// </summary>
+    public string Job(string database, string procedure)
+    {
+        try
+        {
+            using (Conn = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(_settings.Postgres) { Database = database.ToLowerInvariant(), Pooling = false }.ConnectionString))
+            {
+                Conn.Open();
+                Catalog = Catalog.For(database.ToLowerInvariant());
+                return Run(new TokenWriter(), it => it.RunText("exec " + procedure, false)) ? null : _jobError;
+            }
+        }
+        catch (Exception e) { return e.Message; }
     }
 
     /// <summary>CREATE DATABASE / DROP DATABASE, run from the server's own database.</summary>

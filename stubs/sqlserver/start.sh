@@ -3,6 +3,9 @@
 # postgres user) and the TDS stand-in (stubs/sqlserver) on 127.0.0.1:14330, and waits for both.
 #   stubs/sqlserver/start.sh [database ...]   databases named are created when missing
 #   stubs/sqlserver/stop.sh                   stops both by process id
+# SQLSERVER_JOBS="database:procedure:seconds ..." in the environment (run.sh sets it): the procedures the
+# stand-in runs on a schedule, as SQL Server Agent jobs would; a running stand-in started with other jobs
+# is started again with these.
 # Logins: sa / ralmelio and ralmelio / ralmelio (Data Source=127.0.0.1,14330;Initial Catalog=<database>).
 set -euo pipefail
 HERE=$(cd "$(dirname "$0")" && pwd)
@@ -48,17 +51,23 @@ for db in "$@"; do
   fi
 done
 
+JOBS=${SQLSERVER_JOBS:-}
 if [ -f "$RUN/sqlserver.pid" ] && kill -0 "$(cat "$RUN/sqlserver.pid")" 2>/dev/null; then
-  exit 0
+  if [ -z "$JOBS" ] || [ "$JOBS" = "$(cat "$RUN/sqlserver.jobs" 2>/dev/null)" ]; then exit 0; fi
+  kill "$(cat "$RUN/sqlserver.pid")" 2>/dev/null || true
+  for _ in $(seq 1 60); do kill -0 "$(cat "$RUN/sqlserver.pid")" 2>/dev/null || break; sleep 0.5; done
 fi
 if (exec 3<>"/dev/tcp/127.0.0.1/$SQLPORT") 2>/dev/null; then
   exit 0   # a stand-in started otherwise already answers
 fi
 dotnet build "$HERE/sqlserver.csproj" -nologo -v q -clp:ErrorsOnly -c Release -o "$OUT" >"$RUN/sqlserver-build.log" 2>&1 9>&- \
   || { cat "$RUN/sqlserver-build.log" >&2; exit 1; }
+JOBARGS=()
+for job in $JOBS; do JOBARGS+=(--job "$job"); done
 nohup dotnet "$OUT/sqlserver.dll" --port "$SQLPORT" --login sa:ralmelio --login ralmelio:ralmelio \
-  --postgres "Host=127.0.0.1;Port=$PGPORT;Username=postgres" </dev/null >"$RUN/sqlserver.log" 2>&1 9>&- &
+  --postgres "Host=127.0.0.1;Port=$PGPORT;Username=postgres" "${JOBARGS[@]}" </dev/null >"$RUN/sqlserver.log" 2>&1 9>&- &
 echo $! >"$RUN/sqlserver.pid"
+echo "$JOBS" >"$RUN/sqlserver.jobs"
 for _ in $(seq 1 120); do
   if (exec 3<>"/dev/tcp/127.0.0.1/$SQLPORT") 2>/dev/null; then exit 0; fi
   kill -0 "$(cat "$RUN/sqlserver.pid")" 2>/dev/null || { cat "$RUN/sqlserver.log" >&2; exit 1; }

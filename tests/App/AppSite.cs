@@ -1,9 +1,11 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web.Configuration;
@@ -67,7 +69,10 @@ namespace ralmelio.tests.App
                 {
                     Thread.Sleep(500);
                 }
-            // System.Web's MachineKey reads no test configuration here: it is given the site's keys.
+            // System.Web's MachineKey reads no test configuration here: it is given the site's keys. Under
+            // Mono System.Web's configuration then replaces the test configuration, which is put back after.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var testConfiguration = configSystem.GetValue(null);
             var key = XDocument.Load(Path.Combine(dir.FullName, "005_ralmelioappControllers", "Web.config")).Descendants("machineKey").Single();
             var section = (MachineKeySection)WebConfigurationManager.GetSection("system.web/machineKey");
             section.ValidationKey = (string)key.Attribute("validationKey");
@@ -75,6 +80,7 @@ namespace ralmelio.tests.App
             section.Validation = (MachineKeyValidation)Enum.Parse(typeof(MachineKeyValidation), (string)key.Attribute("validation"));
             section.Decryption = (string)key.Attribute("decryption");
             cookie = ".AspNet.ApplicationCookie=" + SignInCookie(ralmelio.tests.Database.DatabaseFixture.Administrador.ToString(), "Administrador");
+            configSystem.SetValue(null, testConfiguration);
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
@@ -105,12 +111,12 @@ namespace ralmelio.tests.App
             }
         }
 
-        /// <summary>POST of a JSON body as the shell sends it, signed in; the raw answer.</summary>
+        /// <summary>POST of a JSON body as the shell sends it (or of the content given, e.g. a form with a file), signed in; the raw answer.</summary>
         public HttpResponseMessage Send(string path, object body)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, BaseUrl + path)
             {
-                Content = new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")
+                Content = body as HttpContent ?? new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")
             };
             request.Headers.Add("Cookie", cookie);
             request.Headers.Add("X-Requested-With", "XMLHttpRequest");

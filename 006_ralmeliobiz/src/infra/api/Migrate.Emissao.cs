@@ -81,7 +81,7 @@ namespace ralmelio.biz.infra.api
                 new XElement("xNome", item.Emitente.RazaoSocial.ToDefault(item.Emitente.Nome)),
                 new XElement("xFant", item.Emitente.Nome),
                 Endereco("enderEmit", enderecoEmitente),
-                new XElement("IE", item.Emitente.InscricaoEstadual?.ToJustNumbers().ToDefault("ISENTO")),
+                new XElement("IE", (item.Emitente.InscricaoEstadual?.ToJustNumbers()).ToDefault("ISENTO")),
                 new XElement("CRT", (int?)item.Emitente.Fisco?.CRT ?? 3));
 
             XElement dest = null;
@@ -121,7 +121,7 @@ namespace ralmelio.biz.infra.api
                     else if (nome == "PIS") totalPIS += valor;
                     else totalCOFINS += valor;
                     imposto.Add(new XElement(nome,
-                        new XElement("CST", t.SituacaoTributaria?.Codigo.ToDefault(nome == "ICMS" ? "00" : "99")),
+                        new XElement("CST", (t.SituacaoTributaria?.Codigo).ToDefault(nome == "ICMS" ? "00" : "99")),
                         new XElement("vBC", Valor(t.BaseCalculo ?? 0)),
                         new XElement("p" + nome, Valor((decimal)(t.Aliquota ?? 0))),
                         new XElement("v" + nome, Valor(valor))));
@@ -133,9 +133,9 @@ namespace ralmelio.biz.infra.api
                         new XElement("cProd", i.Codigo),
                         new XElement("cEAN", i.GTIN.ToDefault("SEM GTIN")),
                         new XElement("xProd", (i.Nome + " " + i.Variante?.Nome + " " + i.Posicao?.Nome).Trim()),
-                        new XElement("NCM", i.Fisco?.NCM?.Codigo?.ToJustNumbers().ToDefault("00000000")),
+                        new XElement("NCM", (i.Fisco?.NCM?.Codigo?.ToJustNumbers()).ToDefault("00000000")),
                         new XElement("CFOP", i.CFOP?.ToJustNumbers()),
-                        new XElement("uCom", i.Unidade?.CodigoSEFAZ.ToDefault(i.Unidade?.Codigo).ToDefault("UN")),
+                        new XElement("uCom", (i.Unidade?.CodigoSEFAZ).ToDefault(i.Unidade?.Codigo).ToDefault("UN")),
                         new XElement("qCom", quantidade.ToString("0.0000", CultureInfo.InvariantCulture)),
                         new XElement("vUnCom", (i.PrecoUnitario ?? 0).ToString("0.0000000000", CultureInfo.InvariantCulture)),
                         new XElement("vProd", Valor(valorBruto)),

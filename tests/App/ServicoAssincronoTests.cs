@@ -1,0 +1,39 @@
+using System;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using entities = ralmelio.entities;
+
+namespace ralmelio.tests.App
+{
+    /// <summary>The asynchronous services register of the back office (ServicoAssincrono).</summary>
+    [Collection("App")]
+    public class ServicoAssincronoTests
+    {
+        readonly AppSite site;
+
+        public ServicoAssincronoTests(AppSite site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void Save_NovoSemUltimoEvento_ESalvoDeNovoComoGetDevolve()
+        {
+            var codigo = "SA" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (var n in new[] { 1, 2 })
+            {
+                var id = Guid.NewGuid();
+                site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = id, Codigo = codigo + n, Nome = "Serviço " + n, Descricao = "Importação " + n, Ativo = true } });
+                var item = (JObject)site.Ok("/ServicoAssincrono/Get", new { id });
+                item["Nome"] = "Serviço " + n + " alterado";
+                item["Execucao"]["Intervalo"]["Minuto"] = 15;
+                site.Ok("/ServicoAssincrono/Save", new { item });
+
+                var salvo = site.Ok("/ServicoAssincrono/Get", new { id });
+                Assert.Equal("Serviço " + n + " alterado", salvo.Value<string>("Nome"));
+                Assert.Equal("Importação " + n, salvo.Value<string>("Descricao"));
+                Assert.Equal(15, salvo["Execucao"]["Intervalo"].Value<int>("Minuto"));
+            }
+        }
+    }
+}
