@@ -217,7 +217,7 @@ namespace ralmelio.data
         /// <param name="ultimoEventoID">ID do último evento</param>
         public void AttachUltimoEvento(Guid id, Guid ultimoEventoID)
         {
-            var query = $"update [AsyncService] set [AsyncServiceEventID] = '{ultimoEventoID}' where [id] = '{id}'";
+            var query = $"update [AsyncService] set [LastEventID] = '{ultimoEventoID}' where [id] = '{id}'";
             Command.ExecuteNonQuery(query);
         }
 

@@ -76,7 +76,7 @@ public static class ConversionExtensionMethods
     public static decimal? ToDecimalNullable(this object value) => IsNull(value) ? (decimal?)null : value.ToDecimal();
 
     public static int ToInt32(this object value, int defaultValue = 0) =>
-        ConvertOr<int>(value, defaultValue, (v, c) => System.Convert.ToInt32(v, c));
+        ConvertOr<int>(value, defaultValue, (v, c) => System.Convert.ToInt32(v is string ? System.Convert.ToDecimal(v, c) : v, c));
 
     public static int? ToInt32Nullable(this object value) => IsNull(value) ? (int?)null : value.ToInt32();
 
@@ -98,6 +98,9 @@ public static class ConversionExtensionMethods
     {
         if (IsNull(value)) return defaultValue;
         if (value is string text && string.IsNullOrWhiteSpace(text)) return defaultValue;
+        // Text as the callers write it: "10.50", or "10,50" where the code, written for a pt-BR
+        // server, turns an XML's dots into commas (NotaFiscal.PrepareNew); "2,0000" as an Int32 is 2.
+        if (value is string number && !number.Contains(".")) value = number.Replace(',', '.');
         try
         {
             return convert(value is Enum ? System.Convert.ToInt64(value) : value, CultureInfo.InvariantCulture);

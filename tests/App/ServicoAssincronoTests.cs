@@ -35,5 +35,18 @@ namespace ralmelio.tests.App
                 Assert.Equal(15, salvo["Execucao"]["Intervalo"].Value<int>("Minuto"));
             }
         }
+
+        [Fact]
+        public void SaveNewEvento_OEventoNovoViraOUltimoEventoNoGet()
+        {
+            var id = Guid.NewGuid();
+            site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = id, Codigo = "SA" + Guid.NewGuid().ToString("N").Substring(0, 8), Nome = "Serviço", Ativo = true } });
+            var evento = new entities.EventoServicoAssincrono { ID = Guid.NewGuid(), ServicoAssincrono = new entities.ServicoAssincrono { ID = id }, Mensagem = "3 registro(s)", Status = entities.EventoServicoAssincronoStatus.Normal, CriadoEm = DateTime.Now };
+            site.Ok("/ServicoAssincrono/SaveNewEvento", new { item = evento });
+
+            var ultimo = site.Ok("/ServicoAssincrono/Get", new { id })["UltimoEvento"];
+            Assert.Equal(evento.ID.ToString(), ultimo.Value<string>("ID"));
+            Assert.Equal("3 registro(s)", ultimo.Value<string>("Mensagem"));
+        }
     }
 }
