@@ -911,7 +911,7 @@ namespace ralmelio.data
                 // run while SKU IDs are assigned on the items.
                 foreach (var item in entity.CodigosBarra.Where(a => !a.Deleted).ToList())
                 {
-                    if (entity.Variantes.Any(o => o.Deleted && item.SKU.Variante.ID == o.ID)) return;
+                    if (entity.Variantes?.Any(o => o.Deleted && item.SKU.Variante.ID == o.ID) == true) return;
 
                     var change = this.GetChangeKindFor("BarCode", item);
                     // The barcode's SKU is resolved by the product, variant and position triple

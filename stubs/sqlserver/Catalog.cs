@@ -296,6 +296,8 @@ public sealed class Catalog
               when 'weekday' then $3 + make_interval(days => $2) when 'dayofyear' then $3 + make_interval(days => $2)
               when 'millisecond' then $3 + $2 * interval '1 millisecond'
               else $3 + ($2 || ' ' || _tsql.part($1))::interval end $$;
+        create or replace function _tsql.text_to_ts(citext) returns timestamp language sql immutable strict as
+            $$ select case when trim($1) = '' then timestamp '1900-01-01' else $1::text::timestamp end $$;
         create or replace function _tsql.text_pos(text) returns text language sql immutable as $$ select $1 $$;
         create or replace function _tsql.ts_add_days(timestamp, int) returns timestamp language sql immutable as $$ select $1 + make_interval(days => $2) $$;
         create or replace function _tsql.ts_sub_days(timestamp, int) returns timestamp language sql immutable as $$ select $1 - make_interval(days => $2) $$;
@@ -322,6 +324,9 @@ public sealed class Catalog
             end if;
             if not exists (select 1 from pg_cast where castsource = 'int4'::regtype and casttarget = 'timestamp'::regtype) then
                 create cast (int4 as timestamp) with function _tsql.int_to_ts(int);
+            end if;
+            if not exists (select 1 from pg_cast where castsource = 'citext'::regtype and casttarget = 'timestamp'::regtype) then
+                create cast (citext as timestamp) with function _tsql.text_to_ts(citext) as assignment;
             end if;
             if not exists (select 1 from pg_operator where oprname = '+' and oprleft = 'timestamp'::regtype and oprright = 'int4'::regtype) then
                 create operator + (leftarg = timestamp, rightarg = int4, function = _tsql.ts_add_days);

@@ -39,6 +39,11 @@ public sealed class Translator
             case "delete": t = Delete(t); break;
             case "insert":
                 if (!t[1].IsWord("into")) t.Insert(1, new Token(TK.Word, "into"));
+                for (int i = FindWord(t, 1, t.Count, "values") + 1, depth = 0; i > 0 && i < t.Count; i++)
+                {
+                    depth += t[i].Kind == TK.LParen ? 1 : t[i].Kind == TK.RParen ? -1 : 0;
+                    if (depth == 1 && i + 1 < t.Count && t[i - 1].Kind is TK.LParen or TK.Comma && t[i + 1].Kind is TK.Comma or TK.RParen) t[i] = Blank(t[i]);
+                }
                 break;
             case "create" or "alter" when second == "table" && first == "create":
                 t = CreateTable(t); break;
@@ -129,6 +134,9 @@ public sealed class Translator
     }
 
     static Token WithSpace(Token t, bool space) { var c = t.Clone(); c.Space = space; return c; }
+
+    /// <summary>An empty string given as a column's value: text, which a datetime column takes as 1900-01-01 (as SQL Server does).</summary>
+    static Token Blank(Token t) => t.Kind == TK.Str && t.Text.Length == 0 ? Lexer.Raw("''::citext", t.Space) : t;
 
     /// <summary>Function calls, like, select lists and top, throughout the tokens.</summary>
     void Expressions(List<Token> t)
@@ -455,6 +463,7 @@ public sealed class Translator
                 assigns.Add(new Token(TK.RParen, ")", false));
             }
             else assigns.AddRange(a.Skip(eq));
+            if (a.Count == eq + 2) assigns[^1] = Blank(assigns[^1]);
         }
         var where = whereIdx > 0 ? t.GetRange(whereIdx + 1, t.Count - whereIdx - 1) : new List<Token>();
         var res = new List<Token> { t[0] };

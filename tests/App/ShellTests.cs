@@ -93,7 +93,43 @@ namespace ralmelio.tests.App
                 Assert.True(i < 10);
                 item = (JObject)site.Ok("/Empresa/PrepareNewEndereco", new { item });
             }
+            // each address filled in as the form does; they are read back, and saved again as Get gives them
+            var n = 0;
+            foreach (JObject endereco in item["Enderecos"])
+                endereco.Merge(JObject.FromObject(new { Tipo = 4, Linha1 = "Rua " + ++n, Linha2 = "10", Bairro = "Centro", Cidade = new { Nome = "São Paulo", CodigoIBGE = "3550308" }, Estado = new { Sigla = "SP", CodigoIBGE = "35" } }));
             Assert.Equal(id, (string)site.Ok("/Empresa/Save", new { item })["ID"]);
+            Assert.Equal(id, (string)site.Ok("/Empresa/Save", new { item = site.Ok("/Empresa/Get", new { id }) })["ID"]);
+            Assert.Equal(item["Enderecos"].Select(e => (string)e["Linha1"]).OrderBy(l => l), site.Ok("/Empresa/Get", new { id })["Enderecos"].Select(e => (string)e["Linha1"]).OrderBy(l => l));
+        }
+
+        [Fact]
+        public void Produto_ABarcodeThenAVariantAsTheScreenLeavesItAndItsBarcodes_SavedReadBackAndSavedAgain()
+        {
+            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = new { ID = Guid.NewGuid(), Nome = "G" + chave, Ativo = true } });
+            grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = grade });
+            grade["Posicoes"][0]["Codigo"] = grade["Posicoes"][0]["Nome"] = "P";
+            grade["Posicoes"][1]["Codigo"] = grade["Posicoes"][1]["Nome"] = "M";
+            site.Ok("/Grade/Save", new { item = grade });
+
+            // first one barcode typed, no variant yet (the empty list reaches the save as null)
+            var produto = (JObject)site.Ok("/Produto/PrepareNew");
+            produto["Codigo"] = "P" + chave;
+            produto["Nome"] = "Produto " + chave;
+            produto["Grade"] = site.Ok("/Grade/Get", new { id = grade["ID"] });
+            produto = (JObject)site.Ok("/Produto/PrepareNewCodigoBarra", new { item = produto });
+            produto["CodigosBarra"][0]["Codigo"] = "7" + chave;
+            var id = site.Ok("/Produto/Save", new { item = produto })["ID"];
+
+            // then a variant as the screen leaves it (no name, sales period without dates) and its barcodes per size
+            produto = (JObject)site.Ok("/Produto/PrepareNewVariante", new { item = site.Ok("/Produto/Get", new { id }) });
+            site.Ok("/Produto/Save", new { item = site.Ok("/Produto/GenerateCodigoBarra", new { item = produto }) });
+            site.Ok("/Produto/Save", new { item = site.Ok("/Produto/Get", new { id }) });
+
+            var lido = site.Ok("/Produto/Get", new { id });
+            Assert.Single(lido["Variantes"]);
+            Assert.Equal(3, lido["CodigosBarra"].Count());
+            Assert.Contains(lido["CodigosBarra"], c => (string)c["Codigo"] == "7" + chave);
         }
 
         [Fact]
