@@ -29,7 +29,8 @@ namespace ralmelio.tests.App
         public const string BaseUrl = "http://127.0.0.1:8080";
         public const string Database = "ralmelio";
 
-        readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
+        // No cookie jar: a request carries only the sign-in cookie given, so no session outlives it.
+        readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromMinutes(5) };
         readonly string cookie;
 
         public AppSite()
@@ -84,7 +85,7 @@ namespace ralmelio.tests.App
         }
 
         /// <summary>The ticket SecurityController.SignIn has the cookie middleware write for the user.</summary>
-        internal static string SignInCookie(string id, string nome)
+        static string SignInCookie(string id, string nome)
         {
             const string type = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/";
             using (var buffer = new MemoryStream())
@@ -111,14 +112,28 @@ namespace ralmelio.tests.App
             }
         }
 
-        /// <summary>POST of a JSON body as the shell sends it, signed in; the raw answer.</summary>
-        public HttpResponseMessage Send(string path, object body)
+        static readonly Random acaso = new Random();
+
+        /// <summary>A valid CNPJ (check digits computed), new for each call.</summary>
+        public static string Cnpj()
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, BaseUrl + path)
+            var cnpj = string.Concat(Enumerable.Range(0, 8).Select(_ => acaso.Next(10))) + "0001";
+            foreach (var pesos in new[] { new[] { 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 }, new[] { 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 } })
             {
-                Content = body as HttpContent ?? new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json")
-            };
-            request.Headers.Add("Cookie", cookie);
+                var resto = cnpj.Select((c, i) => (c - '0') * pesos[i]).Sum() % 11;
+                cnpj += resto < 2 ? 0 : 11 - resto;
+            }
+            return cnpj;
+        }
+
+        /// <summary>POST of a JSON body as the shell sends it (or of the content given, e.g. a form with a
+        /// file), or a GET, signed in as the administrator or the user given; the raw answer.</summary>
+        public HttpResponseMessage Send(string path, object body, HttpMethod method = null, Guid? usuario = null)
+        {
+            var request = new HttpRequestMessage(method ?? HttpMethod.Post, BaseUrl + path);
+            if (request.Method == HttpMethod.Post)
+                request.Content = body as HttpContent ?? new StringContent(body is string text ? text : JsonConvert.SerializeObject(body ?? new { }), Encoding.UTF8, "application/json");
+            request.Headers.Add("Cookie", usuario == null ? cookie : ".AspNet.ApplicationCookie=" + SignInCookie(usuario.ToString(), "Usuario"));
             request.Headers.Add("X-Requested-With", "XMLHttpRequest");
             return client.SendAsync(request).Result;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -17,18 +16,6 @@ namespace ralmelio.tests.App
         public NFeEmissaoTests(AppSite site)
         {
             this.site = site;
-        }
-
-        static string Cnpj()
-        {
-            var acaso = new Random();
-            var cnpj = string.Concat(Enumerable.Range(0, 8).Select(_ => acaso.Next(10))) + "0001";
-            foreach (var pesos in new[] { new[] { 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 }, new[] { 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 } })
-            {
-                var resto = cnpj.Select((c, i) => (c - '0') * pesos[i]).Sum() % 11;
-                cnpj += resto < 2 ? 0 : 11 - resto;
-            }
-            return cnpj;
         }
 
         /// <summary>An item whose product has no NCM nor unit, its ICMS without a tax situation (CST).</summary>
@@ -50,7 +37,7 @@ namespace ralmelio.tests.App
         public void EnviarEmissaoSefaz_ItensSemNcmUnidadeECstDeEmitenteSemIE_SaemComOsPadroesEAutoriza()
         {
             // The emitting branch, without a state registration (IE), as the back office saves it.
-            var cnpj = Cnpj();
+            var cnpj = AppSite.Cnpj();
             var emitente = (JObject)site.Ok("/Empresa/PrepareNewFilial");
             var endereco = JObject.FromObject(new entities.Endereco
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -26,32 +25,12 @@ namespace ralmelio.tests.App
             this.site = site;
         }
 
-        static string Cnpj()
-        {
-            var cnpj = string.Concat(Enumerable.Range(0, 8).Select(_ => Acaso.Next(10))) + "0001";
-            foreach (var pesos in new[] { new[] { 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 }, new[] { 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 } })
-            {
-                var resto = cnpj.Select((c, i) => (c - '0') * pesos[i]).Sum() % 11;
-                cnpj += resto < 2 ? 0 : 11 - resto;
-            }
-            return cnpj;
-        }
-
         // Products are catalogue rows these jobs only read (their register is another job's).
         static Guid[] ProdutoSku(string codigo)
         {
             Guid produto = Guid.NewGuid(), sku = Guid.NewGuid();
-            var conexao = new SqlConnectionStringBuilder("Data Source=127.0.0.1,14330;User ID=sa;Password=ralmelio") { InitialCatalog = AppSite.Database };
-            using (var conexaoSql = new SqlConnection(conexao.ConnectionString))
-            using (var comando = new SqlCommand("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, 'D8D8B0D9-37CD-4BB6-8119-40B62FBF7CE7', @p2, @p2, '1'); "
-                + "insert into [Product] ([ID]) values (@p0); insert into [SKU] ([ID], [ProductID]) values (@p1, @p0)", conexaoSql))
-            {
-                comando.Parameters.AddWithValue("@p0", produto);
-                comando.Parameters.AddWithValue("@p1", sku);
-                comando.Parameters.AddWithValue("@p2", codigo);
-                conexaoSql.Open();
-                comando.ExecuteNonQuery();
-            }
+            ralmelio.tests.Api.ApiSite.ExecuteOn(AppSite.Database, "insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, 'D8D8B0D9-37CD-4BB6-8119-40B62FBF7CE7', @p2, @p2, '1'); "
+                + "insert into [Product] ([ID]) values (@p0); insert into [SKU] ([ID], [ProductID]) values (@p1, @p0)", produto, sku, codigo);
             return new[] { produto, sku };
         }
 
@@ -99,8 +78,8 @@ namespace ralmelio.tests.App
         public void EntradaAndSaida_SavedWithAReturnNatureAndTwoItems_AreMarkedReturns()
         {
             var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
-            var fornecedor = Empresa("PrepareNewFornecedor", Cnpj());
-            var filial = Empresa("PrepareNewFilial", Cnpj());
+            var fornecedor = Empresa("PrepareNewFornecedor", AppSite.Cnpj());
+            var filial = Empresa("PrepareNewFilial", AppSite.Cnpj());
 
             var entrada = site.Ok("/Entrada/PrepareNew");
             entrada["NaturezaOperacao"] = Natureza("Devolução de venda");
@@ -129,7 +108,7 @@ namespace ralmelio.tests.App
         public void Entrada_PrepareXml_ImportsBothLinesWithTheirFourTaxes()
         {
             var numero = Acaso.Next(100000, 999999).ToString();
-            string emitente = Cnpj(), destinatario = Cnpj();
+            string emitente = AppSite.Cnpj(), destinatario = AppSite.Cnpj();
             Empresa("PrepareNewFornecedor", emitente);
             Empresa("PrepareNewFilial", destinatario);
             Func<int, string> det = n => FormattableString.Invariant($@"<det nItem=""{n}""><prod><cProd>C{numero}{n}</cProd><cEAN>SEM GTIN</cEAN><xProd>Camiseta {n}</xProd><NCM>61091000</NCM><CFOP>5102</CFOP>
@@ -173,7 +152,7 @@ namespace ralmelio.tests.App
         [Fact]
         public void DRE_AccrualRegime_CountsTheMonthsReceivablesCardsAndPayables()
         {
-            var filial = new JObject { ["Empresa"] = new JObject { ["ID"] = Empresa("PrepareNewFilial", Cnpj())["ID"] } };
+            var filial = new JObject { ["Empresa"] = new JObject { ["ID"] = Empresa("PrepareNewFilial", AppSite.Cnpj())["ID"] } };
             var empresa = new JObject { ["Empresa"] = filial["Empresa"] };
             Action<string, decimal, string, JObject> salva = (classe, valor, parte, quem) =>
             {

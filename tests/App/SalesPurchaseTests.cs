@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -23,16 +22,7 @@ namespace ralmelio.tests.App
 
         // Sales are made by the store's POS and reach the site's database by sync; no screen makes them.
         static void Sql(string texto, params object[] valores)
-        {
-            var conexao = new SqlConnectionStringBuilder(ralmelio.data.Command.ConnectionString) { InitialCatalog = AppSite.Database };
-            using (var conexaoSql = new SqlConnection(conexao.ConnectionString))
-            using (var comando = new SqlCommand(texto, conexaoSql))
-            {
-                for (var i = 0; i < valores.Length; i++) comando.Parameters.AddWithValue("@p" + i, valores[i]);
-                conexaoSql.Open();
-                comando.ExecuteNonQuery();
-            }
-        }
+            => ralmelio.tests.Api.ApiSite.ExecuteOn(AppSite.Database, texto, valores);
 
         static Guid Objeto(string codigo)
         {

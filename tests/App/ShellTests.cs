@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ralmelio.tests.Database;
 using Xunit;
@@ -19,7 +17,6 @@ namespace ralmelio.tests.App
     [Collection("App")]
     public class ShellTests
     {
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromMinutes(5) };
         readonly AppSite site;
 
         public ShellTests(AppSite site)
@@ -28,19 +25,16 @@ namespace ralmelio.tests.App
         }
 
         /// <summary>The text of a request with the sign-in cookie of the user given; the HTTP status must be 200.</summary>
-        static string Call(HttpMethod method, string path, Guid usuario, object body = null)
+        string Call(HttpMethod method, string path, Guid usuario, object body = null)
         {
-            var request = new HttpRequestMessage(method, AppSite.BaseUrl + path);
-            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            request.Headers.Add("Cookie", ".AspNet.ApplicationCookie=" + AppSite.SignInCookie(usuario.ToString(), "Usuario"));
-            var response = client.SendAsync(request).Result;
+            var response = site.Send(path, body, method, usuario);
             var text = response.Content.ReadAsStringAsync().Result;
             Assert.True(response.StatusCode == HttpStatusCode.OK, $"{path}: {(int)response.StatusCode} {text}");
             return text;
         }
 
         /// <summary>The Data of an action called as the system account, which must answer Status 0.</summary>
-        static JToken Sistema(string path, object body = null)
+        JToken Sistema(string path, object body = null)
         {
             var json = JObject.Parse(Call(HttpMethod.Post, path, DefaultCredentials.Sistema, body ?? new { }));
             Assert.True(json.Value<int>("Status") == 0, $"{path}: {json}");
@@ -48,7 +42,7 @@ namespace ralmelio.tests.App
         }
 
         /// <summary>What a screen's partial hands the client controller (Views/Shared/_Tela.cshtml).</summary>
-        static JObject Tela(string partial)
+        JObject Tela(string partial)
         {
             var init = Regex.Match(Call(HttpMethod.Get, partial, DatabaseFixture.Administrador), "ng-init=\"inicia\\((.*?)\\)\"");
             Assert.True(init.Success, partial);
