@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # ralmelio: install what is missing, build, test and start the parts.
 #   ./run.sh test    installs the toolchain, builds the solution, starts the SQL Server stand-in
-#                    (stubs/sqlserver/start.sh), s3rver and the InvoiCy stand-in (stubs/invoicy/start.sh),
-#                    and runs the tests under Mono
+#                    (stubs/sqlserver/start.sh), s3rver, the InvoiCy stand-in (stubs/invoicy/start.sh) and
+#                    the postal-code stand-in (stubs/cep/start.sh), and runs the tests under Mono
 #   ./run.sh app     builds the back office (005), starts the SQL Server stand-in with the core
 #                    database, s3rver on 127.0.0.1:4569 and the site on http://127.0.0.1:8080/
 #   ./run.sh api     builds the core API (003), starts the stand-in with the core database, s3rver
@@ -70,6 +70,7 @@ start_app() {
   008_ralmeliodata/Database/apply.sh --if-changed ralmelio
   start_s3rver
   stubs/invoicy/start.sh
+  stubs/cep/start.sh
   stubs/owin/host-site.sh stop app
   rm -rf "$site" && mkdir -p "$site/bin"
   cp $app/Web.config $app/Global.asax "$site/" && cp -r $app/Views $app/Scripts "$site/"
@@ -120,7 +121,7 @@ start_apis() {
 }
 
 case "${1:-}" in
-  test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; stubs/invoicy/start.sh; run_tests ;;
+  test) install_missing; build; stubs/sqlserver/start.sh ralmelio; start_s3rver; stubs/invoicy/start.sh; stubs/cep/start.sh; run_tests ;;
   app) install_missing; start_app ;;
   api) install_missing; start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443 ;;
   pos) install_missing; start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444 ;;

@@ -221,6 +221,7 @@ public sealed class Catalog
     const string Setup = """
         create extension if not exists citext;
         create schema if not exists _tsql;
+        create collation if not exists _tsql.ci_ai (provider = icu, locale = 'und-u-ks-level1', deterministic = false);
         create table if not exists _tsql.routines(name text primary key, kind text not null, source text not null);
         create table if not exists _tsql.names(lname text primary key, name text not null, rank int not null);
         create table if not exists _tsql.state(version bigint not null);

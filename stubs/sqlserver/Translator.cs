@@ -67,7 +67,7 @@ public sealed class Translator
         return result;
     }
 
-    /// <summary>Drops dbo., table hints and COLLATE, and writes inline table-valued functions out.</summary>
+    /// <summary>Drops dbo., table hints and COLLATE (but for a _CI_AI one), and writes inline table-valued functions out.</summary>
     List<Token> Prepare(List<Token> src)
     {
         var t = new List<Token>(src);
@@ -95,6 +95,10 @@ public sealed class Translator
                     if (s < t.Count) t[s] = WithSpace(t[s], true);
                     i = s - 1; continue;
                 }
+            }
+            if (tk.IsWord("collate") && !tk.Raw && i + 1 < t.Count && t[i + 1].Text.EndsWith("_CI_AI", StringComparison.OrdinalIgnoreCase))
+            {   // case- and accent-insensitive: the ICU collation each database is given (Catalog.Setup)
+                t.RemoveRange(i, 2); t.Insert(i, Lexer.Raw("::text collate _tsql.ci_ai", false)); continue;
             }
             if (tk.IsWord("collate") && !tk.Raw && i + 1 < t.Count) { t.RemoveRange(i, 2); i--; continue; }
         }

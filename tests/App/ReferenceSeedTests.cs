@@ -12,7 +12,8 @@ namespace ralmelio.tests.App
     /// <summary>
     /// The jobs that read the seed's reference rows (05-seed.sql), through the back office over
     /// http: entries and exits by their nature's fiscal operation group, the NF-e import by the
-    /// taxes coded 1, 2, 5 and 6, and the accrual DRE by the titles' accounting periods.
+    /// taxes coded 1, 2, 5 and 6, the accrual DRE by the titles' accounting periods, and a company's
+    /// addresses by the municipalities (05-cidades.sql) and the postal-code service's stand-in.
     /// </summary>
     [Collection("App")]
     public class ReferenceSeedTests
@@ -147,6 +148,26 @@ namespace ralmelio.tests.App
                 Assert.Equal(new object[] { (double)n, 5.25m, 5.25m * n, 20f, 1.05m * n },
                     new object[] { item.Value<double>("Quantidade"), item.Value<decimal>("PrecoUnitario"), item.Value<decimal>("ValorTotal"), icms.Value<float>("Aliquota"), icms.Value<decimal>("Valor") });
             }
+        }
+
+        [Fact]
+        public void Empresa_AddressByPostalCodeOrByCityNameWithoutItsCode_GetsTheCitysIbgeCode()
+        {
+            // the postal-code service (stubs/cep) fills the address; a code it does not hold is refused
+            var cep = site.Ok("/Empresa/PrepareEndereco", new { item = new { Cep = "01310-100" } });
+            Assert.Equal(new[] { "Avenida Paulista", "Bela Vista", "São Paulo", "3550308", "SP" },
+                new[] { cep["Linha1"], cep["Bairro"], cep["Cidade"]["Nome"], cep["Cidade"]["CodigoIBGE"], cep["Estado"]["Sigla"] }.Select(a => (string)a));
+            Assert.Equal("O CEP '99999-999' não foi encontrado.", (string)site.Post("/Empresa/PrepareEndereco", new { item = new { Cep = "99999-999" } })["Message"]);
+
+            // two addresses typed with the city's name only, with and without accents: the seeded municipality's code
+            var empresa = site.Ok("/Empresa/PrepareNew");
+            empresa["RazaoSocial"] = empresa["Nome"] = "Empresa " + Guid.NewGuid().ToString("N");
+            empresa = site.Ok("/Empresa/PrepareNewEndereco", new { item = site.Ok("/Empresa/PrepareNewEndereco", new { item = empresa }) });
+            var nomes = new[] { "São Paulo", "sao paulo" };
+            for (var n = 0; n < nomes.Length; n++)
+                ((JObject)empresa["Enderecos"][n]).Merge(JObject.FromObject(new { Tipo = 4, Linha1 = "Rua " + n, Linha2 = "10", Bairro = "Centro", Cidade = new { Nome = nomes[n] }, Estado = new { Sigla = "SP" } }));
+            var id = site.Ok("/Empresa/Save", new { item = empresa })["ID"];
+            Assert.Equal(new[] { "3550308", "3550308" }, site.Ok("/Empresa/Get", new { id })["Enderecos"].Select(e => (string)e["Cidade"]["CodigoIBGE"]));
         }
 
         [Fact]
