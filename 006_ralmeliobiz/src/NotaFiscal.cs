@@ -434,7 +434,7 @@ namespace ralmelio.biz
             var nfe = new entities.NotaFiscal
             {
                 ID = Guid.NewGuid(),
-                Codigo = codigo,
+                Codigo = numero,
                 Nome = "Nota Fiscal",
                 Descricao = "Nota importada do XML.",
                 Ativo = true,

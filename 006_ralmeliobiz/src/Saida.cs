@@ -151,10 +151,6 @@ namespace ralmelio.biz
             {
                 Empresa empresaBiz = new Empresa();
 
-                if (!item.Emitente.Empresa.CNPJ.ToHasValue() && !item.Destinatario.CNPJ.ToHasValue() && item.Emitente.Empresa.CNPJ == item.Destinatario.CNPJ)
-                    throw new BusinessException("Atenção, CNPJ do emitende não pode ser igual ao CNPJ do destinatário !");
-
-
                 // A missing CNPJ is filled from the stored company record before validation, so
                 // callers may send only the IDs.
                 if (!item.Emitente.Empresa.CNPJ.ToHasValue())
@@ -168,6 +164,9 @@ namespace ralmelio.biz
 
                 if (item.Destinatario.CNPJ.ToNullIfEmpty() == null)
                     throw new BusinessException("Atenção, CNPJ do destinatario inválido !");
+
+                if (item.Emitente.Empresa.CNPJ == item.Destinatario.CNPJ)
+                    throw new BusinessException("Atenção, CNPJ do emitende não pode ser igual ao CNPJ do destinatário !");
 
                 // The transfer flag is derived from the two CNPJs and is later checked against the
                 // nature of operation in Validate.

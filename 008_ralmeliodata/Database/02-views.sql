@@ -3251,10 +3251,10 @@ select
     t0.[DeliveredQtty] as [Quantidade.Entregue],
     t0.[CancelledQtty] as [Quantidade.Cancelada],
     t0.[Qtty] as [Quantidade.Total],
-    cast(null as decimal(18,4)) as [PrecoUnitario],
+    t0.[UnitCost] + t0.[UnitDiscount] as [PrecoUnitario],
     t0.[UnitCost] as [PrecoLiquido],
     t0.[UnitDiscount] as [DescontoUnitario],
-    cast(null as decimal(18,4)) as [ValorSubtotal],
+    cast((t0.[UnitCost] + t0.[UnitDiscount]) * t0.[Qtty] as decimal(18,4)) as [ValorSubtotal],
     cast(null as decimal(18,4)) as [ValorDesconto],
     t0.[Amount] as [ValorTotal],
     cast(null as datetime) as [PeriodoEntrega.Data],
@@ -3380,10 +3380,9 @@ select
     t0.[SupplyPlanID] as [PlanoAbastecimento.ID],
     r5.[Code] as [PlanoAbastecimento.Codigo],
     r5.[Name] as [PlanoAbastecimento.Nome],
-    cast(null as float) as [SaldoLoja],
+    (select sum(s.[Qtty]) from [Stock] s join [SupplyPlan] p on p.[BusinessUnitId] = s.[BusinessUnitID] where p.[ID] = t0.[SupplyPlanID] and s.[ProductID] = t0.[ProductID]) as [SaldoLoja],
     t0.[CriticalStock] as [EstoqueCritico],
     t0.[IdealStock] as [EstoqueIdeal],
-    cast(null as float) as [saldo],
     cast(null as int) as [Sequencia]
   from [SupplyPlanItem] t0
     left join [Object] r1 on r1.[ID] = t0.[ProductID]

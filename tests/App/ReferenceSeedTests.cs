@@ -94,9 +94,12 @@ namespace ralmelio.tests.App
 
             var saida = site.Ok("/Saida/PrepareNew");
             saida["NaturezaOperacao"] = Natureza("Devolução de compra");
-            saida["Emitente"] = new JObject { ["Empresa"] = filial };
-            saida["Destinatario"] = fornecedor;
+            // The screen's lookups give issuer and recipient by ID: their CNPJs come from the register.
+            saida["Emitente"] = new JObject { ["Empresa"] = new JObject { ["ID"] = filial["ID"] } };
+            saida["Destinatario"] = new JObject { ["ID"] = filial["ID"] };
             saida["Itens"] = Itens("S" + chave, "Saida", saida["ID"]);
+            Assert.Contains("não pode ser igual", site.Post("/Saida/Save", new { item = saida }).Value<string>("Message"));
+            saida["Destinatario"] = new JObject { ["ID"] = fornecedor["ID"] };
             saida = site.Ok("/Saida/Save", new { item = saida });
             Assert.True(saida.Value<bool>("IndicaDevolucao"));
             Assert.False(saida.Value<bool>("IndicaTransferencia"));
@@ -107,7 +110,7 @@ namespace ralmelio.tests.App
         [Fact]
         public void Entrada_PrepareXml_ImportsBothLinesWithTheirFourTaxes()
         {
-            var numero = Acaso.Next(100000, 999999).ToString();
+            string numero = Acaso.Next(100000, 999999).ToString(), codigo = Acaso.Next(10000000, 99999999).ToString();
             string emitente = AppSite.Cnpj(), destinatario = AppSite.Cnpj();
             Empresa("PrepareNewFornecedor", emitente);
             Empresa("PrepareNewFilial", destinatario);
@@ -116,11 +119,11 @@ namespace ralmelio.tests.App
                 <imposto><ICMS><ICMS00><orig>0</orig><CST>00</CST><vBC>{5.25m * n:0.00}</vBC><pICMS>20.00</pICMS><vICMS>{1.05m * n:0.00}</vICMS></ICMS00></ICMS>
                 <IPI><cEnq>999</cEnq><IPINT><CST>53</CST></IPINT></IPI><PIS><PISNT><CST>07</CST></PISNT></PIS><COFINS><COFINSNT><CST>07</CST></COFINSNT></COFINS></imposto></det>");
             var xml = $@"<?xml version=""1.0"" encoding=""UTF-8""?><nfeProc xmlns=""http://www.portalfiscal.inf.br/nfe"" versao=""4.00""><NFe><infNFe Id=""NFe{numero}"" versao=""4.00"">
-                <ide><cNF>{numero}</cNF><natOp>Venda</natOp><mod>55</mod><serie>1</serie><nNF>{numero}</nNF><dhEmi>{DateTime.Today:yyyy-MM-dd}T10:00:00-03:00</dhEmi><tpNF>1</tpNF><cMunFG>3550308</cMunFG><tpImp>1</tpImp><tpEmis>1</tpEmis><tpAmb>2</tpAmb><finNFe>1</finNFe><indFinal>0</indFinal></ide>
+                <ide><cNF>{codigo}</cNF><natOp>Venda</natOp><mod>55</mod><serie>1</serie><nNF>{numero}</nNF><dhEmi>{DateTime.Today:yyyy-MM-dd}T10:00:00-03:00</dhEmi><tpNF>1</tpNF><cMunFG>3550308</cMunFG><tpImp>1</tpImp><tpEmis>1</tpEmis><tpAmb>2</tpAmb><finNFe>1</finNFe><indFinal>0</indFinal></ide>
                 <emit><CNPJ>{emitente}</CNPJ><xNome>Fornecedor</xNome><CRT>3</CRT></emit><dest><CNPJ>{destinatario}</CNPJ><xNome>Loja</xNome></dest>{det(1)}{det(2)}
                 <total><ICMSTot><vBC>15.75</vBC><vICMS>3.15</vICMS><vProd>15.75</vProd><vFrete>0.00</vFrete><vSeg>0.00</vSeg><vDesc>0.00</vDesc><vNF>15.75</vNF></ICMSTot></total>
                 <transp><modFrete>9</modFrete><transporta><xNome>Transportadora</xNome></transporta><vol><qVol>1</qVol><esp>Caixa</esp><marca>M</marca><pesoL>1</pesoL><pesoB>1</pesoB></vol></transp>
-                </infNFe></NFe><protNFe versao=""4.00""><infProt><tpAmb>2</tpAmb><chNFe>3526{emitente}55001{numero.PadLeft(9, '0')}1{numero.PadLeft(8, '0')}0</chNFe><dhRecbto>{DateTime.Today:yyyy-MM-dd}T10:01:00-03:00</dhRecbto><nProt>1{numero}</nProt><cStat>100</cStat></infProt></protNFe></nfeProc>";
+                </infNFe></NFe><protNFe versao=""4.00""><infProt><tpAmb>2</tpAmb><chNFe>3526{emitente}55001{numero.PadLeft(9, '0')}1{codigo}0</chNFe><dhRecbto>{DateTime.Today:yyyy-MM-dd}T10:01:00-03:00</dhRecbto><nProt>1{numero}</nProt><cStat>100</cStat></infProt></protNFe></nfeProc>";
 
             // The entry screen posts the chosen nature with the XML file (multipart form, as a file input sends it).
             var natureza = Natureza("Compra");
@@ -135,6 +138,7 @@ namespace ralmelio.tests.App
             Assert.True(resposta.StatusCode == HttpStatusCode.OK && json.Value<int>("Status") == 0, json.ToString());
 
             var nota = site.Ok("/NotaFiscal/Get", new { id = json["Data"]["NotaFiscal"]["ID"] });
+            Assert.Equal(numero, nota.Value<string>("Codigo"));
             Assert.Equal(2, ((JArray)nota["Itens"]).Count);
             Assert.Equal(15.75m, nota.Value<decimal>("ValorTotal"));
             foreach (var item in nota["Itens"])

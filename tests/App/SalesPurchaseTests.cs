@@ -86,17 +86,42 @@ namespace ralmelio.tests.App
             pedido["Itens"] = new JArray(new[] { 5, 3 }.Select((quantidade, i) => JObject.FromObject(new
             {
                 ID = ids[i], Sequencia = i + 1, PedidoCompra = new { ID = pedido["ID"] },
-                Produto = new { ID = Guid.NewGuid() }, Variante = new { ID = Guid.NewGuid() }, PrecoUnitario = 10m, PrecoLiquido = 10m,
+                Produto = new { ID = Guid.NewGuid() }, Variante = new { ID = Guid.NewGuid() }, PrecoUnitario = 10m, PrecoLiquido = 8m,
                 Quantidade = new { Total = 0, Entregar = 0, Entregue = 0, Cancelada = 0 },
                 Posicoes = new[] { new { ID = Guid.NewGuid(), Item = new { ID = ids[i] }, SKU = new { ID = Guid.NewGuid() }, Quantidade = new { Total = quantidade, Entregar = 0, Entregue = 0, Cancelada = 0 } } },
             })));
             var codigo = site.Ok("/PedidoCompra/Save", new { item = pedido }).Value<string>("Codigo");
 
-            var itens = (JArray)site.Ok("/PedidoCompra/Get", new { id = pedido["ID"] })["Itens"];
+            var lido = site.Ok("/PedidoCompra/Get", new { id = pedido["ID"] });
+            var itens = (JArray)lido["Itens"];
             Assert.Equal(new[] { 5.0, 3.0 }, itens.OrderBy(a => a.Value<int>("Sequencia")).Select(a => a["Quantidade"].Value<double>("Entregar")));
             var porPedido = (JArray)site.Ok("/PedidoCompra/GetByPedidoCompra", new { pedidoCompra = new { Codigo = codigo } });
             Assert.Equal(new[] { 5.0, 3.0 }, porPedido.OrderBy(a => a.Value<int>("Sequencia")).Select(a => a["Quantidade"].Value<double>("Total")));
             Assert.All(porPedido, a => Assert.Equal(codigo, a["PedidoCompra"].Value<string>("Codigo")));
+
+            // Read back and saved again as it came, the order keeps its prices: 8 units at 10 less 2.
+            site.Ok("/PedidoCompra/Save", new { item = lido });
+            lido = site.Ok("/PedidoCompra/Get", new { id = pedido["ID"] });
+            Assert.Equal(80m, lido["Valor"].Value<decimal>("Subtotal"));
+            Assert.All(lido["Itens"], a => Assert.Equal(2m, a.Value<decimal>("DescontoUnitario")));
+        }
+
+        [Fact]
+        public void PedidoAbastecimento_PrepareNewByPlano_TopsUpFromThePlanBranchStock_AndShowsTheOrigins()
+        {
+            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
+            Guid loja = Objeto("L" + chave), origem = Objeto("O" + chave), produto = Objeto("P" + chave);
+            Sql("insert into [BusinessUnit] ([ID], [StoreCode]) values (@p0, @p1), (@p2, @p3)", loja, "L" + chave, origem, "O" + chave);
+            Sql("insert into [Product] ([ID]) values (@p0)", produto);
+            // Stock is kept per variant by the movements: 8 + 5 in the plan's branch, 20 in the origin.
+            Sql("insert into [Stock] ([ID], [BusinessUnitID], [ProductID], [Qtty]) values (@p0, @p1, @p2, 8), (@p3, @p1, @p2, 5), (@p4, @p5, @p2, 20)",
+                Guid.NewGuid(), loja, produto, Guid.NewGuid(), Guid.NewGuid(), origem);
+            var plano = site.Ok("/PlanoAbastecimento/Save", new { item = new { ID = Guid.NewGuid(), Codigo = "PA" + chave, Nome = "Plano " + chave, Ativo = true,
+                Filial = new { Empresa = new { ID = loja } }, Itens = new[] { new { Produto = new { ID = produto }, EstoqueIdeal = 15, EstoqueCritico = 5 } } } });
+
+            var item = site.Ok("/PedidoAbastecimento/PrepareNewByPlano", new { planoAbastecimento = new { ID = plano["ID"], FiltroPlano = 0 },
+                filialOrigem = new { Empresa = new { ID = origem } }, filial = new { Empresa = new { ID = loja } } })["Itens"].Single();
+            Assert.Equal(new[] { 13.0, 20.0, 2.0 }, new[] { "SaldoLoja", "SaldoOrigem", "Qtty" }.Select(a => item.Value<double>(a)));
         }
 
         [Fact]
