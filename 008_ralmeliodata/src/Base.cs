@@ -259,7 +259,7 @@ namespace ralmelio.data
 group by " + string.Join(",", agrupamentos);
             if (contendo != null && contendo.Length > 0)
                 query2 += @"
-having " + string.Join(",", contendo);
+having " + string.Join(" and ", contendo);
             if (ordem != null && ordem.Length > 0)
                 query2 += @"
 order by " + string.Join(",", ordem);

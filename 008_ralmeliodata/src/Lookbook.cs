@@ -175,8 +175,8 @@ namespace ralmelio.data
 
             var table = CommandBuilder.AddTableFragment(TableName, ChangeKind);
             table.DataQuery.AddColumnItem("ID", entity.ID, true);
-            table.DataQuery.AddColumnItem("BrandID", entity?.Marca.ID);
-            table.DataQuery.AddColumnItem("CollectionID", entity?.Colecao.ID);
+            table.DataQuery.AddColumnItem("BrandID", entity?.Marca?.ID);
+            table.DataQuery.AddColumnItem("CollectionID", entity?.Colecao?.ID);
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID));
         }
 

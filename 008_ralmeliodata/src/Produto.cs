@@ -740,12 +740,13 @@ namespace ralmelio.data
                 foreach (var item in entity.Variantes)
                 {
                     var change = this.GetChangeKindFor("ProductVariant", item);
-                    // A deleted variant's SKUs are queued for deletion before the variant's own
-                    // fragment is added. This keeps the SKUs from being left pointing at a missing
-                    // variant.
+                    // A deleted variant's barcodes and then SKUs are queued for deletion before the
+                    // variant's own fragment is added. This keeps them from being left pointing at a
+                    // missing variant.
                     if (change == ChangeKind.Delete)
                     {
-                        this.CommandBuilder.AddConstantFragment($@" delete SKU where productvariantid = '{item.ID}'");
+                        this.CommandBuilder.AddConstantFragment($@" delete barcode where SKUID in (select id from sku where productvariantid = '{item.ID}')
+ delete SKU where productvariantid = '{item.ID}'");
                     }
 
                     var quickFragment = this.CommandBuilder.AddTableFragment("ProductVariant", change);
@@ -911,7 +912,7 @@ namespace ralmelio.data
                 // run while SKU IDs are assigned on the items.
                 foreach (var item in entity.CodigosBarra.Where(a => !a.Deleted).ToList())
                 {
-                    if (entity.Variantes?.Any(o => o.Deleted && item.SKU.Variante.ID == o.ID) == true) return;
+                    if (entity.Variantes?.Any(o => o.Deleted && item.SKU.Variante.ID == o.ID) == true) continue;
 
                     var change = this.GetChangeKindFor("BarCode", item);
                     // The barcode's SKU is resolved by the product, variant and position triple

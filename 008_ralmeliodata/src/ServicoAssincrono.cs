@@ -107,7 +107,7 @@ namespace ralmelio.data
 
             //Chaves
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(@" and (codigo + nome + descricao + (case [UltimoEvento.Status] when 0 then 'Normal' when 1 then 'Em Execução' when 2 then 'Aguardando próxima execução' when 3 then 'Crítico' else 'Normal' end ) ) like '{0}'", chaves.ToSqlSearchKey());
+                where += string.Format(@" and (codigo + nome + coalesce(descricao, '') + (case [UltimoEvento.Status] when 0 then 'Normal' when 1 then 'Em Execução' when 2 then 'Aguardando próxima execução' when 3 then 'Crítico' else 'Normal' end ) ) like '{0}'", chaves.ToSqlSearchKey());
 
             //Filtro
             if (filtro != null)

@@ -126,8 +126,8 @@ namespace ralmelio.tests.App
         public void Look_AProductInTwoLooks_EditAndDeleteTouchOnlyTheirOwnLinks()
         {
             var k = Chave();
-            var vazio = new { ID = Guid.Empty };
-            var lookbook = site.Ok("/Lookbook/Save", new { item = new { Nome = "LB " + k, Marca = vazio, Colecao = vazio } });
+            // a lookbook as the screen's new form sends it, without brand or collection
+            var lookbook = site.Ok("/Lookbook/Save", new { item = new { Nome = "LB " + k } });
             var produtos = Enumerable.Range(0, 3).Select(i =>
             {
                 var item = site.Ok("/Produto/PrepareNew");

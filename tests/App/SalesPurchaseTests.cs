@@ -32,7 +32,7 @@ namespace ralmelio.tests.App
         }
 
         [Fact]
-        public void VendaVarejo_ChartGrupoKeepsToThePeriod_AndDynamicQueryGroupsByStore()
+        public void VendaVarejo_ChartGrupoKeepsToThePeriod_AndDynamicQueryGroupsByStoreUnderTwoConditions()
         {
             var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
             var lojas = new[] { Objeto("S1" + chave), Objeto("S2" + chave) };
@@ -68,11 +68,15 @@ namespace ralmelio.tests.App
                     new { Sequencia = 1, Rotulo = "Loja", Expressao = "[Filial.CodigoLoja]", Tipo = 0 },
                     new { Sequencia = 2, Rotulo = "Total", Expressao = "sum(ValorPago)", Tipo = 1 },
                 },
-                Contendo = new[] { new { Expressao = "[Filial.CodigoLoja]", OperadorComparativo = 7, Valor1 = chave } },
+                Contendo = new[]
+                {
+                    new { Expressao = "[Filial.CodigoLoja]", OperadorComparativo = 7, Valor1 = chave },
+                    new { Expressao = "count(*)", OperadorComparativo = 3, Valor1 = "2" },
+                },
             };
             var linhas = ((JArray)site.Ok("/VendaVarejo/GetConsultaAnaliticaVendaVarejo", new { filtro = new { }, consultaDinamica = consulta }))
                 .OrderBy(a => a.Value<string>("Loja")).Select(a => a.Value<string>("Loja") + "=" + a.Value<decimal>("Total").ToString("0.00", CultureInfo.InvariantCulture));
-            Assert.Equal(new[] { "S1" + chave + "=375.00", "S2" + chave + "=20.00" }, linhas);
+            Assert.Equal(new[] { "S1" + chave + "=375.00" }, linhas);
         }
 
         [Fact]

@@ -48,5 +48,15 @@ namespace ralmelio.tests.App
             Assert.Equal(evento.ID.ToString(), ultimo.Value<string>("ID"));
             Assert.Equal("3 registro(s)", ultimo.Value<string>("Mensagem"));
         }
+
+        [Fact]
+        public void GetAllECount_PorChaves_AchamServicoSemDescricao()
+        {
+            var codigo = "SA" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = Guid.NewGuid(), Codigo = codigo, Nome = "Serviço", Ativo = true } });
+
+            Assert.Equal(1, site.Ok("/ServicoAssincrono/Count", new { chaves = codigo }).Value<int>());
+            Assert.Equal(codigo, (string)Assert.Single(site.Ok("/ServicoAssincrono/GetAll", new { chaves = codigo }))["Codigo"]);
+        }
     }
 }

@@ -127,6 +127,45 @@ namespace ralmelio.tests.App
         }
 
         [Fact]
+        public void Produto_AVariantDeletedWhileTheOtherVariantsCodesAreSwitchedOffAndOneTyped_TakesItsCodesAlong()
+        {
+            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = new { ID = Guid.NewGuid(), Nome = "G" + chave, Ativo = true } });
+            grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = grade });
+            grade["Posicoes"][0]["Codigo"] = grade["Posicoes"][0]["Nome"] = "P";
+            grade["Posicoes"][1]["Codigo"] = grade["Posicoes"][1]["Nome"] = "M";
+            site.Ok("/Grade/Save", new { item = grade });
+
+            // variants 001 and 002 (named, as deleting one asks) and their barcodes per size
+            var produto = (JObject)site.Ok("/Produto/PrepareNew");
+            produto["Codigo"] = produto["Nome"] = "P" + chave;
+            produto["Grade"] = site.Ok("/Grade/Get", new { id = grade["ID"] });
+            produto = (JObject)site.Ok("/Produto/PrepareNewVariante", new { item = site.Ok("/Produto/PrepareNewVariante", new { item = produto }) });
+            foreach (var variante in produto["Variantes"])
+                variante["Nome"] = "Cor " + variante["Codigo"];
+            var id = site.Ok("/Produto/Save", new { item = site.Ok("/Produto/GenerateCodigoBarra", new { item = produto }) })["ID"];
+
+            // in one save: 001 deleted, 002's codes switched off and a code typed
+            produto = (JObject)site.Ok("/Produto/Get", new { id });
+            var primeira = produto["Variantes"].First(v => (string)v["Codigo"] == "001");
+            primeira["Deleted"] = true;
+            foreach (var codigo in produto["CodigosBarra"])
+                codigo["Ativo"] = (string)codigo["SKU"]["Variante"]["ID"] == (string)primeira["ID"];
+            produto = (JObject)site.Ok("/Produto/PrepareNewCodigoBarra", new { item = produto });
+            produto["CodigosBarra"].Last()["Codigo"] = "8" + chave;
+            site.Ok("/Produto/Save", new { item = produto });
+
+            Assert.Equal(new[] { "8" + chave + " True", $"P{chave}002M False", $"P{chave}002P False" },
+                site.Ok("/Produto/Get", new { id })["CodigosBarra"].Select(c => c["Codigo"] + " " + c["Ativo"]).OrderBy(c => c));
+            // 001's codes are gone: not found, and another product takes one
+            Assert.Equal(JTokenType.Null, site.Ok("/CodigoBarra/Get", new { codigoBarra = $"P{chave}001M" }).Type);
+            var outro = (JObject)site.Ok("/Produto/PrepareNewCodigoBarra", new { item = site.Ok("/Produto/PrepareNew") });
+            outro["Codigo"] = outro["Nome"] = "Q" + chave;
+            outro["CodigosBarra"][0]["Codigo"] = $"P{chave}001M";
+            site.Ok("/Produto/Save", new { item = outro });
+        }
+
+        [Fact]
         public void Transportadora_ListsOnlyCarriers_AndAddStartsACarrier()
         {
             var chave = Guid.NewGuid().ToString("N");
