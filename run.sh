@@ -7,9 +7,10 @@
 #                    database, s3rver on 127.0.0.1:4569 and the site on http://127.0.0.1:8080/
 #   ./run.sh api     builds the core API (003), starts the stand-in with the core database, s3rver
 #                    and the site on https://127.0.0.1:8443/ (token at /token, help at /Help)
-#   ./run.sh sync    starts both APIs and the SMTP sink (maildev on 127.0.0.1:2525, .run/maildev.log), then runs the
-#                    sync runner (007) in the foreground with its batch of the core's seed
-#   ./run.sh service starts both APIs and the SMTP sink, then the service (011) under mono-service,
+#   ./run.sh sync    starts both APIs, the SMTP sink (maildev on 127.0.0.1:2525, .run/maildev.log) and the monitor
+#                    stand-in (127.0.0.1:8092, .run/monitor.log), then runs the sync runner (007) in the foreground
+#                    with its batch of the core's seed
+#   ./run.sh service starts both APIs, the SMTP sink and the monitor, then the service (011) under mono-service,
 #                    which starts and watches the runner
 #   ./run.sh pos     builds the store/POS API (004), starts the stand-in with the store database
 #                    (ralmeliopos), s3rver and the site on https://127.0.0.1:8444/
@@ -111,12 +112,25 @@ start_smtp() {
   cat "$dir.log" >&2; return 1
 }
 
+# The monitor stand-in (stubs/monitor) on 127.0.0.1:8092, where the runner posts its critical errors
+# (Monitor.Url); the events it receives are logged in .run/monitor.log.
+start_monitor() {
+  local dir=$ROOT/.run/monitor
+  if [ -f "$dir.pid" ] && kill -0 "$(cat "$dir.pid")" 2>/dev/null; then return; fi
+  dotnet build stubs/monitor/ralmelio.monitor.csproj -nologo -v q -clp:ErrorsOnly
+  nohup mono stubs/monitor/bin/Debug/net48/ralmelio.monitor.exe http://127.0.0.1:8092/ "$dir.log" >"$dir.out" 2>&1 &
+  echo $! >"$dir.pid"
+  for _ in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/8092) 2>/dev/null && return; sleep 0.2; done
+  cat "$dir.out" >&2; return 1
+}
+
 # The sync runner (007) and the service that watches it (011) need both APIs.
 start_apis() {
   start_api_site 003_ralmelioapi ralmelio.api.csproj api ralmelio 8443
   start_api_site 004_ralmelioapiposnativoWebApi ralmelio.apiposnativo.csproj pos ralmeliopos 8444
   dotnet build 011_ralmeliowinservice/ralmelio.winservice.csproj -nologo -v q -clp:ErrorsOnly
   start_smtp
+  start_monitor
 }
 
 case "${1:-}" in
@@ -128,6 +142,6 @@ case "${1:-}" in
     cd 011_ralmeliowinservice/bin/Debug/net48 && exec mono ralmelio.bsynccore.exe ;;
   service) install_missing; start_apis
     cd 011_ralmeliowinservice/bin/Debug/net48 && mono-service -l:"$ROOT/.run/winservice.lock" ralmelio.winservice.exe
-    echo "service: started (stop: kill \$(cat $ROOT/.run/winservice.lock)); mail received is logged in .run/maildev.log" ;;
+    echo "service: started (stop: kill \$(cat $ROOT/.run/winservice.lock)); mail received is logged in .run/maildev.log, monitor events in .run/monitor.log" ;;
   *) echo "usage: $0 test|app|api|pos|sync|service"; exit 2 ;;
 esac

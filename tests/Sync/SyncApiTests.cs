@@ -157,14 +157,21 @@ namespace ralmelio.tests.Sync
             // The sale names an operation the store has and the core does not know.
             var operacao = NewCode("OV");
             var id = SaleAtTheStore(Master("SalePreset", operacao, null, pos));
+            try
+            {
+                var stats = new VendaVarejoJob(null).RunAsync(StoreToCore(pos, core));
 
-            var stats = new VendaVarejoJob(null).RunAsync(StoreToCore(pos, core));
-
-            var error = Assert.Single(stats.ErrorItems, i => i.Id == id);
-            Assert.Equal(StatusProcess.Failure, error.StatusProcess);
-            Assert.Contains("Registro de código " + operacao + " não encontrado em SalePreset", error.ErroMsg);
-            Assert.DoesNotContain(stats.SucessItems, i => i.Id == id);
-            Assert.Contains(pos.Post<List<ItemChange<VendaVarejo>>>("/VendaVarejo/GetTakeAsync", new ServicoIntegracaoOrigem { RegistrosPacote = 1000 }), i => i.EntityID == id);
+                var error = Assert.Single(stats.ErrorItems, i => i.Id == id);
+                Assert.Equal(StatusProcess.Failure, error.StatusProcess);
+                Assert.Contains("Registro de código " + operacao + " não encontrado em SalePreset", error.ErroMsg);
+                Assert.DoesNotContain(stats.SucessItems, i => i.Id == id);
+                Assert.Contains(pos.Post<List<ItemChange<VendaVarejo>>>("/VendaVarejo/GetTakeAsync", new ServicoIntegracaoOrigem { RegistrosPacote = 1000 }), i => i.EntityID == id);
+            }
+            finally
+            {
+                // The refused sale leaves the store's queue, or every later run of the seed's VENDA-L1 would be critical.
+                pos.Execute("delete from [CoreSync] where [ObjectID] = @p0", id);
+            }
         }
     }
 }
