@@ -1,13 +1,11 @@
 using System;
 using System.Configuration;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Web.Configuration;
 using System.Web.Security;
 using System.Xml.Linq;
@@ -35,41 +33,8 @@ namespace ralmelio.tests.App
 
         public AppSite()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "run.sh")))
-                dir = dir.Parent;
-            if (dir == null) throw new InvalidOperationException("run.sh not found above " + AppDomain.CurrentDomain.BaseDirectory);
-            var info = new ProcessStartInfo("bash", $"\"{Path.Combine(dir.FullName, "run.sh")}\" app")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = dir.FullName,
-            };
-            for (var attempt = 1; ; attempt++)
-                using (var process = Process.Start(info))
-                {
-                    var error = process.StandardError.ReadToEndAsync();
-                    var output = process.StandardOutput.ReadToEnd();
-                    process.WaitForExit();
-                    if (process.ExitCode == 0)
-                        break;
-                    if (attempt == 3)
-                        throw new InvalidOperationException($"run.sh app failed: {output}{error.Result}");
-                    Thread.Sleep(5000);
-                }
-            for (var i = 0; i < 200; i++)
-                try
-                {
-                    if (client.GetAsync(BaseUrl + "/Security/Login").Result.StatusCode != HttpStatusCode.BadGateway) break;
-                }
-                catch (AggregateException)
-                {
-                }
-                finally
-                {
-                    Thread.Sleep(500);
-                }
+            var dir = ralmelio.tests.Api.ApiSite.Root();
+            ralmelio.tests.Api.ApiSite.Start(dir, "app", client, BaseUrl + "/Security/Login");
             // System.Web's MachineKey reads no test configuration here: it is given the site's keys.
             // System.Web takes ConfigurationManager over on the way; the tests' own is put back after.
             var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);

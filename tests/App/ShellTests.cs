@@ -96,21 +96,27 @@ namespace ralmelio.tests.App
             Assert.Equal(item["Enderecos"].Select(e => (string)e["Linha1"]).OrderBy(l => l), site.Ok("/Empresa/Get", new { id })["Enderecos"].Select(e => (string)e["Linha1"]).OrderBy(l => l));
         }
 
-        [Fact]
-        public void Produto_ABarcodeThenAVariantAsTheScreenLeavesItAndItsBarcodes_SavedReadBackAndSavedAgain()
+        /// <summary>A grade of two sizes, P and M, saved and read back as the product screen takes it.</summary>
+        JToken Grade(string chave)
         {
-            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
             var grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = new { ID = Guid.NewGuid(), Nome = "G" + chave, Ativo = true } });
             grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = grade });
             grade["Posicoes"][0]["Codigo"] = grade["Posicoes"][0]["Nome"] = "P";
             grade["Posicoes"][1]["Codigo"] = grade["Posicoes"][1]["Nome"] = "M";
             site.Ok("/Grade/Save", new { item = grade });
+            return site.Ok("/Grade/Get", new { id = grade["ID"] });
+        }
+
+        [Fact]
+        public void Produto_ABarcodeThenAVariantAsTheScreenLeavesItAndItsBarcodes_SavedReadBackAndSavedAgain()
+        {
+            var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
 
             // first one barcode typed, no variant yet (the empty list reaches the save as null)
             var produto = (JObject)site.Ok("/Produto/PrepareNew");
             produto["Codigo"] = "P" + chave;
             produto["Nome"] = "Produto " + chave;
-            produto["Grade"] = site.Ok("/Grade/Get", new { id = grade["ID"] });
+            produto["Grade"] = Grade(chave);
             produto = (JObject)site.Ok("/Produto/PrepareNewCodigoBarra", new { item = produto });
             produto["CodigosBarra"][0]["Codigo"] = "7" + chave;
             var id = site.Ok("/Produto/Save", new { item = produto })["ID"];
@@ -130,16 +136,11 @@ namespace ralmelio.tests.App
         public void Produto_AVariantDeletedWhileTheOtherVariantsCodesAreSwitchedOffAndOneTyped_TakesItsCodesAlong()
         {
             var chave = Guid.NewGuid().ToString("N").Substring(0, 8);
-            var grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = new { ID = Guid.NewGuid(), Nome = "G" + chave, Ativo = true } });
-            grade = (JObject)site.Ok("/Grade/PrepareNewPosicao", new { item = grade });
-            grade["Posicoes"][0]["Codigo"] = grade["Posicoes"][0]["Nome"] = "P";
-            grade["Posicoes"][1]["Codigo"] = grade["Posicoes"][1]["Nome"] = "M";
-            site.Ok("/Grade/Save", new { item = grade });
 
             // variants 001 and 002 (named, as deleting one asks) and their barcodes per size
             var produto = (JObject)site.Ok("/Produto/PrepareNew");
             produto["Codigo"] = produto["Nome"] = "P" + chave;
-            produto["Grade"] = site.Ok("/Grade/Get", new { id = grade["ID"] });
+            produto["Grade"] = Grade(chave);
             produto = (JObject)site.Ok("/Produto/PrepareNewVariante", new { item = site.Ok("/Produto/PrepareNewVariante", new { item = produto }) });
             foreach (var variante in produto["Variantes"])
                 variante["Nome"] = "Cor " + variante["Codigo"];

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Web;
 using System.Web.Mvc;
 using Newtonsoft.Json.Linq;
@@ -27,30 +24,7 @@ namespace ralmelio.tests.Views
 
         public AppSite()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "run.sh")))
-                dir = dir.Parent;
-            var info = new ProcessStartInfo("bash", "run.sh app") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = dir.FullName };
-            using (var process = Process.Start(info))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new InvalidOperationException("run.sh app failed: " + output + error.Result);
-            }
-            for (var i = 0; i < 200; i++)
-                try
-                {
-                    if (Client.GetAsync(BaseUrl + "/").Result.StatusCode != HttpStatusCode.BadGateway) break;
-                }
-                catch (AggregateException)
-                {
-                }
-                finally
-                {
-                    Thread.Sleep(500);
-                }
+            ralmelio.tests.Api.ApiSite.Start(ralmelio.tests.Api.ApiSite.Root(), "app", Client, BaseUrl + "/");
         }
 
         public HttpResponseMessage Get(string path) => Client.GetAsync(BaseUrl + path).Result;
