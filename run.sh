@@ -75,6 +75,10 @@ start_app() {
   stubs/owin/host-site.sh stop app
   rm -rf "$site" && mkdir -p "$site/bin"
   cp $app/Web.config $app/Global.asax "$site/" && cp -r $app/Views $app/Scripts "$site/"
+  # Rota.Prepare lower-cases a saved UrlTemplate; Windows finds its view whatever the case, Mono
+  # needs a lower-case link beside each view folder and view file.
+  find "$site/Views" -mindepth 1 \( -type d -o -name '*.cshtml' \) -name '*[A-Z]*' \
+    -execdir sh -c 'l=$(echo "$1" | tr A-Z a-z); [ -e "$l" ] || ln -s "${1#./}" "$l"' _ {} \;
   cp $app/bin/Debug/net48/*.dll $app/bin/Debug/net48/*.pdb "$site/bin/"
   # The shell's client libraries (package.json): AngularJS, ui-router, Highcharts, into Scripts/lib.
   npm install --silent --no-audit --no-fund --prefix $app >/dev/null

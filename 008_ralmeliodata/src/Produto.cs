@@ -908,9 +908,9 @@ namespace ralmelio.data
 
             if (entity.CodigosBarra != null)
             {
-                // Barcodes marked Deleted are skipped entirely. The ToList snapshot lets the loop
-                // run while SKU IDs are assigned on the items.
-                foreach (var item in entity.CodigosBarra.Where(a => !a.Deleted).ToList())
+                // A barcode marked Deleted gets a delete from GetChangeKindFor. The ToList snapshot
+                // lets the loop run while SKU IDs are assigned on the items.
+                foreach (var item in entity.CodigosBarra.ToList())
                 {
                     if (entity.Variantes?.Any(o => o.Deleted && item.SKU.Variante.ID == o.ID) == true) continue;
 

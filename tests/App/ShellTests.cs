@@ -130,6 +130,14 @@ namespace ralmelio.tests.App
             Assert.Single(lido["Variantes"]);
             Assert.Equal(3, lido["CodigosBarra"].Count());
             Assert.Contains(lido["CodigosBarra"], c => (string)c["Codigo"] == "7" + chave);
+
+            // the typed barcode removed while the product is in development: gone, the others stay
+            foreach (var codigo in lido["CodigosBarra"])
+                codigo["Deleted"] = (string)codigo["Codigo"] == "7" + chave;
+            site.Ok("/Produto/Save", new { item = lido });
+            Assert.Equal(lido["CodigosBarra"].Where(c => !(bool)c["Deleted"]).Select(c => (string)c["Codigo"]),
+                site.Ok("/Produto/Get", new { id })["CodigosBarra"].Select(c => (string)c["Codigo"]));
+            Assert.Equal(JTokenType.Null, site.Ok("/CodigoBarra/Get", new { codigoBarra = "7" + chave }).Type);
         }
 
         [Fact]
@@ -213,6 +221,8 @@ namespace ralmelio.tests.App
             }).ToList();
             try
             {
+                // a saved route's template is lower-cased (Rota.Prepare), and still opens its screen
+                Call(HttpMethod.Get, (string)rotas[0]["UrlTemplate"], DatabaseFixture.Administrador);
                 var check = Sistema("/Config/CheckModulos");
                 Func<string, string[]> nossas = lista => check[lista].Select(r => (string)r["Codigo"]).Where(c => c.EndsWith(chave)).ToArray();
                 Assert.Equal(new[] { "state-a" + chave }, nossas("comNavegacaoDuplicada"));
