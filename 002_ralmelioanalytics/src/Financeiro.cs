@@ -982,7 +982,7 @@ namespace ralmelio.analytics
 		                        ValorReceber = ValorEmAberto
 	                         from CParcelaCartaoReceber a (nolock) join dbo.GetItem('{2}') ai on a.ID = ai.ID
                         ) as Q
-                        where MesVencimento = DATEPART(MONTH, GETDATE())
+                        where MesVencimento = DATEPART(MONTH, GETDATE()) and YEAR(Vencimento) = YEAR(GETDATE())
                         group by ROLLUP(Vencimento, MesVencimento, SemanaVencimento, DiaVencimento)", Credentials, Credentials, Credentials);
 
             var resut = command.GroupAll(commandText, columns, filterColumns, filterColumns2);
@@ -1342,7 +1342,7 @@ namespace ralmelio.analytics
 		                        ValorPagar = ValorEmAberto
 	                         from CParcelaCartaoPagar a (nolock) join dbo.GetItem('{2}') ai on a.ID = ai.ID
                         ) as Q
-                        where MesVencimento = DATEPART(MONTH, GETDATE())
+                        where MesVencimento = DATEPART(MONTH, GETDATE()) and YEAR(Vencimento) = YEAR(GETDATE())
                         group by ROLLUP(Vencimento, MesVencimento, SemanaVencimento, DiaVencimento)", Credentials, Credentials, Credentials);
 
             var resut = command.GroupAll(commandText, columns, filterColumns, filterColumns2);
