@@ -25,7 +25,7 @@ namespace ralmelio.api.Models.Security
         {
             try
             {
-                context.OwinContext.Response.Headers.Add("Access‐Control‐Allow‐Origin", new[] { "*" });
+                context.OwinContext.Response.Headers.Add("Access-Control-Allow-Origin", new[] { "*" });
 
                 var biz = new ralmelio.biz.Security();
                 var usuario = await Task.Run(() => biz.Authenticate(context.UserName, context.Password));
