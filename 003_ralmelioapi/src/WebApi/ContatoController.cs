@@ -109,14 +109,14 @@ namespace ralmelio.api.WebApi
 				{
 					_bizEndereco.Delete(idEndereco);
 				}
-				item.StatusProcess = StatusProcess.Critico;
+				if (item.StatusProcess != StatusProcess.ContraintValidacao) item.StatusProcess = StatusProcess.Critico;
 				item.ErrorMessage = ex.Message;
 				item.StackTrace = ex.StackTrace;
 				return Request.CreateResponse(HttpStatusCode.OK, item);
 			}
 			catch (AggregateException fe)
 			{
-				item.StatusProcess = StatusProcess.Critico;
+				if (item.StatusProcess != StatusProcess.ContraintValidacao) item.StatusProcess = StatusProcess.Critico;
 				item.ErrorMessage = ex.Message + fe.Message;
 				item.StackTrace = ex.StackTrace + fe.StackTrace;
 				return Request.CreateResponse(HttpStatusCode.OK, item);
