@@ -130,6 +130,7 @@ namespace ralmelio.api.WebApi
                 if (enderecoPrincipal == null)
                 {
 
+                    if (item.Entity.Enderecos != null)
                     foreach (var endereco in item.Entity.Enderecos)
                     {
                         endereco.ModificadoPorID = item.Entity.ModificadoPor.ID;
@@ -161,9 +162,10 @@ namespace ralmelio.api.WebApi
                     item.Entity.Cliente.Representante.Empresa.ID =
                         item.Entity.Cliente.Representante.Empresa.Codigo.GetIdByCodeQuiet(
                             "businesspartner");
-                    item.Entity.Representante.Empresa.ID =
-                        item.Entity.Representante.Empresa.Codigo.GetIdByCodeQuiet(
-                            "businesspartner");
+                    if (item.Entity.Representante?.Empresa != null)
+                        item.Entity.Representante.Empresa.ID =
+                            item.Entity.Representante.Empresa.Codigo.GetIdByCodeQuiet(
+                                "businesspartner");
                     if (item.Entity.Cliente.Representante.Empresa.ID == Guid.Empty) item.Entity.Cliente.Representante.Empresa = null;
                     item.Entity.Cliente.Transportadora.Empresa.ID = item.Entity.Cliente.Transportadora.Empresa.Codigo.GetIdByCodeQuiet("Contact");
                     if (item.Entity.Cliente.Transportadora.Empresa.ID == Guid.Empty) item.Entity.Cliente.Transportadora.Empresa = null;
@@ -236,7 +238,7 @@ namespace ralmelio.api.WebApi
                 {
 
                     await Task.Run(() => _bizCoresSync.SetSincronize(item));
-                    return Request.CreateResponse(HttpStatusCode.OK, item);
+                    continue;
                 }
                 catch (BusinessException ex)
                 {
@@ -262,6 +264,7 @@ namespace ralmelio.api.WebApi
             foreach (var item in lst)
                 try
                 {
+                    ListEndereco.Clear();
                     var biz = new Biz.Empresa {Credentials = User.GetCredentials()};
                     _bizEndereco = new Endereco {Credentials = User.GetCredentials()};
                     var enderecosPessoa = _bizEndereco.GetAll("", null, null, item.Entity.ID);
@@ -293,7 +296,6 @@ namespace ralmelio.api.WebApi
                             enderecoCobranca.Linha3 = item.Entity.EnderecoCobranca.Linha3;
                             enderecoCobranca.ModificadoPorID = item.Entity.ModificadoPor.ID;
                             _bizEndereco.Save(enderecoCobranca);
-                            ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
                         }
 
                         item.Entity.EnderecoCobranca = enderecoCobranca;
@@ -307,8 +309,8 @@ namespace ralmelio.api.WebApi
                             item.Entity.EnderecoEntrega.ModificadoPorID = item.Entity.ModificadoPor.ID;
                             item.Entity.EnderecoEntrega.Empresa.ID = Guid.Empty;
                             _bizEndereco.Save(item.Entity.EnderecoEntrega);
-                            if (item.Entity.EnderecoCobranca != null)
-                                ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
+                            if (item.Entity.EnderecoEntrega != null)
+                                ListEndereco.Add(item.Entity.EnderecoEntrega.ID);
                         }
                     }
                     else
@@ -387,12 +389,12 @@ namespace ralmelio.api.WebApi
                         item.Entity.Fisco.GrupoComposicaoImposto.Codigo.GetIdByCode(
                             "TaxCompositionGroup");
                     var baseEmpresa = await Task.Run(() => biz.Save(item.Entity));
-                    if (item.Entity.EnderecoEntrega.Empresa != null) item.Entity.EnderecoEntrega.Empresa.ID = item.EntityID;
+                    if (item.Entity.EnderecoEntrega?.Empresa != null) item.Entity.EnderecoEntrega.Empresa.ID = item.EntityID;
                     if (item.Entity.EnderecoCobranca.Empresa != null) item.Entity.EnderecoCobranca.Empresa.ID = item.EntityID;
                     var x = item.Entity.Enderecos.FirstOrDefault(a => a.Tipo == EnderecoTipo.Principal);
                     x.Empresa.ID = item.EntityID;
                     if (item.Entity.EnderecoCobranca.Empresa != null) _bizEndereco.Save(item.Entity.EnderecoCobranca);
-                    if (item.Entity.EnderecoEntrega.Empresa != null) _bizEndereco.Save(item.Entity.EnderecoEntrega);
+                    if (item.Entity.EnderecoEntrega?.Empresa != null) _bizEndereco.Save(item.Entity.EnderecoEntrega);
                     _bizEndereco.Save(x);
                     if ( item.Entity.Cliente.Ativo.HasValue)
                     {
@@ -406,7 +408,7 @@ namespace ralmelio.api.WebApi
                     
                     item.Entity = baseEmpresa;
                     item.ClassID = Classe.Get("BusinessPartner");
-                    return Request.CreateResponse(HttpStatusCode.OK, item);
+                    continue;
                 }
                 catch (BusinessException ex)
                 {
