@@ -162,7 +162,7 @@ namespace ralmelio.api.WebApi
         {
             try
             {
-                var biz = new ralmelio.biz.Contato { Credentials = User.GetCredentials() };
+                var biz = new ralmelio.biz.Entrada { Credentials = User.GetCredentials() };
                 await Task.Run(() => biz.Delete(item.EntityID));
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
