@@ -91,9 +91,12 @@ namespace ralmelio.api.WebApi
             try
             {
                 // A null item ends up in the BusinessException handler below, which sets fields on
-                // the same null item.
+                // an empty item created in its place.
                 if (item == null)
+                {
+                    item = new ItemChange<Produto>();
                     throw new BusinessException(@"Atenção ocorreu  um erro  ao tentar salvar o produto, uma das entidades que compõem o produto está com um número muito grande de itens . ");
+                }
 
                 var biz = new Biz.Produto { Credentials = User.GetCredentials() };
 
