@@ -64,10 +64,13 @@ namespace ralmelio.api.WebApi
                 {
                     ID = Utils.GetIdByName(item.Entity.Tipo?.Codigo, "Variant")
                 };
-                item.Entity.Nome = item.Entity.Nome.Replace("'", "''");
-                item.Entity.Descricao = item.Entity.Descricao.Replace("'", "''");
+                item.Entity.Nome = item.Entity.Nome?.Replace("'", "''");
+                item.Entity.Descricao = item.Entity.Descricao?.Replace("'", "''");
 
-                var biz = new ralmelio.biz.VarianteBasica();
+                var biz = new ralmelio.biz.VarianteBasica
+                {
+                    Credentials = User.GetCredentials()
+                };
 
                 var entity = await Task.Run(() => biz.Save(item.Entity));
 
