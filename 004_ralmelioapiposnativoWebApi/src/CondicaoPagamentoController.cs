@@ -58,8 +58,20 @@ namespace ralmelio.apiposnativo.WebApi
                 var biz = new ralmelio.biz.CondicaoPagamento { Credentials = User.GetCredentials() };
                 // Old instalments are removed before Save, so the instalments sent with the entity
                 // replace the stored set instead of being added to it.
+                var parcelas = biz.Get(item.Entity.ID)?.Parcelas;
                 biz.DeleteParcelaCondicaoPagamento(item.Entity.ID);
-                item.Entity = await Task.Run(() => biz.Save(item.Entity));
+                try
+                {
+                    item.Entity = await Task.Run(() => biz.Save(item.Entity));
+                }
+                catch
+                {
+                    // A failed save puts the stored instalments back in place of whatever it left.
+                    var data = new ralmelio.data.CondicaoPagamento { Credentials = User.GetCredentials() };
+                    data.DeleteParcelaCondicaoPagamento(item.Entity.ID);
+                    parcelas?.ForEach(parcela => data.SaveParcelaPagamento(parcela));
+                    throw;
+                }
                 item.ClassID = Classe.Get("PaymentTerm");
                 return Request.CreateResponse(System.Net.HttpStatusCode.OK, item);
             }
