@@ -102,6 +102,9 @@ namespace ralmelio.apiposnativo.WebApi
 
                 var current = currentAddress.FirstOrDefault(a => a.Tipo == EnderecoTipo.Contatos);
 
+                if (item.Entity.Enderecos == null)
+                    item.Entity.Enderecos = new List<Endereco>();
+
                 if (current == null)
                 {
                     foreach (var end in item.Entity.Enderecos)
@@ -145,7 +148,7 @@ namespace ralmelio.apiposnativo.WebApi
 
 
 
-                if (!string.IsNullOrEmpty(item.Entity?.Empresa.Codigo))
+                if (!string.IsNullOrEmpty(item.Entity?.Empresa?.Codigo))
                     item.Entity.Empresa.ID = Utils.GetIdByCodeIgnore(item.Entity.Empresa.Codigo, "BusinessPartner", Classe.Default.Empresa.ID, true);
 
                 var GetResult = await Task.Run(() => biz.Save(item.Entity));
@@ -187,14 +190,14 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var end in ListEndereco)
                     _bizEndereco.Delete(end);
 
-                item.StatusProcess = StatusProcess.Critical;
+                item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.Alert : StatusProcess.Critical;
                 item.ErrorMessage = ex.Message;
                 item.StackTrace = ex.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
             catch (AggregateException sex)
             {
-                item.StatusProcess = StatusProcess.Critical;
+                item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.Alert : StatusProcess.Critical;
                 item.ErrorMessage = ex.Message + sex.Message;
                 item.StackTrace = ex.StackTrace + sex.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);
