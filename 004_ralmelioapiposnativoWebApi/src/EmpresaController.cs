@@ -90,6 +90,7 @@ namespace ralmelio.apiposnativo.WebApi
                         Credentials = User.GetCredentials(),
                     };
 
+                    ListEndereco.Clear();
                     // Addresses already stored for this partner. The Unknow type is treated as the
                     // billing address, Entrega as delivery and Simples as the plain address.
                     var lstEndereco = _bizEndereco.GetAll("", null, null, item.Entity.ID).ToList();
@@ -111,6 +112,8 @@ namespace ralmelio.apiposnativo.WebApi
                         if (item.Entity.EnderecoCobranca?.ID != null && item.Entity.EnderecoCobranca.Linha1 != null)
                         {
                             item.Entity.EnderecoCobranca.ModificadoPorID = item.Entity.ModificadoPor.ID;
+                            if (item.Entity.EnderecoCobranca.Empresa == null)
+                                item.Entity.EnderecoCobranca.Empresa = new ralmelio.entities.Empresa { ID = Guid.Empty };
                             item.Entity.EnderecoCobranca.Empresa.ID = Guid.Empty;
                             _bizEndereco.Save(item.Entity.EnderecoCobranca);
                             // Recorded so that the error handlers can delete addresses created
@@ -149,10 +152,11 @@ namespace ralmelio.apiposnativo.WebApi
                         if (item.Entity.EnderecoEntrega?.ID != null && item.Entity.EnderecoEntrega.Linha1 != null)
                         {
                             item.Entity.EnderecoEntrega.ModificadoPorID = item.Entity.ModificadoPor.ID;
+                            if (item.Entity.EnderecoEntrega.Empresa == null)
+                                item.Entity.EnderecoEntrega.Empresa = new ralmelio.entities.Empresa { ID = Guid.Empty };
                             item.Entity.EnderecoEntrega.Empresa.ID = Guid.Empty;
                             _bizEndereco.Save(item.Entity.EnderecoEntrega);
-                            if (item.Entity.EnderecoCobranca != null)
-                                ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
+                            ListEndereco.Add(item.Entity.EnderecoEntrega.ID);
                         }
 
                     }
@@ -210,10 +214,10 @@ namespace ralmelio.apiposnativo.WebApi
                             item.Entity.Enderecos.RemoveAll(a => a.Tipo == EnderecoTipo.Simples);
                         }
                     }
-                    // The stored Simples record goes back into the list even when the request
-                    // carried none, so that it is relinked after the partner is saved.
+                    // The stored Simples record goes back into the list, when one was sent, even
+                    // if it carried none, so that it is relinked after the partner is saved.
                     if (enderecoSimple != null)
-                        item.Entity.Enderecos.Add(enderecoSimple);
+                        item.Entity.Enderecos?.Add(enderecoSimple);
 
                     // Representative, carrier and special commissions are handled only when
                     // Cliente.Ativo has a value.
@@ -223,8 +227,9 @@ namespace ralmelio.apiposnativo.WebApi
                         {
                             // representante
                             item.Entity.Cliente.Representante.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Cliente.Representante.Empresa.Codigo, "businesspartner", Classe.Get("businesspartner"));
-                            item.Entity.Representante.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Representante.Empresa.Codigo, "businesspartner",
-                                Classe.Get("businesspartner"));
+                            if (item.Entity.Representante?.Empresa != null)
+                                item.Entity.Representante.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Representante.Empresa.Codigo, "businesspartner",
+                                    Classe.Get("businesspartner"));
 
                             // A code that matches no record resolves to Guid.Empty. The reference
                             // is then dropped rather than sent with an empty ID.
@@ -234,11 +239,14 @@ namespace ralmelio.apiposnativo.WebApi
                             }
 
                             //transportadora
-                            item.Entity.Cliente.Transportadora.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Cliente.Transportadora.Empresa.Codigo, "Contact",
-                                Classe.Get("Contact"));
-                            if (item.Entity.Cliente.Transportadora.Empresa.ID == Guid.Empty)
+                            if (item.Entity.Cliente.Transportadora?.Empresa != null)
                             {
-                                item.Entity.Cliente.Transportadora.Empresa = null;
+                                item.Entity.Cliente.Transportadora.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Cliente.Transportadora.Empresa.Codigo, "Contact",
+                                    Classe.Get("Contact"));
+                                if (item.Entity.Cliente.Transportadora.Empresa.ID == Guid.Empty)
+                                {
+                                    item.Entity.Cliente.Transportadora.Empresa = null;
+                                }
                             }
                         }
                     }
@@ -258,21 +266,21 @@ namespace ralmelio.apiposnativo.WebApi
                     var result = await Task.Run(() => biz.Save(item.Entity));
                     // The addresses saved earlier with Guid.Empty are now pointed at item.EntityID
                     // and saved again.
-                    if (item.Entity.EnderecoEntrega.Empresa != null) item.Entity.EnderecoEntrega.Empresa.ID = item.EntityID;
-                    if (item.Entity.EnderecoCobranca.Empresa != null) item.Entity.EnderecoCobranca.Empresa.ID = item.EntityID;
-                    var enderecoSave = item.Entity.Enderecos.FirstOrDefault(a => a.Tipo == EnderecoTipo.Simples);
-                    // This expects a Simples address in the list. When there is none, enderecoSave
-                    // is null, this throws, and the item goes to the generic error path.
-                    enderecoSave.Empresa.ID = item.EntityID;
-                    if (item.Entity.EnderecoCobranca.Empresa != null)
+                    if (item.Entity.EnderecoEntrega?.Empresa != null) item.Entity.EnderecoEntrega.Empresa.ID = item.EntityID;
+                    if (item.Entity.EnderecoCobranca?.Empresa != null) item.Entity.EnderecoCobranca.Empresa.ID = item.EntityID;
+                    var enderecoSave = item.Entity.Enderecos?.FirstOrDefault(a => a.Tipo == EnderecoTipo.Simples);
+                    // When the list has no Simples address, enderecoSave is null and nothing is
+                    // relinked through it.
+                    if (enderecoSave != null) enderecoSave.Empresa.ID = item.EntityID;
+                    if (item.Entity.EnderecoCobranca?.Empresa != null)
                     {
                         _bizEndereco.Save(item.Entity.EnderecoCobranca);
                     }
-                    if (item.Entity.EnderecoEntrega.Empresa != null)
+                    if (item.Entity.EnderecoEntrega?.Empresa != null)
                     {
                         _bizEndereco.Save(item.Entity.EnderecoEntrega);
                     }
-                    _bizEndereco.Save(enderecoSave);
+                    if (enderecoSave != null) _bizEndereco.Save(enderecoSave);
 
                     if (item.Entity.Cliente.Ativo != null)
                     {
@@ -454,7 +462,8 @@ namespace ralmelio.apiposnativo.WebApi
                         if (item.Entity.Cliente?.Representante?.Empresa != null)
                         {
                             item.Entity.Cliente.Representante.Empresa.ID = Utils.GetIdByCodeIsNull(item.Entity.Cliente.Representante.Empresa.Codigo, "businesspartner", Classe.Get("businesspartner"));
-                            item.Entity.Cliente.Representante.Empresa = null;
+                            if (item.Entity.Cliente.Representante.Empresa.ID == Guid.Empty)
+                                item.Entity.Cliente.Representante.Empresa = null;
                         }
                         if (item.Entity.Representante?.Empresa != null)
                         {
@@ -561,7 +570,8 @@ namespace ralmelio.apiposnativo.WebApi
         }
 
         /// <summary>
-        /// Deletes the addresses recorded in ListEndereco, then marks the item Error with the
+        /// Deletes the addresses recorded in ListEndereco, then marks the item Error (Rejected for a
+        /// "FOREIGN KEY" message) with the
         /// original exception. Only AggregateException is caught, and its text is appended to the
         /// original. Any other exception from Delete leaves this method.
         /// </summary>
@@ -573,14 +583,14 @@ namespace ralmelio.apiposnativo.WebApi
                 {
                     _bizEndereco.Delete(enderecoId);
                 }
-                item.StatusProcess = StatusProcess.Error;
+                item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.Rejected : StatusProcess.Error;
                 item.ErrorMessage = ex.Message;
                 item.StackTrace = ex.StackTrace;
                 return item;
             }
             catch (AggregateException aex)
             {
-                item.StatusProcess = StatusProcess.Error;
+                item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.Rejected : StatusProcess.Error;
                 item.ErrorMessage = ex.Message + aex.Message;
                 item.StackTrace = ex.StackTrace + aex.StackTrace;
                 return item;
@@ -668,7 +678,7 @@ namespace ralmelio.apiposnativo.WebApi
 
         #region Salvar status
         /// <summary>
-        /// IDs of addresses created in this request. The error helpers delete every ID in it.
+        /// IDs of addresses created for the partner being saved. The error helpers delete every ID in it.
         /// </summary>
         private List<Guid> ListEndereco { get; } = new List<Guid>();
         [Route("SaveStatusAsync")]
