@@ -127,7 +127,7 @@ namespace ralmelio.apiposnativo.WebApi
             try
             {
 
-                ralmelio.biz.Contato biz = new ralmelio.biz.Contato() { Credentials = AppExtentions.GetCredentials(User) };
+                ralmelio.biz.Entrada biz = new ralmelio.biz.Entrada() { Credentials = AppExtentions.GetCredentials(User) };
 
                 await Task.Run(() => biz.Delete(item.EntityID));
 
