@@ -110,7 +110,6 @@ namespace ralmelio.apiposnativo.WebApi
             catch (Exception e)
             {
                 item.StatusProcess = e.Message.Contains("FOREIGN KEY") ? StatusProcess.Error : StatusProcess.InternalError;
-                item.StatusProcess = StatusProcess.InternalError;
                 item.ErrorMessage = e.Message;
                 item.StackTrace = e.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);
