@@ -75,6 +75,8 @@ namespace ralmelio.apiposnativo.WebApi
             }
             catch (BusinessException e)
             {
+                if (item == null)
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, e.Message);
                 // Business-rule failures return 200 OK, with the status, message and stack trace
                 // inside the item.
                 item.StatusProcess = StatusProcess.Error;
