@@ -40,7 +40,7 @@ namespace ralmelio.apiposnativo.WebApi
         }
 
 
-        [System.Web.Mvc.HttpPost]
+        [AcceptVerbs("POST", "DELETE")]
         public HttpResponseMessage Delete(Guid id)
         {
             try
