@@ -556,7 +556,7 @@ namespace ralmelio.app.Controllers
                 // A receipt without a Nome is treated as not started yet. It is replaced by a
                 // freshly prepared one, and any other posted fields are dropped.
                 if (string.IsNullOrWhiteSpace(entrada.Nome)) {
-                    var bizEntrada = new ralmelio.biz.Entrada();
+                    var bizEntrada = new ralmelio.biz.Entrada() { Credentials = User.GetCredentials() };
                     entrada = bizEntrada.PrepareNew();
                 }
 
@@ -643,7 +643,7 @@ namespace ralmelio.app.Controllers
                 entrada.NotaFiscal = nota;
                 // Saving happens only after every remaining line has matched a barcode. The saved
                 // receipt replaces the local one, so the response carries what Save returned.
-                entrada = new biz.Entrada().Save(entrada);
+                entrada = new biz.Entrada() { Credentials = User.GetCredentials() }.Save(entrada);
 
                 ret.Status = JsonResponseStatus.Êxito;
                 // An index of -1 tells the caller the whole note was processed and the receipt was
