@@ -13,9 +13,10 @@ namespace ralmelio.app.Controllers
         #region Ajax
 
         /// <summary>
-        /// This action has no HttpPost or HttpGet attribute, so it answers any verb. Each call
+        /// This action answers POST requests only. Each call
         /// overwrites the stored event with the fixed id shown below.
         /// </summary>
+        [HttpPost]
         public ActionResult Test1()
         {
             var jsonResponse = new Helper.JsonResponse();
