@@ -155,6 +155,9 @@ namespace ralmelio.app.Controllers
             {
                 DateTime dt = DateTime.Now;
 
+                if (!biz.Security.DefaultCredentials.IsAdministrador(this.User.GetCredentials()))
+                    throw new UnauthorizedAccessException("Acesso negado.");
+
                 var bizAcao = new biz.GrupoUsuario();
                 response.Data = bizAcao.Save(item);
                 response.Status = JsonResponseStatus.Êxito;
@@ -182,6 +185,9 @@ namespace ralmelio.app.Controllers
             try
             {
                 DateTime dt = DateTime.Now;
+
+                if (!biz.Security.DefaultCredentials.IsAdministrador(this.User.GetCredentials()))
+                    throw new UnauthorizedAccessException("Acesso negado.");
 
                 var item = new biz.GrupoUsuario();
                 item.Delete(id);
