@@ -331,7 +331,7 @@ namespace ralmelio.app.Controllers
         {
             var lista = TempData["listaExcecaoParaCSV"] as List<InventarioExcecaoImportacaoContagem>;
             string conteudo = $"CodigoBarra;Quantidade;Excecao\r\n";
-            foreach (var item in lista)
+            foreach (var item in lista ?? new List<InventarioExcecaoImportacaoContagem>())
                 conteudo += $"{item.CodigoBarra};{item.Quantidade.ToSqlString()};{item.Excecao}\r\n";
 
             var content = Encoding.UTF8.GetBytes(conteudo);
