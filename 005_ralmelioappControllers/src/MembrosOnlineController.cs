@@ -23,6 +23,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GetAll()
         {
+            if (!DefaultCredentials.IsSistema(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
 
             #region [ Initialization ]
 
