@@ -269,11 +269,12 @@ namespace ralmelio.app.Controllers
 					// dropped.
 					item = s.Get(item.ID);
 
-					// If the stored invoice has no Sefaz or no Cancelamento block, a new Sefaz
-					// block is built so the reason has somewhere to go; note this also replaces an
-					// existing Sefaz block when only Cancelamento is missing.
+					// If the stored invoice has no Sefaz or no Cancelamento block, the missing
+					// block is built so the reason has somewhere to go; an existing Sefaz block is
+					// kept when only Cancelamento is missing.
 					if(item.Sefaz == null || item.Sefaz.Cancelamento == null){
-						item.Sefaz = new SefazNotaFiscal();
+						if(item.Sefaz == null)
+							item.Sefaz = new SefazNotaFiscal();
 						item.Sefaz.Cancelamento = new SefazNotaFiscalCancelamento();
 					}
 					item.Sefaz.Cancelamento.Motivo = motivoSalvo;
