@@ -123,6 +123,7 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = json, ContentType = "application/json" };
         }
 
+        [HttpPost]
         public ActionResult SetEncerrada(Romaneio item)
         {
             var r = new JsonResponse();
