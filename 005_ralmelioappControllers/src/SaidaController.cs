@@ -60,8 +60,8 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                // The whole exception object is attached to the response along with its message.
-                jsonResponse.Exception = exception;
+                // Only the exception's message is attached to the response, without its other details.
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -95,7 +95,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -123,7 +123,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -150,7 +150,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -174,7 +174,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -203,7 +203,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -227,7 +227,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -253,7 +253,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -281,7 +281,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -308,7 +308,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -352,7 +352,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
                 // Only this action returns the submitted sale as Data on failure, so the screen
                 // keeps what the user entered.
                 jsonResponse.Data = saida;
@@ -383,7 +383,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -411,7 +411,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
@@ -439,7 +439,7 @@ namespace ralmelio.app.Controllers
             {
                 jsonResponse.Status = JsonResponseStatus.Falha;
                 jsonResponse.Message = exception.Message;
-                jsonResponse.Exception = exception;
+                jsonResponse.Exception = new Exception(exception.Message);
             }
             //--------------------------------------------------------------------
             var json = jsonResponse.JsonSerialize();
