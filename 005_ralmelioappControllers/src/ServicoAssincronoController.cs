@@ -18,6 +18,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Get(Guid id)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -43,6 +45,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GetAll(string chaves, entities.ServicoAssincrono filtro, string sortExpression, int? skip, int? take)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -68,6 +72,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Count(string chaves, entities.ServicoAssincrono filtro)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -91,6 +97,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Save(entities.ServicoAssincrono item)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -116,6 +124,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GetEvento(Guid id)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -141,6 +151,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GetAllEvento(Guid servicoAssincronoID, string sortExpression, int? skip, int? take)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
@@ -166,6 +178,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult SaveEvento(entities.EventoServicoAssincrono item)
         {
+            if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var json = new JsonResponse();
             try
             {
