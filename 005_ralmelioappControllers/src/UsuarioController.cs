@@ -119,6 +119,8 @@ namespace ralmelio.app.Controllers
             try
             {
                 var dt = DateTime.Now;
+                if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                    throw new UnauthorizedAccessException("Acesso negado.");
                 var biz = new biz.Usuario();
                 jres.Data = biz.Save(item);
                 jres.Status = JsonResponseStatus.Êxito;
@@ -143,6 +145,8 @@ namespace ralmelio.app.Controllers
             try
             {
                 var dt = DateTime.Now;
+                if (!ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                    throw new UnauthorizedAccessException("Acesso negado.");
                 var biz = new biz.Usuario();
                 biz.Delete(id);
                 jres.Status = JsonResponseStatus.Êxito;
