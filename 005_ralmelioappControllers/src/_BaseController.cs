@@ -7,7 +7,7 @@ using ralmelio.entities;
 
 namespace ralmelio.app.Controllers
 {
-    [AllowAnonymous]
+    [Authorize]
     public class _BaseController : Controller
     {
         [HttpPost]
