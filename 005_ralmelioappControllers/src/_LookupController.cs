@@ -941,7 +941,7 @@ namespace ralmelio.app.Controllers
             try
             {
                 var biz = new ralmelio.biz.VarianteBasica();
-                var query = biz.GetAll(chaves, null, "Nome, Codigo", 0, 10);
+                var query = biz.GetAll(chaves, null, sortExpression.ToDefault("Nome, Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
             }
@@ -1069,6 +1069,7 @@ namespace ralmelio.app.Controllers
                 {
                     filtro = new ralmelio.entities.Contato() { IndicaCliente = true };
                 }
+                filtro.IndicaCliente = true;
                 var query = biz.GetAll(chaves, filtro, sortExpression.ToDefault("Nome"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1743,7 +1744,7 @@ namespace ralmelio.app.Controllers
             {
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAll(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
