@@ -13,18 +13,23 @@ namespace ralmelio.app.Helper
         /// </summary>
         public static class MembroOnline
         {
+            private static readonly object _sync = new object();
+
             public static List<Model.MembroOnline> All
             {
                 get
                 {
                     if (System.Web.HttpContext.Current != null)
                     {
-                        var membros = (List<Model.MembroOnline>)System.Web.HttpContext.Current?.Application["MembrosOnline"] ?? new List<Model.MembroOnline>();
+                        lock (_sync)
+                        {
+                            var membros = (List<Model.MembroOnline>)System.Web.HttpContext.Current?.Application["MembrosOnline"] ?? new List<Model.MembroOnline>();
 
-                        if (System.Web.HttpContext.Current.Application["MembrosOnline"] == null)
-                            System.Web.HttpContext.Current.Application["MembrosOnline"] = membros;
+                            if (System.Web.HttpContext.Current.Application["MembrosOnline"] == null)
+                                System.Web.HttpContext.Current.Application["MembrosOnline"] = membros;
 
-                        return membros;
+                            return membros;
+                        }
                     }
                     else
                     {
@@ -35,14 +40,20 @@ namespace ralmelio.app.Helper
 
             public static void Add(Model.MembroOnline item)
             {
-                MembroOnline.Remove(item.Usuario);
+                lock (_sync)
+                {
+                    MembroOnline.Remove(item.Usuario);
 
-                All.Add(item);
+                    All.Add(item);
+                }
             }
 
             public static void Remove(string usuario)
             {
-                All.RemoveAll(a => a.Usuario.ToLower() == usuario.ToLower());
+                lock (_sync)
+                {
+                    All.RemoveAll(a => a.Usuario.ToLower() == usuario.ToLower());
+                }
             }
         }
     }
