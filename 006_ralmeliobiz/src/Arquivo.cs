@@ -104,14 +104,14 @@ namespace ralmelio.biz
                 var extension = Path.GetExtension(item.Nome);
                  // A name without an extension gets one from the MIME type. Example: a GUID name
                  // with type "image/png" gets the mapped image extension appended.
-                 if (!extension.ToHasValue() )
+                 if (!extension.ToHasValue() && item.TipoConteudo.ToHasValue())
                  {
                      extension = MimeTypeMap.GetExtension(item.TipoConteudo);
                      item.Nome = item.Nome + extension;
                  }                
 
 
-                if (item.TipoConteudo.ToLower().StartsWith("image/"))
+                if (item.TipoConteudo.ToHasValue() && item.TipoConteudo.ToLower().StartsWith("image/"))
                 {
                      // Image content is uploaded under the file ID with a jpeg extension, whatever
                      // the original image type was. The returned URL is stored on the item.
