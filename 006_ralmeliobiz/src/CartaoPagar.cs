@@ -159,6 +159,16 @@ namespace ralmelio.biz {
 
         #region Constructors
         private data.CartaoPagar _data;
+        public override Guid Credentials {
+            get {
+                return _data.Credentials;
+            }
+            set {
+                _data.Credentials = value;
+                _data.ParcelaCartaoPagar.Credentials = value;
+                _data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
+            }
+        }
 
         public ParcelaCartaoPagar(data.CartaoPagar data) {
             _data = data;
@@ -301,6 +311,16 @@ namespace ralmelio.biz {
 
         #region Constructors
         private data.CartaoPagar _data;
+        public override Guid Credentials {
+            get {
+                return _data.Credentials;
+            }
+            set {
+                _data.Credentials = value;
+                _data.ParcelaCartaoPagar.Credentials = value;
+                _data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
+            }
+        }
 
         public LiquidacaoCartaoPagar(data.CartaoPagar data) {
             _data = data;
