@@ -151,6 +151,12 @@ namespace ralmelio.biz
     {
         private data.ChequePagar _data;
 
+        public override System.Guid Credentials
+        {
+            get { return _data.LiquidacaoChequePagar.Credentials; }
+            set { _data.LiquidacaoChequePagar.Credentials = value; }
+        }
+
         public LiquidacaoChequePagar(data.ChequePagar data)
         {
             _data = data;
