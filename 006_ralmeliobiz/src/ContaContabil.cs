@@ -261,7 +261,7 @@ namespace ralmelio.biz
             if ((item.Subcontas?.Count ?? 0) > 0)
                 throw new BusinessException(string.Format("Não é possível excluir a conta '{0}', porque ela possui {1} subconta(s).", item.Codigo, item.Subcontas.Count));
 
-            var svcMovimentacao = new MovimentacaoConta();
+            var svcMovimentacao = this.MovimentacaoConta;
             var filMovimentacao = new Entities.MovimentacaoConta() { ContaContabil = new Entities.ContaContabil() { ID = id } };
 
             // Accounts with any movement are also protected from deletion.
