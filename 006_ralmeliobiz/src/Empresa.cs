@@ -521,7 +521,7 @@ namespace ralmelio.biz
                 }
             }
 
-            if (item.EnderecoCobranca?.ID.ToNullIfEmpty() == null && item.Enderecos?.Where(obj => obj.Tipo == EnderecoTipo.Entrega_Cliente)?.Count() > 0)
+            if (item.EnderecoCobranca?.ID.ToNullIfEmpty() == null && item.Enderecos?.Where(obj => obj.Tipo == EnderecoTipo.Escritorio)?.Count() > 0)
             {
                 // The billing address is taken from the first Escritorio entry and is saved only
                 // when one is found.
