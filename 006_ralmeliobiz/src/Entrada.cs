@@ -183,7 +183,7 @@ namespace ralmelio.biz
             // Matches by access key only. An earlier entry that was cancelled does not block the
             // import, but any other status does. The nota fiscal has already been saved by this
             // point, so a rejected duplicate leaves that nota stored.
-            var entradaBase = this.GetAll(null, new ralmelio.entities.Entrada { SugestaoNotaFiscal = new SugestaoNotaFiscal { ChaveAcesso = notafiscal.Sefaz.Chave } }).FirstOrDefault();
+            var entradaBase = this.GetAll(null, new ralmelio.entities.Entrada { SugestaoNotaFiscal = new SugestaoNotaFiscal { ChaveAcesso = notafiscal.Sefaz.Chave } }).FirstOrDefault(a => a.Status != EntradaStatus.Cancelado);
 
             if (entradaBase != null && entradaBase.Status != EntradaStatus.Cancelado)
                 throw new BusinessException("Já existe a entrada de controle '" + entradaBase.Codigo + "' utilizando chave de acesso desta nota fiscal '" + notafiscal.Sefaz.Chave + "'. Por favor, verifique");
