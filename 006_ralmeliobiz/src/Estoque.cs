@@ -158,6 +158,12 @@ namespace ralmelio.biz
     {
         private data.Estoque _data;
 
+        public override Guid Credentials
+        {
+            get { return _data.PosicaoEstoque.Credentials; }
+            set { _data.PosicaoEstoque.Credentials = value; }
+        }
+
         public PosicaoEstoque(data.Estoque data)
         {
             _data = data;
