@@ -211,17 +211,17 @@ namespace ralmelio.biz
 
                     if (i == 0)
                     {
-                        // The first installment needs Sugestao.PrimeiroVencimento to have a value.
-                        // Line 185 falls back to DateTime.Now, but this line does not.
+                        // The first installment uses Sugestao.PrimeiroVencimento.
+                        // When it is not set, the DateTime.Now fallback computed above is used.
                         var temp = item.Sugestao.PrimeiroVencimento;
-                        VencimentoOriginal = temp.Value;
+                        VencimentoOriginal = temp ?? primeiroVencimento;
                         // The original due date is kept as entered, and the working-day date is
                         // stored apart in Vencimento.
                         Vencimento = Helper.Financeiro.GetVencimentoUtil(VencimentoOriginal);
                     }
                     else
                     {
-                        int dia = item.Sugestao.PrimeiroVencimento.Value.Day;
+                        int dia = Math.Min(primeiroVencimento.Day, GetUltimoDiaMes(primeiroVencimento.AddMonths(i)));
                         if (item.Sugestao.DiaVencimentoNoMes != null)
                         {
                             int ultimoDiaMes = GetUltimoDiaMes(primeiroVencimento.AddMonths(i));
@@ -231,7 +231,8 @@ namespace ralmelio.biz
                             dia = ultimoDiaMes >= item.Sugestao.DiaVencimentoNoMes.Value ? item.Sugestao.DiaVencimentoNoMes.Value : GetUltimoDiaMes(primeiroVencimento.AddMonths(i));
                         }
                         // Later installments step whole months from the first due date, using the
-                        // first due date's day unless DiaVencimentoNoMes overrides it.
+                        // first due date's day (capped at the month's last day) unless
+                        // DiaVencimentoNoMes overrides it.
                         VencimentoOriginal = new DateTime(primeiroVencimento.AddMonths(i).Year, primeiroVencimento.AddMonths(i).Month, dia);
                         Vencimento = Helper.Financeiro.GetVencimentoUtil(VencimentoOriginal);
                     }
