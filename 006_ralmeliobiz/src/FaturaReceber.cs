@@ -174,9 +174,9 @@ namespace ralmelio.biz
                 throw new BusinessException("Nenhuma fatura foi informada para a sua preparação.");
             }
 
-            // This also rejects a null total, since ToNullIfEmpty is not involved here and null
-            // compares unequal to 0, so null passes both checks. The new-invoice branch later
-            // reads .Value.
+            // A null total is not rejected here, since ToNullIfEmpty is not involved and null
+            // compares unequal to 0, so null passes both checks. The new-invoice branch checks
+            // it before reading .Value.
             if (item.ValorOriginal == 0)
             {
                 throw new BusinessException("O valor total da fatura não pode ser zerado.");
@@ -241,6 +241,16 @@ namespace ralmelio.biz
 
             if (kind == entities.ChangeKind.New)
             {
+                if (item.ValorOriginal == null)
+                {
+                    throw new BusinessException("O valor total da fatura deve ser informado.");
+                }
+
+                if (item.NumeroParcelas == null || item.NumeroParcelas < 1)
+                {
+                    throw new BusinessException("O número de parcelas deve ser maior que zero.");
+                }
+
                 // For a new invoice, any instalments sent are discarded and rebuilt from
                 // NumeroParcelas and the suggestion.
                 item.Titulos = new List<ralmelio.entities.TituloReceber>();
@@ -265,13 +275,13 @@ namespace ralmelio.biz
                         
                     if(i == 0)
                     {
-                        // The first instalment uses the suggested first due date as is, and this
-                        // throws if it is null, even though the line above falls back to today.
-                        vencimentoOriginal = item.Sugestao.PrimeiroVencimento.Value;
+                        // The first instalment uses the suggested first due date as is, or today
+                        // when none is given.
+                        vencimentoOriginal = primeiroVencimento;
                     }
                     else
                     {
-                        int dia = item.Sugestao.PrimeiroVencimento.Value.Day;
+                        int dia = Math.Min(primeiroVencimento.Day, GetUltimoDiaMes(primeiroVencimento.AddMonths(i)));
                         if (item.Sugestao.DiaVencimentoNoMes != null)
                         {
                             // A due day past the end of the target month is clamped to that
