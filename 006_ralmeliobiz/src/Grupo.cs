@@ -79,10 +79,11 @@ namespace ralmelio.biz
         }
 
         /// <summary>
-        /// Hands the item to the data layer as given and returns what the data layer returns.
+        /// Checks the item with Prepare, hands it to the data layer and returns what the data layer returns.
         /// </summary>
         public ralmelio.entities.Grupo Save(ralmelio.entities.Grupo item)
         {
+            item = Prepare(item);
             var data = new ralmelio.data.Grupo() { Credentials = this.Credentials };
             item = data.Save(item);
             return item;
