@@ -275,6 +275,8 @@ namespace ralmelio.biz
                 }
                 // On a new line this equals the scanned quantity, e.g. scanning 2 units gives
                 // Quantidade 2; null quantity makes the sum skip it.
+                if (!item.Posicoes.Any(a => a.SKU.ID == codBarra.SKU.ID))
+                    throw new BusinessException($"Posição não encontrada no item '{item.Sequencia}' com o código de barras '{codigoBarra}'");
                 item.Quantidade = item.Posicoes.Sum(a => a.Quantidade);
                 inventario.Itens.Add(item);
             }
@@ -288,9 +290,10 @@ namespace ralmelio.biz
                     throw new BusinessException($"Posição não encontrada no item '{item.Sequencia}' com o código de barras '{codigoBarra}'");
 
                 // Scans add up: 2 then 3 on the same SKU gives 5. Adding null makes the position
-                // null. The line's Quantidade is not recalculated here.
+                // null. The line's Quantidade is recalculated from its positions.
                 sku.Quantidade += quantidade;
                 sku.CodigoBarra = codBarra.Codigo;
+                item.Quantidade = item.Posicoes.Sum(a => a.Quantidade);
             }
 
             return inventario;
