@@ -223,13 +223,14 @@ namespace ralmelio.biz
         /// </summary>
         public entities.ItemRomaneio Save(entities.ItemRomaneio item)
         {
+            var quantidadeAnterior = item?.Quantidade;
             var saved = Prepare(item);
 
             _data.ItemRomaneio.Save(saved);
 
-            // Prepare returns the same object it was given, so both sides of this comparison refer
-            // to one item.
-            if ( saved.Quantidade != item.Quantidade)
+            // Prepare returns the same object it was given, so the quantity before preparing is
+            // kept aside for this comparison.
+            if ( saved.Quantidade != quantidadeAnterior)
             {
                var romaneio = new Romaneio().Get( item.Romaneio.ID);
 
