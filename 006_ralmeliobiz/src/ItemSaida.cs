@@ -221,7 +221,7 @@ namespace ralmelio.biz
                             Item = new entities.ItemSaida {
                                 ID = item.ID,
                                 Saida = new entities.Saida { 
-                                    ID = item.ID,
+                                    ID = item.Saida.ID,
                                     Codigo = item.Saida.Codigo
                                 }
                             },
