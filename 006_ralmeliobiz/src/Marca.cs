@@ -121,6 +121,7 @@ namespace ralmelio.biz
         /// <returns>Registro salvo</returns>
         public ralmelio.entities.Marca Save(ralmelio.entities.Marca item)
         {
+            item = this.Prepare(item);
             var data = new ralmelio.data.Marca() { Credentials = this.Credentials };
             item = data.Save(item);
             return item;
