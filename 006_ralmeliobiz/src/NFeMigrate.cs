@@ -39,6 +39,8 @@ namespace ralmelio.biz
             {
                 var t1 = new Thread(delegate ()
                 {
+                    try
+                    {
                     Dictionary<string, string> resultadoEnvio = EnvioNota.enviaNota(chaveCliente, xmlEnvio, 3);
                     // Success is detected by the string form of the OK entry being exactly "True".
                     if (resultadoEnvio["OK"].ToString() == "True")
@@ -55,6 +57,12 @@ namespace ralmelio.biz
                     else
                     {
                         objResultado["ERRO"] = resultadoEnvio["ERRO"];
+                        resultadoEnvioNfe = objResultado["ERRO"] as string;
+                    }
+                    }
+                    catch (Exception exEnvio)
+                    {
+                        objResultado["ERRO"] = exEnvio.Message;
                         resultadoEnvioNfe = objResultado["ERRO"] as string;
                     }
                 });
