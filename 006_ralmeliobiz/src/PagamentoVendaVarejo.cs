@@ -250,8 +250,9 @@ namespace ralmelio.biz
 
                     // Each suggestion field is set only when the configured entity has a non-empty
                     // ID.
-                    if (config.Varejo?.ContaLancamento?.ID.ToNullIfEmpty().HasValue ?? false)
-                        fItem.Sugestao.ContaAnalitica = config.Varejo.ContaLancamento;
+                    var contaLanc = (tItem.VendaVarejo.IndicaRestrito ?? false) ? config.Varejo?.ContaLancamentoDotacao : config.Varejo?.ContaLancamento;
+                    if (contaLanc?.ID.ToNullIfEmpty().HasValue ?? false)
+                        fItem.Sugestao.ContaAnalitica = contaLanc;
 
                     if (config.Varejo?.SubcategoriaFinanceira?.CategoriaSuperior?.ID.ToNullIfEmpty().HasValue ?? false)
                         fItem.Sugestao.Categoria = config.Varejo.SubcategoriaFinanceira.CategoriaSuperior;
@@ -349,8 +350,9 @@ namespace ralmelio.biz
                     // configured accounts are applied.
                     crItem.Sugestao = new entities.CartaoSugestao();
 
-                    if (config.Varejo?.ContaLancamento?.ID.ToNullIfEmpty().HasValue ?? false)
-                        crItem.Sugestao.ContaAnalitica = config.Varejo.ContaLancamento;
+                    var contaLanc = (cItem.VendaVarejo.IndicaRestrito ?? false) ? config.Varejo?.ContaLancamentoDotacao : config.Varejo?.ContaLancamento;
+                    if (contaLanc?.ID.ToNullIfEmpty().HasValue ?? false)
+                        crItem.Sugestao.ContaAnalitica = contaLanc;
 
                     if (config.Varejo?.SubcategoriaFinanceira?.CategoriaSuperior?.ID.ToNullIfEmpty().HasValue ?? false)
                         crItem.Sugestao.Categoria = config.Varejo.SubcategoriaFinanceira.CategoriaSuperior;
@@ -449,8 +451,9 @@ namespace ralmelio.biz
                     cqItem.CMC7 = cItem.Cheque.CMC7;
 
                     // Cheques take these accounts directly, not through a suggestion object.
-                    if (config.Varejo?.ContaLancamento?.ID.ToNullIfEmpty().HasValue ?? false)
-                        cqItem.ContaAnalitica = config.Varejo.ContaLancamento;
+                    var contaLanc = (cItem.VendaVarejo.IndicaRestrito ?? false) ? config.Varejo?.ContaLancamentoDotacao : config.Varejo?.ContaLancamento;
+                    if (contaLanc?.ID.ToNullIfEmpty().HasValue ?? false)
+                        cqItem.ContaAnalitica = contaLanc;
 
                     if (config.Varejo?.SubcategoriaFinanceira?.CategoriaSuperior?.ID.ToNullIfEmpty().HasValue ?? false)
                         cqItem.Categoria = config.Varejo.SubcategoriaFinanceira.CategoriaSuperior;
@@ -486,6 +489,7 @@ namespace ralmelio.biz
             #region Dinheiro
 
             // One account movement is posted per cash group, with each group in its own try block.
+            var gruposFalhos = new List<object>();
             foreach (var dItem in agrupa)
             {
                 try
@@ -511,15 +515,19 @@ namespace ralmelio.biz
                 }
                 catch (Exception ex)
                 {
+                    gruposFalhos.Add(new { dItem.IndicaRestrito, dItem.CodigoLoja, dItem.Emissao });
                     ERR += ex.Message + Environment.NewLine;
                 }
             }
 
-            // Unrestricted cash payments are flagged whenever the cash account has an ID. This
-            // loop only checks the configuration, not whether the group movement above was saved.
+            // Unrestricted cash payments are flagged whenever the cash account has an ID. Payments
+            // of a group whose movement failed above are skipped.
             // It runs outside any try block, so a save failure here propagates immediately.
             foreach (var dItem in dinheiro.Where(a => !(a.VendaVarejo.IndicaRestrito ?? false)))
             {
+                if (gruposFalhos.Contains(new { dItem.VendaVarejo.IndicaRestrito, dItem.VendaVarejo.Filial.CodigoLoja, dItem.VendaVarejo.Emissao }))
+                    continue;
+
                 var cont = config.Varejo.ContaLancamentoDinheiro;
 
                 if (cont?.ID.ToHasValue() ?? false)
@@ -532,6 +540,9 @@ namespace ralmelio.biz
             // The same rule applies to restricted cash payments, using the dotação cash account.
             foreach (var dItem in dinheiro.Where(a => a.VendaVarejo.IndicaRestrito ?? false))
             {
+                if (gruposFalhos.Contains(new { dItem.VendaVarejo.IndicaRestrito, dItem.VendaVarejo.Filial.CodigoLoja, dItem.VendaVarejo.Emissao }))
+                    continue;
+
                 var cont = config.Varejo.ContaLancamentoDinheiroDotacao;
 
                 if (cont?.ID.ToHasValue() ?? false)
