@@ -114,7 +114,7 @@ namespace ralmelio.biz
         public entities.CartaoReceber PrepareNew(entities.CartaoReceber cartao)
         {
             // Deleted instalments are not counted, so their numbers can be given out again.
-            int numeroParcelas = cartao.Parcelas.Count(a => !a.Deleted);
+            int numeroParcelas = (cartao.Parcelas ?? new List<entities.ParcelaCartaoReceber>()).Count(a => !a.Deleted);
             DateTime vencimentoOriginal = default(DateTime);
             DateTime vencimento = default(DateTime);
 
@@ -225,7 +225,7 @@ namespace ralmelio.biz
             {
                 // Both account and entry are set: the stored entry is reloaded and saved only when
                 // its amount, date or account differ from the settlement's.
-                if (liquidacao.ContaLiquidacao != null && liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue && liquidacao.MovimentacaoConta != null && liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue)
+                if (!liquidacao.Deleted && liquidacao.ContaLiquidacao != null && liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue && liquidacao.MovimentacaoConta != null && liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue)
                 {                    
                     MovimentacaoConta mv = new MovimentacaoConta();
                     liquidacao.MovimentacaoConta = mv.Get(liquidacao.MovimentacaoConta.ID);
@@ -237,7 +237,7 @@ namespace ralmelio.biz
                         mv.Save(liquidacao.MovimentacaoConta);                        
                     }                                        
                 }
-                else if (liquidacao.ContaLiquidacao != null && liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue && (liquidacao.MovimentacaoConta == null || !liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue))
+                else if (!liquidacao.Deleted && liquidacao.ContaLiquidacao != null && liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue && (liquidacao.MovimentacaoConta == null || !liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue))
                 {
                     liquidacao.MovimentacaoConta = new entities.MovimentacaoConta()
                     {
@@ -261,7 +261,7 @@ namespace ralmelio.biz
                     MovimentacaoConta mc = new MovimentacaoConta();
                     mc.Save(liquidacao.MovimentacaoConta);
                     _data.ParcelaCartaoReceber.LiquidacaoCartaoReceber.Save(liquidacao);
-                }else if ((liquidacao.ContaLiquidacao == null || !liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue) && liquidacao.MovimentacaoConta != null && liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue)
+                }else if ((liquidacao.Deleted || liquidacao.ContaLiquidacao == null || !liquidacao.ContaLiquidacao.ID.ToNullIfEmpty().HasValue) && liquidacao.MovimentacaoConta != null && liquidacao.MovimentacaoConta.ID.ToNullIfEmpty().HasValue)
                 {
                     var idMv = liquidacao.MovimentacaoConta.ID;
                     liquidacao.MovimentacaoConta.ID = System.Guid.Empty;
