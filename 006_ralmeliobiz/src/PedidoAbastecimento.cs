@@ -105,7 +105,7 @@ namespace ralmelio.biz
             {
                 // The plan is reloaded for the origin branch; only its ID and the filter choice
                 // are taken from the argument.
-                var planoC = new PlanoAbastecimento().Get(planoAbastecimento.ID, filialOrigem);
+                var planoC = new PlanoAbastecimento { Credentials = this.Credentials }.Get(planoAbastecimento.ID, filialOrigem);
                 if(planoC != null)
                 {
                     obj.PlanoAbastecimento = new ralmelio.entities.PlanoAbastecimento();
