@@ -849,11 +849,10 @@ namespace ralmelio.biz
                 // it must not be null at this point.
                 item.Imagem = item.Midias.FirstOrDefault(obj => obj.IndicaPrincipal == true)?.Arquivo ?? item.Midias.FirstOrDefault()?.Arquivo;
                 // Media stored for this product but missing from the incoming list are treated as
-                // removed. The delete below runs only when there are two or more such media, so a
-                // single leftover medium is kept.
+                // removed. The delete below runs whenever there is at least one such medium.
                 var _delMidias = midias.Where(obj => !item.Midias.Any(midia => midia.ID == obj.ID)).ToList();
 
-                if (_delMidias.Count > 1)
+                if (_delMidias.Count > 0)
                 {
                     foreach (var m in _delMidias)
                     {
