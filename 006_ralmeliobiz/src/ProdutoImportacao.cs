@@ -175,9 +175,9 @@ namespace ralmelio.biz
             if (string.IsNullOrWhiteSpace(text))
                 return 0;
 
-            // Invariant culture is tried first, so "1,234.5" reads as 1234.5. A pt-BR value such
-            // as "1.234,50" fails here and is picked up by the next parse as 1234.50.
-            if (decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out var valueInvariant))
+            // Invariant culture is tried first, so "1,234.5" reads as 1234.5. A value whose last
+            // separator is a comma, such as "1.234,50" or "12,50", skips it and is read as pt-BR.
+            if (!(text.LastIndexOf(',') > text.LastIndexOf('.')) && decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out var valueInvariant))
                 return valueInvariant;
 
             if (decimal.TryParse(text, NumberStyles.Any, new CultureInfo("pt-BR"), out var valuePtBr))
@@ -196,7 +196,7 @@ namespace ralmelio.biz
             if (string.IsNullOrWhiteSpace(text))
                 return 0;
 
-            if (decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out var valueInvariant))
+            if (!(text.LastIndexOf(',') > text.LastIndexOf('.')) && decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out var valueInvariant))
                 return valueInvariant;
 
             if (decimal.TryParse(text, NumberStyles.Any, new CultureInfo("pt-BR"), out var valuePtBr))
