@@ -214,7 +214,7 @@ namespace ralmelio.biz
             romaneio.Itens = romaneio.Itens ?? new List<entities.ItemRomaneio>();
             foreach (var item in romaneio.Itens)
             {
-                item.Quantidade = item.Posicoes.Sum(a => a.Quantidade.GetValueOrDefault());
+                item.Quantidade = (item.Posicoes ?? new List<entities.PosicaoRomaneio>()).Sum(a => a.Quantidade.GetValueOrDefault());
             }
             // Zero-quantity items stay only while the list is PreNew, so an empty size grid can
             // still be filled in.
