@@ -192,10 +192,10 @@ namespace ralmelio.biz
             
             // Each settlement keeps its bank movement in step: account plus movement means update,
             // account without movement means insert, movement without account means delete. With
-            // neither, nothing happens.
+            // neither, nothing happens. A deleted settlement only has its movement deleted.
             foreach (var liquidacao in (item.Liquidacoes ?? new List<ralmelio.entities.LiquidacaoTituloPagar>()))
             {                
-                if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
+                if (!liquidacao.Deleted && liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
                 {
                                         
                     //update
@@ -212,7 +212,7 @@ namespace ralmelio.biz
                         mov.Save(liquidacao.MovimentacaoConta);
                     }
                 }
-                else if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue != true)
+                else if (!liquidacao.Deleted && liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue != true)
                 {
                     //insert
                     liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta { ID = Guid.NewGuid(), Codigo = string.Empty, ContaContabil = liquidacao.ContaLiquidacao, Debito = liquidacao.Valor, Credito = 0 * 1.0m, Data = liquidacao.Data,
@@ -225,7 +225,7 @@ namespace ralmelio.biz
                     // created.
                     _data.TituloPagar.LiquidacaoTituloPagar.Save(liquidacao);
                 }
-                else if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue != true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
+                else if ((liquidacao.Deleted || liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue != true) && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
                 {
                     //excluir
                     var movtoelete = liquidacao.MovimentacaoConta.ID;
