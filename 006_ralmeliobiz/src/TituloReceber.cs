@@ -348,6 +348,15 @@ namespace ralmelio.biz
             // updates the entry, creates one, or removes it.
             foreach (var liquidacao in item.Liquidacoes ?? new List<ralmelio.entities.LiquidacaoTituloReceber>())
             {
+                if (liquidacao.Deleted)
+                {
+                    if (liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty() != null)
+                        new MovimentacaoConta().Delete(liquidacao.MovimentacaoConta.ID);
+                    continue;
+                }
+
+                var estorno = liquidacao.Tipo == LiquidacaoTituloTipo.Estorno;
+
                 if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty() != null
                     && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty() != null)
                 {
@@ -355,10 +364,13 @@ namespace ralmelio.biz
                     // The entry is reloaded from storage so the comparison uses saved values
                     // rather than the ones sent in.
                     liquidacao.MovimentacaoConta = manager.Get(liquidacao.MovimentacaoConta.ID);
-                    if (liquidacao.MovimentacaoConta.Credito != liquidacao.Valor || liquidacao.MovimentacaoConta.Data != liquidacao.Data
+                    if (liquidacao.MovimentacaoConta.Credito != (estorno ? decimal.Zero : liquidacao.Valor)
+                        || liquidacao.MovimentacaoConta.Debito != (estorno ? liquidacao.Valor : decimal.Zero)
+                        || liquidacao.MovimentacaoConta.Data != liquidacao.Data
                         || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
                     {
-                        liquidacao.MovimentacaoConta.Credito = liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Credito = estorno ? decimal.Zero : liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Debito = estorno ? liquidacao.Valor : decimal.Zero;
                         liquidacao.MovimentacaoConta.Data = liquidacao.Data;
                         liquidacao.MovimentacaoConta.ContaContabil = liquidacao.ContaLiquidacao;
                         manager.Save(liquidacao.MovimentacaoConta);
@@ -368,14 +380,15 @@ namespace ralmelio.biz
                          && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty() == null)
                 {
                     // A settlement that has an account but no entry gets an automatic,
-                    // unreconciled credit entry whose origin is its instalment.
+                    // unreconciled entry (a debit for a reversal, otherwise a credit) whose origin
+                    // is its instalment.
                     liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta
                     {
                         ID = Guid.NewGuid(),
                         Codigo = string.Empty,
                         ContaContabil = liquidacao.ContaLiquidacao,
-                        Debito = decimal.Zero,
-                        Credito = liquidacao.Valor,
+                        Debito = estorno ? liquidacao.Valor : decimal.Zero,
+                        Credito = estorno ? decimal.Zero : liquidacao.Valor,
                         Data = liquidacao.Data,
                         Historico = $"Liquidação Título Receber {liquidacao.Titulo.Codigo}",
                         IndicaAutomatico = true,
