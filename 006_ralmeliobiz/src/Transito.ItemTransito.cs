@@ -129,9 +129,9 @@ namespace ralmelio.biz
                     };
                     foreach (var posicao in produto.Grade.Posicoes)
                     {
-                        // Every grid position is expected to have a SKU for this variant; sku.ID
-                        // below is read without a null check.
+                        // Grid positions without a SKU for this variant get no position line.
                         var sku = produto.SKUs.FirstOrDefault(a => a.Posicao.ID == posicao.ID && a.Produto.ID == produto.ID && a.Variante.ID == variante.ID);
+                        if (sku == null) continue;
                         item.Posicoes.Add(new entities.PosicaoItemTransito()
                         {
                             ID = Guid.NewGuid(),
