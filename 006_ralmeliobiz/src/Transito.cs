@@ -141,7 +141,7 @@ namespace ralmelio.biz
         public entities.Transito Prepare(entities.Transito item)
         {
             if (item == null) throw new BusinessException("A Transito a ser preparada está vazio ou nulo.");
-            if (item.Emitente == null || item.Emitente.Empresa.ID.ToNullIfEmpty() == null) throw new BusinessException("O fornecedor deve ser informado.");
+            if (item.Emitente == null || item.Emitente?.Empresa?.ID.ToNullIfEmpty() == null) throw new BusinessException("O fornecedor deve ser informado.");
             if (item.Destinatario == null || item.Destinatario?.Empresa?.ID.ToNullIfEmpty() == null) throw new BusinessException("O destinatario deve ser informada.");
             if (string.IsNullOrWhiteSpace(item.Nome)) item.Nome = "Transito";
 
