@@ -7,8 +7,8 @@ namespace ralmelio.biz.infra
     {
         public static void GenerateLogProc()
         {
-            // Prints the connection string to the console before running the routine.
-            Console.WriteLine(Command.ConnectionString);
+            // Prints a notice to the console before running the routine.
+            Console.WriteLine("Running GenerateLogs.");
             Command.ExecuteNonQuery("GenerateLogs");
         }
 
