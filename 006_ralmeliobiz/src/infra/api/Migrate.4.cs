@@ -67,8 +67,8 @@ namespace ralmelio.biz.infra.api
               (Int32)item.Emitente.Filial.Migrate.TipoAmbiente.Value,
               item.Sefaz.Chave.Trim(),
               DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"),
-              TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).ToString().Substring(0, 6),
-              item.Sefaz?.Cancelamento?.Motivo?.Trim()
+              DateTime.Now.ToString("zzz"),
+              System.Security.SecurityElement.Escape(item.Sefaz?.Cancelamento?.Motivo?.Trim())
                 );
 
             xml = EnveloparXml(xml);
@@ -100,7 +100,7 @@ namespace ralmelio.biz.infra.api
               item.Codigo.Trim(),
               item.Codigo.Trim(),
               notaSerie,
-              item.Sefaz.Inutilizacao.Motivo.Trim()
+              System.Security.SecurityElement.Escape(item.Sefaz.Inutilizacao.Motivo.Trim())
 
                 );
 
