@@ -135,7 +135,7 @@ namespace ralmelio.data
                 where += string.Format(" and [Produto.ID] = '{0}'", produtoID.Value);
 
             if (avaliacao != null)
-                where += string.Format(" and [Avaliacao] = '{0}'", avaliacao.Value);
+                where += string.Format(" and [Avaliacao] = '{0}'", (int)avaliacao.Value);
 
             if (!string.IsNullOrWhiteSpace(where))
                 query = string.Format(@"select * from ({0}) as sw where {1}", query, where.Substring(5));
