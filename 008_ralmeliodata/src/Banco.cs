@@ -68,7 +68,7 @@ namespace ralmelio.data
                 where += base.BuildPartialWhereBase(filtro);
 
                 if (filtro.Tipo != null)
-                    where += string.Format(" and Tipo = '{0}'", filtro.Tipo.Value);
+                    where += string.Format(" and Tipo = {0}", (int)filtro.Tipo.Value);
             }
 
             if (where.ToHasValue())
