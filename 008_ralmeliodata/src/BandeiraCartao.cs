@@ -76,7 +76,7 @@ namespace ralmelio.data
             var partialWhere = BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm != null ? filtroEm.Select(a => (ralmelio.entities.Base)a).ToList() : null);
             
             if (chaves.ToHasValue())
-                partialWhere += " and (Codigo + Nome + Descricao + CodigoAfiliacao like '" + chaves.ToSqlSearchKey() + "')";
+                partialWhere += " and (isnull(Codigo, '') + isnull(Nome, '') + isnull(Descricao, '') + isnull(CodigoAfiliacao, '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {
@@ -160,7 +160,7 @@ namespace ralmelio.data
             var command = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
             command.DataQuery.AddColumnItem("ID", entity.ID, true);
-            command.DataQuery.AddColumnItem("TypeCode", (int)entity.TipoOperacao);
+            command.DataQuery.AddColumnItem("TypeCode", (int)entity.TipoOperacao.GetValueOrDefault(BandeiraCartaoTipoOperacao.CreditoDebito));
             command.DataQuery.AddColumnItem("TaxRate", entity.PercentualTaxa);
             command.DataQuery.AddColumnItem("AllowInstallment", entity.PermiteParcelamento.GetValueOrDefault());
             command.DataQuery.AddColumnItem("DaysBetweenDues", entity.DiasEntreParcelas.GetValueOrDefault());
