@@ -73,6 +73,9 @@ namespace ralmelio.data
 
             where += BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm);
 
+            if (where.ToHasValue())
+                query = $"select * from ({query}) sw where {where.Substring(5)}";
+
             return query;
         }
 
@@ -313,18 +316,18 @@ namespace ralmelio.data
                 try
                 {
                     string where2 = string.Empty;
-                    where2 = string.Join(",", filtroEm.Select(a => a.UltimoAcompanhamento.Status.ID.ToString()).ToArray());
+                    where2 = string.Join(",", filtroEm.Select(a => $"'{a.UltimoAcompanhamento.Status.ID}'").ToArray());
                     if (where2.ToHasValue())
                         where += $" and [UltimoAcompanhamento.Status.ID] in ({where2})";
 
-                    where2 = string.Join(",", filtroEm.Select(a => a.UltimoAcompanhamento.Responsavel.ID.ToString()).ToArray());
+                    where2 = string.Join(",", filtroEm.Select(a => $"'{a.UltimoAcompanhamento.Responsavel.ID}'").ToArray());
                     if (where2.ToHasValue())
                         where += $" and [UltimoAcompanhamento.Responsavel.ID] in ({where2})";
 
                     string[] codigos = filtroEm.Select(a => a.UltimoAcompanhamento.Responsavel.Departamento.Codigo.ToString()).ToArray();
                     where2 = string.Join(",", codigos);
                     if (where2.ToHasValue())
-                        where += $" and [UltimoAcompanhamento.Responsavel.Departamento.ID] in ({string.Join(",", codigos.Select(c => $"'{c.Replace("'", "''")}'"))})";
+                        where += $" and [UltimoAcompanhamento.Responsavel.Departamento.Codigo] in ({string.Join(",", codigos.Select(c => $"'{c.Replace("'", "''")}'"))})";
                 }
                 catch { }
             }
