@@ -119,7 +119,7 @@ namespace ralmelio.data
             var w = string.Empty;
 
             if (chaves.ToHasValue())
-                w += @" and (Codigo + Nome + coalesce([Fornecedor.Empresa.Nome], '') + coalesce([Fornecedor.Empresa.CNPJ], '') + coalesce([Fornecedor.Contato.Nome], '') + coalesce([Fornecedor.Contato.CNPJ], '') " +
+                w += @" and (Codigo + Nome + coalesce([Fornecedor.Empresa.Nome], '') + coalesce([Fornecedor.Empresa.CNPJ], '') + coalesce([Fornecedor.Contato.Nome], '') + coalesce([Fornecedor.Contato.CPF], '') " +
                      @" like '" + chaves.ToSqlSearchKey() + @"')";
 
             if (filtro != null)
