@@ -99,7 +99,7 @@ namespace ralmelio.data
             string sourceQuery = Query;
             string whereQuery = string.Empty;
             if (chaves.ToHasValue())
-                whereQuery += " and (Codigo + Nome + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CNPJ], '')  like '" + chaves.ToSqlSearchKey() + "')";
+                whereQuery += " and (Codigo + Nome + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CPF], '')  like '" + chaves.ToSqlSearchKey() + "')";
             if (filtro != null)
             {
                 whereQuery += BuildPartialWhereBase(filtro);
