@@ -102,11 +102,11 @@ namespace ralmelio.data
 
             if (filtroEm != null && filtroEm.Count > 0)
             {
-                string v_valid = string.Join(",", filtroEm.Select(a => ((int)a.Tipo).ToString()).ToArray());
+                string v_valid = string.Join(",", filtroEm.Where(a => a.Tipo != null).Select(a => ((int)a.Tipo).ToString()).ToArray());
                 if (v_valid.ToHasValue())
                     v_where += " and Tipo in (" + v_valid + ")";
 
-                v_valid = string.Join(",", filtroEm.Select(a => ((int)a.IndicadorDRE).ToString()).ToArray());
+                v_valid = string.Join(",", filtroEm.Where(a => a.IndicadorDRE != null).Select(a => ((int)a.IndicadorDRE).ToString()).ToArray());
                 if (v_valid.ToHasValue())
                     v_where += " and IndicadorDRE in (" + v_valid + ")";
             }
