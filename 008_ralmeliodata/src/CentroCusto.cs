@@ -51,7 +51,7 @@ namespace ralmelio.data
 
             if (!string.IsNullOrWhiteSpace(chaves))
             {
-                where += $" and (Codigo + Nome + Descricao + coalesce([Servico.Nome], '') like '{chaves.ToSqlSearchKey()}')";
+                where += $" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Servico.Nome], '') like '{chaves.ToSqlSearchKey()}')";
             }
 
             if (filtro != null)
