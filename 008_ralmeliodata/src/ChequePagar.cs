@@ -146,7 +146,7 @@ namespace ralmelio.data
 
             if (filtro != null)
             {
-                where = BuildPartialWhereBase(filtro);
+                where += BuildPartialWhereBase(filtro);
 
                 //Específicos
 
