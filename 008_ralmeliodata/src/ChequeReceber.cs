@@ -152,7 +152,7 @@ namespace ralmelio.data
 
             if (filtro != default(entities.ChequeReceber))
             {
-                where = BuildPartialWhereBase(filtro);
+                where += BuildPartialWhereBase(filtro);
                 if (filtro.Favorecido.ToHasValue())
                     where += " and [Favorecido] like '" + filtro.Favorecido.ToSqlWildcard() + "%'";
                 if (filtro.Agencia.ToHasValue())
