@@ -176,7 +176,7 @@ namespace ralmelio.data
             fragment.DataQuery.AddColumnItem("ID", entity.ID, true);
             fragment.DataQuery.AddColumnItem("Code", entity.Codigo);
             fragment.DataQuery.AddColumnItem("Active", entity.Ativo);
-            fragment.DataQuery.AddColumnItem("TypeCode", (int)entity.Tipo);
+            fragment.DataQuery.AddColumnItem("TypeCode", (int?)entity.Tipo);
             fragment.DataQuery.AddColumnItem("SKUID", entity.SKU.ID);
 
             fragment.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
