@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -47,7 +48,7 @@ namespace ralmelio.data
             }
 
             if (parameters.Length > 0)
-                command.CommandText = string.Format(command.CommandText, parameters.Select(p => p is string ? ((string)p).Replace("'", "''") : p).ToArray());
+                command.CommandText = string.Format(CultureInfo.InvariantCulture, command.CommandText, parameters.Select(p => p is string ? ((string)p).Replace("'", "''") : p).ToArray());
 
             return command;
         }
