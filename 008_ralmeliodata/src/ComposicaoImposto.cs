@@ -173,7 +173,7 @@ namespace ralmelio.data
                         if (!string.IsNullOrWhiteSpace(filtro.Criterios.NaturezaOperacao.Codigo)) filtroQuery += $" and [Criterios.NaturezaOperacao.Codigo] like '{ EscapeSql(filtro.Criterios.NaturezaOperacao.Codigo) }%'";
                         if (!string.IsNullOrWhiteSpace(filtro.Criterios.NaturezaOperacao.Nome)) filtroQuery += $" and [Criterios.NaturezaOperacao.Nome] like '{ EscapeSql(filtro.Criterios.NaturezaOperacao.Nome) }%'";
                     }
-                    if (filtro.Criterios.Filial.Empresa != null)
+                    if (filtro.Criterios.Filial?.Empresa != null)
                     {
                         if (filtro.Criterios.Filial.Empresa.ID != Guid.Empty) filtroQuery += string.Format(" and [Criterios.Filial.Empresa.ID] = '{0}'", filtro.Criterios.Filial.Empresa.ID);
                         if (!string.IsNullOrWhiteSpace(filtro.Criterios.Filial.Empresa.Codigo)) filtroQuery += $" and [Criterios.Filial.Empresa.Codigo] like '{ EscapeSql(filtro.Criterios.Filial.Empresa.Codigo) }%'";
@@ -219,13 +219,13 @@ namespace ralmelio.data
                     }
                     if (!string.IsNullOrWhiteSpace(filtro.Criterios?.FaixaNCM?.De)) filtroQuery += $" and [Criterios.FaixaNCM.De] = '{ EscapeSql(filtro.Criterios.FaixaNCM.De) }'";
                     if (!string.IsNullOrWhiteSpace(filtro.Criterios?.FaixaNCM?.Ate)) filtroQuery += $" and [Criterios.FaixaNCM.Ate] = '{ EscapeSql(filtro.Criterios.FaixaNCM.Ate) }'";
-                if (filtro.Alteracao.SituacaoTributaria != null)
+                if (filtro.Alteracao?.SituacaoTributaria != null)
                     {
                         if (filtro.Alteracao.SituacaoTributaria.ID != Guid.Empty) filtroQuery += string.Format(" and [Alteracao.SituacaoTributaria.ID] = '{0}'", filtro.Alteracao.SituacaoTributaria.ID);
                         if (!string.IsNullOrWhiteSpace(filtro.Alteracao.SituacaoTributaria.Codigo)) filtroQuery += $" and [Alteracao.SituacaoTributaria.Codigo] like '{ EscapeSql(filtro.Alteracao.SituacaoTributaria.Codigo) }%'";
                         if (!string.IsNullOrWhiteSpace(filtro.Alteracao.SituacaoTributaria.Nome)) filtroQuery += $" and [Alteracao.SituacaoTributaria.Nome] like '{ EscapeSql(filtro.Alteracao.SituacaoTributaria.Nome) }%'";
                     }
-                    if (filtro.Alteracao.CodigoFiscalOperacao != null)
+                    if (filtro.Alteracao?.CodigoFiscalOperacao != null)
                     {
                         if (filtro.Alteracao.CodigoFiscalOperacao.ID != Guid.Empty) filtroQuery += string.Format(" and [Alteracao.CodigoFiscalOperacao.ID] = '{0}'", filtro.Alteracao.CodigoFiscalOperacao.ID);
                         if (!string.IsNullOrWhiteSpace(filtro.Alteracao.CodigoFiscalOperacao.Codigo)) filtroQuery += $" and [Alteracao.CodigoFiscalOperacao.Codigo] like '{ EscapeSql(filtro.Alteracao.CodigoFiscalOperacao.Codigo) }%'";
