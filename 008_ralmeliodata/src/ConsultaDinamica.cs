@@ -60,7 +60,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (chaves.ToHasValue())
-                where += " and (Titulo + View like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Titulo + [View] like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {
@@ -69,7 +69,7 @@ namespace ralmelio.data
                 if (filtro.Titulo.ToHasValue())
                     where += " and Titulo like '" + filtro.Titulo.ToSqlWildcard() + "%'";
                 if (filtro.View.ToHasValue())
-                    where += " and View like '" + filtro.View.ToSqlWildcard() + "'";
+                    where += " and [View] like '" + filtro.View.ToSqlWildcard() + "'";
             }
 
             if (where.ToHasValue())
