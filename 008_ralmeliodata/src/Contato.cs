@@ -350,7 +350,7 @@ namespace ralmelio.data
                     if (filtro.Empresa.ID != Guid.Empty)
                         where += $" and [Empresa.ID] = '{filtro.Empresa.ID}'";
                     if (!string.IsNullOrWhiteSpace(filtro.Empresa.Codigo))
-                        where += $" and [Empresa.ID] like '{EscapeSql(filtro.Empresa.Codigo)}%'";
+                        where += $" and [Empresa.Codigo] like '{EscapeSql(filtro.Empresa.Codigo)}%'";
                     if (!string.IsNullOrWhiteSpace(filtro.Empresa.Nome))
                         where += $" and [Empresa.Nome] like '{EscapeSql(filtro.Empresa.Nome.ToSqlSearchKey())}'";
                     if (!string.IsNullOrWhiteSpace(filtro.Empresa.RazaoSocial))
