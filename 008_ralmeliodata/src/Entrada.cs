@@ -240,13 +240,13 @@ namespace ralmelio.data
                     if (filtro.NotaFiscal.ID.ToNullIfEmpty().HasValue) where += string.Format(" and [NotaFiscal.ID] = '{0}'", filtro.NotaFiscal.ID);
                     if (filtro.NotaFiscal.Codigo.ToHasValue()) where += " and [NotaFiscal.Codigo] like '" + filtro.NotaFiscal.Codigo.ToSqlString(true) + "'";
                     if (filtro.NotaFiscal.Serie != null && filtro.NotaFiscal.Serie.Codigo.ToHasValue()) where += " and [NotaFiscal.Serie.Codigo] like '" + filtro.NotaFiscal.Serie.Codigo.ToSqlString(true) + "'";
-                    if (filtro.NotaFiscal.Nome.ToHasValue()) where += " and [NotaFiscal.Chave] like '" + filtro.NotaFiscal.ChaveExterna.ToSqlString(true) + "%'";
+                    if (filtro.NotaFiscal.Sefaz != null && filtro.NotaFiscal.Sefaz.Chave.ToHasValue()) where += " and [NotaFiscal.Sefaz.Chave] like '" + filtro.NotaFiscal.Sefaz.Chave.ToSqlString(true) + "%'";
                 }
                 if (filtro.Emitente != null)
                 {
                     if (filtro.Emitente.ID.ToHasValue()) where += string.Format(" and [Emitente.ID] = '{0}'", filtro.Emitente.ID);
                     if (filtro.Emitente.Codigo.ToHasValue()) where += " and [Emitente.Codigo] like '" + filtro.Emitente.Codigo.ToSqlString(true) + "'";
-                    if (filtro.Emitente.Nome.ToHasValue()) where += string.Format(" and [Emitente.Nome] = '{0}'", filtro.Emitente.ID);
+                    if (filtro.Emitente.Nome.ToHasValue()) where += " and [Emitente.Nome] like '" + filtro.Emitente.Nome.ToSqlString(true) + "%'";
                     if (filtro.Emitente.CNPJ.ToHasValue()) where += " and [Emitente.CNPJ] like '" + filtro.Emitente.CNPJ.ToSqlString(true) + "'";
                 }
                 if (filtro.Destinatario != null)
@@ -264,7 +264,7 @@ namespace ralmelio.data
                 {
                     if (filtro.Consumidor.ID.ToHasValue()) where += string.Format(" and [Consumidor.ID] = '{0}'", filtro.Consumidor.ID);
                     if (filtro.Consumidor.Codigo.ToHasValue()) where += " and [Consumidor.Codigo] like '" + filtro.Consumidor.Codigo.ToSqlString(true) + "'";
-                    if (filtro.Consumidor.Nome.ToHasValue()) where += string.Format(" and [Consumidor.Nome] = '{0}'", filtro.Consumidor.ID);
+                    if (filtro.Consumidor.Nome.ToHasValue()) where += " and [Consumidor.Nome] like '" + filtro.Consumidor.Nome.ToSqlString(true) + "%'";
                     if (filtro.Consumidor.CPF.ToHasValue()) where += " and [Consumidor.CPF] like '" + filtro.Consumidor.CPF.ToSqlString(true) + "'";
                 }
                 if (filtro.TabelaPreco != null)
@@ -423,8 +423,7 @@ namespace ralmelio.data
                 fragment.DataQuery.AddColumnItem("SaleInvoiceCode", entity.SaidaReferenciada.Codigo);
                 if (entity.SaidaReferenciada.Serie != null)
                 {
-                    if (entity.SaidaReferenciada.Serie.Especie != null)
-                        fragment.DataQuery.AddColumnItem("SaleInvoiceSerieCode", entity.SaidaReferenciada.Serie.Especie.Codigo);
+                    fragment.DataQuery.AddColumnItem("SaleInvoiceSerieCode", entity.SaidaReferenciada.Serie.Codigo);
                 }
             }
 
