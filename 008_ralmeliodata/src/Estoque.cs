@@ -1,5 +1,6 @@
 using ralmelio.entities;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ralmelio.data
@@ -219,19 +220,20 @@ namespace ralmelio.data
             if (filtroDe != null)
             {
                 if (filtroDe.Quantidade.HasValue)
-                    where += string.Format(" and [Quantidade] >= '{0}'", filtroDe.Quantidade.Value);
+                    where += string.Format(CultureInfo.InvariantCulture, " and [Quantidade] >= '{0}'", filtroDe.Quantidade.Value);
             }
 
             if (filtroAte != null)
             {
                 if (filtroAte.Quantidade.HasValue)
-                    where += string.Format(" and [Quantidade] <= '{0}'", filtroAte.Quantidade.Value);
+                    where += string.Format(CultureInfo.InvariantCulture, " and [Quantidade] <= '{0}'", filtroAte.Quantidade.Value);
             }
 
             if (filtroEm != null)
             {
                 var i = string.Join(",", filtroEm.Where(a => a.Filial.Empresa.ID.ToHasValue()).Select(a => string.Format("'{0}'", a.Filial.Empresa.ID)).ToArray());
-                where += " and [Filial.Empresa.ID] in (" + i + ")";
+                if (i.ToHasValue())
+                    where += " and [Filial.Empresa.ID] in (" + i + ")";
             }
 
             if (where.ToHasValue())
