@@ -26,8 +26,8 @@ namespace ralmelio.data
 
         protected override List<entities.EtiquetaProduto> ConvertData(List<Dictionary<string, object>> data)
         {
-            // Desconto is written on save as DescontoProduto but is not read back here, so loaded
-            // records leave it at its default.
+            // Desconto is written on save as DescontoProduto and is read back from that column
+            // here.
             var res = (from item in data
                        select new entities.EtiquetaProduto
                        {
@@ -38,6 +38,7 @@ namespace ralmelio.data
                            Grade = item["Grade"]?.ToString(),
                            Preco = item["Preco"].ToDecimal(),
                            Quantidade = item["Quantidade"].ToInt32(0),
+                           Desconto = item["DescontoProduto"].ToDecimalNullable(),
                            NomeProduto = item["NomeProduto"]?.ToString(),
                            Terminal = item["Terminal"]?.ToString(),
                            TipoTecido = item["Tecido"]?.ToString(),
