@@ -44,6 +44,7 @@ namespace ralmelio.data
                                                },
                                                Rotulo = item.GetValue("Rotulo").ToString(),
                                                Expressao = item.GetValue("Valor").ToString(),
+                                               Sequencia = item.GetValue("Sequencia").ToInt32Nullable(),
                                                Tipo = item.GetValue("Tipo").ToEnum<ralmelio.entities.ConsultaDinamicaTipoExpressao>()
                                            }).ToList();
             return lista;
