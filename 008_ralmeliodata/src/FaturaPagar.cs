@@ -137,9 +137,9 @@ namespace ralmelio.data
                 }
                 if (filtro.Indice != null)
                 {
-                    if (filtro.Indice.ID != Guid.Empty) where += $" and [IndiceMonetario.ID] = '{filtro.Indice.ID}'";
-                    if (!string.IsNullOrWhiteSpace(filtro.Indice.Codigo)) where += " and [IndiceMonetario.Codigo] like '" + filtro.Indice.Codigo.ToSqlWildcard() + "'";
-                    if (!string.IsNullOrWhiteSpace(filtro.Indice.Nome)) where += " and [IndiceMonetario.Nome] like '" + filtro.Indice.Nome.ToSqlWildcard() + "%'";
+                    if (filtro.Indice.ID != Guid.Empty) where += $" and [Indice.ID] = '{filtro.Indice.ID}'";
+                    if (!string.IsNullOrWhiteSpace(filtro.Indice.Codigo)) where += " and [Indice.Codigo] like '" + filtro.Indice.Codigo.ToSqlWildcard() + "'";
+                    if (!string.IsNullOrWhiteSpace(filtro.Indice.Nome)) where += " and [Indice.Nome] like '" + filtro.Indice.Nome.ToSqlWildcard() + "%'";
                 }
             }
 
