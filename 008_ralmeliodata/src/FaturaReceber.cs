@@ -100,7 +100,7 @@ namespace ralmelio.data
             string all = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
             {
-                string origensSubQuery = "exists(select null from [COrigemFaturaReceber] t0 where ID = t0.[Fatura.ID] and (t0.[Origem.Codigo] + t0.[Origem.Nome] like '" +
+                string origensSubQuery = "exists(select null from [COrigemFaturaReceber] t0 where sw.ID = t0.[Fatura.ID] and (t0.[Origem.Codigo] + t0.[Origem.Nome] like '" +
                     chaves.ToSqlSearchKey() + "'))";
                 all += " and ((Codigo + Nome + coalesce(Descricao, '') like '" + chaves.ToSqlSearchKey() + "') or (" + origensSubQuery + "))";
             }
@@ -167,11 +167,11 @@ namespace ralmelio.data
                 if (filtro.Indice != null)
                 {
                     if (filtro.Indice.ID != Guid.Empty)
-                        all += string.Format(@" and [IndiceMonetario.ID] = '{0}'", filtro.Indice.ID);
+                        all += string.Format(@" and [Indice.ID] = '{0}'", filtro.Indice.ID);
                     if (!string.IsNullOrWhiteSpace(filtro.Indice.Codigo))
-                        all += " and [IndiceMonetario.Codigo] like '" + filtro.Indice.Codigo.ToSqlWildcard() + "'";
+                        all += " and [Indice.Codigo] like '" + filtro.Indice.Codigo.ToSqlWildcard() + "'";
                     if (!string.IsNullOrWhiteSpace(filtro.Indice.Nome))
-                        all += " and [IndiceMonetario.Nome] like '" + filtro.Indice.Nome.ToSqlWildcard() + "%'";
+                        all += " and [Indice.Nome] like '" + filtro.Indice.Nome.ToSqlWildcard() + "%'";
                 }
             }
             if (filtroDe != null)
