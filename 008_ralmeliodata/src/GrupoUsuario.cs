@@ -53,21 +53,21 @@ namespace ralmelio.data
                 Imagem = new ralmelio.entities.Arquivo
                 {
                     ID = item["Imagem.ID"].ToGuid(),
-                    Url = item["Imagem.Url"].ToString(),
+                    Url = item["Imagem.Url"]?.ToString(),
                 },
                 Lider = new ralmelio.entities.Usuario
                 {
                     ID = item["Lider.ID"].ToGuid(),
-                    Codigo = item["Lider.Codigo"].ToString(),
-                    Nome = item["Lider.Nome"].ToString(),
+                    Codigo = item["Lider.Codigo"]?.ToString(),
+                    Nome = item["Lider.Nome"]?.ToString(),
                 },
                 CentroCusto = new ralmelio.entities.CentroCusto
                 {
                     ID = item["CentroCusto.ID"].ToGuid(),
-                    Codigo = item["CentroCusto.Codigo"].ToString(),
-                    Nome = item["CentroCusto.Nome"].ToString(),
+                    Codigo = item["CentroCusto.Codigo"]?.ToString(),
+                    Nome = item["CentroCusto.Nome"]?.ToString(),
                 },
-                Email = item["Email"].ToString(),
+                Email = item["Email"]?.ToString(),
             });
             return ret.ToList();
         }
