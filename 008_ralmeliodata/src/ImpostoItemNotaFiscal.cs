@@ -93,7 +93,7 @@ namespace ralmelio.data
                 }
 
                 if (filtro.Incidencia != null)
-                    parameters += string.Format(" and [Incidencia] = '{0}'", filtro.Incidencia.Value);
+                    parameters += string.Format(" and [Incidencia] = {0}", (int)filtro.Incidencia.Value);
                 if (filtro.AgregarAposDescontos != null)
                     parameters += string.Format(" and [AgregarAposDescontos] = '{0}'", filtro.AgregarAposDescontos.Value);
                 if (filtro.AgregarAposEncargos != null)
