@@ -28,6 +28,7 @@ namespace ralmelio.data
                        {
                            ID = item["ID"].ToGuid(),
                            Nome = item["Nome"].ToString(),
+                           Data = item["Data"] as DateTime?,
                        }).ToList();
 
             return res;
