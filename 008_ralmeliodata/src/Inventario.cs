@@ -50,7 +50,7 @@ namespace ralmelio.data
 
                             Filial = new entities.Filial()
                             {
-                                CodigoLoja = item.GetValue("Filial.Empresa.ID").ToString(),
+                                CodigoLoja = item.GetValue("Filial.CodigoLoja").ToString(),
                                 Empresa = new entities.Empresa()
                                 {
                                     ID = item.GetValue("Filial.Empresa.ID").ToGuid(),
