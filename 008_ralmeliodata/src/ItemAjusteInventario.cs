@@ -98,14 +98,14 @@ namespace ralmelio.data
             if (filtro != null)
             {
                 if (filtro.ID.ToHasValue()) where += string.Format(" and [ID] = '{0}'", filtro.ID);
-                // The variant checks sit inside the Produto null check and read filtro.Variante
-                // directly, so a filter with Produto set also needs Variante non-null.
+                // The variant checks sit inside the Produto null check and are skipped when
+                // filtro.Variante is null.
                 if (filtro.Produto != null)
                 {
                     if (filtro.Produto.Codigo.ToHasValue()) where += " and [Produto.Codigo] like '" + filtro.Produto.Codigo.ToSqlWildcard().Replace("'", "''") + "'";
                     if (filtro.Produto.Nome.ToHasValue()) where += " and [Produto.Nome] like '" + filtro.Produto.Nome.ToSqlWildcard().Replace("'", "''") + "'";
-                    if (filtro.Variante.Codigo.ToHasValue()) where += " and [Variante.Codigo] like '" + filtro.Variante.Codigo.ToSqlWildcard().Replace("'", "''") + "'";
-                    if (filtro.Variante.Nome.ToHasValue()) where += " and [Variante.Nome] like '" + filtro.Variante.Nome.ToSqlWildcard().Replace("'", "''") + "'";
+                    if (filtro.Variante != null && filtro.Variante.Codigo.ToHasValue()) where += " and [Variante.Codigo] like '" + filtro.Variante.Codigo.ToSqlWildcard().Replace("'", "''") + "'";
+                    if (filtro.Variante != null && filtro.Variante.Nome.ToHasValue()) where += " and [Variante.Nome] like '" + filtro.Variante.Nome.ToSqlWildcard().Replace("'", "''") + "'";
                 }
 
                 if (filtro.Inventario != null)
