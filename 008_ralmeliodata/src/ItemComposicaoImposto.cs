@@ -119,7 +119,7 @@ namespace ralmelio.data
             fragment.DataQuery.AddColumnItem("LegalNotes", entity.TextoLegal);
             fragment.DataQuery.AddColumnItem("AddAfterDiscounts", entity.AgregarAposDescontos);
             fragment.DataQuery.AddColumnItem("AddAfterCharges", entity.AgregarAposEncargos);
-            fragment.DataQuery.AddColumnItem("IncidenceCode", (int)entity.Incidencia);
+            fragment.DataQuery.AddColumnItem("IncidenceCode", (int?)entity.Incidencia);
             if (entity.SituacaoTributaria != null)
                 fragment.DataQuery.AddColumnItem("TaxSituationCode", entity.SituacaoTributaria.Codigo.ToNullIfEmpty());
 
