@@ -381,7 +381,7 @@ namespace ralmelio.data
                 if (entity.Fisco.OrigemTributo != null) r.DataQuery.AddColumnItem("TaxOriginCode", entity.Fisco.OrigemTributo?.Codigo);
                 if (entity.Fisco.SituacaoTributaria != null) r.DataQuery.AddColumnItem("TaxSituationCode", entity.Fisco.SituacaoTributaria?.Codigo);
                 if (entity.Fisco.SubstituicaoTributaria != null) r.DataQuery.AddColumnItem("TaxSubstitutionCode", entity.Fisco.SubstituicaoTributaria?.Codigo);
-                if (entity.Fisco.GrupoFiscalProduto != null) r.DataQuery.AddColumnItem("TaxGroupOfProductID", entity.Fisco.GrupoFiscalProduto?.ID);
+                if (entity.Fisco.GrupoFiscalProduto != null) r.DataQuery.AddColumnItem("TaxGroupOfProductID", entity.Fisco.GrupoFiscalProduto?.ID.ToNullIfEmpty());
             }
 
             // An empty composition ID is turned into null, so an item with a blank composition
