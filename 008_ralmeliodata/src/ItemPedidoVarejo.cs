@@ -60,7 +60,7 @@ namespace ralmelio.data
                 {
                     Contato = new entities.Contato()
                     {
-                        ID = item["Vendedor.Contato.ID"].ToGuid(), Codigo = item["Vendedor.Contato.Codigo"]?.ToString(), Nome = item["Vendedor.Contato.Nome"].ToString()
+                        ID = item["Vendedor.Contato.ID"].ToGuid(), Codigo = item["Vendedor.Contato.Codigo"]?.ToString(), Nome = item["Vendedor.Contato.Nome"]?.ToString()
                     },
                 },
                 PercentualComissao = item["PercentualComissao"].ToSingle(0),
