@@ -98,8 +98,8 @@ namespace ralmelio.data
                 if (filtro.Produto != null)
                 {
                     if (filtro.Produto.ID != Guid.Empty) chaves += $" and [Produto.ID] = '{filtro.Produto.ID}'";
-                    if (filtro.Produto.Codigo != "") chaves += $" and [Produto.Codigo] = '{filtro.Produto.Codigo?.Replace("'", "''")}'";
-                    if (filtro.Produto.Nome != "") chaves += $" and [Produto.Nome] = '{filtro.Produto.Nome?.Replace("'", "''")}'";
+                    if (!string.IsNullOrEmpty(filtro.Produto.Codigo)) chaves += $" and [Produto.Codigo] = '{filtro.Produto.Codigo?.Replace("'", "''")}'";
+                    if (!string.IsNullOrEmpty(filtro.Produto.Nome)) chaves += $" and [Produto.Nome] = '{filtro.Produto.Nome?.Replace("'", "''")}'";
                 }
             }
 
