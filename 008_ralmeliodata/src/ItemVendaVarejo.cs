@@ -121,7 +121,7 @@ namespace ralmelio.data
                         {
                             ID = item.GetValue("Vendedor.Contato.ID").ToGuid(),
                             Codigo = item.GetValue("Vendedor.Contato.Codigo")?.ToString(),
-                            Nome = item.GetValue("Vendedor.Contato.Nome").ToString()
+                            Nome = item.GetValue("Vendedor.Contato.Nome")?.ToString()
                         }
                     },
                     PercentualComissao = item.GetValue("PercentualComissao").ToSingle(),
@@ -131,21 +131,21 @@ namespace ralmelio.data
                     IndicaItemDevolvido = item.GetValue("IndicaItemDevolvido").ToBoolean(),
                     Troca = new ItemVendaVarejoTroca
                     {
-                        ChaveReferenciada = item.GetValue("Troca.ChaveReferenciada").ToString(),
-                        Motivo = item.GetValue("Troca.Motivo").ToString(),
+                        ChaveReferenciada = item.GetValue("Troca.ChaveReferenciada")?.ToString(),
+                        Motivo = item.GetValue("Troca.Motivo")?.ToString(),
                         NotaFiscalDevolucao = new entities.NotaFiscal()
                         {
                             ID = item.GetValue("Troca.NotaFiscalDevolucao.ID").ToGuid(),
-                            Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Codigo").ToString(),
+                            Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Codigo")?.ToString(),
                             Serie = new entities.SerieNF()
                             {
-                                Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Serie.Codigo").ToString()
+                                Codigo = item.GetValue("Troca.NotaFiscalDevolucao.Serie.Codigo")?.ToString()
                             },
-                            NumeroModeloFiscal = item.GetValue("Troca.NotaFiscalDevolucao.NumeroModeloFiscal").ToString()
+                            NumeroModeloFiscal = item.GetValue("Troca.NotaFiscalDevolucao.NumeroModeloFiscal")?.ToString()
                         },
                         VendaVarejoReferenciada = new entities.VendaVarejo()
                         {
-                            Codigo = item.GetValue("Troca.VendaVarejoReferenciada.Codigo").ToString()
+                            Codigo = item.GetValue("Troca.VendaVarejoReferenciada.Codigo")?.ToString()
                         }
                     }
                 }).ToList();
