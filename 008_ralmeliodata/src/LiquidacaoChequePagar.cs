@@ -54,9 +54,9 @@ namespace ralmelio.data
                     },
                     Categoria = new entities.CategoriaFinanceira()
                     {
-                        ID = item.GetValue("Categoria.ID").ToGuid(),
-                        Codigo = item.GetValue("Categoria.Codigo").ToString(),
-                        Nome = item.GetValue("Categoria.Nome").ToString()
+                        ID = item.GetValue("Cheque.Categoria.ID").ToGuid(),
+                        Codigo = item.GetValue("Cheque.Categoria.Codigo").ToString(),
+                        Nome = item.GetValue("Cheque.Categoria.Nome").ToString()
                     },
                     Subcategoria = new entities.CategoriaFinanceira()
                     {
@@ -369,7 +369,6 @@ namespace ralmelio.data
             TableCommandFragmentGenerator tableCommandFragment = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
             tableCommandFragment.DataQuery.AddColumnItem("ID", entity.ID, true);
-            tableCommandFragment.DataQuery.AddColumnItem("ID", entity, true);
             if (entity.Cheque != null)
                 tableCommandFragment.DataQuery.AddColumnItem("APCheckID", entity.Cheque.ID.ToNullIfEmpty());
             tableCommandFragment.DataQuery.AddColumnItem("Date", entity.Data);
