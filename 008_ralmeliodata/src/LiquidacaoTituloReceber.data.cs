@@ -179,7 +179,7 @@ namespace ralmelio.data
 
                         if (filtro.Titulo.Fatura.Filial?.Empresa != null)
                         {
-                            if (!string.IsNullOrWhiteSpace(filtro.Titulo.Fatura.Filial.Empresa.Codigo)) where += " and [Fatura.Filial.CodigoLoja] like '" + filtro.Titulo.Fatura.Filial.CodigoLoja.ToSqlWildcard() + "'";
+                            if (!string.IsNullOrWhiteSpace(filtro.Titulo.Fatura.Filial.CodigoLoja)) where += " and [Fatura.Filial.CodigoLoja] like '" + filtro.Titulo.Fatura.Filial.CodigoLoja.ToSqlWildcard() + "'";
 
                             if (filtro.Titulo.Fatura.Filial.Empresa.ID != Guid.Empty) where += string.Format(" and [Fatura.Filial.Empresa.ID] = '{0}'", filtro.Titulo.Fatura.Filial.Empresa.ID);
 
