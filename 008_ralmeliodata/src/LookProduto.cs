@@ -37,28 +37,28 @@ namespace ralmelio.data
                 Produto = new entities.Produto
                 {
                     ID = item["Produto.ID"].ToGuid(),
-                    Codigo = item["Produto.Codigo"].ToString(),
-                    Nome = item["Produto.Nome"].ToString(),
+                    Codigo = item["Produto.Codigo"]?.ToString(),
+                    Nome = item["Produto.Nome"]?.ToString(),
                     Imagem = new entities.Arquivo
                     {
                         ID = item["Produto.Imagem.ID"].ToGuid(),
-                        Codigo = item["Produto.Imagem.Codigo"].ToString(),
-                        Nome = item["Produto.Imagem.Nome"].ToString(),
-                        Url = item["Produto.Imagem.Url"].ToString()
+                        Codigo = item["Produto.Imagem.Codigo"]?.ToString(),
+                        Nome = item["Produto.Imagem.Nome"]?.ToString(),
+                        Url = item["Produto.Imagem.Url"]?.ToString()
                     }
                 },
 
                 Look = new entities.Look
                 {
                     ID = item["Look.ID"].ToGuid(),
-                    Codigo = item["Look.Codigo"].ToString(),
-                    Nome = item["Look.Nome"].ToString(),
+                    Codigo = item["Look.Codigo"]?.ToString(),
+                    Nome = item["Look.Nome"]?.ToString(),
                     Imagem = new entities.Arquivo
                     {
                         ID = item["Look.Imagem.ID"].ToGuid(),
-                        Codigo = item["Look.Imagem.Codigo"].ToString(),
-                        Nome = item["Look.Imagem.Nome"].ToString(),
-                        Url = item["Look.Imagem.Url"].ToString()
+                        Codigo = item["Look.Imagem.Codigo"]?.ToString(),
+                        Nome = item["Look.Imagem.Nome"]?.ToString(),
+                        Url = item["Look.Imagem.Url"]?.ToString()
                     }
                 }
             }).ToList();
