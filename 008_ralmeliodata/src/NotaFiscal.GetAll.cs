@@ -204,7 +204,7 @@ namespace ralmelio.data
             if (filtroEm != null)
             {
                 var statusEm = string.Empty;
-                statusEm = string.Join(",", filtroEm.Select(a => string.Format("'{0}'", a.Sefaz.Status)).ToArray());
+                statusEm = string.Join(",", filtroEm.Select(a => string.Format("'{0}'", (int?)a.Sefaz.Status)).ToArray());
 
                 if (statusEm.ToHasValue())
                     where += " and [Sefaz.Status] in (" + statusEm + ")";
