@@ -16,7 +16,7 @@ namespace ralmelio.data
     public class PagamentoPedidoVarejo : Base<PagamentoPedidoVarejo_>
     {
         public PagamentoPedidoVarejo(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider)
-            : base("RetailOrderItem", commandBuilder, syncTaskProvider)
+            : base("RetailOrderPayment", commandBuilder, syncTaskProvider)
         {
         }
 
