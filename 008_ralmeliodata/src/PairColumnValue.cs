@@ -10,7 +10,10 @@ namespace ralmelio.data
             try
             {
                 if (value != null && System.Type.GetTypeCode(value.GetType()) != typeCode)
+                {
                     this.Value = Convert.ChangeType(value, typeCode);
+                    this.Type = typeCode;
+                }
             }
             catch (Exception error)
             {
