@@ -55,7 +55,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += @" and (Codigo, Nome, coalesce(Descricao, ''), Tipo ) like '" + chaves.ToSqlSearchKey() + "'";
+                where += @" and (Codigo + ' ' + coalesce(Nome, '') + ' ' + coalesce(Descricao, '') + ' ' + Tipo ) like '" + chaves.ToSqlSearchKey() + "'";
 
             //Respeita a criação dos filtros adicionais no getall
             if (filtro != null)
