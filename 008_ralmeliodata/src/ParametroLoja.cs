@@ -65,7 +65,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += @" and (Codigo, Nome, coalesce(Descricao, ''), Tipo ) like '" + chaves.ToSqlSearchKey() + "'";
+                where += string.Format(@" and (Codigo like '{0}' or Nome like '{0}' or coalesce(Descricao, '') like '{0}' or Tipo like '{0}')", chaves.ToSqlSearchKey());
 
             //Respeita a criação dos filtros adicionais no getall
             if (filtro != null)
@@ -118,7 +118,7 @@ namespace ralmelio.data
         public List<ralmelio.entities.ParametroLoja> GetConfigLoja(string chaves, ralmelio.entities.ParametroLoja filtro)
         {
             string sql = QueryAll(chaves, filtro);
-            sql += " and [Parametro.Nome] in ('POS.SerieNfNFCe', 'POS.SeriePj', 'POS.NaturezaVendaNFe' ) ";
+            sql = @"select * from (" + sql + ") as sc where [Parametro.Nome] in ('POS.SerieNfNFCe', 'POS.SeriePj', 'POS.NaturezaVendaNFe' ) ";
             List<Dictionary<string, object>> data = Command.ExecuteReader("select * from (" + sql + ") so order by Nome");
             List<ralmelio.entities.ParametroLoja> lista = ConvertData(data);
             return lista;
@@ -137,7 +137,7 @@ namespace ralmelio.data
             table.DataQuery.AddColumnItem("ModifiedOn", DateTime.Now);
 
             table.DataQuery.AddColumnItem("ParameterID", entity.Parametro.ID);
-            table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.Parametro.ID), Conditional.Equal);
+            table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }
 
         public void Save(Guid parameterID, object valor)
