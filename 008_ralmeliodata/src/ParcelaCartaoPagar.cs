@@ -176,7 +176,7 @@ namespace ralmelio.data
             // Propriedades simples (utiliza o filtro)
             if (filtro != null)
             {
-                where = this.BuildPartialWhereBase(filtro);
+                where += this.BuildPartialWhereBase(filtro);
 
                 if (filtro.Cartao != null)
                 {
@@ -421,7 +421,7 @@ namespace ralmelio.data
                 {
                     var changeKind = this.GetChangeKindFor("APCardPayment", liquidacaoCartaoPagar);
                     var fragmentLiquidacaoCartaoPagar = CommandBuilder.AddTableFragment("APCardPayment", changeKind);
-                    fragmentLiquidacaoCartaoPagar.DataQuery.AddColumnItem("ID", liquidacaoCartaoPagar, true);
+                    fragmentLiquidacaoCartaoPagar.DataQuery.AddColumnItem("ID", liquidacaoCartaoPagar.ID, true);
                     fragmentLiquidacaoCartaoPagar.DataQuery.AddColumnItem("APCardDueID", entity.ID);
                     fragmentLiquidacaoCartaoPagar.DataQuery.AddColumnItem("PaidDue", liquidacaoCartaoPagar.Data);
                     fragmentLiquidacaoCartaoPagar.DataQuery.AddColumnItem("Amount", liquidacaoCartaoPagar.Valor);
