@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using Status = ralmelio.entities.PedidoCompraStatus;
 
@@ -243,7 +244,7 @@ namespace ralmelio.data
             var fragment = CommandBuilder.AddTableFragment(TableName, ChangeKind);
 
             fragment.DataQuery.AddColumnItem("ID", entity.ID, true);
-            fragment.DataQuery.AddColumnItem("TypeCode", (int)entity.Status);
+            fragment.DataQuery.AddColumnItem("TypeCode", !entity.Status.HasValue ? 0 : (int)entity.Status);
             fragment.DataQuery.AddColumnItem("BusinessUnitDestinationID", entity.Filial?.Empresa.ID);
             fragment.DataQuery.AddColumnItem("BusinessPartnerOriginID", entity.Fornecedor?.Empresa.ID);
             fragment.DataQuery.AddColumnItem("Date", DateTime.Today);
@@ -311,7 +312,7 @@ namespace ralmelio.data
                         join gridofproductitem g on f.gridofproductitemID = g.id
                         where c1.code = '{2}' and d1.code = '{3}'
                             and e.code = '{4}'  and g.code = '{5}'",
-                           item2.Quantidade.Entregar, item2.Quantidade.Entregar, EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), EscapeSql(item2.SKU.Posicao.Codigo));
+                           item2.Quantidade.Entregar?.ToString(CultureInfo.InvariantCulture), item2.Quantidade.Entregar?.ToString(CultureInfo.InvariantCulture), EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), EscapeSql(item2.SKU.Posicao.Codigo));
                 Command.ExecuteNonQuery(commandText2);
             }
 
@@ -347,7 +348,7 @@ namespace ralmelio.data
                         ",
 
                item.Quantidade.Entregar, (item.PrecoUnitario *
-                    (decimal)item.Quantidade.Entregar.ToInt32(0)).ToString().Replace(",", "."),
+                    (decimal)item.Quantidade.Entregar.GetValueOrDefault()).ToString().Replace(",", "."),
                     item.Quantidade.Entregar, EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.PedidoCompra.Codigo));
 
             Command.ExecuteNonQuery(commandText);
