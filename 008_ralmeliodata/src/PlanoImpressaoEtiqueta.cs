@@ -71,12 +71,12 @@ namespace ralmelio.data
                                     ID = item["ModificadoPor.ID"].ToGuid()
                                 },
                                 Qtty = item["Quantidade"].ToInt32(0),
-                                Descricao = item["Descricao"].ToString(),
+                                Descricao = item["Descricao"]?.ToString(),
                                 Modelo = 0,
                                 Impressora = new entities.Impressora
                                 {
                                     ID = item["Impressora.ID"].ToGuid(),
-                                    Nome = item["Impressora.Nome"].ToString()
+                                    Nome = item["Impressora.Nome"]?.ToString()
                                 },
                                 Status = item.GetValue("Status").ToEnum(entities.StatusImpressaoEtiqueta.Novo)
                             }).ToList();
