@@ -273,7 +273,8 @@ namespace ralmelio.data
                     Select(a => string.Format("'{0}'", a.Estoque.Filial.Empresa.ID)).
                     ToArray());
 
-                cond += " and [Estoque.Filial.Empresa.ID] in (" + inEmpresa + ")";
+                if (inEmpresa.ToHasValue())
+                    cond += " and [Estoque.Filial.Empresa.ID] in (" + inEmpresa + ")";
             }
 
             if (cond.ToHasValue())
