@@ -246,7 +246,7 @@ namespace ralmelio.data
                 }
             }
 
-            if (filtroEm != null)
+            if (filtroEm != null && filtroEm.Count > 0)
             {
                 var status = string.Join(",", filtroEm.Select(a => (int)a.Item.PedidoCompra.Status.Value).ToArray());
                 where += $" and [Item.PedidoCompra.Status] in ({status})";
