@@ -6040,7 +6040,7 @@ select
     t0.[Qtty] as [Quantidade],
     t0.[CreatedOn] as [CriadoEm],
     t0.[ModifiedOn] as [ModificadoEm],
-    cast(null as nvarchar(max)) as [ItemRomaneio.ID]
+    t0.[StockIOItemID] as [ItemRomaneio.ID]
   from [StockIOSKU] t0
     left join [StockIOItem] r1 on r1.[ID] = t0.[StockIOItemID]
     left join [Object] r2 on r2.[ID] = r1.[StockIOID]

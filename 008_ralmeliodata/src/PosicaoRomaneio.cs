@@ -40,6 +40,7 @@ namespace ralmelio.data
             {
                 ID = item.GetValue("ID").ToGuid(),
                 Item = new entities.ItemRomaneio {
+                    ID = item.GetValue("ItemRomaneio.ID").ToGuid(),
                     Romaneio = new entities.Romaneio
                     {
                         ID = item.GetValue("ItemRomaneio.Romaneio.ID").ToGuid(),
