@@ -6099,7 +6099,8 @@ select
     t0.[Price4] as [Preco4],
     t0.[LimitDiscount] as [Promocao.LimiteDesconto],
     t0.[Discount] as [Promocao.PercentualDesconto],
-    t0.[StartedOn] as [Promocao.Periodo.Inicio]
+    t0.[StartedOn] as [Promocao.Periodo.Inicio],
+    t0.[FinishedOn] as [Promocao.Periodo.Termino]
   from [ProductPrice] t0
     left join [Object] r1 on r1.[ID] = t0.[PriceTableID]
     left join [Object] r2 on r2.[ID] = t0.[ProductID]

@@ -41,7 +41,7 @@ namespace ralmelio.data
 					Periodo = new Periodo
 					{
 						Inicio = item["Promocao.Periodo.Inicio"].ToDateTimeNullable(),
-						Termino = item["Promocao.Periodo.Inicio"].ToDateTimeNullable()
+						Termino = item["Promocao.Periodo.Termino"].ToDateTimeNullable()
 					}
 				}
 			}).ToList();
