@@ -57,7 +57,7 @@ namespace ralmelio.data
             string query = this.Query;
             string where_items = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
-                where_items += $" and (Codigo + Nome + Descricao like '{chaves.ToSqlSearchKey().Replace("'", "''")}')";
+                where_items += $" and (isnull(Codigo, '') + isnull(Nome, '') + isnull(Descricao, '') like '{chaves.ToSqlSearchKey().Replace("'", "''")}')";
 
             if (filtro != null)
             {
