@@ -60,7 +60,7 @@ namespace ralmelio.data
                         ID = item["Especie.ID"].ToGuid(),
                         Codigo = item["Especie.Codigo"]?.ToString(),
                         Nome = item["Especie.Nome"]?.ToString(),
-                        NumeroModeloFiscal = item["Especie.NumeroModeloFiscal"].ToString()
+                        NumeroModeloFiscal = item["Especie.NumeroModeloFiscal"]?.ToString()
                     }
                 }).ToList();
             return ret;
