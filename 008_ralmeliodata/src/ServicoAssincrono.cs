@@ -86,7 +86,7 @@ namespace ralmelio.data
                     },
                     Diaria = new ServicoAssincronoDiaria
                     {
-                        Horarios = item["Execucao.Diaria.Horarios"].ToString()
+                        Horarios = item["Execucao.Diaria.Horarios"]?.ToString()
                     }
                 }
             });
