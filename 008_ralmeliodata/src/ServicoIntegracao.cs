@@ -275,7 +275,7 @@ namespace ralmelio.data
 
         public List<Dictionary<string, object>> GetAllLoja(string chaves)
         {
-            var direcoes = new List<ServicoIntegracaoDirecao> { ServicoIntegracaoDirecao.Loja, ServicoIntegracaoDirecao.LojaMatriz };
+            var direcoes = new List<ServicoIntegracaoDirecao> { ServicoIntegracaoDirecao.Core_para_POS, ServicoIntegracaoDirecao.POS_para_Core, ServicoIntegracaoDirecao.ArquivoParaLoja };
 
             var sql = QueryAll(chaves, null, direcoes);
             sql = string.Format(@"
@@ -285,9 +285,7 @@ namespace ralmelio.data
                     [Codigo] = a.[Origem.Codigo], 
                     [Nome] = isnull(b.[Nome], 'Manager'),
                     [Status] = coalesce(max(a.[UltimoEvento.Status]), 0)
-                    from (select * from (select a.*
-                    from [CServicoIntegracao] a
-                ) as sw where [Direcao] in ('2','3', '4')) a 
+                    from ({0}) a 
                         left join [CEmpresa] b on a.[Origem.Codigo] = b.[Codigo]
 						left join BusinessUnit (nolock) bb on bb.ID =  b.ID 
                       where IndicaFilial = 1 and [Filial.IndicaLoja] = 1 or (IndicaFilial is null and [Filial.IndicaLoja] is null)
