@@ -34,8 +34,8 @@ namespace ralmelio.data
                              Imposto = new entities.Imposto()
                              {
                                  ID = item["Imposto.ID"].ToGuid(),
-                                 Codigo = item["Imposto.Codigo"].ToString(),
-                                 Nome = item["Imposto.Nome"].ToString()
+                                 Codigo = item["Imposto.Codigo"]?.ToString(),
+                                 Nome = item["Imposto.Nome"]?.ToString()
                              }
                          })
                     .ToList();
@@ -110,12 +110,12 @@ namespace ralmelio.data
                 {
                     var arrayCods = string.Empty;
 
-                    arrayCods = string.Join(",", filtroEm.Where(a => a.Imposto.Codigo.ToHasValue()).Select(a => "'" + a.Imposto.Codigo.Replace("'", "''") + "'").ToArray());
+                    arrayCods = string.Join(",", filtroEm.Where(a => a.Imposto != null && a.Imposto.Codigo.ToHasValue()).Select(a => "'" + a.Imposto.Codigo.Replace("'", "''") + "'").ToArray());
 
                     if (arrayCods.ToHasValue())
                         where += @" and [Imposto.Codigo] in (" + arrayCods + @")";
 
-                    arrayCods = string.Join(",", filtroEm.Where(a => a.Imposto.ID != Guid.Empty).Select(a => @"'" + a.Imposto.ID.ToString() + @"'").ToArray());
+                    arrayCods = string.Join(",", filtroEm.Where(a => a.Imposto != null && a.Imposto.ID != Guid.Empty).Select(a => @"'" + a.Imposto.ID.ToString() + @"'").ToArray());
 
                     if (arrayCods.ToHasValue())
                         where += @" and [Imposto.ID] in (" + arrayCods + @")";
