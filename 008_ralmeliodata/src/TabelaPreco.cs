@@ -51,8 +51,8 @@ namespace ralmelio.data
 				TabelaOrigem = new entities.TabelaPreco
 				{
 					ID = item["TabelaOrigem.ID"].ToGuid(),
-					Codigo = item["TabelaOrigem.Codigo"].ToString(),
-					Nome = item["TabelaOrigem.Nome"].ToString()
+					Codigo = item["TabelaOrigem.Codigo"]?.ToString(),
+					Nome = item["TabelaOrigem.Nome"]?.ToString()
 				},
 				CanalVenda = new CanalVenda
 				{
@@ -73,7 +73,7 @@ namespace ralmelio.data
 			var query = Query;
 			var where = string.Empty;
 
-			if (!string.IsNullOrWhiteSpace(chaves)) where += $@" and (Codigo + Nome + Descricao like '{chaves.ToSqlSearchKey()}')";
+			if (!string.IsNullOrWhiteSpace(chaves)) where += $@" and (isnull(Codigo, '') + isnull(Nome, '') + isnull(Descricao, '') like '{chaves.ToSqlSearchKey()}')";
 			if (ativo.HasValue) where += $@" and Ativo = '{ativo}'";
 
 			if (!string.IsNullOrWhiteSpace(where)) query = $@"select * from ({query}) as sw where {where.Substring(5)}";
