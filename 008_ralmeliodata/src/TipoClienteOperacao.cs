@@ -324,7 +324,7 @@ namespace ralmelio.data
             string query = this.Query;
             string filter = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
-                filter += string.Format(" and (Codigo + Nome + Descricao + NumeroModeloFiscal like '{0}')", chaves.ToSqlSearchKey());
+                filter += string.Format(" and (Codigo + Nome + isnull(Descricao, '') + isnull(NumeroModeloFiscal, '') like '{0}')", chaves.ToSqlSearchKey());
             if (ativo.HasValue)
                 filter += string.Format(" and Ativo = '{0}'", ativo);
             if (!string.IsNullOrWhiteSpace(filter))
