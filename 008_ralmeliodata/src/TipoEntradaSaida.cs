@@ -48,15 +48,15 @@ namespace ralmelio.data
                             },
                             NaturezaOperacaoEstadual = new entities.NaturezaOperacao()
                             {
-                                Codigo = item["NaturezaOperacaoEstadual.Codigo"].ToString(),
+                                Codigo = item["NaturezaOperacaoEstadual.Codigo"]?.ToString(),
                                 ID = item["NaturezaOperacaoEstadual.ID"].ToGuid(),
-                                Nome = item["NaturezaOperacaoEstadual.Nome"].ToString()
+                                Nome = item["NaturezaOperacaoEstadual.Nome"]?.ToString()
                             },
                             NaturezaOperacaoInterEstadual = new entities.NaturezaOperacao()
                             {
-                                Codigo = item["NaturezaOperacaoInterEstadual.Codigo"].ToString(),
+                                Codigo = item["NaturezaOperacaoInterEstadual.Codigo"]?.ToString(),
                                 ID = item["NaturezaOperacaoInterEstadual.ID"].ToGuid(),
-                                Nome = item["NaturezaOperacaoInterEstadual.Nome"].ToString()
+                                Nome = item["NaturezaOperacaoInterEstadual.Nome"]?.ToString()
                             },
                             TipoMovimentacao = item["Indicador"].ToEnum<IndicadorTipoMovimentacao>(),
                         })
