@@ -52,13 +52,13 @@ namespace ralmelio.data
             // Filtro de caixa de pesquisa
             string where = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(" and (Codigo + Nome + Descricao + coalesce([Nome], '') like '{0}')", chaves.ToSqlSearchKey());
+                where += string.Format(" and (Codigo + Nome + coalesce([Descricao], '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (filtro != null)
             {
-                if (!string.IsNullOrWhiteSpace(filtro.Codigo)) where += string.Format(" and [Codigo] = '{0}%'", filtro.Codigo.Replace("'", "''"));
-                if (!string.IsNullOrWhiteSpace(filtro.Nome)) where += string.Format(" and [Nome] = '{0}'", filtro.Nome.ToSqlSearchKey());
-                if (!string.IsNullOrWhiteSpace(filtro.Descricao)) where += string.Format(" and [Descricao] = '{0}'", filtro.Descricao.ToSqlSearchKey());
+                if (!string.IsNullOrWhiteSpace(filtro.Codigo)) where += string.Format(" and [Codigo] like '{0}%'", filtro.Codigo.Replace("'", "''"));
+                if (!string.IsNullOrWhiteSpace(filtro.Nome)) where += string.Format(" and [Nome] like '{0}'", filtro.Nome.ToSqlSearchKey());
+                if (!string.IsNullOrWhiteSpace(filtro.Descricao)) where += string.Format(" and [Descricao] like '{0}'", filtro.Descricao.ToSqlSearchKey());
                 if (filtro.Ativo.HasValue) where += string.Format(" and [Ativo] = '{0}'", filtro.Ativo.Value);
                 if (filtro.TipoMovimentacao.HasValue) where += string.Format(" and [TipoMovimentacao] = '{0}'", filtro.TipoMovimentacao.Value);
             }
