@@ -130,7 +130,7 @@ namespace ralmelio.data
 
             if (!String.IsNullOrWhiteSpace(chaves))
             {
-                var inlineFilter = "exists(select null from [COrigemFaturaPagar] t0 where [Fatura.ID] = t0.[Fatura.ID] and (t0.[Origem.Codigo] + t0.[Origem.Nome] like '" + chaves.ToSqlSearchKey() + "'))";
+                var inlineFilter = "exists(select null from [COrigemFaturaPagar] t0 where sw.[Fatura.ID] = t0.[Fatura.ID] and (t0.[Origem.Codigo] + t0.[Origem.Nome] like '" + chaves.ToSqlSearchKey() + "'))";
                 filter += " and ((Codigo + Nome + coalesce([Fatura.Fornecedor.Empresa.Nome], '') + coalesce([Fatura.Fornecedor.Empresa.CNPJ], '') + coalesce([Fatura.Fornecedor.Contato.Nome], '') + coalesce([Fatura.Fornecedor.Contato.CPF], '')  like '" + chaves.ToSqlSearchKey() + "') or (" + inlineFilter + "))";
             }
 
@@ -182,9 +182,9 @@ namespace ralmelio.data
 
                     if (filtro.Fatura.Indice != null)
                     {
-                        if (filtro.Fatura.Indice.ID != Guid.Empty) filter += $" and [Fatura.IndiceMonetario.ID] = '{filtro.Fatura.Indice.ID}'";
-                        if (!String.IsNullOrWhiteSpace(filtro.Fatura.Indice.Codigo)) filter += " and [Fatura.IndiceMonetario.Codigo] like '" + filtro.Fatura.Indice.Codigo.ToSqlWildcard() + "'";
-                        if (!String.IsNullOrWhiteSpace(filtro.Fatura.Indice.Nome)) filter += " and [Fatura.IndiceMonetario.Nome] like '" + filtro.Fatura.Indice.Nome.ToSqlWildcard() + "%'";
+                        if (filtro.Fatura.Indice.ID != Guid.Empty) filter += $" and [Fatura.Indice.ID] = '{filtro.Fatura.Indice.ID}'";
+                        if (!String.IsNullOrWhiteSpace(filtro.Fatura.Indice.Codigo)) filter += " and [Fatura.Indice.Codigo] like '" + filtro.Fatura.Indice.Codigo.ToSqlWildcard() + "'";
+                        if (!String.IsNullOrWhiteSpace(filtro.Fatura.Indice.Nome)) filter += " and [Fatura.Indice.Nome] like '" + filtro.Fatura.Indice.Nome.ToSqlWildcard() + "%'";
                     }
                 }
 
@@ -276,17 +276,17 @@ namespace ralmelio.data
 
                     if (filtroDe.Fatura.NumeroParcelas != null)
                     {
-                        filter += $" and [NumeroParcelas] >= '{filtroDe.Fatura.NumeroParcelas}'";
+                        filter += $" and [Fatura.NumeroParcelas] >= '{filtroDe.Fatura.NumeroParcelas}'";
                     }
 
                     if (filtroDe.Fatura.JurosMoraDia != null)
                     {
-                        filter += " and [JurosMoraDia] >= '" + filtroDe.Fatura.JurosMoraDia.ToSqlString() + "'";
+                        filter += " and [Fatura.JurosMoraDia] >= '" + filtroDe.Fatura.JurosMoraDia.ToSqlString() + "'";
                     }
 
                     if (filtroDe.Fatura.MultaPorAtraso != null)
                     {
-                        filter += " and [MultaPorAtraso] >= '" + filtroDe.Fatura.MultaPorAtraso.ToSqlString() + "'";
+                        filter += " and [Fatura.MultaPorAtraso] >= '" + filtroDe.Fatura.MultaPorAtraso.ToSqlString() + "'";
                     }
                 }
 
@@ -332,17 +332,17 @@ namespace ralmelio.data
 
                     if (filtroAte.Fatura.NumeroParcelas != null)
                     {
-                        filter += $" and [NumeroParcelas] <= '{filtroAte.Fatura.NumeroParcelas}'";
+                        filter += $" and [Fatura.NumeroParcelas] <= '{filtroAte.Fatura.NumeroParcelas}'";
                     }
 
                     if (filtroAte.Fatura.JurosMoraDia != null)
                     {
-                        filter += " and [JurosMoraDia] <= '" + filtroAte.Fatura.JurosMoraDia.ToSqlString() + "'";
+                        filter += " and [Fatura.JurosMoraDia] <= '" + filtroAte.Fatura.JurosMoraDia.ToSqlString() + "'";
                     }
 
                     if (filtroAte.Fatura.MultaPorAtraso != null)
                     {
-                        filter += " and [MultaPorAtraso] <= '" + filtroAte.Fatura.MultaPorAtraso.ToSqlString() + "'";
+                        filter += " and [Fatura.MultaPorAtraso] <= '" + filtroAte.Fatura.MultaPorAtraso.ToSqlString() + "'";
                     }
                 }
 
@@ -429,7 +429,7 @@ namespace ralmelio.data
             tableFragment.DataQuery.AddColumnItem("Outstanding", entity.ValorEmAberto);
             tableFragment.DataQuery.AddColumnItem("PaidAmount", entity.ValorLiquidado);
             tableFragment.DataQuery.AddColumnItem("RebateAmount", entity.ValorAbatido);
-            if (entity.Categoria != null) tableFragment.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
+            if (entity.Subcategoria != null) tableFragment.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
             if (entity.ContaAnalitica != null) tableFragment.DataQuery.AddColumnItem("AccountID", entity.ContaAnalitica.ID.ToNullIfEmpty());
             if (entity.MovimentacaoConta != null) tableFragment.DataQuery.AddColumnItem("AccountTransactionID", entity.MovimentacaoConta.ID.ToNullIfEmpty());
             if (entity.RateioCentroCusto != null) tableFragment.DataQuery.AddColumnItem("CostCenterSplittingID", entity.RateioCentroCusto.ID.ToNullIfEmpty());
