@@ -248,9 +248,9 @@ namespace ralmelio.data
                     }
                     if (filtro.Fatura.Indice != null)
                     {
-                        if (filtro.Fatura.Indice.ID != Guid.Empty) where += $" and [Fatura.IndiceMonetario.ID] = '{filtro.Fatura.Indice.ID}'";
-                        if (!string.IsNullOrWhiteSpace(filtro.Fatura.Indice.Codigo)) where += $" and [Fatura.IndiceMonetario.Codigo] like '{filtro.Fatura.Indice.Codigo.ToSqlWildcard()}'";
-                        if (!string.IsNullOrWhiteSpace(filtro.Fatura.Indice.Nome)) where += $" and [Fatura.IndiceMonetario.Nome] like '{filtro.Fatura.Indice.Nome.ToSqlWildcard()}%'";
+                        if (filtro.Fatura.Indice.ID != Guid.Empty) where += $" and [Fatura.Indice.ID] = '{filtro.Fatura.Indice.ID}'";
+                        if (!string.IsNullOrWhiteSpace(filtro.Fatura.Indice.Codigo)) where += $" and [Fatura.Indice.Codigo] like '{filtro.Fatura.Indice.Codigo.ToSqlWildcard()}'";
+                        if (!string.IsNullOrWhiteSpace(filtro.Fatura.Indice.Nome)) where += $" and [Fatura.Indice.Nome] like '{filtro.Fatura.Indice.Nome.ToSqlWildcard()}%'";
                     }
                 }
                 if (filtro.Categoria != null)
@@ -326,19 +326,19 @@ namespace ralmelio.data
                 {
                     if (filtroDe.Fatura.Emissao != null)
                     {
-                        where += $" and [Emissao] >= '{filtroDe.Fatura.Emissao.ToSqlString()}'";
+                        where += $" and [Fatura.Emissao] >= '{filtroDe.Fatura.Emissao.ToSqlString()}'";
                     }
                     if (filtroDe.Fatura.NumeroParcelas != null)
                     {
-                        where += $" and [NumeroParcelas] >= '{filtroDe.Fatura.NumeroParcelas}'";
+                        where += $" and [Fatura.NumeroParcelas] >= '{filtroDe.Fatura.NumeroParcelas}'";
                     }
                     if (filtroDe.Fatura.JurosMoraDia != null)
                     {
-                        where += $" and [JurosMoraDia] >= '{filtroDe.Fatura.JurosMoraDia.ToSqlString()}'";
+                        where += $" and [Fatura.JurosMoraDia] >= '{filtroDe.Fatura.JurosMoraDia.ToSqlString()}'";
                     }
                     if (filtroDe.Fatura.MultaPorAtraso != null)
                     {
-                        where += $" and [MultaPorAtraso] >= '{filtroDe.Fatura.MultaPorAtraso.ToSqlString()}'";
+                        where += $" and [Fatura.MultaPorAtraso] >= '{filtroDe.Fatura.MultaPorAtraso.ToSqlString()}'";
                     }
                 }
                 if (filtroDe.Vencimento != null)
@@ -372,19 +372,19 @@ namespace ralmelio.data
                 {
                     if (filtroAte.Fatura.Emissao != null)
                     {
-                        where += $" and [Emissao] <= '{filtroAte.Fatura.Emissao.ToSqlString()}'";
+                        where += $" and [Fatura.Emissao] <= '{filtroAte.Fatura.Emissao.ToSqlString()}'";
                     }
                     if (filtroAte.Fatura.NumeroParcelas != null)
                     {
-                        where += $" and [NumeroParcelas] <= '{filtroAte.Fatura.NumeroParcelas}'";
+                        where += $" and [Fatura.NumeroParcelas] <= '{filtroAte.Fatura.NumeroParcelas}'";
                     }
                     if (filtroAte.Fatura.JurosMoraDia != null)
                     {
-                        where += $" and [JurosMoraDia] <= '{filtroAte.Fatura.JurosMoraDia.ToSqlString()}'";
+                        where += $" and [Fatura.JurosMoraDia] <= '{filtroAte.Fatura.JurosMoraDia.ToSqlString()}'";
                     }
                     if (filtroAte.Fatura.MultaPorAtraso != null)
                     {
-                        where += $" and [MultaPorAtraso] <= '{filtroAte.Fatura.MultaPorAtraso.ToSqlString()}'";
+                        where += $" and [Fatura.MultaPorAtraso] <= '{filtroAte.Fatura.MultaPorAtraso.ToSqlString()}'";
                     }
                 }
                 if (filtroAte.Vencimento != null)
@@ -481,7 +481,7 @@ namespace ralmelio.data
             table.DataQuery.AddColumnItem("Outstanding", entity.ValorEmAberto);
             table.DataQuery.AddColumnItem("PaidAmount", entity.ValorLiquidado);
             table.DataQuery.AddColumnItem("RebateAmount", entity.ValorAbatido);
-            if (entity.Categoria != null) table.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
+            if (entity.Subcategoria != null) table.DataQuery.AddColumnItem("FinancialCategoryID", entity.Subcategoria.ID.ToNullIfEmpty());
             if (entity.ContaAnalitica != null) table.DataQuery.AddColumnItem("AccountID", entity.ContaAnalitica.ID.ToNullIfEmpty());
             if (entity.MovimentacaoConta != null) table.DataQuery.AddColumnItem("AccountTransactionID", entity.MovimentacaoConta.ID.ToNullIfEmpty());
             if (entity.RateioCentroCusto != null) table.DataQuery.AddColumnItem("CostCenterSplittingID", entity.RateioCentroCusto.ID.ToNullIfEmpty());
