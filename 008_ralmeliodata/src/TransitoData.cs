@@ -112,20 +112,20 @@ namespace ralmelio.data
 					if (filtro.NotaFiscal.Codigo.ToHasValue())
 						queryWhere += $" and [NotaFiscal.Codigo] like '{filtro.NotaFiscal.Codigo.ToSqlWildcard()}'";
 
-					if (filtro.NotaFiscal.Nome.ToHasValue())
+					if (filtro.NotaFiscal.ChaveExterna.ToHasValue())
 						queryWhere += $" and [NotaFiscal.Chave] like '{filtro.NotaFiscal.ChaveExterna.ToSqlWildcard()}%'";
 				}
 
 				if (filtro.Emitente != null)
 				{
-					if (filtro.Emitente.Empresa.Nome.ToNullIfEmpty() != null)
+					if (filtro.Emitente.Empresa.CNPJ.ToNullIfEmpty() != null)
 						queryWhere += $" and [Emitente.Empresa.CNPJ] = '{filtro.Emitente.Empresa.CNPJ?.Replace("'", "''")}'";
 
 					if (filtro.Emitente.Empresa.Codigo.ToHasValue())
 						queryWhere += $" and [Emitente.Empresa.Codigo] like '{filtro.Emitente.Empresa.Codigo.ToSqlWildcard()}'";
 
-					if (filtro.Emitente.Empresa.Codigo.ToHasValue())
-						queryWhere += $" and [Emitente.Empresa.Nome] like '{filtro.Emitente.Empresa.CNPJ.ToSqlWildcard()}'";
+					if (filtro.Emitente.Empresa.Nome.ToHasValue())
+						queryWhere += $" and [Emitente.Empresa.Nome] like '{filtro.Emitente.Empresa.Nome.ToSqlWildcard()}'";
 				}
 
 				if (filtro.Destinatario?.Empresa != null)
