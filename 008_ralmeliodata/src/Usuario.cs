@@ -252,11 +252,11 @@ namespace ralmelio.data
                 {
                     if (filtro.Usuario.ID.ToHasValue()) where += " and [Usuario.ID] = '{0}'".Fill(filtro.Usuario.ID);
                     if (filtro.Usuario.Codigo.ToHasValue())
-                        where += " and [Usuario.Codigo] = '" + filtro.Usuario.Codigo.ToSqlWildcard() + "%'";
+                        where += " and [Usuario.Codigo] like '" + filtro.Usuario.Codigo.ToSqlWildcard() + "%'";
                     if (filtro.Usuario.Nome.ToHasValue())
-                        where += " and [Usuario.Nome] = '" + filtro.Usuario.Nome.ToSqlWildcard() + "%'";
+                        where += " and [Usuario.Nome] like '" + filtro.Usuario.Nome.ToSqlWildcard() + "%'";
                     if (filtro.Usuario.Email.ToHasValue())
-                        where += " and [Usuario.Email] = '" + filtro.Usuario.Email.ToSqlWildcard() + "%'";
+                        where += " and [Usuario.Email] like '" + filtro.Usuario.Email.ToSqlWildcard() + "%'";
                 }
 
                 // GrupoUsuario
@@ -265,11 +265,11 @@ namespace ralmelio.data
                     if (filtro.GrupoUsuario.ID.ToHasValue()) where += " and [GrupoUsuario.ID] = '{0}'".Fill(filtro.GrupoUsuario.ID);
 
                     if (filtro.GrupoUsuario.Codigo.ToHasValue())
-                        where += " and [GrupoUsuario.Codigo] = '" + filtro.GrupoUsuario.Codigo.ToSqlWildcard() + "%'";
+                        where += " and [GrupoUsuario.Codigo] like '" + filtro.GrupoUsuario.Codigo.ToSqlWildcard() + "%'";
                     if (filtro.GrupoUsuario.Nome.ToHasValue())
-                        where += " and [GrupoUsuario.Nome] = '" + filtro.GrupoUsuario.Nome.ToSqlWildcard() + "%'";
+                        where += " and [GrupoUsuario.Nome] like '" + filtro.GrupoUsuario.Nome.ToSqlWildcard() + "%'";
                     if (filtro.GrupoUsuario.Email.ToHasValue())
-                        where += " and [GrupoUsuario.Email] = '" + filtro.GrupoUsuario.Email.ToSqlWildcard() + "%'";
+                        where += " and [GrupoUsuario.Email] like '" + filtro.GrupoUsuario.Email.ToSqlWildcard() + "%'";
                 }
             }
 
