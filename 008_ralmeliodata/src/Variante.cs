@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
+using System.Globalization;
 using ralmelio.entities;
 
 namespace ralmelio.data
@@ -120,16 +121,16 @@ namespace ralmelio.data
 						
 					}
 					if (filtro.Custo1 != null)
-                        where += string.Format(" and [Custo1] = '{0}'", filtro.Custo1.Value);
+                        where += string.Format(CultureInfo.InvariantCulture, " and [Custo1] = '{0}'", filtro.Custo1.Value);
 
 					if (filtro.Custo2 != null)
-                        where += string.Format(" and [Custo2] = '{0}'", filtro.Custo2.Value);
+                        where += string.Format(CultureInfo.InvariantCulture, " and [Custo2] = '{0}'", filtro.Custo2.Value);
 
 					if (filtro.Custo3 != null)
-                        where += string.Format(" and [Custo3] = '{0}'", filtro.Custo3.Value);
+                        where += string.Format(CultureInfo.InvariantCulture, " and [Custo3] = '{0}'", filtro.Custo3.Value);
 
 					if (filtro.Custo4 != null)
-                        where += string.Format(" and [Custo4] = '{0}'", filtro.Custo4.Value);
+                        where += string.Format(CultureInfo.InvariantCulture, " and [Custo4] = '{0}'", filtro.Custo4.Value);
             }
             if(!string.IsNullOrWhiteSpace(where))
             cmd = "select * from (" + cmd + ") as sw where " + where.Substring(5);
