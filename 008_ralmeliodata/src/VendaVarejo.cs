@@ -151,11 +151,14 @@ namespace ralmelio.data
 
                     if (filtro.Filial.Terminais != null)
                     {
+                        var terminais = "";
                         foreach (var item in filtro.Filial.Terminais)
                         {
                             if (!string.IsNullOrWhiteSpace(item?.Codigo))
-                                condicao += string.Format(" and [Terminal.Codigo] = '{0}'", item?.Codigo.Replace("'", "''"));
+                                terminais += string.Format(",'{0}'", item?.Codigo.Replace("'", "''"));
                         }
+                        if (terminais.Length > 0)
+                            condicao += string.Format(" and [Terminal.Codigo] in ({0})", terminais.Substring(1));
                     }
                 }
 
@@ -504,7 +507,7 @@ namespace ralmelio.data
                     if (item.ID == Guid.Empty)
                         item.ID = Guid.NewGuid();
 
-                    var itemUow = CommandBuilder.AddTableFragment("RetailTicketItem", ChangeKind);
+                    var itemUow = CommandBuilder.AddTableFragment("RetailTicketItem", GetChangeKindFor("RetailTicketItem", item.ID));
 
                     itemUow.DataQuery.AddColumnItem("ID", item.ID, true);
                     itemUow.DataQuery.AddColumnItem("RetailTicketID", entity.ID);
@@ -524,6 +527,15 @@ namespace ralmelio.data
                     itemUow.DataQuery.AddColumnItem("IsChanged", item.IndicaTroca);
                     itemUow.DataQuery.AddColumnItem("BarCode", item.CodigoBarra);
                     itemUow.DataQuery.AddWhereItem(new PairColumnValue("ID", item.ID), Conditional.Equal);
+                }
+
+                if (entity.Itens != null)
+                {
+                    var idsItens = string.Join(",", entity.Itens.Select(i => "'" + i.ID.ToString() + "'"));
+                    if (idsItens.Length > 0)
+                        CommandBuilder.AddConstantFragment(string.Format("delete RetailTicketItem where id not in ({0}) and RetailTicketID = '{1}'", idsItens, entity.ID));
+                    else
+                        CommandBuilder.AddConstantFragment(string.Format("delete RetailTicketItem where RetailTicketID = '{0}'", entity.ID));
                 }
 
                 string ids = "";
