@@ -110,8 +110,8 @@ namespace ralmelio.services.service.Infra
 
         /// <summary>
         /// Sends items in batches of at most 200 per group: items with no entity on a SaveAsync
-        /// path, deletions when UrlDelete is set, and everything else. Both batches are posted to
-        /// Url, not UrlDelete.
+        /// path, deletions when UrlDelete is set, and everything else. Deletions are posted one by one
+        /// to UrlDelete, saves as one batch to Url.
         /// </summary>
         public override SaveResult SaveListChanges(IEnumerable<ItemChange<TEntity>> items)
         {
@@ -184,8 +184,9 @@ namespace ralmelio.services.service.Infra
                     });
                 }
 
-                // The delete batch is posted even when empty, to the same uri as saves.
-                using (response = AsyncHelpers.RunSync(() => client.PostAsJsonAsync(uri, listDelete)))
+                // Deletions are posted one at a time to UrlDelete, whose endpoint takes a single item.
+                foreach (var itemDelete in listDelete.ToList())
+                using (response = AsyncHelpers.RunSync(() => client.PostAsJsonAsync(new Uri(GetChangesEndPointInfo.UrlDelete), itemDelete)))
                 {
                     if (response == null || !response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Unauthorized)
                         throw new Exception("Problema ao tentar acessar api " + GetChangesEndPointInfo.Url + ", segue descrição do erro :  " +
@@ -195,19 +196,16 @@ namespace ralmelio.services.service.Infra
                     {
                         var tk = UpdateToken();
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tk);
-                        response = AsyncHelpers.RunSync(() => client.PostAsJsonAsync(uri, listDelete));
+                        response = AsyncHelpers.RunSync(() => client.PostAsJsonAsync(new Uri(GetChangesEndPointInfo.UrlDelete), itemDelete));
                     }
 
-                    listDelete.ToList().ForEach(item =>
+                    infoprocess.Items.Add(new SaveItem()
                     {
-                        infoprocess.Items.Add(new SaveItem()
-                        {
-                            ChangeKind = item.ChangeKind,
-                            EntityID = item.EntityID,
-                            Response = AsyncHelpers.RunSync(() => response.Content.ReadAsStringAsync()),
-                            Status = response.IsSuccessStatusCode ? SaveStatus.Success : SaveStatus.Fail,
-                            Code = response.StatusCode
-                        });
+                        ChangeKind = itemDelete.ChangeKind,
+                        EntityID = itemDelete.EntityID,
+                        Response = AsyncHelpers.RunSync(() => response.Content.ReadAsStringAsync()),
+                        Status = response.IsSuccessStatusCode ? SaveStatus.Success : SaveStatus.Fail,
+                        Code = response.StatusCode
                     });
                 }
             }
