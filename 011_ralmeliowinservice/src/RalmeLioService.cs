@@ -86,12 +86,14 @@ namespace ralmelio.winservice {
             // Detalhes no WindowsEvents log
 
             // Aguarda tempo suficiente de tempo por segurança, antes de iniciar o processo
-            double sec = 60 - (DateTime.Now - DateTime.Now.AddMilliseconds(-Environment.TickCount)).TotalSeconds;
+            double sec = 60 - (DateTime.Now - DateTime.Now.AddMilliseconds(-(Environment.TickCount & int.MaxValue))).TotalSeconds;
 
             // The service waits until the machine has been up at least 60 seconds. Example: at 25
             // s of uptime it sleeps 35 s, and past 60 s it does not sleep. Environment.TickCount
             // wraps after about 24.9 days, and after that sec comes out positive and capped at 60.
             if (sec > 0) {
+                // Mono's ServiceBase has no start timeout to extend, and throws here.
+                try { this.RequestAdditionalTime((int)(sec * 1000) + 30000); } catch (NotImplementedException) { }
                 System.Threading.Thread.Sleep((int)(sec * 1000));
             }
 
