@@ -1771,7 +1771,7 @@ namespace ralmelio.app.Controllers
             {
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAllSuperior(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1799,7 +1799,7 @@ namespace ralmelio.app.Controllers
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
 
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAllSubcategoria(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
