@@ -8,12 +8,12 @@ using ralmelio.app.Helper;
 
 namespace ralmelio.app.Controllers
 {
+    [Authorize]
     public class _LookupController : Controller
     {
         #region Cadastros
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllMarca(string chaves, ralmelio.entities.Marca filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -38,7 +38,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoProduto(string chaves, ralmelio.entities.TipoProduto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -63,7 +62,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllColecao(string chaves, ralmelio.entities.Colecao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -88,7 +86,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllPlanoAbastecimento(string chaves, ralmelio.entities.PlanoAbastecimento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -113,7 +110,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrade(string chaves, ralmelio.entities.Grade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -152,7 +148,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoGrade(string chaves, ralmelio.entities.TipoGrade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -178,7 +173,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GrupoFiscalOperacao(string chaves, ralmelio.entities.GrupoFiscalOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -203,7 +197,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllComposicao(string chaves, ralmelio.entities.Composicao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -228,7 +221,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllComposicaoImposto(string chaves, ralmelio.entities.ComposticaoImposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -253,7 +245,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCompetencia(string chaves, ralmelio.entities.Composicao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -278,7 +269,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLinha(string chaves, ralmelio.entities.Linha filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -303,7 +293,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupo(string chaves, ralmelio.entities.Grupo filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -328,7 +317,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoVarianteBasica(string chaves, ralmelio.entities.TipoVariante filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -352,7 +340,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEmpresa(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -377,7 +364,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSerie(string chaves, ralmelio.entities.SerieNF filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -407,7 +393,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEspecieSerie(string chaves, ralmelio.entities.EspecieSerie filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -437,7 +422,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFornecedor(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -467,7 +451,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTransportadora(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -497,7 +480,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCliente(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -527,7 +509,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllRepresentante(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -557,7 +538,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFilial(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -587,7 +567,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLoja(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -619,7 +598,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllUnidade(string chaves, ralmelio.entities.Unidade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -644,7 +622,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoFiscalProduto(string chaves, ralmelio.entities.GrupoFiscalProduto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -668,7 +645,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllImposto(string chaves, ralmelio.entities.Imposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -692,7 +668,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoComposicaoImposto(string chaves, ralmelio.entities.GrupoComposicaoImposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -716,7 +691,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNCM(string chaves, ralmelio.entities.NCM filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -740,7 +714,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllOrigemTributo(string chaves, ralmelio.entities.OrigemTributo filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -764,7 +737,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributariaIBSCBS(
             string chaves,
             ralmelio.entities.ClassificacaoTributariaIBSCBS filtro,
@@ -796,7 +768,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClassificacaoTributariaIBSCBS(
             string chaves,
             ralmelio.entities.ClassificacaoTributariaIBSCBS filtro,
@@ -826,7 +797,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributaria(
             string chaves,
             ralmelio.entities.SituacaoTributaria filtro,
@@ -858,7 +828,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributariaICMS(string chaves, ralmelio.entities.SituacaoTributaria filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -883,7 +852,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubstituicaoTributaria(string chaves, ralmelio.entities.SubstituicaoTributaria filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -908,7 +876,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTabelaPreco(string chaves, ralmelio.entities.TabelaPreco filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -933,7 +900,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllVarianteBasica(string chaves, ralmelio.entities.VarianteBasica filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -958,7 +924,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLookbook(string chaves, ralmelio.entities.Lookbook filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -983,7 +948,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLook(string chaves, ralmelio.entities.Look filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1008,7 +972,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllProduto(string chaves, ralmelio.entities.Produto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1032,7 +995,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContato(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1057,7 +1019,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllConsumidor(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1087,7 +1048,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllVendedor(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1117,7 +1077,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFornecedorAutonomo(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1147,7 +1106,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoFiscalEmpresa(string chaves, ralmelio.entities.GrupoFiscalEmpresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1172,7 +1130,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoCliente(string chaves, ralmelio.entities.TipoCliente filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1197,7 +1154,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamento(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1221,7 +1177,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamentoAtacado(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1247,7 +1202,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamentoVarejo(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1274,7 +1228,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEstado(string chaves, ralmelio.entities.Estado filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1299,7 +1252,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoPedidoAtacado(string chaves, ralmelio.entities.TipoPedidoAtacado filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1324,7 +1276,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBanco(string chaves, ralmelio.entities.Banco filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1349,7 +1300,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCarteiraCobranca(string chaves, ralmelio.entities.CarteiraCobranca filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1374,7 +1324,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacao(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1399,7 +1348,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacaoSaida(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1427,7 +1375,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacaoEntrada(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1455,7 +1402,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetCodigoFiscalOperacao(string chaves, ralmelio.entities.NaturezaOperacao filtro, string sortExpression, int? skip, int? take)
         {
             var result = new JsonResponse();
@@ -1480,7 +1426,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaContabil(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1504,7 +1449,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaSintetica(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1530,7 +1474,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaAnalitica(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1556,7 +1499,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaCorrente(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1582,7 +1524,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1607,7 +1548,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1631,7 +1571,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1655,7 +1594,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1681,7 +1619,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1708,7 +1645,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1735,7 +1671,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1762,7 +1697,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1789,7 +1723,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1817,7 +1750,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCentroCusto(string chaves, ralmelio.entities.CentroCusto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1841,7 +1773,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllRateioCentroCusto(string chaves, ralmelio.entities.RateioCentroCusto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1865,7 +1796,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBandeiraCartao(string chaves, ralmelio.entities.BandeiraCartao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1890,7 +1820,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllUsuario(string chaves, ralmelio.entities.Usuario filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1916,7 +1845,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoUsuario(string chaves, ralmelio.entities.GrupoUsuario filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1941,7 +1869,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClasse(string chaves, ralmelio.entities.Classe filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1966,7 +1893,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClasseStatus(string chaves, ralmelio.entities.ClasseStatus filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1995,7 +1921,6 @@ namespace ralmelio.app.Controllers
         #region Base
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBase(string chaves, ralmelio.entities.ObjetoGenerico filtro, ralmelio.entities.ObjetoGenerico filtroDe, ralmelio.entities.ObjetoGenerico filtroAte, List<ralmelio.entities.ObjetoGenerico> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2018,7 +1943,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseAcompanhamento(string chaves, ralmelio.entities.Acompanhamento filtro, ralmelio.entities.Acompanhamento filtroDe, ralmelio.entities.Acompanhamento filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2043,7 +1967,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseComentario(string chaves, ralmelio.entities.Comentario filtro, ralmelio.entities.Comentario filtroDe, ralmelio.entities.Comentario filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2068,7 +1991,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseCompartilhamento(string chaves, ralmelio.entities.Compartilhamento filtro, ralmelio.entities.Compartilhamento filtroDe, ralmelio.entities.Compartilhamento filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2093,7 +2015,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseAnexo(string chaves, ralmelio.entities.Anexo filtro, ralmelio.entities.Anexo filtroDe, ralmelio.entities.Anexo filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2118,7 +2039,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseTag(string chaves, ralmelio.entities.Tag filtro, ralmelio.entities.Tag filtroDe, ralmelio.entities.Tag filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2143,7 +2063,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllModeloProcesso(string chaves, ralmelio.entities.ModeloProcesso filtro, ralmelio.entities.ModeloProcesso filtroDe, ralmelio.entities.ModeloProcesso filtroAte, List<ralmelio.entities.ModeloProcesso> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2168,7 +2087,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTarefa(string chaves, ralmelio.entities.Tarefa filtro, ralmelio.entities.Tarefa filtroDe, ralmelio.entities.Tarefa filtroAte, List<ralmelio.entities.Tarefa> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2192,7 +2110,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllDemanda(string chaves, ralmelio.entities.Demanda filtro, ralmelio.entities.Demanda filtroDe, ralmelio.entities.Demanda filtroAte, List<ralmelio.entities.Demanda> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2216,7 +2133,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllChamado(string chaves, ralmelio.entities.Chamado filtro, ralmelio.entities.Chamado filtroDe, ralmelio.entities.Chamado filtroAte, List<ralmelio.entities.Chamado> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2240,7 +2156,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllProjeto(string chaves, ralmelio.entities.Projeto filtro, ralmelio.entities.Projeto filtroDe, ralmelio.entities.Projeto filtroAte, List<ralmelio.entities.Projeto> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2264,7 +2179,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaTarefa(string chaves, ralmelio.entities.CategoriaTarefa filtro, ralmelio.entities.CategoriaTarefa filtroDe, ralmelio.entities.CategoriaTarefa filtroAte, List<ralmelio.entities.CategoriaTarefa> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2288,7 +2202,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllQuadro(string chaves, ralmelio.entities.Quadro filtro, ralmelio.entities.Quadro filtroDe, ralmelio.entities.Quadro filtroAte, List<ralmelio.entities.Quadro> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
