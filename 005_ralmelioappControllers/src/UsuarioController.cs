@@ -171,6 +171,8 @@ namespace ralmelio.app.Controllers
             try
             {
                 var dt = DateTime.Now;
+                if (id != User.GetCredentials() && !ralmelio.biz.Security.DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                    throw new UnauthorizedAccessException("Acesso negado.");
                 var biz = new biz.Usuario();
                 biz.SetSenha(id, s);
                 jres.Status = JsonResponseStatus.Êxito;
