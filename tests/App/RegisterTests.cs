@@ -175,6 +175,16 @@ namespace ralmelio.tests.App
                 Assert.Equal(2, site.Ok($"/{controller}/Count", new { chaves = k }).Value<int>());
             }
 
+            foreach (var tipo in new[] { 0, 1, 4 })
+            {
+                var categoria = (JObject)site.Ok("/CategoriaFinanceira/PrepareNew");
+                categoria["Codigo"] = $"{tipo}{k}";
+                categoria["Nome"] = $"Categoria {tipo} {k}";
+                categoria["Tipo"] = tipo;
+                site.Ok("/CategoriaFinanceira/Save", new { item = categoria });
+            }
+            Assert.Equal(new[] { 1, 4 }, site.Ok("/_Lookup/GetAllCategoriaPagar", new { chaves = k }).Select(c => (int)c["Tipo"]).OrderBy(t => t));
+
             Assert.Equal(new[] { "MARCA-L1", "VENDA-L1" }, site.Ok("/ServicoIntegracao/GetAll", new { chaves = "L1" }).Select(s => (string)s["Codigo"]).OrderBy(c => c));
         }
     }
