@@ -22,6 +22,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Get(Guid id)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -45,6 +47,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GetAll(string chaves, Navegacao filtro, string sortExpression, int? skip, int? take)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -69,6 +73,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Count(string chaves, Navegacao filtro)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -92,6 +98,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult PrepareNew()
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -115,6 +123,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Prepare(Navegacao entity)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -138,6 +148,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Duplicate(Navegacao entity)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -161,6 +173,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Save(Navegacao item)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -184,6 +198,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Delete(Guid id)
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {
@@ -207,6 +223,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult GenerateUpdate()
         {
+            if (!DefaultCredentials.IsAdministrador(User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             var r = new JsonResponse();
             try
             {

@@ -33,6 +33,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult Get(Guid id)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -58,6 +60,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult GetAll(string chaves, entities.Rota filtro, string sortExpression, int? skip, int? take)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -86,6 +90,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult Count(string chaves, entities.Rota filtro)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -113,6 +119,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult PrepareNew()
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -137,6 +145,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult Prepare(entities.Rota entity)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -165,6 +175,8 @@ namespace ralmelio.app.Controllers
         [HttpPost]
         public ActionResult Duplicate(entities.Rota entity)
         {
+            if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+                return RedirectToAction("AccessDenied", "Home");
             JsonResponse jr = new JsonResponse();
             try
             {
@@ -189,6 +201,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult Save(entities.Rota item)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
@@ -216,6 +230,8 @@ namespace ralmelio.app.Controllers
 		[HttpPost]
 		public ActionResult Delete(Guid id)
 		{
+			if (!DefaultCredentials.IsSistema(this.User.GetCredentials()))
+				return RedirectToAction("AccessDenied", "Home");
 			JsonResponse jr = new JsonResponse();
 			try
 			{
