@@ -14,6 +14,16 @@ namespace ralmelio.app.Helper
 
         public object Data { get; set; }
 
-        public Exception Exception { get; set; }
+        private Exception exception;
+
+        /// <summary>
+        /// Only the exception's message goes to the browser, without its type, stack trace or inner
+        /// exceptions.
+        /// </summary>
+        public Exception Exception
+        {
+            get { return exception; }
+            set { exception = value == null ? null : new Exception(value.Message); }
+        }
     }
 }
