@@ -196,6 +196,8 @@ namespace ralmelio.biz
             // are replaced, and the whole amount starts open.
             if (changeKind == entities.ChangeKind.Added)
             {
+                if (item.NumeroParcelas.GetValueOrDefault() < 1)
+                    throw new BusinessException("O número de parcelas deve ser maior que zero.");
                 item.Titulos = new List<entities.TituloPagar>();
                 item.ValorEmAberto = item.ValorOriginal;
                 item.ValorLiquidado = 0;
