@@ -229,9 +229,11 @@ namespace ralmelio.biz
                 {                    
                     MovimentacaoConta mv = new MovimentacaoConta();
                     liquidacao.MovimentacaoConta = mv.Get(liquidacao.MovimentacaoConta.ID);
-                    if(liquidacao.MovimentacaoConta.Credito != liquidacao.Valor || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
+                    var estorno = liquidacao.Tipo == entities.LiquidacaoCartaoTipo.Estorno;
+                    if(liquidacao.MovimentacaoConta.Credito != (estorno ? 0 : liquidacao.Valor) || liquidacao.MovimentacaoConta.Debito != (estorno ? liquidacao.Valor : 0) || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
                     {
-                        liquidacao.MovimentacaoConta.Credito = liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Credito = estorno ? 0 : liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Debito = estorno ? liquidacao.Valor : 0;
                         liquidacao.MovimentacaoConta.Data = liquidacao.Data;
                         liquidacao.MovimentacaoConta.ContaContabil = liquidacao.ContaLiquidacao;
                         mv.Save(liquidacao.MovimentacaoConta);                        
@@ -244,8 +246,8 @@ namespace ralmelio.biz
                         ID = System.Guid.NewGuid(),
                         Codigo = string.Empty,
                         ContaContabil = liquidacao.ContaLiquidacao,
-                        Debito = 0,
-                        Credito = liquidacao.Valor,
+                        Debito = liquidacao.Tipo == entities.LiquidacaoCartaoTipo.Estorno ? liquidacao.Valor : 0,
+                        Credito = liquidacao.Tipo == entities.LiquidacaoCartaoTipo.Estorno ? 0 : liquidacao.Valor,
                         Data = liquidacao.Data,
                         Historico = "Liquidação Parcela Cartão " + liquidacao.Parcela.Codigo,
                         IndicaAutomatico = true,

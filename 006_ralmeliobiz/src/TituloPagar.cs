@@ -201,12 +201,14 @@ namespace ralmelio.biz
                     //update
                     var mov = new MovimentacaoConta();
                     liquidacao.MovimentacaoConta = mov.Get(liquidacao.MovimentacaoConta.ID);
+                    var estorno = liquidacao.Tipo == ralmelio.entities.LiquidacaoTituloTipo.Estorno;
                     // The movement is saved again only when amount, date or account differ, so
-                    // unchanged settlements cause no writes.
-                    if (liquidacao.MovimentacaoConta.Debito != liquidacao.Valor || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
+                    // unchanged settlements cause no writes. A reversal is a credit.
+                    if (liquidacao.MovimentacaoConta.Debito != (estorno ? 0 : liquidacao.Valor) || liquidacao.MovimentacaoConta.Credito != (estorno ? liquidacao.Valor : 0) || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
                     {
                         //apenas se houver mudança comum no debito, data e contacontabil.
-                        liquidacao.MovimentacaoConta.Debito = liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Debito = estorno ? 0 : liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Credito = estorno ? liquidacao.Valor : 0;
                         liquidacao.MovimentacaoConta.Data = liquidacao.Data;
                         liquidacao.MovimentacaoConta.ContaContabil = liquidacao.ContaLiquidacao;
                         mov.Save(liquidacao.MovimentacaoConta);
@@ -215,7 +217,8 @@ namespace ralmelio.biz
                 else if (!liquidacao.Deleted && liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue != true)
                 {
                     //insert
-                    liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta { ID = Guid.NewGuid(), Codigo = string.Empty, ContaContabil = liquidacao.ContaLiquidacao, Debito = liquidacao.Valor, Credito = 0 * 1.0m, Data = liquidacao.Data,
+                    var estorno = liquidacao.Tipo == ralmelio.entities.LiquidacaoTituloTipo.Estorno;
+                    liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta { ID = Guid.NewGuid(), Codigo = string.Empty, ContaContabil = liquidacao.ContaLiquidacao, Debito = estorno ? 0 : liquidacao.Valor, Credito = estorno ? liquidacao.Valor : 0 * 1.0m, Data = liquidacao.Data,
                         Historico = $"Liquidação Título Pagar {liquidacao.Titulo.Codigo}", IndicaAutomatico = true, IndicaConciliado = false,
                         Origem = new ralmelio.entities.ObjetoGenerico { ID = liquidacao.Titulo.ID, Codigo = liquidacao.Titulo.Codigo, Nome = liquidacao.Titulo.Nome }
                     };
