@@ -76,6 +76,24 @@ namespace ralmelio.tests.App
             Assert.Equal(90m, totais.Value<decimal>("ValorAtualizado"));
         }
 
+        [Theory]
+        [InlineData("Pagar", "Fornecedor")]
+        [InlineData("Receber", "Cliente")]
+        public void Fatura_FirstDueOnThe31st_NextTituloFallsOnTheMonthsLastDay(string tipo, string parte)
+        {
+            var fatura = (JObject)site.Ok($"/Fatura{tipo}/PrepareNew");
+            fatura["Nome"] = Chave("F");
+            fatura["ValorOriginal"] = 100m;
+            fatura["NumeroParcelas"] = 2;
+            fatura["Sugestao"]["DiaVencimentoNoMes"] = null;
+            fatura["Sugestao"]["PrimeiroVencimento"] = new DateTime(2027, 1, 31);
+            fatura[parte] = new JObject { ["Empresa"] = new JObject { ["ID"] = Guid.NewGuid() } };
+            var id = site.Ok($"/Fatura{tipo}/Save", new { item = fatura })["ID"];
+
+            var vencimentos = site.Ok($"/Fatura{tipo}/Get", new { id })["Titulos"].Select(a => a.Value<DateTime>("VencimentoOriginal").Date).OrderBy(a => a);
+            Assert.Equal(new[] { new DateTime(2027, 1, 31), new DateTime(2027, 2, 28) }, vencimentos);
+        }
+
         /// <summary>A product of two colours on a grade of two sizes (P, M), with two media.</summary>
         JObject Produto()
         {

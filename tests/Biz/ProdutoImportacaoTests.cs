@@ -26,6 +26,7 @@ namespace ralmelio.tests.Biz
                 produtos.Cell(2, 5).Value = "Marca A";
                 produtos.Cell(2, 13).Value = 59.9;
                 produtos.Cell(2, 14).SetValue("1.234,50");
+                produtos.Cell(2, 15).SetValue("12,50");
                 produtos.Cell(4, 1).Value = "P002";
                 produtos.Cell(4, 2).Value = "Bermuda";
 
@@ -45,6 +46,7 @@ namespace ralmelio.tests.Biz
             Assert.Equal("Marca A", linhas[0].GetValue("Marca").ToString());
             Assert.Equal(59.9m, linhas[0].GetValue("PrecoVenda").ToDecimal());
             Assert.Equal(1234.5m, linhas[0].GetValue("PrecoCusto").ToDecimal());
+            Assert.Equal(12.5m, linhas[0].GetValue("PrecoAtacado").ToDecimal());
             Assert.Equal(0m, linhas[1].GetValue("PrecoVenda").ToDecimal());
 
             var barras = Command.ExecuteReader("select ProductCode as [ProductCode], Tamanho as [Tamanho], Barcode as [Barcode] from ProductCodeImport");
