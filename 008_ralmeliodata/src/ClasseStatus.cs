@@ -62,7 +62,7 @@ namespace ralmelio.data
                 if (filtro.ID.ToHasValue()) { where += string.Format(" and ID = '{0}'", filtro.ID); }
                 if (filtro.Nome.ToHasValue()) { where += " and Nome like '" + filtro.Nome.ToSqlWildcard() + "'"; }
                 if (filtro.Descricao.ToHasValue()) { where += " and Descricao like '" + filtro.Descricao.ToSqlWildcard() + "'"; }
-                if (filtro.StatusMestre != null) { where += string.Format(" and StatusMestre = '{0}'", filtro.StatusMestre.Value); }
+                if (filtro.StatusMestre != null) { where += string.Format(" and StatusMestre = '{0}'", (int)filtro.StatusMestre.Value); }
 
                 if (filtro.Classe != null)
                 {

@@ -69,7 +69,7 @@ namespace ralmelio.data
                 if (filtro.Expressao.ToHasValue())
                     where += " and [Valor] like '" + filtro.Expressao.ToSqlWildcard() + "'";
                 if (filtro.Tipo.HasValue)
-                    where += string.Format(" and [Tipo] = '{0}'", filtro.Tipo.Value);
+                    where += string.Format(" and [Tipo] = '{0}'", (int)filtro.Tipo.Value);
 
                 if (filtro.ConsultaDinamica != null)
                 {
