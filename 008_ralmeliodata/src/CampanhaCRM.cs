@@ -87,7 +87,7 @@ namespace ralmelio.data
             var query = Query;
             var where = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += $" and (Codigo + Nome + Descricao + coalesce(Subtitulo, '') + coalesce(PoliticaCampanha, '') + coalesce([NotificacaoPush.Template], '') like '{chaves.Replace("'", "''").ToSqlSearchKey()}')";
+                where += $" and (Codigo + Nome + coalesce(Descricao, '') + coalesce(Subtitulo, '') + coalesce(PoliticaCampanha, '') + coalesce([NotificacaoPush.Template], '') like '{chaves.Replace("'", "''").ToSqlSearchKey()}')";
             if (filtro != null)
             {
                 if (filtro.Ativo.HasValue)

@@ -58,7 +58,7 @@ namespace ralmelio.data
             string sql2 = string.Empty;
 
             if (!String.IsNullOrWhiteSpace(chaves))
-                sql2 += string.Format(" and (Codigo  + Descricao like '{0}')", chaves.ToSqlSearchKey());
+                sql2 += string.Format(" and (Codigo  + coalesce(Descricao, '') like '{0}')", chaves.ToSqlSearchKey());
             if (filtro != null)
             {
                 if (filtro.ID.ToHasValue()) sql2 += string.Format(" and ID = '{0}'", filtro.ID);

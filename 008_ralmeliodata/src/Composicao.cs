@@ -49,7 +49,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey().Replace("'", "''"));
+                where += string.Format(" and (Codigo + Nome + coalesce(Descricao, '') like '{0}')", chaves.ToSqlSearchKey().Replace("'", "''"));
 
             if (ativo.HasValue)
                 where += string.Format(" and Ativo = '{0}'", ativo);

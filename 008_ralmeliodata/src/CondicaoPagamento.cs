@@ -63,7 +63,7 @@ namespace ralmelio.data
             var filter = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chave))
-                filter += $" and (Codigo + Nome + Descricao like '{chave.ToSqlSearchKey()}')";
+                filter += $" and (Codigo + Nome + coalesce(Descricao, '') like '{chave.ToSqlSearchKey()}')";
 
             var filtroEmAsBase = (filtroEm != null ? filtroEm.Select(a => (entities.Base)a).ToList() : null);
             filter += BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEmAsBase);

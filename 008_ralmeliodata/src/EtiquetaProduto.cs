@@ -61,7 +61,7 @@ namespace ralmelio.data
             // Codigo, Nome and Descricao are concatenated before the like, so one search key can
             // match across the joined text as ToSqlSearchKey shapes it.
             if (!string.IsNullOrWhiteSpace(chaves))
-                criteria += $" and (Codigo + Nome + Descricao like '{chaves.ToSqlSearchKey()}')";
+                criteria += $" and (Codigo + Nome + coalesce(Descricao, '') like '{chaves.ToSqlSearchKey()}')";
 
             // filtro principal
             if (ativo.HasValue)

@@ -58,7 +58,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (chaves.ToHasValue())
-                where += @" and (Codigo + Nome + Descricao + coalesce([Tipo.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
+                where += @" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Tipo.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
             where += this.BuildPartialWhereBase(filtro, filtroDe, filtroAte, filtroEm?.Select(a => (ralmelio.entities.Base)a).ToList());
             //Respeita a criação dos filtros adicionais no getall
             if (filtro != null)

@@ -83,7 +83,7 @@ namespace ralmelio.data
             if (string.IsNullOrWhiteSpace(chaves) == false)
                 filter                         += string.Format
                                                 (
-                                                    " and (Codigo + Nome + Descricao like '{0}')",
+                                                    " and (Codigo + Nome + coalesce(Descricao, '') like '{0}')",
                                                     chaves.ToSqlSearchKey()
                                                 );
 

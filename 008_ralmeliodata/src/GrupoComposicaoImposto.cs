@@ -66,7 +66,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey());
+                where += string.Format(" and (Codigo + Nome + coalesce(Descricao, '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (filtro != null)
             {

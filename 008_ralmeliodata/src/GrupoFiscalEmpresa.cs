@@ -62,7 +62,7 @@ namespace ralmelio.data
             string filter                       = string.Empty;
 
             if (string.IsNullOrWhiteSpace(chaves) == false)
-                filter                          += " and (Codigo + Nome + Descricao like '" + chaves.ToSqlSearchKey() + "')";
+                filter                          += " and (Codigo + Nome + coalesce(Descricao, '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {

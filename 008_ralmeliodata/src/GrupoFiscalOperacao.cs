@@ -53,7 +53,7 @@ namespace ralmelio.data
 
             #region filtro
             if (!String.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Codigo + Nome + coalesce(Descricao, '') like '" + chaves.ToSqlSearchKey() + "')";
             if (filtro != null)
             {
                 if (filtro.ID.ToHasValue())
