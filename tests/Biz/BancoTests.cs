@@ -29,6 +29,7 @@ namespace ralmelio.tests.Biz
                 var achados = biz.GetAll(chave, null);
                 Assert.Equal(new[] { banco.ID }, achados.Select(a => a.ID));
                 Assert.Equal(1, biz.Count(chave, null));
+                Assert.Equal(1, biz.Count(chave, new ralmelio.entities.Banco { Tipo = ralmelio.entities.BancoTipo.Proprio }));
 
                 biz.Delete(banco.ID);
 
