@@ -142,7 +142,7 @@ namespace ralmelio.data
 
             var where = string.Empty;
 
-            if (chaves.ToHasValue()) where += $" and (Codigo + Nome + coalesce([Fornecedor.Empresa.Nome], '') + coalesce([Fornecedor.Empresa.CNPJ], '') + coalesce([Fornecedor.Contato.Nome], '') + coalesce([Fornecedor.Contato.CNPJ], '')  like '{chaves.ToSqlSearchKey()}')";
+            if (chaves.ToHasValue()) where += $" and (Codigo + Nome + coalesce([Fornecedor.Empresa.Nome], '') + coalesce([Fornecedor.Empresa.CNPJ], '') + coalesce([Fornecedor.Contato.Nome], '') + coalesce([Fornecedor.Contato.CPF], '')  like '{chaves.ToSqlSearchKey()}')";
 
             if (filtro != null)
             {

@@ -147,7 +147,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (chaves.ToHasValue())
-                where += " and (Codigo + Nome + coalesce(Numero, '') + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CNPJ], '') "
+                where += " and (Codigo + Nome + coalesce(Numero, '') + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CPF], '') "
                         + " like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != default(entities.ChequeReceber))
