@@ -44,7 +44,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (isnull(Codigo, '') + isnull(Nome, '') + isnull(Descricao, '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {
