@@ -87,7 +87,7 @@ namespace ralmelio.data
                 if (filtro.AgregarAposEncargos.HasValue)
                     cond += string.Format(" and [AgregarAposEncargos] = '{0}'", filtro.AgregarAposEncargos.Value);
                 if (filtro.Incidencia.HasValue)
-                    cond += string.Format(" and [Incidencia] = '{0}'", filtro.Incidencia.Value);
+                    cond += string.Format(" and [Incidencia] = '{0}'", (int)filtro.Incidencia.Value);
             }
             if (!string.IsNullOrWhiteSpace(cond))
                 sql = "select * from (" + sql + ") as sw where " + cond.Substring(5);

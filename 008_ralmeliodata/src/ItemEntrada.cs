@@ -92,7 +92,7 @@ namespace ralmelio.data
                 {
                     if (filtro.Entrada.ID.ToHasValue()) filter += string.Format(" and [Entrada.ID] = '{0}'", filtro.Entrada.ID);
                     if (filtro.Entrada.Codigo.ToHasValue()) filter += " and [Entrada.Codigo] like '" + filtro.Entrada.Codigo.ToSqlString(true) + "'";
-                    if (filtro.Entrada.Status.HasValue) filter += string.Format(" and [Entrada.Status] = '{0}'", filtro.Entrada.Status);
+                    if (filtro.Entrada.Status.HasValue) filter += string.Format(" and [Entrada.Status] = '{0}'", (int)filtro.Entrada.Status);
                     if (filtro.Entrada.Emitente != null)
                     {
                         if (filtro.Entrada.Emitente.ID.ToHasValue()) filter += string.Format(" and [Entrada.Emitente.ID] = '{0}'", filtro.Entrada.Emitente.ID);
