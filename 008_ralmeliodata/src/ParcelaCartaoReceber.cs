@@ -161,7 +161,7 @@ namespace ralmelio.data
 
 			if(filtro != null)
 			{
-				where = this.BuildPartialWhereBase(filtro);
+				where += this.BuildPartialWhereBase(filtro);
 				#region Cartão (filtro)
 				if(filtro.Cartao != null)
 				{
