@@ -347,9 +347,9 @@ namespace ralmelio.data
 								where b1.code = '{7}'
                         ",
 
-               item.Quantidade.Entregar, (item.PrecoUnitario *
+               item.Quantidade.Entregar?.ToString(CultureInfo.InvariantCulture), (item.PrecoUnitario *
                     (decimal)item.Quantidade.Entregar.GetValueOrDefault()).ToString().Replace(",", "."),
-                    item.Quantidade.Entregar, EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.PedidoCompra.Codigo));
+                    item.Quantidade.Entregar?.ToString(CultureInfo.InvariantCulture), EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), EscapeSql(item.PedidoCompra.Codigo), EscapeSql(item.PedidoCompra.Codigo));
 
             Command.ExecuteNonQuery(commandText);
         }
