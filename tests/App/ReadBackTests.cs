@@ -94,6 +94,23 @@ namespace ralmelio.tests.App
             Assert.Equal(new[] { new DateTime(2027, 1, 31), new DateTime(2027, 2, 28) }, vencimentos);
         }
 
+        [Fact]
+        public void CartaoPagar_ParcelaWithLiquidacao_ReadsBackTheLiquidacao()
+        {
+            var cartao = (JObject)site.Ok("/CartaoPagar/PrepareNew");
+            cartao["Nome"] = Chave("K");
+            site.Ok("/CartaoPagar/Save", new { item = cartao });
+
+            var parcela = (JObject)site.Ok("/CartaoPagar/PrepareNewParcelaCartaoPagar", new { cartao });
+            parcela["Nome"] = Chave("K");
+            parcela["ValorOriginal"] = 50m;
+            parcela["Liquidacoes"] = new JArray { new JObject { ["Tipo"] = 0, ["Valor"] = 20m, ["Data"] = DateTime.Today } };
+            site.Ok("/CartaoPagar/SaveParcelaCartaoPagar", new { item = parcela });
+
+            var liquidacoes = site.Ok("/CartaoPagar/GetAllLiquidacaoCartaoPagar", new { filtro = new { Parcela = new { ID = parcela["ID"] } } });
+            Assert.Equal(new[] { 20m }, liquidacoes.Select(a => a.Value<decimal>("Valor")));
+        }
+
         /// <summary>A product of two colours on a grade of two sizes (P, M), with two media.</summary>
         JObject Produto()
         {
