@@ -281,7 +281,7 @@ namespace ralmelio.data
             // The search key is matched against the concatenation of several columns. Manufacturer
             // reference and composition name are coalesced to '' because in SQL Server
             // concatenating NULL normally yields NULL, which would make no row match.
-            if (chaves.ToHasValue()) where += string.Concat(" and (Codigo + Nome + Descricao + coalesce([Fabricacao.ReferenciaFabricante], '') + coalesce([Composicao.Nome], '')) like '", EscapeSql(chaves.ToSqlSearchKey()), "'");
+            if (chaves.ToHasValue()) where += string.Concat(" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Fabricacao.ReferenciaFabricante], '') + coalesce([Composicao.Nome], '')) like '", EscapeSql(chaves.ToSqlSearchKey()), "'");
 
             if (filtro != null)
             {

@@ -53,7 +53,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao + coalesce([Filial.Empresa.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Filial.Empresa.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {

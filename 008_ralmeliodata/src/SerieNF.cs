@@ -73,7 +73,7 @@ namespace ralmelio.data
             var where = String.Empty;
 
             if (!String.IsNullOrWhiteSpace(chaves))
-                where += $" and (Codigo + Nome + Descricao + coalesce([Especie.Codigo], '') + coalesce([Especie.Nome], '') + coalesce([Especie.NumeroModeloFiscal], '') like '{chaves.ToSqlSearchKey()}')";
+                where += $" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Especie.Codigo], '') + coalesce([Especie.Nome], '') + coalesce([Especie.NumeroModeloFiscal], '') like '{chaves.ToSqlSearchKey()}')";
             if (ativo != null)
                 where += $" and Ativo = '{ativo}'";
 
@@ -142,7 +142,7 @@ namespace ralmelio.data
             var where = String.Empty;
 
             if (!String.IsNullOrWhiteSpace(chaves))
-                where += $" and (Codigo + Nome + Descricao + coalesce([Especie.Codigo], '') + coalesce([Especie.Nome], '') + coalesce([Especie.NumeroModeloFiscal], '') like '{chaves.ToSqlSearchKey()}')";
+                where += $" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Especie.Codigo], '') + coalesce([Especie.Nome], '') + coalesce([Especie.NumeroModeloFiscal], '') like '{chaves.ToSqlSearchKey()}')";
             if (ativo != null)
                 where += $" and Ativo = '{ativo}'";
 

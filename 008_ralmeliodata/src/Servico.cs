@@ -58,7 +58,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Codigo + Nome + isnull(Descricao, '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {

@@ -72,7 +72,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(@" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey());
+                where += string.Format(@" and (Codigo + Nome + isnull(Descricao, '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (ativo.HasValue)
                 where += string.Format(@" and Ativo = '{0}'", ativo);

@@ -62,7 +62,7 @@ namespace ralmelio.data
             var append = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                append += string.Format(" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey());
+                append += string.Format(" and (Codigo + Nome + isnull(Descricao, '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (ativo.HasValue)
                 append += string.Format(" and Ativo = '{0}'", ativo);

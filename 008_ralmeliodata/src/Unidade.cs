@@ -50,7 +50,7 @@ namespace ralmelio.data
         {
             var ret = Query;
             var filter = string.Empty;
-            if (!string.IsNullOrWhiteSpace(chaves)) filter += string.Format(" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey().Replace("'", "''"));
+            if (!string.IsNullOrWhiteSpace(chaves)) filter += string.Format(" and (Codigo + Nome + isnull(Descricao, '') like '{0}')", chaves.ToSqlSearchKey().Replace("'", "''"));
             if (ativo.HasValue) filter += string.Format(" and Ativo = '{0}'", ativo);
             if (!string.IsNullOrWhiteSpace(filter)) ret = string.Format("select * from ({0}) as sw where {1}", ret, filter.Substring(5));
             return ret;

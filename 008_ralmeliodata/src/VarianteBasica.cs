@@ -56,7 +56,7 @@ namespace ralmelio.data
             // Filtro de caixa de pesquisa
             string where = string.Empty;
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(" and (Codigo + Nome + Descricao + coalesce([Tipo.Nome], '') like '{0}')", chaves.ToSqlSearchKey());
+                where += string.Format(" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Tipo.Nome], '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (ativo.HasValue) where += string.Format(" and Ativo = '{0}'", ativo);
 
