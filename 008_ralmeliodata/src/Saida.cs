@@ -653,8 +653,8 @@ namespace ralmelio.data
                         END";
 
 
-            var query = string.Format(Query, item.Quantidade, item.PrecoLiquido1.ToSqlString(), (((decimal)item.Quantidade.Value) * item.PrecoLiquido1).ToSqlString(), EscapeSql(item.Saida.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo),
-                                              EscapeSql(item.Saida.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), item.Quantidade, item.PrecoLiquido1.ToSqlString(),
+            var query = string.Format(Query, item.Quantidade.ToSqlString(), item.PrecoLiquido1.ToSqlString(), (((decimal)item.Quantidade.Value) * item.PrecoLiquido1).ToSqlString(), EscapeSql(item.Saida.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo),
+                                              EscapeSql(item.Saida.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Produto.Codigo), EscapeSql(item.Variante.Codigo), item.Quantidade.ToSqlString(), item.PrecoLiquido1.ToSqlString(),
                                               item.PrecoLiquido1.ToSqlString(), (((decimal)item.Quantidade.Value) * item.PrecoLiquido1).ToSqlString());
 
             Command.ExecuteReader(query);
