@@ -152,6 +152,18 @@ namespace ralmelio.tests.App
             Assert.Equal(4, produto["SKUs"].Count());
         }
 
+        [Fact]
+        public void TabelaPreco_PrecoProdutoOnPromotion_ReadsBackItsEnd()
+        {
+            var tabela = (JObject)site.Ok("/TabelaPreco/PrepareNew");
+            tabela["Nome"] = Chave("T");
+            var periodo = new JObject { ["Inicio"] = DateTime.Today, ["Termino"] = DateTime.Today.AddDays(7) };
+            tabela["PrecosProdutos"] = new JArray(new JObject { ["ID"] = Guid.NewGuid(), ["Produto"] = new JObject { ["ID"] = Guid.NewGuid() }, ["Preco1"] = 10m, ["Promocao"] = new JObject { ["Periodo"] = periodo } });
+            site.Ok("/TabelaPreco/Save", new { item = tabela });
+            var preco = site.Ok("/TabelaPreco/GetAllPrecoProduto", new { tabelaPrecoID = tabela["ID"] }).Single();
+            Assert.Equal(DateTime.Today.AddDays(7), preco["Promocao"]["Periodo"].Value<DateTime>("Termino"));
+        }
+
         /// <summary>A finished packing list (Tipo 0 entry, 1 exit) of quantidades[colour][size].</summary>
         void Romaneio(JToken produto, Guid filial, int tipo, int[][] quantidades)
         {

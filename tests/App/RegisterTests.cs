@@ -186,6 +186,8 @@ namespace ralmelio.tests.App
             Assert.Equal(new[] { 1, 4 }, site.Ok("/_Lookup/GetAllCategoriaPagar", new { chaves = k }).Select(c => (int)c["Tipo"]).OrderBy(t => t));
 
             Assert.Equal(new[] { "MARCA-L1", "VENDA-L1" }, site.Ok("/ServicoIntegracao/GetAll", new { chaves = "L1" }).Select(s => (string)s["Codigo"]).OrderBy(c => c));
+            Assert.Contains("L1", site.Ok("/ServicoIntegracao/GetAllLoja", new { chaves = "L1" }).Select(s => (string)s["Codigo"]));
+            Assert.Empty(site.Ok("/ServicoIntegracao/GetAllLoja", new { chaves = k }));
         }
     }
 }

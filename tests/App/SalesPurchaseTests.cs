@@ -129,6 +129,21 @@ namespace ralmelio.tests.App
         }
 
         [Fact]
+        public void VendaVarejo_SavedAgainWithAnotherItem_KeepsBoth()
+        {
+            var venda = JObject.FromObject(new
+            {
+                ID = Guid.NewGuid(), Nome = "Venda " + Guid.NewGuid().ToString("N").Substring(0, 8), Emissao = DateTime.Today, Status = 1, Filial = new { CodigoLoja = "L1" },
+                Itens = new[] { new { Sequencia = 1, Quantidade = 1, PrecoUnitario = 10, PrecoLiquido = 10, ValorTotal = 10 } }, Pagamentos = new[] { new { Parcela = "1", Tipo = 0, Valor = 10, Vencimento = DateTime.Today } },
+            });
+            site.Ok("/VendaVarejo/Save", new { item = venda });
+            var filtro = new { filtro = new { VendaVarejo = new { ID = venda["ID"] } } };
+            venda["Itens"] = new JArray(site.Ok("/VendaVarejo/GetAllItem", filtro).Single(), JObject.FromObject(new { Sequencia = 2, Quantidade = 1, PrecoUnitario = 5, PrecoLiquido = 5, ValorTotal = 5 }));
+            site.Ok("/VendaVarejo/Save", new { item = venda });
+            Assert.Equal(2, site.Ok("/VendaVarejo/CountItem", filtro).Value<int>());
+        }
+
+        [Fact]
         public void CartaoReceber_ThreeInstalments_OneCardByCode_AndAReceiptLowersTheCard()
         {
             var cartao = (JObject)site.Ok("/CartaoReceber/PrepareNew");
