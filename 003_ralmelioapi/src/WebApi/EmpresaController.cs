@@ -326,8 +326,6 @@ namespace ralmelio.api.WebApi
                             enderecoEntrega.Linha3 = item.Entity.EnderecoEntrega.Linha3;
                             enderecoEntrega.ModificadoPorID = item.Entity.ModificadoPor.ID;
                             _bizEndereco.Save(enderecoEntrega);
-                            if (item.Entity.EnderecoCobranca != null)
-                                ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
                         }
 
                         item.Entity.EnderecoEntrega = enderecoEntrega;
@@ -336,6 +334,7 @@ namespace ralmelio.api.WebApi
                     var enderecoPrincipal = enderecosPessoa.FirstOrDefault(a => a.Tipo == EnderecoTipo.Principal);
                     if (enderecoPrincipal == null)
                     {
+                        if (item.Entity.Enderecos != null)
                         foreach (var endereco in item.Entity.Enderecos)
                         {
                             endereco.ModificadoPorID = item.Entity.ModificadoPor.ID;
@@ -367,9 +366,10 @@ namespace ralmelio.api.WebApi
                         item.Entity.Cliente.Representante.Empresa.ID =
                             item.Entity.Cliente.Representante.Empresa.Codigo.GetIdByCodeQuiet(
                                 "businesspartner");
-                        item.Entity.Representante.Empresa.ID =
-                            item.Entity.Representante.Empresa.Codigo.GetIdByCodeQuiet(
-                                "businesspartner");
+                        if (item.Entity.Representante?.Empresa != null)
+                            item.Entity.Representante.Empresa.ID =
+                                item.Entity.Representante.Empresa.Codigo.GetIdByCodeQuiet(
+                                    "businesspartner");
                         if (item.Entity.Cliente.Representante.Empresa.ID == Guid.Empty)
                             item.Entity.Cliente.Representante.Empresa = null;
                         item.Entity.Cliente.Transportadora.Empresa.ID =
@@ -391,11 +391,11 @@ namespace ralmelio.api.WebApi
                     var baseEmpresa = await Task.Run(() => biz.Save(item.Entity));
                     if (item.Entity.EnderecoEntrega?.Empresa != null) item.Entity.EnderecoEntrega.Empresa.ID = item.EntityID;
                     if (item.Entity.EnderecoCobranca.Empresa != null) item.Entity.EnderecoCobranca.Empresa.ID = item.EntityID;
-                    var x = item.Entity.Enderecos.FirstOrDefault(a => a.Tipo == EnderecoTipo.Principal);
-                    x.Empresa.ID = item.EntityID;
+                    var x = item.Entity.Enderecos?.FirstOrDefault(a => a.Tipo == EnderecoTipo.Principal);
+                    if (x != null) x.Empresa.ID = item.EntityID;
                     if (item.Entity.EnderecoCobranca.Empresa != null) _bizEndereco.Save(item.Entity.EnderecoCobranca);
                     if (item.Entity.EnderecoEntrega?.Empresa != null) _bizEndereco.Save(item.Entity.EnderecoEntrega);
-                    _bizEndereco.Save(x);
+                    if (x != null) _bizEndereco.Save(x);
                     if ( item.Entity.Cliente.Ativo.HasValue)
                     {
                         var comissaoEspecial = new ComissaoEspecial {Credentials = User.GetCredentials()};
