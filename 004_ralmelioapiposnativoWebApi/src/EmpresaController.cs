@@ -136,7 +136,6 @@ namespace ralmelio.apiposnativo.WebApi
                             enderecoRemove.Linha3 = item.Entity.EnderecoCobranca.Linha3;
                             enderecoRemove.ModificadoPorID = item.Entity.ModificadoPor.ID;
                             _bizEndereco.Save(enderecoRemove);
-                            ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
                         }
                         // The stored record replaces the incoming billing address even when the
                         // request sent none.
@@ -173,8 +172,6 @@ namespace ralmelio.apiposnativo.WebApi
                             enderecoEntregaObj.Linha3 = item.Entity.EnderecoEntrega.Linha3;
                             enderecoEntregaObj.ModificadoPorID = item.Entity.ModificadoPor.ID;
                             _bizEndereco.Save(enderecoEntregaObj);
-                            if (item.Entity.EnderecoCobranca != null)
-                                ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
                         }
                         item.Entity.EnderecoEntrega = enderecoEntregaObj;
                     }
@@ -452,7 +449,7 @@ namespace ralmelio.apiposnativo.WebApi
                     }
                 }
                 if (enderecoSimple != null)
-                    item.Entity.Enderecos.Add(enderecoSimple);
+                    item.Entity.Enderecos?.Add(enderecoSimple);
 
                 if (item.Entity.Cliente.Ativo != null)
                 {
@@ -518,7 +515,7 @@ namespace ralmelio.apiposnativo.WebApi
                 // Falls back to the first address of any type when there is no Simples address.
                 // With an empty list nothing is relinked.
                 var enderecoSave = item.Entity.Enderecos?.FirstOrDefault(a => a.Tipo == EnderecoTipo.Simples);
-                if (enderecoSave == null && item.Entity?.Enderecos.Count() > 0)
+                if (enderecoSave == null && item.Entity?.Enderecos?.Count() > 0)
                 {
                     enderecoSave = item.Entity.Enderecos?.FirstOrDefault();
                 }
