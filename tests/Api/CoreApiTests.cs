@@ -31,6 +31,7 @@ namespace ralmelio.tests.Api
             Assert.Equal(HttpStatusCode.OK, issued.StatusCode);
             Assert.False(string.IsNullOrEmpty((string)body["access_token"]));
             Assert.Equal("bearer", (string)body["token_type"]);
+            Assert.Equal("*", issued.Headers.GetValues("Access-Control-Allow-Origin").Single());
 
             var refused = site.RequestToken("admin", "wrong");
             Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);

@@ -63,6 +63,30 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void CondicaoPagamento_WhoseSaveFails_KeepsItsStoredInstalments()
+        {
+            var id = Guid.NewGuid();
+            var code = "C" + id.ToString("N").Substring(0, 8);
+            var change = new ItemChange<CondicaoPagamento>
+            {
+                EntityID = id,
+                ChangeKind = ChangeKind.Insert,
+                Entity = new CondicaoPagamento
+                {
+                    ID = id, Codigo = code, Nome = "Condição " + code, InicioEm = DateTime.Today, TerminoEm = DateTime.Today.AddYears(1),
+                    ValorMinimo = 0, PercentualDesconto = 0, Mercado = Mercado.Consumidor,
+                    Parcelas = new List<ParcelaPagamento> { new ParcelaPagamento { ID = Guid.NewGuid(), Codigo = "1", Percentual = 100, PrazoEmDias = 30, Tipo = TipoPagamento.Dinheiro } },
+                },
+            };
+            Assert.True(site.Post<ItemChange<CondicaoPagamento>>("/CondicaoPagamento/SaveAsync", change).StatusProcess == StatusProcess.Success);
+
+            // A save that fails (here on the missing name) leaves the stored instalment in place.
+            change.Entity.Nome = null;
+            Assert.Equal(StatusProcess.ProcessedBusinessError, site.Post<ItemChange<CondicaoPagamento>>("/CondicaoPagamento/SaveAsync", change).StatusProcess);
+            Assert.Equal(1, Convert.ToInt32(site.Execute("select count(0) from [PaymentMethod] where [PaymentTermID] = @p0", id)));
+        }
+
+        [Fact]
         public void BandeiraCartao_FromTheCore_IsSavedAtTheStore()
         {
             var id = Guid.NewGuid();
