@@ -8,12 +8,12 @@ using ralmelio.app.Helper;
 
 namespace ralmelio.app.Controllers
 {
+    [Authorize]
     public class _LookupController : Controller
     {
         #region Cadastros
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllMarca(string chaves, ralmelio.entities.Marca filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -38,7 +38,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoProduto(string chaves, ralmelio.entities.TipoProduto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -63,7 +62,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllColecao(string chaves, ralmelio.entities.Colecao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -88,7 +86,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllPlanoAbastecimento(string chaves, ralmelio.entities.PlanoAbastecimento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -113,7 +110,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrade(string chaves, ralmelio.entities.Grade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -152,7 +148,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoGrade(string chaves, ralmelio.entities.TipoGrade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -178,7 +173,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GrupoFiscalOperacao(string chaves, ralmelio.entities.GrupoFiscalOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -203,7 +197,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllComposicao(string chaves, ralmelio.entities.Composicao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -228,7 +221,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllComposicaoImposto(string chaves, ralmelio.entities.ComposticaoImposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -253,7 +245,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCompetencia(string chaves, ralmelio.entities.Composicao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -278,7 +269,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLinha(string chaves, ralmelio.entities.Linha filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -303,7 +293,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupo(string chaves, ralmelio.entities.Grupo filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -328,7 +317,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoVarianteBasica(string chaves, ralmelio.entities.TipoVariante filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -352,7 +340,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEmpresa(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -377,7 +364,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSerie(string chaves, ralmelio.entities.SerieNF filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -407,7 +393,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEspecieSerie(string chaves, ralmelio.entities.EspecieSerie filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -437,7 +422,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFornecedor(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -467,7 +451,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTransportadora(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -497,7 +480,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCliente(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -527,7 +509,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllRepresentante(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -557,7 +538,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFilial(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -587,7 +567,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLoja(string chaves, ralmelio.entities.Empresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -619,7 +598,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllUnidade(string chaves, ralmelio.entities.Unidade filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -644,7 +622,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoFiscalProduto(string chaves, ralmelio.entities.GrupoFiscalProduto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -668,7 +645,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllImposto(string chaves, ralmelio.entities.Imposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -692,7 +668,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoComposicaoImposto(string chaves, ralmelio.entities.GrupoComposicaoImposto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -716,7 +691,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNCM(string chaves, ralmelio.entities.NCM filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -740,7 +714,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllOrigemTributo(string chaves, ralmelio.entities.OrigemTributo filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -764,7 +737,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributariaIBSCBS(
             string chaves,
             ralmelio.entities.ClassificacaoTributariaIBSCBS filtro,
@@ -796,7 +768,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClassificacaoTributariaIBSCBS(
             string chaves,
             ralmelio.entities.ClassificacaoTributariaIBSCBS filtro,
@@ -826,7 +797,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributaria(
             string chaves,
             ralmelio.entities.SituacaoTributaria filtro,
@@ -858,7 +828,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSituacaoTributariaICMS(string chaves, ralmelio.entities.SituacaoTributaria filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -883,7 +852,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubstituicaoTributaria(string chaves, ralmelio.entities.SubstituicaoTributaria filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -908,7 +876,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTabelaPreco(string chaves, ralmelio.entities.TabelaPreco filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -933,7 +900,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllVarianteBasica(string chaves, ralmelio.entities.VarianteBasica filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -941,7 +907,7 @@ namespace ralmelio.app.Controllers
             try
             {
                 var biz = new ralmelio.biz.VarianteBasica();
-                var query = biz.GetAll(chaves, null, "Nome, Codigo", 0, 10);
+                var query = biz.GetAll(chaves, null, sortExpression.ToDefault("Nome, Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
             }
@@ -958,7 +924,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLookbook(string chaves, ralmelio.entities.Lookbook filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -983,7 +948,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllLook(string chaves, ralmelio.entities.Look filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1008,7 +972,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllProduto(string chaves, ralmelio.entities.Produto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1032,7 +995,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContato(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1057,7 +1019,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllConsumidor(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1069,6 +1030,7 @@ namespace ralmelio.app.Controllers
                 {
                     filtro = new ralmelio.entities.Contato() { IndicaCliente = true };
                 }
+                filtro.IndicaCliente = true;
                 var query = biz.GetAll(chaves, filtro, sortExpression.ToDefault("Nome"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1086,7 +1048,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllVendedor(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1116,7 +1077,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllFornecedorAutonomo(string chaves, ralmelio.entities.Contato filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1146,7 +1106,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoFiscalEmpresa(string chaves, ralmelio.entities.GrupoFiscalEmpresa filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1171,7 +1130,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoCliente(string chaves, ralmelio.entities.TipoCliente filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1196,7 +1154,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamento(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1220,7 +1177,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamentoAtacado(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1246,7 +1202,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCondicaoPagamentoVarejo(string chaves, ralmelio.entities.CondicaoPagamento filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1273,7 +1228,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllEstado(string chaves, ralmelio.entities.Estado filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1298,7 +1252,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTipoPedidoAtacado(string chaves, ralmelio.entities.TipoPedidoAtacado filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1323,7 +1276,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBanco(string chaves, ralmelio.entities.Banco filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1348,7 +1300,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCarteiraCobranca(string chaves, ralmelio.entities.CarteiraCobranca filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1373,7 +1324,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacao(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1398,7 +1348,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacaoSaida(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1426,7 +1375,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllNaturezaOperacaoEntrada(string chaves, ralmelio.entities.NaturezaOperacao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1454,7 +1402,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetCodigoFiscalOperacao(string chaves, ralmelio.entities.NaturezaOperacao filtro, string sortExpression, int? skip, int? take)
         {
             var result = new JsonResponse();
@@ -1479,7 +1426,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaContabil(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1503,7 +1449,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaSintetica(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1529,7 +1474,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaAnalitica(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1555,7 +1499,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllContaCorrente(string chaves, ralmelio.entities.ContaContabil filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1581,7 +1524,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1606,7 +1548,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1630,7 +1571,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaFinanceira(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1654,7 +1594,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1680,7 +1619,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1707,7 +1645,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaReceber(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1734,7 +1671,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1743,7 +1679,7 @@ namespace ralmelio.app.Controllers
             {
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAll(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1761,7 +1697,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaSuperiorPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1770,7 +1705,7 @@ namespace ralmelio.app.Controllers
             {
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAllSuperior(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1788,7 +1723,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllSubcategoriaPagar(string chaves, ralmelio.entities.CategoriaFinanceira filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1798,7 +1732,7 @@ namespace ralmelio.app.Controllers
                 var biz = new ralmelio.biz.CategoriaFinanceira() { Credentials = this.User.GetCredentials() };
 
                 filtro = filtro ?? new entities.CategoriaFinanceira();
-                filtro.Tipo = entities.CategoriaFinanceiraTipo.Receber;
+                filtro.Tipo = null;
                 var query = biz.GetAllSubcategoria(chaves, filtro, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.Pagar }, new entities.CategoriaFinanceira() { Tipo = entities.CategoriaFinanceiraTipo.RecebePaga }, null, sortExpression.ToDefault("Codigo"), skip ?? 0, take ?? 10);
                 result.Data = query;
                 result.Status = JsonResponseStatus.Êxito;
@@ -1816,7 +1750,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllCentroCusto(string chaves, ralmelio.entities.CentroCusto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1840,7 +1773,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllRateioCentroCusto(string chaves, ralmelio.entities.RateioCentroCusto filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1864,7 +1796,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBandeiraCartao(string chaves, ralmelio.entities.BandeiraCartao filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1889,7 +1820,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllUsuario(string chaves, ralmelio.entities.Usuario filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1915,7 +1845,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllGrupoUsuario(string chaves, ralmelio.entities.GrupoUsuario filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1940,7 +1869,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClasse(string chaves, ralmelio.entities.Classe filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1965,7 +1893,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllClasseStatus(string chaves, ralmelio.entities.ClasseStatus filtro, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -1994,7 +1921,6 @@ namespace ralmelio.app.Controllers
         #region Base
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBase(string chaves, ralmelio.entities.ObjetoGenerico filtro, ralmelio.entities.ObjetoGenerico filtroDe, ralmelio.entities.ObjetoGenerico filtroAte, List<ralmelio.entities.ObjetoGenerico> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2017,7 +1943,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseAcompanhamento(string chaves, ralmelio.entities.Acompanhamento filtro, ralmelio.entities.Acompanhamento filtroDe, ralmelio.entities.Acompanhamento filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2042,7 +1967,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseComentario(string chaves, ralmelio.entities.Comentario filtro, ralmelio.entities.Comentario filtroDe, ralmelio.entities.Comentario filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2067,7 +1991,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseCompartilhamento(string chaves, ralmelio.entities.Compartilhamento filtro, ralmelio.entities.Compartilhamento filtroDe, ralmelio.entities.Compartilhamento filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2092,7 +2015,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseAnexo(string chaves, ralmelio.entities.Anexo filtro, ralmelio.entities.Anexo filtroDe, ralmelio.entities.Anexo filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2117,7 +2039,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllBaseTag(string chaves, ralmelio.entities.Tag filtro, ralmelio.entities.Tag filtroDe, ralmelio.entities.Tag filtroAte, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2142,7 +2063,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllModeloProcesso(string chaves, ralmelio.entities.ModeloProcesso filtro, ralmelio.entities.ModeloProcesso filtroDe, ralmelio.entities.ModeloProcesso filtroAte, List<ralmelio.entities.ModeloProcesso> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2167,7 +2087,6 @@ namespace ralmelio.app.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public ActionResult GetAllTarefa(string chaves, ralmelio.entities.Tarefa filtro, ralmelio.entities.Tarefa filtroDe, ralmelio.entities.Tarefa filtroAte, List<ralmelio.entities.Tarefa> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2191,7 +2110,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllDemanda(string chaves, ralmelio.entities.Demanda filtro, ralmelio.entities.Demanda filtroDe, ralmelio.entities.Demanda filtroAte, List<ralmelio.entities.Demanda> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2215,7 +2133,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllChamado(string chaves, ralmelio.entities.Chamado filtro, ralmelio.entities.Chamado filtroDe, ralmelio.entities.Chamado filtroAte, List<ralmelio.entities.Chamado> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2239,7 +2156,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllProjeto(string chaves, ralmelio.entities.Projeto filtro, ralmelio.entities.Projeto filtroDe, ralmelio.entities.Projeto filtroAte, List<ralmelio.entities.Projeto> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2263,7 +2179,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllCategoriaTarefa(string chaves, ralmelio.entities.CategoriaTarefa filtro, ralmelio.entities.CategoriaTarefa filtroDe, ralmelio.entities.CategoriaTarefa filtroAte, List<ralmelio.entities.CategoriaTarefa> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();
@@ -2287,7 +2202,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = jsonOutput, ContentType = "application/json" };
         }
 
-        [AllowAnonymous]
         public ActionResult GetAllQuadro(string chaves, ralmelio.entities.Quadro filtro, ralmelio.entities.Quadro filtroDe, ralmelio.entities.Quadro filtroAte, List<ralmelio.entities.Quadro> filtroEm, String sortExpression, Int32? skip, Int32? take)
         {
             var result = new JsonResponse();

@@ -192,30 +192,33 @@ namespace ralmelio.biz
             
             // Each settlement keeps its bank movement in step: account plus movement means update,
             // account without movement means insert, movement without account means delete. With
-            // neither, nothing happens.
+            // neither, nothing happens. A deleted settlement only has its movement deleted.
             foreach (var liquidacao in (item.Liquidacoes ?? new List<ralmelio.entities.LiquidacaoTituloPagar>()))
             {                
-                if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
+                if (!liquidacao.Deleted && liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
                 {
                                         
                     //update
                     var mov = new MovimentacaoConta();
                     liquidacao.MovimentacaoConta = mov.Get(liquidacao.MovimentacaoConta.ID);
+                    var estorno = liquidacao.Tipo == ralmelio.entities.LiquidacaoTituloTipo.Estorno;
                     // The movement is saved again only when amount, date or account differ, so
-                    // unchanged settlements cause no writes.
-                    if (liquidacao.MovimentacaoConta.Debito != liquidacao.Valor || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
+                    // unchanged settlements cause no writes. A reversal is a credit.
+                    if (liquidacao.MovimentacaoConta.Debito != (estorno ? 0 : liquidacao.Valor) || liquidacao.MovimentacaoConta.Credito != (estorno ? liquidacao.Valor : 0) || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
                     {
                         //apenas se houver mudança comum no debito, data e contacontabil.
-                        liquidacao.MovimentacaoConta.Debito = liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Debito = estorno ? 0 : liquidacao.Valor;
+                        liquidacao.MovimentacaoConta.Credito = estorno ? liquidacao.Valor : 0;
                         liquidacao.MovimentacaoConta.Data = liquidacao.Data;
                         liquidacao.MovimentacaoConta.ContaContabil = liquidacao.ContaLiquidacao;
                         mov.Save(liquidacao.MovimentacaoConta);
                     }
                 }
-                else if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue != true)
+                else if (!liquidacao.Deleted && liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue == true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue != true)
                 {
                     //insert
-                    liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta { ID = Guid.NewGuid(), Codigo = string.Empty, ContaContabil = liquidacao.ContaLiquidacao, Debito = liquidacao.Valor, Credito = 0 * 1.0m, Data = liquidacao.Data,
+                    var estorno = liquidacao.Tipo == ralmelio.entities.LiquidacaoTituloTipo.Estorno;
+                    liquidacao.MovimentacaoConta = new ralmelio.entities.MovimentacaoConta { ID = Guid.NewGuid(), Codigo = string.Empty, ContaContabil = liquidacao.ContaLiquidacao, Debito = estorno ? 0 : liquidacao.Valor, Credito = estorno ? liquidacao.Valor : 0 * 1.0m, Data = liquidacao.Data,
                         Historico = $"Liquidação Título Pagar {liquidacao.Titulo.Codigo}", IndicaAutomatico = true, IndicaConciliado = false,
                         Origem = new ralmelio.entities.ObjetoGenerico { ID = liquidacao.Titulo.ID, Codigo = liquidacao.Titulo.Codigo, Nome = liquidacao.Titulo.Nome }
                     };
@@ -225,7 +228,7 @@ namespace ralmelio.biz
                     // created.
                     _data.TituloPagar.LiquidacaoTituloPagar.Save(liquidacao);
                 }
-                else if (liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue != true && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
+                else if ((liquidacao.Deleted || liquidacao.ContaLiquidacao?.ID.ToNullIfEmpty().HasValue != true) && liquidacao.MovimentacaoConta?.ID.ToNullIfEmpty().HasValue == true)
                 {
                     //excluir
                     var movtoelete = liquidacao.MovimentacaoConta.ID;

@@ -6040,7 +6040,7 @@ select
     t0.[Qtty] as [Quantidade],
     t0.[CreatedOn] as [CriadoEm],
     t0.[ModifiedOn] as [ModificadoEm],
-    cast(null as nvarchar(max)) as [ItemRomaneio.ID]
+    t0.[StockIOItemID] as [ItemRomaneio.ID]
   from [StockIOSKU] t0
     left join [StockIOItem] r1 on r1.[ID] = t0.[StockIOItemID]
     left join [Object] r2 on r2.[ID] = r1.[StockIOID]
@@ -6099,7 +6099,8 @@ select
     t0.[Price4] as [Preco4],
     t0.[LimitDiscount] as [Promocao.LimiteDesconto],
     t0.[Discount] as [Promocao.PercentualDesconto],
-    t0.[StartedOn] as [Promocao.Periodo.Inicio]
+    t0.[StartedOn] as [Promocao.Periodo.Inicio],
+    t0.[FinishedOn] as [Promocao.Periodo.Termino]
   from [ProductPrice] t0
     left join [Object] r1 on r1.[ID] = t0.[PriceTableID]
     left join [Object] r2 on r2.[ID] = t0.[ProductID]

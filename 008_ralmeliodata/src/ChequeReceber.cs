@@ -147,12 +147,12 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (chaves.ToHasValue())
-                where += " and (Codigo + Nome + coalesce(Numero, '') + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CNPJ], '') "
+                where += " and (Codigo + Nome + coalesce(Numero, '') + coalesce([Cliente.Empresa.Nome], '') + coalesce([Cliente.Empresa.CNPJ], '') + coalesce([Cliente.Contato.Nome], '') + coalesce([Cliente.Contato.CPF], '') "
                         + " like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != default(entities.ChequeReceber))
             {
-                where = BuildPartialWhereBase(filtro);
+                where += BuildPartialWhereBase(filtro);
                 if (filtro.Favorecido.ToHasValue())
                     where += " and [Favorecido] like '" + filtro.Favorecido.ToSqlWildcard() + "%'";
                 if (filtro.Agencia.ToHasValue())

@@ -87,7 +87,7 @@ namespace ralmelio.data
                 if (filtro.AgregarAposEncargos.HasValue)
                     cond += string.Format(" and [AgregarAposEncargos] = '{0}'", filtro.AgregarAposEncargos.Value);
                 if (filtro.Incidencia.HasValue)
-                    cond += string.Format(" and [Incidencia] = '{0}'", filtro.Incidencia.Value);
+                    cond += string.Format(" and [Incidencia] = '{0}'", (int)filtro.Incidencia.Value);
             }
             if (!string.IsNullOrWhiteSpace(cond))
                 sql = "select * from (" + sql + ") as sw where " + cond.Substring(5);
@@ -119,7 +119,7 @@ namespace ralmelio.data
             fragment.DataQuery.AddColumnItem("LegalNotes", entity.TextoLegal);
             fragment.DataQuery.AddColumnItem("AddAfterDiscounts", entity.AgregarAposDescontos);
             fragment.DataQuery.AddColumnItem("AddAfterCharges", entity.AgregarAposEncargos);
-            fragment.DataQuery.AddColumnItem("IncidenceCode", (int)entity.Incidencia);
+            fragment.DataQuery.AddColumnItem("IncidenceCode", (int?)entity.Incidencia);
             if (entity.SituacaoTributaria != null)
                 fragment.DataQuery.AddColumnItem("TaxSituationCode", entity.SituacaoTributaria.Codigo.ToNullIfEmpty());
 

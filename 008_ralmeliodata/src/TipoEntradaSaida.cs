@@ -48,15 +48,15 @@ namespace ralmelio.data
                             },
                             NaturezaOperacaoEstadual = new entities.NaturezaOperacao()
                             {
-                                Codigo = item["NaturezaOperacaoEstadual.Codigo"].ToString(),
+                                Codigo = item["NaturezaOperacaoEstadual.Codigo"]?.ToString(),
                                 ID = item["NaturezaOperacaoEstadual.ID"].ToGuid(),
-                                Nome = item["NaturezaOperacaoEstadual.Nome"].ToString()
+                                Nome = item["NaturezaOperacaoEstadual.Nome"]?.ToString()
                             },
                             NaturezaOperacaoInterEstadual = new entities.NaturezaOperacao()
                             {
-                                Codigo = item["NaturezaOperacaoInterEstadual.Codigo"].ToString(),
+                                Codigo = item["NaturezaOperacaoInterEstadual.Codigo"]?.ToString(),
                                 ID = item["NaturezaOperacaoInterEstadual.ID"].ToGuid(),
-                                Nome = item["NaturezaOperacaoInterEstadual.Nome"].ToString()
+                                Nome = item["NaturezaOperacaoInterEstadual.Nome"]?.ToString()
                             },
                             TipoMovimentacao = item["Indicador"].ToEnum<IndicadorTipoMovimentacao>(),
                         })
@@ -72,7 +72,7 @@ namespace ralmelio.data
             var where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += string.Format(@" and (Codigo + Nome + Descricao like '{0}')", chaves.ToSqlSearchKey());
+                where += string.Format(@" and (Codigo + Nome + isnull(Descricao, '') like '{0}')", chaves.ToSqlSearchKey());
 
             if (ativo.HasValue)
                 where += string.Format(@" and Ativo = '{0}'", ativo);

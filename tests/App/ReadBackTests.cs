@@ -76,6 +76,41 @@ namespace ralmelio.tests.App
             Assert.Equal(90m, totais.Value<decimal>("ValorAtualizado"));
         }
 
+        [Theory]
+        [InlineData("Pagar", "Fornecedor")]
+        [InlineData("Receber", "Cliente")]
+        public void Fatura_FirstDueOnThe31st_NextTituloFallsOnTheMonthsLastDay(string tipo, string parte)
+        {
+            var fatura = (JObject)site.Ok($"/Fatura{tipo}/PrepareNew");
+            fatura["Nome"] = Chave("F");
+            fatura["ValorOriginal"] = 100m;
+            fatura["NumeroParcelas"] = 2;
+            fatura["Sugestao"]["DiaVencimentoNoMes"] = null;
+            fatura["Sugestao"]["PrimeiroVencimento"] = new DateTime(2027, 1, 31);
+            fatura[parte] = new JObject { ["Empresa"] = new JObject { ["ID"] = Guid.NewGuid() } };
+            var id = site.Ok($"/Fatura{tipo}/Save", new { item = fatura })["ID"];
+
+            var vencimentos = site.Ok($"/Fatura{tipo}/Get", new { id })["Titulos"].Select(a => a.Value<DateTime>("VencimentoOriginal").Date).OrderBy(a => a);
+            Assert.Equal(new[] { new DateTime(2027, 1, 31), new DateTime(2027, 2, 28) }, vencimentos);
+        }
+
+        [Fact]
+        public void CartaoPagar_ParcelaWithLiquidacao_ReadsBackTheLiquidacao()
+        {
+            var cartao = (JObject)site.Ok("/CartaoPagar/PrepareNew");
+            cartao["Nome"] = Chave("K");
+            site.Ok("/CartaoPagar/Save", new { item = cartao });
+
+            var parcela = (JObject)site.Ok("/CartaoPagar/PrepareNewParcelaCartaoPagar", new { cartao });
+            parcela["Nome"] = Chave("K");
+            parcela["ValorOriginal"] = 50m;
+            parcela["Liquidacoes"] = new JArray { new JObject { ["Tipo"] = 0, ["Valor"] = 20m, ["Data"] = DateTime.Today } };
+            site.Ok("/CartaoPagar/SaveParcelaCartaoPagar", new { item = parcela });
+
+            var liquidacoes = site.Ok("/CartaoPagar/GetAllLiquidacaoCartaoPagar", new { filtro = new { Parcela = new { ID = parcela["ID"] } } });
+            Assert.Equal(new[] { 20m }, liquidacoes.Select(a => a.Value<decimal>("Valor")));
+        }
+
         /// <summary>A product of two colours on a grade of two sizes (P, M), with two media.</summary>
         JObject Produto()
         {
@@ -115,6 +150,18 @@ namespace ralmelio.tests.App
             Assert.Equal(1, produto.Value<int>("VariacaoPreco"));
             Assert.Equal(2, produto.Value<int>("VariacaoCusto"));
             Assert.Equal(4, produto["SKUs"].Count());
+        }
+
+        [Fact]
+        public void TabelaPreco_PrecoProdutoOnPromotion_ReadsBackItsEnd()
+        {
+            var tabela = (JObject)site.Ok("/TabelaPreco/PrepareNew");
+            tabela["Nome"] = Chave("T");
+            var periodo = new JObject { ["Inicio"] = DateTime.Today, ["Termino"] = DateTime.Today.AddDays(7) };
+            tabela["PrecosProdutos"] = new JArray(new JObject { ["ID"] = Guid.NewGuid(), ["Produto"] = new JObject { ["ID"] = Guid.NewGuid() }, ["Preco1"] = 10m, ["Promocao"] = new JObject { ["Periodo"] = periodo } });
+            site.Ok("/TabelaPreco/Save", new { item = tabela });
+            var preco = site.Ok("/TabelaPreco/GetAllPrecoProduto", new { tabelaPrecoID = tabela["ID"] }).Single();
+            Assert.Equal(DateTime.Today.AddDays(7), preco["Promocao"]["Periodo"].Value<DateTime>("Termino"));
         }
 
         /// <summary>A finished packing list (Tipo 0 entry, 1 exit) of quantidades[colour][size].</summary>
