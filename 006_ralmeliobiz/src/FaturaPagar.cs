@@ -64,7 +64,7 @@ namespace ralmelio.biz
             {
                 // The invoice is loaded with its installments, each installment's payments, and
                 // its origins. This is what Save returns.
-                retorno.Titulos = this._data.TituloPagar.GetAll((string)null, new entities.TituloPagar(){ Fatura = new entities.FaturaPagar(){ ID = retorno.ID}});
+                retorno.Titulos = this._data.TituloPagar.GetAll(null, new entities.TituloPagar(){ Fatura = new entities.FaturaPagar(){ ID = retorno.ID}});
                 foreach (var titulo in retorno.Titulos)
                     titulo.Liquidacoes = this._data.TituloPagar.LiquidacaoTituloPagar.GetAll(new entities.LiquidacaoTituloPagar(){ Titulo = new entities.TituloPagar(){ ID = titulo.ID}});
                 retorno.Origens = this._data.OrigemFaturaPagar.GetAll(new entities.OrigemFaturaPagar() { Fatura = new entities.FaturaPagar() { ID = retorno.ID } });

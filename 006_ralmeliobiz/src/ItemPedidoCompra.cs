@@ -82,7 +82,7 @@ namespace ralmelio.biz
 
             // The product code is tried first; the barcode lookup runs only when no product has
             // this code, so a code that exists as both resolves to the product.
-            entities.Produto produto = produtoBiz.GetAll((string)null, new entities.Produto() { Codigo = codigoProdutoOuBarras }, (entities.Produto)null, (entities.Produto)null, (List<entities.Produto>)null).FirstOrDefault();
+            entities.Produto produto = produtoBiz.GetAll(null, new entities.Produto() { Codigo = codigoProdutoOuBarras }, null, null, null).FirstOrDefault();
             if (produto != null)
             {
                 // The filtered list lookup is followed by Get to load the full product, since

@@ -34,9 +34,9 @@ namespace ralmelio.data
             var result = data.Select(item => new ralmelio.entities.Banco
             {
                 ID = item["ID"].ToGuid(),
-                Codigo = item["Codigo"] != null ? item["Codigo"].ToString() : (string)null,
-                Nome = item["Nome"] != null ? item["Nome"].ToString() : (string)null,
-                Descricao = item["Descricao"] != null ? item["Descricao"].ToString() : (string)null,
+                Codigo = item["Codigo"] != null ? item["Codigo"].ToString() : null,
+                Nome = item["Nome"] != null ? item["Nome"].ToString() : null,
+                Descricao = item["Descricao"] != null ? item["Descricao"].ToString() : null,
                 Ativo = item["Ativo"].ToBoolean(),
                 CriadoEm = item["CriadoEm"].ToDateTime(),
                 CriadoPor = new ralmelio.entities.Usuario
