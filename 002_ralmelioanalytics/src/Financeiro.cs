@@ -996,8 +996,8 @@ namespace ralmelio.analytics
             var diaAtual = System.DateTime.Now.Day;
 
             // ROLLUP(Vencimento, MesVencimento, SemanaVencimento, DiaVencimento) returns a
-            // grand-total row with all four columns null. The SQL filter keeps only rows whose due
-            // month is the current month, so that row is the month's total.
+            // grand-total row with all four columns null. The SQL filter keeps only rows due in
+            // the current month of the current year, so that row is the month's total.
             var receberMesVigente = resut.Where(x => x["Vencimento"].ToDateTimeNullable() == null && x["MesVencimento"].ToInt32Nullable() == null && x["SemanaVencimento"].ToInt32Nullable() == null && x["DiaVencimento"].ToInt32Nullable() == null)
                                          .Sum(x => x["ValorReceber"].ToDecimal());
 

@@ -117,7 +117,7 @@ namespace ralmelio.apiposnativo.WebApi
                             item.Entity.EnderecoCobranca.Empresa.ID = Guid.Empty;
                             _bizEndereco.Save(item.Entity.EnderecoCobranca);
                             // Recorded so that the error handlers can delete addresses created
-                            // during this request.
+                            // for this partner.
                             ListEndereco.Add(item.Entity.EnderecoCobranca.ID);
                         }
                     }

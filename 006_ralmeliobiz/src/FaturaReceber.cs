@@ -267,8 +267,7 @@ namespace ralmelio.biz
 
                 decimal totalParcelas = 0;
 
-                // NumeroParcelas must be at least 1; with zero, the division below and Titulos[0]
-                // fail.
+                // NumeroParcelas is at least 1 here; zero is rejected above.
                 for (int i = 0; i < item.NumeroParcelas; i++)
                 {
                     DateTime vencimentoOriginal;

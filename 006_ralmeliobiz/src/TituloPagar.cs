@@ -206,7 +206,7 @@ namespace ralmelio.biz
                     // unchanged settlements cause no writes. A reversal is a credit.
                     if (liquidacao.MovimentacaoConta.Debito != (estorno ? 0 : liquidacao.Valor) || liquidacao.MovimentacaoConta.Credito != (estorno ? liquidacao.Valor : 0) || liquidacao.MovimentacaoConta.Data != liquidacao.Data || liquidacao.MovimentacaoConta.ContaContabil.ID != liquidacao.ContaLiquidacao.ID)
                     {
-                        //apenas se houver mudança comum no debito, data e contacontabil.
+                        //apenas se houver mudança comum no debito, credito, data e contacontabil.
                         liquidacao.MovimentacaoConta.Debito = estorno ? 0 : liquidacao.Valor;
                         liquidacao.MovimentacaoConta.Credito = estorno ? liquidacao.Valor : 0;
                         liquidacao.MovimentacaoConta.Data = liquidacao.Data;

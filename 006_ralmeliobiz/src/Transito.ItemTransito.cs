@@ -56,9 +56,9 @@ namespace ralmelio.biz
         }
 
         /// <summary>
-        /// Adds one line per product variant, each with a zero-quantity position per grid size. The
-        /// code is tried as a product code first, then as a barcode. statusCodigo is always left
-        /// false.
+        /// Adds one line per product variant, each with a zero-quantity position per grid size that
+        /// has a SKU. The code is tried as a product code first, then as a barcode. statusCodigo is
+        /// always left false.
         /// </summary>
         public entities.Transito PrepareNew(string codigoProdutoOuBarras, entities.Transito Transito, out bool statusCodigo)
         {
