@@ -69,8 +69,8 @@ namespace ralmelio.app.Controllers
             }
             catch (Exception ex)
             {
-                // The exception message and the exception object both go into the reply, so the
-                // client receives whatever details the thrown exception carries.
+                // The exception message and the exception object both go into the reply; the
+                // object keeps only the message (JsonResponse.Exception).
                 jsonResponse.Status = Helper.JsonResponseStatus.Falha;
                 jsonResponse.Message = ex.Message;
                 jsonResponse.Exception = ex;

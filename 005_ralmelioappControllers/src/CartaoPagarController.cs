@@ -69,8 +69,8 @@ namespace ralmelio.app.Controllers
                 // status Falha, and it must check Status rather than the HTTP code.
                 json.Status = JsonResponseStatus.Falha;
                 json.Message = ex.Message;
-                // The whole exception goes into the response. What reaches the client depends on
-                // how JsonSerialize treats this property.
+                // The exception goes into the response, which keeps only its message
+                // (JsonResponse.Exception).
                 json.Exception = ex;
             }
 

@@ -183,7 +183,7 @@ namespace ralmelio.app.Controllers
             {
                 JsonResponse.Status = JsonResponseStatus.Falha;
                 JsonResponse.Message = ex.Message;
-                // The full exception is attached and serialized into the JSON reply.
+                // The exception is attached with only its message and serialized into the JSON reply.
                 JsonResponse.Exception = ex;
             }
 
