@@ -278,8 +278,8 @@ namespace ralmelio.data
             // appended to them.
             var where = this.BuildPartialWhereBase(filtro, filtroDe, filtroAte, (filtroEm != null ? filtroEm.Select(a => (ralmelio.entities.Base)a).ToList() : null));
 
-            // The search key is matched against the concatenation of several columns. Manufacturer
-            // reference and composition name are coalesced to '' because in SQL Server
+            // The search key is matched against the concatenation of several columns. Description,
+            // manufacturer reference and composition name are coalesced to '' because in SQL Server
             // concatenating NULL normally yields NULL, which would make no row match.
             if (chaves.ToHasValue()) where += string.Concat(" and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Fabricacao.ReferenciaFabricante], '') + coalesce([Composicao.Nome], '')) like '", EscapeSql(chaves.ToSqlSearchKey()), "'");
 

@@ -90,7 +90,7 @@ namespace ralmelio.winservice {
 
             // The service waits until the machine has been up at least 60 seconds. Example: at 25
             // s of uptime it sleeps 35 s, and past 60 s it does not sleep. Environment.TickCount
-            // wraps after about 24.9 days, and after that sec comes out positive and capped at 60.
+            // wraps after about 24.9 days; masked, it then restarts from 0, so sec never exceeds 60.
             if (sec > 0) {
                 // Mono's ServiceBase has no start timeout to extend, and throws here.
                 try { this.RequestAdditionalTime((int)(sec * 1000) + 30000); } catch (NotImplementedException) { }
