@@ -22,10 +22,14 @@ namespace ralmelio.biz {
             // queries run under the same identity as the card; setting only the top level would
             // leave the nested data objects with their previous value.
             set {
-                _data.Credentials = value;
-                _data.ParcelaCartaoPagar.Credentials = value;
-                _data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
+                SetCredentials(_data, value);
             }
+        }
+
+        internal static void SetCredentials(data.CartaoPagar data, Guid value) {
+            data.Credentials = value;
+            data.ParcelaCartaoPagar.Credentials = value;
+            data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
         }
 
         public CartaoPagar(data.CartaoPagar data) {
@@ -164,9 +168,7 @@ namespace ralmelio.biz {
                 return _data.Credentials;
             }
             set {
-                _data.Credentials = value;
-                _data.ParcelaCartaoPagar.Credentials = value;
-                _data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
+                CartaoPagar.SetCredentials(_data, value);
             }
         }
 
@@ -316,9 +318,7 @@ namespace ralmelio.biz {
                 return _data.Credentials;
             }
             set {
-                _data.Credentials = value;
-                _data.ParcelaCartaoPagar.Credentials = value;
-                _data.ParcelaCartaoPagar.LiquidacaoCartaoPagar.Credentials = value;
+                CartaoPagar.SetCredentials(_data, value);
             }
         }
 
