@@ -44,9 +44,9 @@ namespace ralmelio.apiposnativo.WebApi
                     ItemChange<CodigoBarra> item1 = item;
                     item.Entity = await Task.Run(() => biz.Get(item1.EntityID));
                 }
-                // Changes whose barcode Get returned as null are dropped from the response only
-                // and are not marked synchronized here.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

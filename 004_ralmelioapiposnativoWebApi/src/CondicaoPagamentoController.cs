@@ -37,9 +37,9 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item in list)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose record came back null are left out, so the response can hold fewer
-                // items than were taken.
-                return Request.CreateResponse(System.Net.HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(System.Net.HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (System.Exception e)
             {

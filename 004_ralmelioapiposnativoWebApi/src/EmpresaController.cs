@@ -54,9 +54,9 @@ namespace ralmelio.apiposnativo.WebApi
                     // with the caller's credentials.
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
-                // Changes whose partner could not be loaded (Entity left null) are left out of the
-                // response.
-                return Request.CreateResponse(HttpStatusCode.OK, retorno.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, retorno.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

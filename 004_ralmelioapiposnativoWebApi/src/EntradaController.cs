@@ -42,9 +42,9 @@ namespace ralmelio.apiposnativo.WebApi
                         item.Entity.Romaneio = bizRomaneio.Get(item.Entity.Romaneio.ID);
                 }
 
-                // Changes whose invoice no longer loads are left out of the response, and this
-                // method does not mark any change as synchronised.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

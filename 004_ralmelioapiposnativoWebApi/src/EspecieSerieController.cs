@@ -52,9 +52,9 @@ namespace ralmelio.apiposnativo.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                // Entries whose entity did not load are dropped, so the response can hold fewer
-                // items than the batch size.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -40,8 +40,9 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (ItemChange<Marca> item in list)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Brands that load as null are dropped from the reply.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -54,9 +54,9 @@ namespace ralmelio.apiposnativo.WebApi
                          item.Entity.Romaneio = bizRomaneio.Get(item.Entity.Romaneio.ID);
                 }
 
-                // Entries whose invoice could not be loaded are left out, so the response may hold
-                // fewer entries than the batch size.
-                return Request.CreateResponse(HttpStatusCode.OK,  list.Where(obj=>obj.Entity!=null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK,  list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
 
             }
             catch(Exception ex)

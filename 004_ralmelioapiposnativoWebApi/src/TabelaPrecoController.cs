@@ -73,9 +73,9 @@ namespace ralmelio.apiposnativo.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                // Changes whose entity Get returns null are left out, so a batch can hold fewer
-                // items than requested.
-                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception er)
             {

@@ -54,9 +54,9 @@ namespace ralmelio.apiposnativo.WebApi
                     });
                 }
 
-                // Changes whose entity did not load are left out, so a batch of 100 may return
-                // fewer items.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception e)
             {

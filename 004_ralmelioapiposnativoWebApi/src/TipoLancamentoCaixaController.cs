@@ -51,9 +51,9 @@ namespace ralmelio.apiposnativo.WebApi
                     });
                 }
 
-                // Changes without a loaded entity are dropped, so the reply can be shorter than
-                // the batch size.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception e)
             {
@@ -133,7 +133,7 @@ namespace ralmelio.apiposnativo.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ralmelio.entities.GrupoComposicaoImposto> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ralmelio.entities.TipoLancamentoCaixa> item)
         {
             try
             {

@@ -36,10 +36,9 @@ namespace ralmelio.apiposnativo.WebApi
 
                 foreach (var item in itenstosync) item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // The query is deferred and runs during serialization. Items whose Entity is still
-                // null after the lookup are dropped, so a batch can hold fewer items than
-                // requested.
-                return Request.CreateResponse(HttpStatusCode.OK, from obj in itenstosync where obj.Entity != null select obj);
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, from obj in itenstosync where obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir select obj);
             }
             catch (Exception ex)
             {

@@ -37,9 +37,9 @@ namespace ralmelio.apiposnativo.WebApi
 
                 foreach (var item in itenstosync) item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // The query is deferred until serialization. Items whose Entity is null after the
-                // lookup are excluded, so fewer than RegistrosPacote items may come back.
-                return Request.CreateResponse(HttpStatusCode.OK, from obj in itenstosync where obj.Entity != null select obj);
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, from obj in itenstosync where obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir select obj);
             }
             catch (Exception ex)
             {

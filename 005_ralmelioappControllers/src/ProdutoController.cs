@@ -114,8 +114,8 @@ namespace ralmelio.app.Controllers {
 
                 var item = new Produto();
 
-                // When the code matches a barcode, the product is not looked up: Produto stays a
-                // new empty instance and only Codigo carries the barcode value.
+                // When the code matches a barcode, the product is the barcode's own, and Codigo
+                // carries the barcode value.
                 if (codigoBarra == null) {
                     // With no barcode match, the code is tried as a product Codigo and the first
                     // hit is taken, so duplicate codes silently resolve to one product.
@@ -127,6 +127,9 @@ namespace ralmelio.app.Controllers {
                     // The list entry is reloaded by ID and its variants attached afterwards, so
                     // the returned item always carries Variantes.
                     item = biz.Get(item.ID);
+                    item.Variantes = biz.GetAllVariante(item.ID);
+                } else {
+                    item = biz.Get(codigoBarra.SKU.Produto.ID);
                     item.Variantes = biz.GetAllVariante(item.ID);
                 }
 

@@ -60,7 +60,7 @@ namespace ralmelio.app.Controllers
             {
                 var timeStart = DateTime.Now;
                 var bizTipoLancamentoCaixa = new ralmelio.biz.TipoLancamentoCaixa();
-                ralmelio.entities.TipoLancamentoCaixa filtro = null;
+                ralmelio.entities.TipoLancamentoCaixa filtro = new ralmelio.entities.TipoLancamentoCaixa { Ativo = ativo };
                 var list = bizTipoLancamentoCaixa.GetAll(chaves, filtro, sortExpression, skip ?? 0, take ?? 20);
                 json.Data = list;
                 json.Status = JsonResponseStatus.Êxito;

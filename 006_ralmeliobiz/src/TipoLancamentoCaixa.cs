@@ -43,7 +43,7 @@ namespace ralmelio.biz
         public int Count(string chave, bool? ativo)
         {
             ralmelio.data.TipoLancamentoCaixa data = new ralmelio.data.TipoLancamentoCaixa() { Credentials = this.Credentials };
-            int ret = data.Count(chave, null);
+            int ret = data.Count(chave, new ralmelio.entities.TipoLancamentoCaixa { Ativo = ativo });
 
             return ret;
         }

@@ -618,7 +618,7 @@ namespace ralmelio.data
 
                 tableSellerFragment.DataQuery.AddColumnItem("ID", entity.ID, true);
 
-                if (!string.IsNullOrEmpty(entity.Vendedor?.Senha) && entity.Vendedor?.Senha?.ToCharArray().Length > 20)
+                if (!string.IsNullOrEmpty(entity.Vendedor?.Senha) && System.Text.RegularExpressions.Regex.IsMatch(entity.Vendedor.Senha, "^[0-9a-fA-F]{40}$"))
                     tableSellerFragment.DataQuery.AddColumnItem("Password", entity.Vendedor?.Senha);
                 else
                     tableSellerFragment.DataQuery.AddColumnItem("Password", entity.Vendedor.Senha?.ToSHA1());

@@ -89,6 +89,54 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void TipoEntradaSaida_SentWithItsCfopCodes_PointsAtThoseNaturezas()
+        {
+            var code = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var natureza = Guid.NewGuid();
+            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", natureza, ralmelio.data.Classe.Get("TaxOperation"), code);
+            site.Execute("insert into [TaxOperation] ([ID]) values (@p0)", natureza);
+
+            var id = Guid.NewGuid();
+            var saved = site.Post<ItemChange<TipoEntradaSaida>>("/TipoEntradaSaida/SaveAsync", new ItemChange<TipoEntradaSaida>
+            {
+                EntityID = id,
+                ChangeKind = ChangeKind.Insert,
+                Entity = new TipoEntradaSaida { ID = id, Codigo = code, Nome = "Tipo " + code, TipoMovimentacao = IndicadorTipoMovimentacao.Saída, NaturezaOperacaoEstadual = new NaturezaOperacao { Codigo = code }, NaturezaOperacaoInterEstadual = new NaturezaOperacao { Codigo = code } },
+                SyncIdentification = new ServicoIntegracaoOrigemDestino { Codigo = "L1", Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, RegistrosPacote = 10 },
+            });
+            Assert.True(saved.StatusProcess == StatusProcess.Success, saved.ErrorMessage);
+            Assert.Equal(natureza, saved.Entity.NaturezaOperacaoEstadual.ID);
+            Assert.Equal(natureza, saved.Entity.NaturezaOperacaoInterEstadual.ID);
+        }
+
+        [Fact]
+        public void NotaFiscalSAT_TwoFromTheSameBranch_AreSavedUnderTheirOwnIds()
+        {
+            var code = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            foreach (var tabela in new[] { "InvoiceSerie", "TaxOperation" })
+            {
+                var referencia = Guid.NewGuid();
+                site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", referencia, ralmelio.data.Classe.Get(tabela), code);
+                site.Execute($"insert into [{tabela}] ([ID]) values (@p0)", referencia);
+            }
+
+            var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            foreach (var id in ids)
+            {
+                var saved = site.Post<ItemChange<NotaFiscal>>("/NotaFiscalSAT/SaveAsync", new ItemChange<NotaFiscal>
+                {
+                    EntityID = id,
+                    ChangeKind = ChangeKind.Insert,
+                    Entity = new NotaFiscal { ID = id, Emitente = new Empresa { Codigo = "L1" }, Destinatario = new Empresa { Codigo = "L1" }, Consumidor = new Contato(), Serie = new SerieNF { Codigo = code }, NaturezaOperacao = new NaturezaOperacao { Codigo = code }, Itens = new List<ItemNotaFiscal>(), TipoMovimentacao = IndicadorTipoMovimentacao.Saída, Origem = NotaFiscalOrigem.Venda, TipoFrete = TipoFrete.Nenhum },
+                    SyncIdentification = new ServicoIntegracaoOrigemDestino { Codigo = "L1", Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, RegistrosPacote = 10 },
+                });
+                Assert.True(saved.StatusProcess == StatusProcess.Success, saved.ErrorMessage);
+                Assert.Equal(id, saved.Entity.ID);
+            }
+            Assert.Equal(2, Convert.ToInt32(site.Execute("select count(0) from [Invoice] where [ID] in (@p0, @p1)", ids[0], ids[1])));
+        }
+
+        [Fact]
         public void HelpPage_ListsTheApiActions()
         {
             var index = site.Send(HttpMethod.Get, "/Help", null, null);

@@ -63,6 +63,21 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void Marca_DeletedAtTheStore_IsHandedOnAsADeletionAndMarked()
+        {
+            var id = Guid.NewGuid();
+            site.Execute("insert into [CoreSync] ([ID], [ClassID], [ObjectID], [ActionCode], [StatusCode], [LoggedOn], [OriginTypeCode], [OriginCode]) values (newid(), @p0, @p1, @p2, 0, getdate(), 0, 'L1')",
+                ralmelio.data.Classe.Get("Brand"), id, (int)ChangeKind.Excluir);
+            var take = new ServicoIntegracaoOrigem { RegistrosPacote = 1000 };
+
+            var taken = site.Post<List<ItemChange<Marca>>>("/Marca/GetTakeAsync", take).SingleOrDefault(i => i.EntityID == id);
+            Assert.NotNull(taken);
+            Assert.Equal(ChangeKind.Excluir, taken.ChangeKind);
+            site.Post<ItemChange<Marca>>("/Marca/SaveStatusAsync", taken);
+            Assert.DoesNotContain(site.Post<List<ItemChange<Marca>>>("/Marca/GetTakeAsync", take), i => i.EntityID == id);
+        }
+
+        [Fact]
         public void CondicaoPagamento_WhoseSaveFails_KeepsItsStoredInstalments()
         {
             var id = Guid.NewGuid();

@@ -95,12 +95,24 @@ namespace ralmelio.tests.App
                 return item;
             }
             var produto = site.Ok("/Produto/Save", new { item = Novo("A" + k, "1" + k, "2" + k) });
-            Assert.Equal(0, site.Post("/Produto/GetByCode", new { codigo = "1" + k }).Value<int>("Status"));
+            Assert.Equal((string)produto["ID"], (string)site.Ok("/Produto/GetByCode", new { codigo = "1" + k })["Produto"]["ID"]);
 
             site.Ok("/Produto/Delete", new { id = (string)produto["ID"] });
 
             Assert.Equal(-1, site.Post("/Produto/GetByCode", new { codigo = "1" + k }).Value<int>("Status"));
             site.Ok("/Produto/Save", new { item = Novo("B" + k, "1" + k, "3" + k) });
+        }
+
+        [Fact]
+        public void Contato_VendedorWithALongPassword_IsStoredHashedAndKeptOnTheNextSave()
+        {
+            var senha = "senha-longa-" + Chave() + "-x";
+            var contato = site.Ok("/Contato/PrepareNewVendedor");
+            contato["Nome"] = "Vendedor " + Chave();
+            contato["Vendedor"]["Senha"] = senha;
+            var salvo = SaveGet("Contato", contato);
+            site.Ok("/Contato/Save", new { item = salvo });
+            Assert.Equal(senha.ToSHA1(), ralmelio.tests.Api.ApiSite.ExecuteOn(AppSite.Database, "select [Password] from [Seller] where [ID] = @p0", (Guid)salvo["ID"]));
         }
 
         [Fact]
@@ -184,6 +196,11 @@ namespace ralmelio.tests.App
                 site.Ok("/CategoriaFinanceira/Save", new { item = categoria });
             }
             Assert.Equal(new[] { 1, 4 }, site.Ok("/_Lookup/GetAllCategoriaPagar", new { chaves = k }).Select(c => (int)c["Tipo"]).OrderBy(t => t));
+
+            foreach (var ativo in new[] { true, false })
+                site.Ok("/TipoLancamentoCaixa/Save", new { item = new { Codigo = $"{ativo}{k}", Nome = $"Tipo {ativo} {k}", Ativo = ativo, TipoMovimentacao = 1 } });
+            Assert.Equal(new[] { $"Tipo True {k}" }, site.Ok("/TipoLancamentoCaixa/GetAll", new { chaves = k, ativo = true }).Select(t => (string)t["Nome"]));
+            Assert.Equal(1, site.Ok("/TipoLancamentoCaixa/Count", new { chaves = k, ativo = true }).Value<int>());
 
             Assert.Equal(new[] { "MARCA-L1", "VENDA-L1" }, site.Ok("/ServicoIntegracao/GetAll", new { chaves = "L1" }).Select(s => (string)s["Codigo"]).OrderBy(c => c));
             Assert.Contains("L1", site.Ok("/ServicoIntegracao/GetAllLoja", new { chaves = "L1" }).Select(s => (string)s["Codigo"]));

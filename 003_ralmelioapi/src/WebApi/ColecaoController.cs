@@ -40,9 +40,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itensToSync)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose record no longer loads as non-null are dropped, so the caller may
-                // receive fewer items than were pending.
-                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itensToSync.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itensToSync.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (System.Exception ex)
             {

@@ -64,9 +64,9 @@ namespace ralmelio.api.WebApi
                 {
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
-                // Entries whose entity could not be loaded are dropped from the response rather
-                // than reported, so the caller never sees them.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -44,8 +44,9 @@ namespace ralmelio.api.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                // Pending items whose entity cannot be loaded are left out of the response.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception e)
             {

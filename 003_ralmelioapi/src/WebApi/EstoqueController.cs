@@ -40,9 +40,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in list)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Change records whose stock entry could not be loaded are filtered out of the
-                // list.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -37,9 +37,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in listItem)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity could not be loaded are left out of the response. That can
-                // make the returned list shorter than the pending list, and empty.
-                return Request.CreateResponse(HttpStatusCode.OK, listItem.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, listItem.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -41,9 +41,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Entries whose entity could not be loaded are filtered out here, so the caller
-                // may receive fewer items than were pending.
-                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

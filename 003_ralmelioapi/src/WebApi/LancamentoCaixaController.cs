@@ -43,8 +43,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in list)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity could no longer be loaded are left out of the reply.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -47,9 +47,9 @@ namespace ralmelio.api.WebApi
 
                 }
                 
-                // Items whose entity could not be loaded keep a null Entity and are dropped here,
-                // so the response can hold fewer items than GetItensToSync returned.
-                return Request.CreateResponse(HttpStatusCode.OK, result.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, result.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -56,8 +56,9 @@ namespace ralmelio.api.WebApi
                 {
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
-                // Sales that no longer load are silently left out of the result.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

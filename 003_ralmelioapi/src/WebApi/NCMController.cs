@@ -37,9 +37,9 @@ namespace ralmelio.api.WebApi
                 var itens = await Task.Run(() => _bizCoresSync.GetItensToSync(sync, Classe.Get("NCM")));
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
-                // Items whose entity lookup returns null are dropped, so the response can hold
-                // fewer items than the queue handed out.
-                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

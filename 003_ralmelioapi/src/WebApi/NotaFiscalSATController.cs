@@ -44,8 +44,9 @@ namespace ralmelio.api.WebApi
                                 _bizCoresSync.GetItensToSync(Classe.Get("Invoice"), sync.RegistrosPacote ?? 100));
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
-                // Invoices that no longer load are left out of the response.
-                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
@@ -75,7 +76,7 @@ namespace ralmelio.api.WebApi
 
                 item.Entity.Serie.ID = idserie;
 
-                item.Entity.ID = idFilial;
+                item.Entity.ID = item.Entity.ID == Guid.Empty ? Guid.NewGuid() : item.Entity.ID;
                 item.Entity.Emitente.ID = idFilial;
                 item.Entity.NaturezaOperacao.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacao.Codigo, "TaxOperation");
 

@@ -52,10 +52,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity lookup returned null are dropped from the response, so a
-                // pending change for a record that no longer exists is never sent to the caller
-                // and is not marked here either.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
@@ -224,8 +223,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity lookup returned null are dropped and never returned.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
@@ -383,8 +383,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity lookup returned null are dropped and never returned.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -50,9 +50,9 @@ namespace ralmelio.api.WebApi
                     item.Entity = await Task.Run(() => biz.GetPrecoProduto(item.EntityID));
                 }
 
-                // Items whose price could not be loaded keep a null Entity and are left out, so
-                // the response can be shorter than the pending list.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
@@ -122,10 +122,9 @@ namespace ralmelio.api.WebApi
             }
             catch (Exception ex)
             {
-                // An exception whose message mentions "FOREIGN KEY" is first marked IncorrectExec.
-                // The next line then sets FatalError in every case.
+                // An exception whose message mentions "FOREIGN KEY" is marked IncorrectExec, any
+                // other FatalError.
                 item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.IncorrectExec : StatusProcess.FatalError;
-                item.StatusProcess = StatusProcess.FatalError;
                 item.ErrorMessage = ex.Message;
                 item.StackTrace = ex.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);

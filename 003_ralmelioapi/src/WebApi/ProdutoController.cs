@@ -73,9 +73,9 @@ namespace ralmelio.api.WebApi
                     }
                 }
 
-                // Change entries whose product was not returned by GetAll keep a null Entity and
-                // are filtered out.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

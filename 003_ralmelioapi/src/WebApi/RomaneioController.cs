@@ -36,9 +36,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Items whose entity is gone are left out, so the client can get fewer items than
-                // the queue held.
-                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -43,8 +43,9 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Entries whose series could not be loaded are dropped from the response.
-                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -51,9 +51,9 @@ namespace ralmelio.api.WebApi
                     item.Entity = entity;
                 }
 
-                // Changes whose entity did not load are dropped, so callers only receive items
-                // that carry an entity.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {

@@ -39,9 +39,9 @@ namespace ralmelio.api.WebApi
                     var entity = await Task.Run(() => biz.Get(item.EntityID));
                     item.Entity = entity;
                 }
-                // Items whose record no longer exists come back with a null Entity and are
-                // dropped, so the response can be shorter than the pending list.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
@@ -62,9 +62,9 @@ namespace ralmelio.api.WebApi
                 // Incoming codes are resolved to local IDs before saving. A blank code leaves the
                 // ID as the client sent it.
                 if (!string.IsNullOrWhiteSpace(item.Entity.NaturezaOperacaoEstadual.Codigo))
-                    item.Entity.NaturezaOperacaoEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoEstadual.Codigo, "MovementType");
+                    item.Entity.NaturezaOperacaoEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoEstadual.Codigo, "TaxOperation");
                 if (!string.IsNullOrWhiteSpace(item.Entity.NaturezaOperacaoInterEstadual.Codigo))
-                    item.Entity.NaturezaOperacaoInterEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoInterEstadual.Codigo, "MovementType");
+                    item.Entity.NaturezaOperacaoInterEstadual.ID = Utils.GetIdByCode(item.Entity.NaturezaOperacaoInterEstadual.Codigo, "TaxOperation");
                 var entity = await Task.Run(() => biz.Save(item.Entity));
                 item.Entity = entity;
                 // The class ID is set only after a successful save. On failure the item keeps

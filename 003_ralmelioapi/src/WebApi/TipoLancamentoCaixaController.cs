@@ -35,9 +35,9 @@ namespace ralmelio.api.WebApi
                     item.Entity = entity;
                 }
 
-                // Records deleted since the change was queued come back with a null Entity and are
-                // left out of the response.
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null));
+                // Changes whose entity no longer loads are left out, except deletions: those go
+                // out with a null Entity, and the runner posts them to its delete address.
+                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
             }
             catch (Exception ex)
             {
