@@ -59,7 +59,7 @@ namespace ralmelio.apiposnativo.WebApi
 
                 }
 
-                return Request.CreateResponse(HttpStatusCode.OK, from obj in items where obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir select obj);
+                return Request.CreateResponse(HttpStatusCode.OK, items.ToSync());
 
             }
             catch (Exception ex)

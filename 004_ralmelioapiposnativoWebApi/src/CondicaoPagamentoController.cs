@@ -37,9 +37,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item in list)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(System.Net.HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(System.Net.HttpStatusCode.OK, list.ToSync());
             }
             catch (System.Exception e)
             {

@@ -43,7 +43,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item  in _takes)
                     item.Entity =await Task.Run(() => biz.Get(item.EntityID));
 
-                return Request.CreateResponse(HttpStatusCode.OK, _takes.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, _takes.ToSync());
             }
             catch (Exception ex)
             {

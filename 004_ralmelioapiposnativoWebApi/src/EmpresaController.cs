@@ -54,9 +54,7 @@ namespace ralmelio.apiposnativo.WebApi
                     // with the caller's credentials.
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, retorno.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, retorno.ToSync());
             }
             catch (Exception ex)
             {

@@ -44,7 +44,7 @@ namespace ralmelio.apiposnativo.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                return Request.CreateResponse(HttpStatusCode.OK, from obj in items where obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir select obj);
+                return Request.CreateResponse(HttpStatusCode.OK, items.ToSync());
 
             }
             catch (Exception ex)

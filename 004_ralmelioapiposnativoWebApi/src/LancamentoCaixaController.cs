@@ -44,7 +44,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item in lstEntities)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                return Request.CreateResponse(HttpStatusCode.OK, lstEntities.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, lstEntities.ToSync());
             }
             catch (Exception ex)
             {

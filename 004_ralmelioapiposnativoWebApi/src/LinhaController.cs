@@ -39,9 +39,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item in lstEntities)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, lstEntities.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, lstEntities.ToSync());
             }
             catch (Exception ex)
             {

@@ -39,7 +39,7 @@ namespace ralmelio.apiposnativo.WebApi
                     item.Entity = await Task.Run(() => { return biz.Get(item.EntityID); });
                 }
 
-                return Request.CreateResponse(HttpStatusCode.OK, changes.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, changes.ToSync());
             }
             catch (Exception ex)
             {

@@ -44,7 +44,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (ItemChange<VendaVarejo> item in list)
                     item.Entity = await Task.Run(() => biz.GetIntegacao(item.EntityID));
 
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, list.ToSync());
             }
             catch (Exception ex)
             {

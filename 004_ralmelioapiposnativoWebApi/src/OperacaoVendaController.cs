@@ -53,7 +53,7 @@ namespace ralmelio.apiposnativo.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                return Request.CreateResponse(HttpStatusCode.OK, result.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, result.ToSync());
             }
             catch (Exception e)
             {

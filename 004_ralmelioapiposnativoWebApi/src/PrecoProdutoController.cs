@@ -50,7 +50,7 @@ namespace ralmelio.apiposnativo.WebApi
 
                 // Only changes whose price still loads are returned, so a batch of 100 can come
                 // back shorter.
-                return Request.CreateResponse(HttpStatusCode.OK, resultLocal.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, resultLocal.ToSync());
             }
             catch (Exception e)
             {

@@ -42,7 +42,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (var item in resultLocal)
                     item.Entity = await Task.Run(() => { return biz.Get(item.EntityID); });
 
-                return Request.CreateResponse(HttpStatusCode.OK, resultLocal.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, resultLocal.ToSync());
             }
             catch (Exception e)
             {

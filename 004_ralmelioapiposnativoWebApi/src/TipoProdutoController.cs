@@ -36,9 +36,7 @@ namespace ralmelio.apiposnativo.WebApi
 
                 foreach (var item in itenstosync) item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, from obj in itenstosync where obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir select obj);
+                return Request.CreateResponse(HttpStatusCode.OK, itenstosync.ToSync());
             }
             catch (Exception ex)
             {

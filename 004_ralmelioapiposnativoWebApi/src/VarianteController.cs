@@ -36,7 +36,7 @@ namespace ralmelio.apiposnativo.WebApi
                 foreach (ItemChange<Variante> item in list)
                     item.Entity = await Task.Run(() => { return biz.GetVariant(item.EntityID); });
 
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, list.ToSync());
             }
             catch (Exception ex)
             {

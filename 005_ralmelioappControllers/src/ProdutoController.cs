@@ -112,7 +112,7 @@ namespace ralmelio.app.Controllers {
 
                 var codigoBarra = bizCodigoBarra.Get(codigo);
 
-                var item = new Produto();
+                Produto item;
 
                 // When the code matches a barcode, the product is the barcode's own, and Codigo
                 // carries the barcode value.
@@ -123,15 +123,14 @@ namespace ralmelio.app.Controllers {
 
                     if (item == null)
                         throw new Exception("Produto não encontrado!");
-
-                    // The list entry is reloaded by ID and its variants attached afterwards, so
-                    // the returned item always carries Variantes.
-                    item = biz.Get(item.ID);
-                    item.Variantes = biz.GetAllVariante(item.ID);
                 } else {
-                    item = biz.Get(codigoBarra.SKU.Produto.ID);
-                    item.Variantes = biz.GetAllVariante(item.ID);
+                    item = codigoBarra.SKU.Produto;
                 }
+
+                // The entry found is reloaded by ID and its variants attached afterwards, so
+                // the returned item always carries Variantes.
+                item = biz.Get(item.ID);
+                item.Variantes = biz.GetAllVariante(item.ID);
 
                 // The null-conditional keeps Codigo null when the product was found by its own
                 // code rather than by a barcode.

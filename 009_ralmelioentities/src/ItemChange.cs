@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace ralmelio.entities
 {
@@ -20,4 +22,15 @@ namespace ralmelio.entities
         public string ErrorMessage { get; set; }
         public string StackTrace { get; set; }
     }
+}
+
+/// <summary>In the global namespace, as ConversionExtensionMethods: the sync controllers share no other using.</summary>
+public static class ItemChangeExtensionMethods
+{
+    /// <summary>
+    /// The changes a GetTakeAsync batch hands on: those whose entity loaded, and deletions, which go
+    /// out with a null Entity for the runner to post to its delete address. The rest are left out.
+    /// </summary>
+    public static IEnumerable<ralmelio.entities.ItemChange<T>> ToSync<T>(this IEnumerable<ralmelio.entities.ItemChange<T>> changes) =>
+        changes.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir);
 }

@@ -52,7 +52,7 @@ namespace ralmelio.api.WebApi
                 }
 
                 return Request.CreateResponse(
-                    HttpStatusCode.OK, ItemChanges.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                    HttpStatusCode.OK, ItemChanges.ToSync());
 
 
             }

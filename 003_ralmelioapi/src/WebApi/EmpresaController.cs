@@ -43,7 +43,7 @@ namespace ralmelio.api.WebApi
                         item.Entity = empresa;
                     }
 
-                return Request.CreateResponse(HttpStatusCode.OK, ItensSyncEmpresa.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, ItensSyncEmpresa.ToSync());
 
             }
             catch (Exception ex)

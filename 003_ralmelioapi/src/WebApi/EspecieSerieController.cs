@@ -44,9 +44,7 @@ namespace ralmelio.api.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, list.ToSync());
             }
             catch (Exception e)
             {

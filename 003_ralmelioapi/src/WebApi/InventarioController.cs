@@ -31,7 +31,7 @@ namespace ralmelio.api.WebApi
                 foreach (var item in retItens) {
                     item.Entity = await Task.Run(() => biz.GetIntegracao(item.EntityID));
                 }
-                return Request.CreateResponse(HttpStatusCode.OK, retItens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, retItens.ToSync());
             } catch (Exception ex) {
                 return Request.CreateResponse(HttpStatusCode.InternalServerError, ex.Message);
             }

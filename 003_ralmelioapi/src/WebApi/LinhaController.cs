@@ -35,7 +35,7 @@ namespace ralmelio.api.WebApi
 				foreach (var item in returnValor)
 					item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-				return Request.CreateResponse(HttpStatusCode.OK, returnValor.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+				return Request.CreateResponse(HttpStatusCode.OK, returnValor.ToSync());
 			}
 			catch (Exception ex)
 			{

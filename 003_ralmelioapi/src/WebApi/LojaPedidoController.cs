@@ -47,9 +47,7 @@ namespace ralmelio.api.WebApi
 
                 }
                 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, result.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, result.ToSync());
             }
             catch (Exception ex)
             {

@@ -52,9 +52,7 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.ToSync());
             }
             catch (Exception ex)
             {
@@ -223,9 +221,7 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.ToSync());
             }
             catch (Exception ex)
             {
@@ -383,9 +379,7 @@ namespace ralmelio.api.WebApi
                 foreach (var item in Itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
-                return Request.CreateResponse(HttpStatusCode.OK, Itens.Where(obj => obj.Entity != null || obj.ChangeKind == ralmelio.entities.ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, Itens.ToSync());
             }
             catch (Exception ex)
             {

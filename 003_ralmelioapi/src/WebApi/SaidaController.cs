@@ -38,10 +38,8 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itensToSync)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                // Changes whose entity no longer loads are left out, except deletions: those go
-                // out with a null Entity, and the runner posts them to its delete address.
                 return Request.CreateResponse(System.Net.HttpStatusCode.OK,
-                    itensToSync.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                    itensToSync.ToSync());
             }
             catch (Exception ex) { return Request.CreateResponse(System.Net.HttpStatusCode.InternalServerError, ex.Message); }
         }

@@ -37,7 +37,7 @@ namespace ralmelio.api.WebApi
                 foreach (var item in itens)
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
 
-                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itens.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(System.Net.HttpStatusCode.OK, itens.ToSync());
             }
             catch (Exception ex)
             {

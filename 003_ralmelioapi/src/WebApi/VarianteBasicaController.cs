@@ -45,7 +45,7 @@ namespace ralmelio.api.WebApi
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
 
-                return Request.CreateResponse(HttpStatusCode.OK, items.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, items.ToSync());
             }
             catch (Exception ex)
             {

@@ -37,7 +37,7 @@ namespace ralmelio.api.WebApi
                 {
                     item.Entity = await Task.Run(() => biz.Get(item.EntityID));
                 }
-                return Request.CreateResponse(HttpStatusCode.OK, list.Where(obj => obj.Entity != null || obj.ChangeKind == ChangeKind.Excluir));
+                return Request.CreateResponse(HttpStatusCode.OK, list.ToSync());
             }
             catch (Exception ex)
             {
