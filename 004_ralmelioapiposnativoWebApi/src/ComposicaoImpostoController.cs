@@ -259,7 +259,7 @@ namespace ralmelio.apiposnativo.WebApi
 
         [Route("DeleteAsync")]
         [HttpPost]
-        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ralmelio.entities.GrupoComposicaoImposto> item)
+        public async Task<HttpResponseMessage> DeleteAsync(ItemChange<ralmelio.entities.ComposticaoImposto> item)
         {
             try
             {

@@ -68,10 +68,6 @@ namespace ralmelio.app.Controllers
             return new ContentResult { Content = json, ContentType = "application/json" };
         }
 
-        /// <summary>
-        /// filtroDe and filtroAte are bound from the request but never passed on, so only chaves
-        /// and filtro narrow the list.
-        /// </summary>
         [HttpPost]
         public ActionResult GetAll(string chaves, Saida filtro, Saida filtroDe, Saida filtroAte, string sortExpression, int? skip, int? take)
         {
@@ -83,7 +79,7 @@ namespace ralmelio.app.Controllers
                 var biz = new biz.Saida() { Credentials = AppExtentions.GetCredentials(User) };
                 // When no sort is given, the newest emission comes first with Codigo breaking
                 // ties; paging defaults to skip 0 and take 20.
-                var list = biz.GetAll(chaves, filtro, sortExpression.ToDefault("Emissao desc, Codigo desc"), skip ?? 0, take ?? 20);
+                var list = biz.GetAll(chaves, filtro, filtroDe, filtroAte, sortExpression.ToDefault("Emissao desc, Codigo desc"), skip ?? 0, take ?? 20);
                 //----------------------------------------------------------------
                 jsonResponse.Data = list;
                 jsonResponse.Status = JsonResponseStatus.Êxito;
@@ -103,8 +99,7 @@ namespace ralmelio.app.Controllers
         }
 
         /// <summary>
-        /// Takes the same filters as GetAll but no paging, so the total matches the list; filtroDe
-        /// and filtroAte are ignored here as well.
+        /// Takes the same filters as GetAll but no paging, so the total matches the list.
         /// </summary>
         [HttpPost]
         public ActionResult Count(string chaves, Saida filtro, Saida filtroDe, Saida filtroAte)
@@ -115,7 +110,7 @@ namespace ralmelio.app.Controllers
                 var timeStart = DateTime.Now;
                 //----------------------------------------------------------------
                 var biz = new biz.Saida() { Credentials = AppExtentions.GetCredentials(User) };
-                jsonResponse.Data = biz.Count(chaves, filtro);
+                jsonResponse.Data = biz.Count(chaves, filtro, filtroDe, filtroAte);
                 jsonResponse.Status = JsonResponseStatus.Êxito;
                 jsonResponse.Message = string.Format("{0:N2} segundos.", (DateTime.Now - timeStart).TotalSeconds);
             }

@@ -52,7 +52,7 @@ namespace ralmelio.app.Controllers
             {
                 var inicio = DateTime.Now;
                 var biz = new biz.ServicoAssincrono();
-                var list = biz.GetAll(chaves, filtro);
+                var list = biz.GetAll(chaves, filtro, sortExpression, skip ?? 0, take ?? 20);
 
                 json.Data = list;
                 json.Status = JsonResponseStatus.Êxito;

@@ -77,8 +77,7 @@ namespace ralmelio.app.Controllers
             {
                 DateTime timeSpan = DateTime.Now;
                 biz.ServicoIntegracao bizServicoIntegracao = new biz.ServicoIntegracao();
-                // Only chaves, filtro and direcoes reach the business layer here.
-                List<entities.ServicoIntegracao> list = bizServicoIntegracao.GetAll(chaves, filtro, direcoes);
+                List<entities.ServicoIntegracao> list = bizServicoIntegracao.GetAll(chaves, filtro, direcoes, sortExpression, skip ?? 0, take ?? 20);
                 jr.Data = list;
 
                 jr.Status = JsonResponseStatus.Êxito;

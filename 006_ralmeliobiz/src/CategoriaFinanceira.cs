@@ -18,6 +18,20 @@ namespace ralmelio.biz
 		private data.CategoriaFinanceira _data;
 
 		/// <summary>
+		/// Setting credentials on the category or subcategory service also sets them on the data
+		/// object that saves the subcategories.
+		/// </summary>
+		public override Guid Credentials
+		{
+			get => _data.Credentials;
+			set
+			{
+				_data.Credentials = value;
+				_data.SubcategoriaFinanceira.Credentials = value;
+			}
+		}
+
+		/// <summary>
 		/// Constroi o objeto com acesso ao tipo de dado escolhido para mobilidade de implementações futuras.
 		/// </summary>
 		/// <param name="data">Objeto de acesso ao tipo de dados usado para a persistência dos dados do dominio em questão.</param>

@@ -16,6 +16,21 @@ namespace ralmelio.biz
         private ralmelio.data.Saida _data;
 
         /// <summary>
+        /// Setting credentials on any of the three business classes updates the document, item
+        /// and position data layers together.
+        /// </summary>
+        public override Guid Credentials
+        {
+            get => _data.Credentials;
+            set
+            {
+                _data.Credentials = value;
+                _data.ItemSaida.Credentials = value;
+                _data.ItemSaida.PosicaoSaida.Credentials = value;
+            }
+        }
+
+        /// <summary>
         /// The data context is shared with the PosicaoSaida rules object, so both read and write
         /// through the same Saida data instance.
         /// </summary>

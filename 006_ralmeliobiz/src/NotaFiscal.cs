@@ -682,10 +682,10 @@ namespace ralmelio.biz
 
         public entities.NotaFiscal Save(entities.NotaFiscal item)
         {
-            // Validation runs before Prepare, so an invoice missing its group fails even when
-            // Prepare could have derived it from the nature.
-            Validate(item);
+            // Prepare runs before validation, so an invoice missing its group takes it from the
+            // nature.
             item = Prepare(item);
+            Validate(item);
             item = _data.Save(item);
             // The invoice is reloaded after saving, so the returned object includes items, taxes
             // and payments read back from storage.

@@ -15,6 +15,21 @@ namespace ralmelio.biz
         private ralmelio.data.Saida _data;
 
         /// <summary>
+        /// Setting credentials on any of the three business classes updates the document, item
+        /// and position data layers together.
+        /// </summary>
+        public override Guid Credentials
+        {
+            get => _data.Credentials;
+            set
+            {
+                _data.Credentials = value;
+                _data.ItemSaida.Credentials = value;
+                _data.ItemSaida.PosicaoSaida.Credentials = value;
+            }
+        }
+
+        /// <summary>
         /// Receives the data context from ItemSaida so positions and items use one instance.
         /// </summary>
         public PosicaoSaida(ralmelio.data.Saida data)

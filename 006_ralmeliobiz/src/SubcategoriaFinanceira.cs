@@ -11,6 +11,19 @@ namespace ralmelio.biz
     {
         ralmelio.data.CategoriaFinanceira _data;
 
+        /// <summary>
+        /// Setting credentials also sets them on the data object that saves the subcategories.
+        /// </summary>
+        public override Guid Credentials
+        {
+            get => _data.Credentials;
+            set
+            {
+                _data.Credentials = value;
+                _data.SubcategoriaFinanceira.Credentials = value;
+            }
+        }
+
         public SubcategoriaFinanceira(ralmelio.data.CategoriaFinanceira data)
         {
             _data = data;

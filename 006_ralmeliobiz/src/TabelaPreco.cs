@@ -108,10 +108,11 @@ namespace ralmelio.biz
         }
 
         /// <summary>
-        /// Save does not call Prepare, so callers that want the name check must run Prepare first.
+        /// Save runs Prepare first, so a price list without a name is refused.
         /// </summary>
         public ralmelio.entities.TabelaPreco Save(ralmelio.entities.TabelaPreco item)
         {
+            item = Prepare(item);
             var data = new ralmelio.data.TabelaPreco { Credentials = Credentials };
             // item is replaced by what the data layer returns, and that object is what the caller
             // gets back.

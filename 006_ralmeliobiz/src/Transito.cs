@@ -168,8 +168,8 @@ namespace ralmelio.biz
                 Transito.Itens.RemoveAll(a => a.Quantidade == 0);
 
 
-            // With no items left, header Quantidade and ValorTotal keep their previous values.
-            if (Transito.Itens.Count == 0) return Transito;
+            // With no items left, the header quantity and total are zero.
+            if (Transito.Itens.Count == 0) { Transito.Quantidade = 0; Transito.ValorTotal = 0; return Transito; }
 
             // Subtotal uses list price; e.g. 10.00 x 5 = 50.00.
             Transito.Itens?.ForEach(item => item.ValorSubtotal = item.PrecoUnitario * (decimal)item.Quantidade.Value);

@@ -419,7 +419,8 @@ create table [AsyncService] (
     [ExecutionErrorIntervalMinute] int,
     [ExecutionIntervalHour] int,
     [ExecutionIntervalMinute] int,
-    [AsyncServiceEventID] nvarchar(max)
+    [AsyncServiceEventID] nvarchar(max),
+    [AssemblyName] nvarchar(max)
 )
 GO
 
@@ -852,6 +853,16 @@ create table [CRMCampaignPaymentTermException] (
     [Level2Value] float,
     [Level3Value] float,
     [CRMCampaignID] uniqueidentifier
+)
+GO
+
+create table [CRMCampaignProductException] (
+    [ID] uniqueidentifier primary key,
+    [Level1Value] float,
+    [Level2Value] float,
+    [Level3Value] float,
+    [CRMCampaignID] uniqueidentifier,
+    [ProductID] uniqueidentifier
 )
 GO
 

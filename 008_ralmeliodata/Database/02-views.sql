@@ -388,14 +388,15 @@ GO
 create view [CCampanhaCRMExcecaoProduto] as
 select
     t0.[ID] as [ID],
-    cast(null as uniqueidentifier) as [Produto.ID],
-    cast(null as nvarchar(max)) as [Produto.Codigo],
-    cast(null as nvarchar(max)) as [Produto.Nome],
+    t0.[ProductID] as [Produto.ID],
+    r1.[Code] as [Produto.Codigo],
+    r1.[Name] as [Produto.Nome],
     t0.[Level1Value] as [ValorNivel1],
     t0.[Level2Value] as [ValorNivel2],
     t0.[Level3Value] as [ValorNivel3],
     t0.[CRMCampaignID] as [CampanhaCRM.ID]
-  from [CRMCampaignPaymentTermException] t0
+  from [CRMCampaignProductException] t0
+    left join [Object] r1 on r1.[ID] = t0.[ProductID]
 GO
 
 create view [CCartaoPagar] as
@@ -2160,8 +2161,8 @@ select
     r3.[Code] as [Variante.Codigo],
     r3.[Name] as [Variante.Nome],
     t0.[Qtty] as [Quantidade],
-    cast(null as datetime) as [UltimaEntrada.Emissao],
-    cast(null as datetime) as [UltimaSaida.Emissao],
+    t0.[LastIn] as [UltimaEntrada.Emissao],
+    t0.[LastOut] as [UltimaSaida.Emissao],
     r4.[StoreCode] as [Filial.CodigoLoja],
     r5.[FederalIdentity] as [Filial.Empresa.CNPJ],
     r6.[TypeOfProductID] as [Produto.Tipo.ID],
@@ -6789,7 +6790,7 @@ select
     t0.[Code] as [Codigo],
     t0.[Name] as [Nome],
     t0.[Description] as [Descricao],
-    t0.[Description] as [NomeAssembly],
+    t0.[AssemblyName] as [NomeAssembly],
     t0.[CreatedOn] as [CriadoEm],
     t0.[Active] as [Ativo],
     r1.[Message] as [UltimoEvento.Mensagem],

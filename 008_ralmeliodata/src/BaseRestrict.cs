@@ -6,7 +6,7 @@ namespace ralmelio.data
     public abstract class BaseRestrict<TEntity> : Base<TEntity> where TEntity : Entity
     {
         protected BaseRestrict(string tableName, SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider)
-            : base(tableName)
+            : base(tableName, commandBuilder, syncTaskProvider)
         {
             if (String.IsNullOrWhiteSpace(tableName)) throw new ArgumentNullException("tableName");
             TableName = tableName;

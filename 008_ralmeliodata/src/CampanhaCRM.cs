@@ -195,6 +195,8 @@ namespace ralmelio.data
                     string cmdText = $"delete from CRMCampaignPaymentTermException where ID = '{excecao.ID.ToString()}'";
                     CommandBuilder.AddConstantFragment(cmdText);
                 }
+                foreach (var excecao in GetExcecaoProduto(item.ID))
+                    _excecaoProduto.BuildDeleteCommand(excecao);
             }
             base.Delete(id);
         }

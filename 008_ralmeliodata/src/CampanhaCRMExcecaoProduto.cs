@@ -9,7 +9,7 @@ namespace ralmelio.data
     public class CampanhaCRMExcecaoProduto : Base<ralmelio.entities.CampanhaCRMExcecaoProduto>
     {
         public CampanhaCRMExcecaoProduto(SQLCommandBuilder commandBuilder, ISyncTaskProvider syncTaskProvider)
-            : base("CRMCampaignPaymentTermException", commandBuilder, syncTaskProvider)
+            : base("CRMCampaignProductException", commandBuilder, syncTaskProvider)
         {
         }
 
@@ -63,6 +63,7 @@ namespace ralmelio.data
             i.DataQuery.AddColumnItem("Level3Value", entity.ValorNivel3);
 
             i.DataQuery.AddColumnItem("CRMCampaignID", entity.CampanhaCRM.ID);
+            i.DataQuery.AddColumnItem("ProductID", entity.Produto?.ID);
 
             i.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
         }

@@ -291,8 +291,8 @@ namespace ralmelio.data
             table.DataQuery.AddColumnItem("ProductID", entity.Produto?.ID);
             table.DataQuery.AddColumnItem("ProductVariantID", entity.Variante?.ID);
             table.DataQuery.AddColumnItem("Qtty", entity.Quantidade);
-            table.DataQuery.AddColumnItem("LastIn", entity.UltimaEntrada?.CriadoEm);
-            table.DataQuery.AddColumnItem("LastOut", entity.UltimaSaida?.CriadoEm);
+            table.DataQuery.AddColumnItem("LastIn", entity.UltimaEntrada?.Emissao);
+            table.DataQuery.AddColumnItem("LastOut", entity.UltimaSaida?.Emissao);
 
             table.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);
 

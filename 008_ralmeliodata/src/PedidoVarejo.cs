@@ -502,7 +502,7 @@ namespace ralmelio.data
             {
                 if (item.ID == Guid.Empty)
                     item.ID = Guid.NewGuid();
-                command = CommandBuilder.AddTableFragment("RetailOrderItem", ChangeKind);
+                command = CommandBuilder.AddTableFragment("RetailOrderItem", GetChangeKindFor("RetailOrderItem", item.ID));
                 command.DataQuery.AddColumnItem("ID", item.ID, true);
                 command.DataQuery.AddColumnItem("RetailOrderID", entity.ID);
                 command.DataQuery.AddColumnItem("Sequence", item.Sequencia);

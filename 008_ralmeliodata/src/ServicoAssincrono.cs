@@ -197,6 +197,7 @@ namespace ralmelio.data
             tableFragment.DataQuery.AddColumnItem("ID", entity.ID, true);
             tableFragment.DataQuery.AddColumnItem("Name", entity.Nome);
             tableFragment.DataQuery.AddColumnItem("Description", entity.Descricao);
+            tableFragment.DataQuery.AddColumnItem("AssemblyName", entity.NomeAssembly);
             tableFragment.DataQuery.AddColumnItem("CreatedOn", entity.CriadoEm);
             tableFragment.DataQuery.AddColumnItem("Active", entity.Ativo);
             tableFragment.DataQuery.AddColumnItem("LastEventID", entity.UltimoEvento?.ID);

@@ -137,6 +137,36 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void Estoque_SavedAgainAsItCameBack_KeepsItsLastEntryDate()
+        {
+            var code = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var produto = Guid.NewGuid();
+            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", produto, ralmelio.data.Classe.Get("Product"), code);
+            site.Execute("insert into [Product] ([ID]) values (@p0)", produto);
+            site.Execute("insert into [ProductVariant] ([ID], [ProductID], [Code]) values (@p0, @p1, 'V1')", Guid.NewGuid(), produto);
+
+            var estoque = new Estoque { ID = Guid.NewGuid(), Filial = new Filial { Empresa = new Empresa { Codigo = "L1" } }, Produto = new Produto { Codigo = code }, Variante = new Variante { Codigo = "V1" }, Quantidade = 3, UltimaEntrada = new Entrada { Emissao = new DateTime(2026, 12, 1) }, Posicoes = new List<PosicaoEstoque>() };
+            foreach (var vez in new[] { 1, 2 })
+            {
+                var saved = site.Post<ItemChange<Estoque>>("/Estoque/SaveAsync", new ItemChange<Estoque> { EntityID = estoque.ID, ChangeKind = ChangeKind.Insert, Entity = estoque, SyncIdentification = new ServicoIntegracaoOrigemDestino { Codigo = "L1", Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, RegistrosPacote = 10 } });
+                Assert.True(saved.StatusProcess == StatusProcess.Success, saved.ErrorMessage);
+                Assert.Equal(new DateTime(2026, 12, 1), saved.Entity.UltimaEntrada.Emissao);
+                estoque = saved.Entity;
+                estoque.Filial.Empresa.Codigo = "L1";
+                estoque.Posicoes = new List<PosicaoEstoque>();
+            }
+        }
+
+        [Fact]
+        public void TabelaPreco_SentWithoutAName_IsRefused()
+        {
+            var id = Guid.NewGuid();
+            var saved = site.Post<ItemChange<TabelaPreco>>("/TabelaPreco/SaveAsync", new ItemChange<TabelaPreco> { EntityID = id, ChangeKind = ChangeKind.Insert, Entity = new TabelaPreco { ID = id, Codigo = "T" + id.ToString("N").Substring(0, 8), Nome = "" } });
+            Assert.Contains("nome da tabela de preço", saved.ErrorMessage);
+            Assert.Equal(0, Convert.ToInt32(site.Execute("select count(0) from [Object] where [ID] = @p0", id)));
+        }
+
+        [Fact]
         public void HelpPage_ListsTheApiActions()
         {
             var index = site.Send(HttpMethod.Get, "/Help", null, null);

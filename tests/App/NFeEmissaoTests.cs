@@ -34,6 +34,25 @@ namespace ralmelio.tests.App
         }
 
         [Fact]
+        public void Save_WithANatureButNoFiscalGroup_TakesTheNaturesGroup()
+        {
+            var grupo = site.Ok("/GrupoFiscalOperacao/GetAll")[0];
+            var natureza = (JObject)site.Ok("/NaturezaOperacao/PrepareNew");
+            natureza["Codigo"] = natureza["Nome"] = "G" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            natureza["GrupoFiscalOperacao"] = grupo;
+            var empresa = new entities.Empresa { ID = Guid.NewGuid() };
+            var nota = site.Ok("/NotaFiscal/Save", new
+            {
+                item = new entities.NotaFiscal
+                {
+                    ID = Guid.NewGuid(), Nome = "Nota Fiscal", NumeroModeloFiscal = "55", Emitente = empresa, Destinatario = empresa, TipoMovimentacao = entities.IndicadorTipoMovimentacao.Saída, TipoFrete = entities.TipoFrete.SemFrete, Origem = entities.NotaFiscalOrigem.Importada,
+                    NaturezaOperacao = new entities.NaturezaOperacao { ID = (Guid)site.Ok("/NaturezaOperacao/Save", new { item = natureza })["ID"] }, Itens = new List<entities.ItemNotaFiscal>()
+                }
+            });
+            Assert.Equal(grupo.Value<string>("Codigo"), nota["GrupoFiscalOperacao"].Value<string>("Codigo"));
+        }
+
+        [Fact]
         public void EnviarEmissaoSefaz_ItensSemNcmUnidadeECstDeEmitenteSemIE_SaemComOsPadroesEAutoriza()
         {
             // The emitting branch, without a state registration (IE), as the back office saves it.

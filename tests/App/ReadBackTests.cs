@@ -49,6 +49,11 @@ namespace ralmelio.tests.App
             });
             var pagamentos = site.Ok("/PedidoVarejo/GetAllPagamento", new { filtro = new { PedidoVarejo = new { ID = pedido } } });
             Assert.Equal(new[] { 110m }, pagamentos.Select(a => a.Value<decimal>("Valor")));
+
+            var salvo = site.Ok("/PedidoVarejo/Get", new { id = pedido });
+            ((JArray)salvo["Itens"]).Add(JObject.FromObject(new { Sequencia = 3, Quantidade = 1, ValorTotal = 10m }));
+            site.Ok("/PedidoVarejo/Save", new { item = salvo });
+            Assert.Equal(new[] { 1, 2, 3 }, site.Ok("/PedidoVarejo/Get", new { id = pedido })["Itens"].Select(i => i.Value<int>("Sequencia")).OrderBy(s => s));
         }
 
         [Theory]

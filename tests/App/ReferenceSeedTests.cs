@@ -102,6 +102,10 @@ namespace ralmelio.tests.App
             Assert.Contains("não pode ser igual", site.Post("/Saida/Save", new { item = saida }).Value<string>("Message"));
             saida["Destinatario"] = new JObject { ["ID"] = fornecedor["ID"] };
             saida = site.Ok("/Saida/Save", new { item = saida });
+            Assert.Equal(ralmelio.tests.Database.DatabaseFixture.Administrador, (Guid)saida["CriadoPor"]["ID"]);
+            var codigo = saida.Value<string>("Codigo");
+            Assert.Equal(1, site.Ok("/Saida/Count", new { chaves = codigo, filtroAte = new { CriadoEm = DateTime.Today.AddDays(1) } }).Value<int>());
+            Assert.Empty(site.Ok("/Saida/GetAll", new { chaves = codigo, filtroDe = new { CriadoEm = DateTime.Today.AddDays(1) } }));
             Assert.True(saida.Value<bool>("IndicaDevolucao"));
             Assert.False(saida.Value<bool>("IndicaTransferencia"));
             Assert.Equal(2, ((JArray)saida["Itens"]).Count);

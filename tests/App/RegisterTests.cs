@@ -203,6 +203,7 @@ namespace ralmelio.tests.App
             Assert.Equal(1, site.Ok("/TipoLancamentoCaixa/Count", new { chaves = k, ativo = true }).Value<int>());
 
             Assert.Equal(new[] { "MARCA-L1", "VENDA-L1" }, site.Ok("/ServicoIntegracao/GetAll", new { chaves = "L1" }).Select(s => (string)s["Codigo"]).OrderBy(c => c));
+            Assert.Equal(new[] { "VENDA-L1" }, site.Ok("/ServicoIntegracao/GetAll", new { chaves = "L1", sortExpression = "Codigo desc", skip = 0, take = 1 }).Select(s => (string)s["Codigo"]));
             Assert.Contains("L1", site.Ok("/ServicoIntegracao/GetAllLoja", new { chaves = "L1" }).Select(s => (string)s["Codigo"]));
             Assert.Empty(site.Ok("/ServicoIntegracao/GetAllLoja", new { chaves = k }));
         }

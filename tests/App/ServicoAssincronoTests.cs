@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using entities = ralmelio.entities;
@@ -23,7 +24,7 @@ namespace ralmelio.tests.App
             foreach (var n in new[] { 1, 2 })
             {
                 var id = Guid.NewGuid();
-                site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = id, Codigo = codigo + n, Nome = "Serviço " + n, Descricao = "Importação " + n, Ativo = true } });
+                site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = id, Codigo = codigo + n, Nome = "Serviço " + n, Descricao = "Importação " + n, NomeAssembly = "ralmelio.jobs", Ativo = true } });
                 var item = (JObject)site.Ok("/ServicoAssincrono/Get", new { id });
                 item["Nome"] = "Serviço " + n + " alterado";
                 item["Execucao"]["Intervalo"]["Minuto"] = 15;
@@ -32,6 +33,7 @@ namespace ralmelio.tests.App
                 var salvo = site.Ok("/ServicoAssincrono/Get", new { id });
                 Assert.Equal("Serviço " + n + " alterado", salvo.Value<string>("Nome"));
                 Assert.Equal("Importação " + n, salvo.Value<string>("Descricao"));
+                Assert.Equal("ralmelio.jobs", salvo.Value<string>("NomeAssembly"));
                 Assert.Equal(15, salvo["Execucao"]["Intervalo"].Value<int>("Minuto"));
             }
         }
@@ -53,7 +55,10 @@ namespace ralmelio.tests.App
         public void GetAllECount_PorChaves_AchamServicoSemDescricao()
         {
             var codigo = "SA" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = Guid.NewGuid(), Codigo = codigo, Nome = "Serviço", Ativo = true } });
+            foreach (var n in new[] { "", "2" })
+                site.Ok("/ServicoAssincrono/Save", new { item = new entities.ServicoAssincrono { ID = Guid.NewGuid(), Codigo = codigo + n, Nome = "Serviço", Ativo = true } });
+            Assert.Equal(new[] { codigo + "2" }, site.Ok("/ServicoAssincrono/GetAll", new { chaves = codigo, sortExpression = "Codigo desc", skip = 0, take = 1 }).Select(s => (string)s["Codigo"]));
+            codigo += "2";
 
             Assert.Equal(1, site.Ok("/ServicoAssincrono/Count", new { chaves = codigo }).Value<int>());
             Assert.Equal(codigo, (string)Assert.Single(site.Ok("/ServicoAssincrono/GetAll", new { chaves = codigo }))["Codigo"]);

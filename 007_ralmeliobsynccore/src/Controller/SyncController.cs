@@ -188,10 +188,10 @@ namespace ralmelio.bsynccore.Controller
                     {
                         // This random 60–999 second wait spreads out retries after a failure.
                         Thread.Sleep(new TimeSpan(0, 0, new Random().Next(60, 1000)));
-                        _jobRun.ConfigService.UltimoEvento.Mensagem = "Processo Concluído com êxito.";
-                        _jobRun.ConfigService.UltimoEvento.Status = EventoServicoIntegracaoStatus.Concluido;
+                        _jobRun.ConfigService.UltimoEvento.Mensagem = "Processo concluído com exceções críticas.";
+                        _jobRun.ConfigService.UltimoEvento.Status = EventoServicoIntegracaoStatus.ConcluidoComErroCritico;
 
-                        await this.SalvarService(authTokenCore.TokenAccess, _jobRun.ConfigService);
+                        await this.SalvarService(authTokenCore?.TokenAccess, _jobRun.ConfigService);
 
                         // A closed underlying connection is detected by its message text at up to
                         // three exception levels. After a short wait the method returns, which
