@@ -24,11 +24,13 @@ namespace ralmelio.biz
 		public override Guid Credentials
 		{
 			get => _data.Credentials;
-			set
-			{
-				_data.Credentials = value;
-				_data.SubcategoriaFinanceira.Credentials = value;
-			}
+			set => SetCredentials(_data, value);
+		}
+
+		internal static void SetCredentials(data.CategoriaFinanceira data, Guid value)
+		{
+			data.Credentials = value;
+			data.SubcategoriaFinanceira.Credentials = value;
 		}
 
 		/// <summary>

@@ -21,12 +21,7 @@ namespace ralmelio.biz
         public override Guid Credentials
         {
             get => _data.Credentials;
-            set
-            {
-                _data.Credentials = value;
-                _data.ItemSaida.Credentials = value;
-                _data.ItemSaida.PosicaoSaida.Credentials = value;
-            }
+            set => Saida.SetCredentials(_data, value);
         }
 
         /// <summary>

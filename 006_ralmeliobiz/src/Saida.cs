@@ -18,12 +18,14 @@ namespace ralmelio.biz
         public override Guid Credentials
         {
             get => _data.Credentials;
-            set
-            {
-                _data.Credentials = value;
-                _data.ItemSaida.Credentials = value;
-                _data.ItemSaida.PosicaoSaida.Credentials = value;
-            }
+            set => SetCredentials(_data, value);
+        }
+
+        internal static void SetCredentials(data.Saida data, Guid value)
+        {
+            data.Credentials = value;
+            data.ItemSaida.Credentials = value;
+            data.ItemSaida.PosicaoSaida.Credentials = value;
         }
 
         public Saida(ralmelio.data.Saida data)

@@ -17,11 +17,7 @@ namespace ralmelio.biz
         public override Guid Credentials
         {
             get => _data.Credentials;
-            set
-            {
-                _data.Credentials = value;
-                _data.SubcategoriaFinanceira.Credentials = value;
-            }
+            set => CategoriaFinanceira.SetCredentials(_data, value);
         }
 
         public SubcategoriaFinanceira(ralmelio.data.CategoriaFinanceira data)

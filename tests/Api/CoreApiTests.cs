@@ -88,13 +88,19 @@ namespace ralmelio.tests.Api
             Assert.Equal(0, Convert.ToInt32(site.Execute("select count(0) from [Object] where [ID] = @p0", id)));
         }
 
+        /// <summary>A register of that class with the given code, stored as its Object row and its class table's row.</summary>
+        void Register(string tabela, Guid id, string code)
+        {
+            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", id, ralmelio.data.Classe.Get(tabela), code);
+            site.Execute($"insert into [{tabela}] ([ID]) values (@p0)", id);
+        }
+
         [Fact]
         public void TipoEntradaSaida_SentWithItsCfopCodes_PointsAtThoseNaturezas()
         {
             var code = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var natureza = Guid.NewGuid();
-            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", natureza, ralmelio.data.Classe.Get("TaxOperation"), code);
-            site.Execute("insert into [TaxOperation] ([ID]) values (@p0)", natureza);
+            Register("TaxOperation", natureza, code);
 
             var id = Guid.NewGuid();
             var saved = site.Post<ItemChange<TipoEntradaSaida>>("/TipoEntradaSaida/SaveAsync", new ItemChange<TipoEntradaSaida>
@@ -114,11 +120,7 @@ namespace ralmelio.tests.Api
         {
             var code = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
             foreach (var tabela in new[] { "InvoiceSerie", "TaxOperation" })
-            {
-                var referencia = Guid.NewGuid();
-                site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", referencia, ralmelio.data.Classe.Get(tabela), code);
-                site.Execute($"insert into [{tabela}] ([ID]) values (@p0)", referencia);
-            }
+                Register(tabela, Guid.NewGuid(), code);
 
             var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
             foreach (var id in ids)
@@ -141,8 +143,7 @@ namespace ralmelio.tests.Api
         {
             var code = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var produto = Guid.NewGuid();
-            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", produto, ralmelio.data.Classe.Get("Product"), code);
-            site.Execute("insert into [Product] ([ID]) values (@p0)", produto);
+            Register("Product", produto, code);
             site.Execute("insert into [ProductVariant] ([ID], [ProductID], [Code]) values (@p0, @p1, 'V1')", Guid.NewGuid(), produto);
 
             var estoque = new Estoque { ID = Guid.NewGuid(), Filial = new Filial { Empresa = new Empresa { Codigo = "L1" } }, Produto = new Produto { Codigo = code }, Variante = new Variante { Codigo = "V1" }, Quantidade = 3, UltimaEntrada = new Entrada { Emissao = new DateTime(2026, 12, 1) }, Posicoes = new List<PosicaoEstoque>() };
