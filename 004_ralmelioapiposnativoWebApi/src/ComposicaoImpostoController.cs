@@ -180,7 +180,7 @@ namespace ralmelio.apiposnativo.WebApi
                 // by code.
                 var entity = await Task.Run(() => biz.Save(item.Entity));
                 var cl = entity;
-                foreach (var iitens in item.Entity?.Itens)
+                foreach (var iitens in item.Entity?.Itens ?? new List<ralmelio.entities.ItemComposicaoImposto>())
                 {
                     // The composition ID is looked up again from Codigo, so the header saved above
                     // must be findable by that code. Imposto is replaced by an object holding only

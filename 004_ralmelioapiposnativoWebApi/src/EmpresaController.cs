@@ -567,8 +567,8 @@ namespace ralmelio.apiposnativo.WebApi
         /// <summary>
         /// Deletes the addresses recorded in ListEndereco, then marks the item Error (Rejected for a
         /// "FOREIGN KEY" message) with the
-        /// original exception. Only AggregateException is caught, and its text is appended to the
-        /// original. Any other exception from Delete leaves this method.
+        /// original exception. An exception from Delete is caught too, and its text is appended to
+        /// the original.
         /// </summary>
         private ItemChange<Empresa> ResponseTrtResponseCriticalItem(ItemChange<Empresa> item, Exception ex)
         {
@@ -583,7 +583,7 @@ namespace ralmelio.apiposnativo.WebApi
                 item.StackTrace = ex.StackTrace;
                 return item;
             }
-            catch (AggregateException aex)
+            catch (Exception aex)
             {
                 item.StatusProcess = ex.Message.Contains("FOREIGN KEY") ? StatusProcess.Rejected : StatusProcess.Error;
                 item.ErrorMessage = ex.Message + aex.Message;
@@ -609,7 +609,7 @@ namespace ralmelio.apiposnativo.WebApi
                 item.StackTrace = ex.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
-            catch (AggregateException aex)
+            catch (Exception aex)
             {
                 item.StatusProcess = StatusProcess.Error;
                 item.ErrorMessage = ex.Message + aex.Message;
@@ -635,7 +635,7 @@ namespace ralmelio.apiposnativo.WebApi
                 item.StackTrace = ex.StackTrace;
                 return item;
             }
-            catch (AggregateException aex)
+            catch (Exception aex)
             {
                 item.StatusProcess = StatusProcess.Rejected;
                 item.ErrorMessage = ex.Message + aex.Message;
@@ -660,7 +660,7 @@ namespace ralmelio.apiposnativo.WebApi
                 item.StackTrace = ex.StackTrace;
                 return Request.CreateResponse(HttpStatusCode.OK, item);
             }
-            catch (AggregateException aex)
+            catch (Exception aex)
             {
                 item.StatusProcess = StatusProcess.Rejected;
                 item.ErrorMessage = ex.Message + aex.Message;

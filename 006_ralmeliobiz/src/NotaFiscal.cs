@@ -364,15 +364,11 @@ namespace ralmelio.biz
             if (xmlTransp == null)
                 throw new BusinessException("Não foi possível dentificar a sessão 'transp' no Xml enviado. Verifique se é o arquivo correto e tente novamente.");
 
-            // The carrier and volume sections are required too. XML without them is refused even
-            // if it is otherwise complete.
+            // The carrier and volume sections are optional (an invoice without freight has
+            // neither); without them their values stay empty.
             var xmlTransporta = (System.Xml.XmlElement) document.GetElementsByTagName("transporta")[0];
-            if (xmlTransporta == null)
-                throw new BusinessException("Não foi possível dentificar a sessão 'transporta' no Xml enviado. Verifique se é o arquivo correto e tente novamente.");
 
             var xmlVol = (System.Xml.XmlElement) document.GetElementsByTagName("vol")[0];
-            if (xmlVol == null)
-                throw new BusinessException("Não foi possível dentificar a sessão 'vol' no Xml enviado. Verifique se é o arquivo correto e tente novamente.");
 
             var xmlTotal = (System.Xml.XmlElement) document.GetElementsByTagName("total")[0];
             if (xmlTotal == null)
@@ -396,12 +392,12 @@ namespace ralmelio.biz
             var protocolo = xmlInfProt.GetElementsByTagName("nProt")[0]?.InnerText;
             var dataAutorizacao = xmlInfProt.GetElementsByTagName("dhRecbto")[0]?.InnerText.ToDateTime();
             var modalidadeFrete = xmlTransp.GetElementsByTagName("modFrete")[0]?.InnerText;
-            var cnpjTransportador = xmlTransporta.GetElementsByTagName("CNPJ")[0]?.InnerText;
-            var volumeQtd = xmlVol.GetElementsByTagName("qVol")[0]?.InnerText;
-            var volumeTipo = xmlVol.GetElementsByTagName("esp")[0]?.InnerText;
-            var volumeMarca = xmlVol.GetElementsByTagName("marca")[0]?.InnerText;
-            var pesoLiquido = xmlVol.GetElementsByTagName("pesoL")[0]?.InnerText;
-            var pesoBruto = xmlVol.GetElementsByTagName("pesoB")[0]?.InnerText;
+            var cnpjTransportador = xmlTransporta?.GetElementsByTagName("CNPJ")[0]?.InnerText;
+            var volumeQtd = xmlVol?.GetElementsByTagName("qVol")[0]?.InnerText;
+            var volumeTipo = xmlVol?.GetElementsByTagName("esp")[0]?.InnerText;
+            var volumeMarca = xmlVol?.GetElementsByTagName("marca")[0]?.InnerText;
+            var pesoLiquido = xmlVol?.GetElementsByTagName("pesoL")[0]?.InnerText;
+            var pesoBruto = xmlVol?.GetElementsByTagName("pesoB")[0]?.InnerText;
             var totalDesconto = xmlTotal.GetElementsByTagName("vDesc")[0]?.InnerText;
             var totalSeguro = xmlTotal.GetElementsByTagName("vSeg")[0]?.InnerText;
             var totalFrete = xmlTotal.GetElementsByTagName("vFrete")[0]?.InnerText;
@@ -417,7 +413,7 @@ namespace ralmelio.biz
             // only the CNPJ is used, so the invoice keeps the CNPJ but has an empty ID.
             var empEmitente = emp.GetAll("", new entities.Empresa { CNPJ = cnpjEmitente }).FirstOrDefault();
             var empDestinatario = emp.GetAll("", new entities.Empresa { CNPJ = cnpjDestinatario }).FirstOrDefault();
-            var empTransportador = emp.GetAll("", new entities.Empresa { CNPJ = cnpjTransportador }).FirstOrDefault();
+            var empTransportador = cnpjTransportador.ToHasValue() ? emp.GetAll("", new entities.Empresa { CNPJ = cnpjTransportador }).FirstOrDefault() : null;
 
             if (!(empEmitente?.CNPJ).ToHasValue())
                 empEmitente = new entities.Empresa { CNPJ = cnpjEmitente };
@@ -546,9 +542,8 @@ namespace ralmelio.biz
                 var cfopProduto = xmlDet.GetElementsByTagName("CFOP")[0]?.InnerText;
                 var uComProduto = xmlDet.GetElementsByTagName("uCom")[0]?.InnerText;
                 // Dots are turned into commas before conversion, so the parse expects a comma as
-                // the decimal separator. Quantity is read as an integer, so "2.0000" becomes
-                // "2,0000" before ToInt32.
-                var qCom = (xmlDet.GetElementsByTagName("qCom")[0]?.InnerText?.Replace(".", ",")).ToInt32();
+                // the decimal separator. Quantity keeps its fraction: "2.5000" is 2.5.
+                var qCom = (xmlDet.GetElementsByTagName("qCom")[0]?.InnerText?.Replace(".", ",")).ToDouble();
                 var vUnCom = (xmlDet.GetElementsByTagName("vUnCom")[0]?.InnerText?.Replace(".", ",")).ToDecimal();
                 var vProd = (xmlDet.GetElementsByTagName("vProd")[0]?.InnerText?.Replace(".", ",")).ToDecimal();
                 var eanTrib = xmlDet.GetElementsByTagName("cEANTrib")[0]?.InnerText;
@@ -670,9 +665,10 @@ namespace ralmelio.biz
                 nfe.Itens.Add(item);
             }
 
-            // Totals are recomputed from the items and override vNF read from the XML. ValorTotal
-            // and ValorItens end up equal, and discount, insurance and freight are not subtracted.
-            nfe.ValorTotal = nfe.Itens.Sum(a => a.ValorTotal);
+            // Quantity and the items' value are summed from the items. The total stays vNF read
+            // from the XML, net of discount and with freight and insurance; the items' sum stands
+            // only where the XML has no vNF.
+            nfe.ValorTotal = totalItens.ToDecimal(nfe.Itens.Sum(a => a.ValorTotal) ?? 0);
             nfe.Quantidade = (float)nfe.Itens.Sum(a => a.Quantidade);
             nfe.ValorItens = nfe.Itens.Sum(a => a.ValorTotal);
 

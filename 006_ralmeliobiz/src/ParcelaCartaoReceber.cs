@@ -108,13 +108,14 @@ namespace ralmelio.biz
         }
 
         /// <summary>
-        /// Appends one more instalment to the card sale, numbered after the instalments not marked
-        /// deleted. Its values start at zero and are set later by Prepare.
+        /// Appends one more instalment to the card sale, numbered after the highest instalment not
+        /// marked deleted. Its values start at zero and are set later by Prepare.
         /// </summary>
         public entities.CartaoReceber PrepareNew(entities.CartaoReceber cartao)
         {
-            // Deleted instalments are not counted, so their numbers can be given out again.
-            int numeroParcelas = (cartao.Parcelas ?? new List<entities.ParcelaCartaoReceber>()).Count(a => !a.Deleted);
+            // Deleted instalments are passed over, so a deleted last number is given out again,
+            // while one deleted in the middle leaves its number unused.
+            int numeroParcelas = (cartao.Parcelas ?? new List<entities.ParcelaCartaoReceber>()).Where(a => !a.Deleted).Select(a => a.Parcela.ToInt32()).DefaultIfEmpty(0).Max();
             DateTime vencimentoOriginal = default(DateTime);
             DateTime vencimento = default(DateTime);
 
@@ -144,7 +145,9 @@ namespace ralmelio.biz
                 Descricao = string.Empty,
                 IndicaConciliado = false,
                 Ativo = true,
-                Cartao = cartao,
+                // The card by its ID and fee rate, which Prepare and the settlements read: the whole card
+                // would hold this instalment in its own list, a loop that the screen's answer can't carry.
+                Cartao = new entities.CartaoReceber { ID = cartao.ID, PercentualTaxa = cartao.PercentualTaxa },
                 IndicaRestrito = cartao.IndicaRestrito,
                 ValorOriginal = 0,
                 ValorLiquidado = 0,

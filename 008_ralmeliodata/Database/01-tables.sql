@@ -655,6 +655,7 @@ create table [CollectionOfProduct] (
     [AllowedToB2C] bit,
     [AllowedToSFA] bit,
     [AllowedToB2B] bit,
+    [AllowedToCatalog] bit,
     [Season] int
 )
 GO

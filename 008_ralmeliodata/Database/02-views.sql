@@ -1087,7 +1087,7 @@ select
     t1.[AllowedToB2C] as [CanalVenda.LojaVirtual],
     t1.[AllowedToSFA] as [CanalVenda.AFV],
     t1.[AllowedToB2B] as [CanalVenda.B2B],
-    cast(null as bit) as [CanalVenda.Catalogo],
+    t1.[AllowedToCatalog] as [CanalVenda.Catalogo],
     o.[ClassID] as [Classe.ID],
     r1.[Name] as [Classe.Nome],
     r1.[Title] as [Classe.Titulo],
@@ -3582,8 +3582,6 @@ select
     t0.[CancelledAmount] as [Cancelamento.Valor],
     t0.[CancelledReason] as [Cancelamento.Motivo],
     t0.[CancelledOn] as [Cancelamento.Em],
-    cast(null as nvarchar(max)) as [OperadorCaixa.Codigo],
-    cast(null as nvarchar(max)) as [OperadorCaixa.Nome],
     t0.[CashRegisterEntryTypeID] as [Tipo.ID],
     r5.[Code] as [Tipo.Codigo],
     r5.[Name] as [Tipo.Nome]

@@ -174,12 +174,10 @@ namespace ralmelio.data
 
         public override void BuildDeleteCommand(entities.CategoriaFinanceira entity)
         {
-            if (this.SubcategoriaFinanceira != null)
-            {
-                entity.Subcategorias = this.GetAll(null, new entities.CategoriaFinanceira() { CategoriaSuperior = new entities.CategoriaFinanceira() { ID = entity.ID } }, null, null, null);
-                foreach (var item in entity.Subcategorias ?? new List<entities.CategoriaFinanceira>())
-                    this.SubcategoriaFinanceira.BuildDeleteCommand(item); // elimina as contas filhas
-            }
+            entity.Subcategorias = this.GetAll(null, new entities.CategoriaFinanceira() { CategoriaSuperior = new entities.CategoriaFinanceira() { ID = entity.ID } }, null, null, null);
+            // elimina as contas filhas; o helper das filhas, que não tem o seu, elimina as netas por si mesmo
+            foreach (var item in entity.Subcategorias ?? new List<entities.CategoriaFinanceira>())
+                (this.SubcategoriaFinanceira ?? this).BuildDeleteCommand(item);
             // remove a entidade
             base.BuildDeleteCommand(entity);
         }

@@ -126,6 +126,7 @@ namespace ralmelio.data
             fragment.DataQuery.AddColumnItem("AllowedToB2C", entity.CanalVenda?.LojaVirtual ?? false);
             fragment.DataQuery.AddColumnItem("AllowedToSFA", entity.CanalVenda?.AFV ?? false);
             fragment.DataQuery.AddColumnItem("AllowedToB2B", entity.CanalVenda?.B2B ?? false);
+            fragment.DataQuery.AddColumnItem("AllowedToCatalog", entity.CanalVenda?.Catalogo ?? false);
             fragment.DataQuery.AddColumnItem("Season", (int)entity.Temporada.ToEnum<Temporada>(Temporada.Todas));
 
             fragment.DataQuery.AddWhereItem(new PairColumnValue("ID", entity.ID), Conditional.Equal);

@@ -109,8 +109,8 @@ namespace ralmelio.data
                     if (filtro.OperadorCaixa.Contato != null)
                     {
                         if (filtro.OperadorCaixa.Contato.ID != Guid.Empty) where += string.Format(" and [OperadorCaixa.Contato.ID] = '{0}'", filtro.OperadorCaixa.Contato.ID);
-                        if (!string.IsNullOrWhiteSpace(filtro.OperadorCaixa.Contato.Codigo)) where += string.Format(" and [OperadorCaixa.Codigo] like '{0}%'", SqlEscape(filtro.OperadorCaixa.Contato.Codigo));
-                        if (!string.IsNullOrWhiteSpace(filtro.OperadorCaixa.Contato.Nome)) where += string.Format(" and [OperadorCaixa.Nome] like '{0}'", SqlEscape(filtro.OperadorCaixa.Contato.Nome.ToSqlSearchKey()));
+                        if (!string.IsNullOrWhiteSpace(filtro.OperadorCaixa.Contato.Codigo)) where += string.Format(" and [OperadorCaixa.Contato.Codigo] like '{0}%'", SqlEscape(filtro.OperadorCaixa.Contato.Codigo));
+                        if (!string.IsNullOrWhiteSpace(filtro.OperadorCaixa.Contato.Nome)) where += string.Format(" and [OperadorCaixa.Contato.Nome] like '{0}'", SqlEscape(filtro.OperadorCaixa.Contato.Nome.ToSqlSearchKey()));
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(filtro.Historico)) where += string.Format(" and [Historico] like '{0}'", SqlEscape(filtro.Historico.ToSqlSearchKey()));
@@ -122,12 +122,12 @@ namespace ralmelio.data
                 }
 
                 if (!string.IsNullOrWhiteSpace(filtro.PeriodoFechamento)) where += string.Format(" and [PeriodoFechamento] = '{0}'", SqlEscape(filtro.PeriodoFechamento));
-                if (filtro.Valor.HasValue) where += string.Format(" and [Valor] = '{0}'", filtro.Valor);
+                if (filtro.Valor.HasValue) where += string.Format(" and [Valor] = '{0}'", filtro.Valor.ToSqlString());
                 if (filtro.Cancelamento != null)
                 {
                     if(filtro.Cancelamento.Em.HasValue) where += string.Format(" and [Cancelamento.Em] between '{0}' and '{1}'", filtro.Cancelamento.Em.Value.Date.ToSqlString(), filtro.Cancelamento.Em.Value.Date.AddDays(1).AddMilliseconds(-1).ToSqlString());
                     if (!string.IsNullOrWhiteSpace(filtro.Cancelamento.Motivo)) where += string.Format(" and [Cancelamento.Motivo] like '{0}'", SqlEscape(filtro.Cancelamento.Motivo.ToSqlSearchKey()));
-                    if (filtro.Cancelamento.Valor.HasValue) where += string.Format(" and [Cancelamento.Valor] = '{0}'", filtro.Cancelamento.Valor);
+                    if (filtro.Cancelamento.Valor.HasValue) where += string.Format(" and [Cancelamento.Valor] = '{0}'", filtro.Cancelamento.Valor.ToSqlString());
                 }
                 
             }

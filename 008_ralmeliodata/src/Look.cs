@@ -85,7 +85,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao + coalesce([Lookbook.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Lookbook.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {

@@ -86,7 +86,7 @@ namespace ralmelio.data
             string where = string.Empty;
 
             if (!string.IsNullOrWhiteSpace(chaves))
-                where += " and (Codigo + Nome + Descricao + coalesce([Marca.Nome], '') + coalesce([Colecao.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
+                where += " and (Codigo + Nome + coalesce(Descricao, '') + coalesce([Marca.Nome], '') + coalesce([Colecao.Nome], '') like '" + chaves.ToSqlSearchKey() + "')";
 
             if (filtro != null)
             {

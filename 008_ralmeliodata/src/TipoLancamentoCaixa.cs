@@ -60,7 +60,7 @@ namespace ralmelio.data
                 if (!string.IsNullOrWhiteSpace(filtro.Nome)) where += string.Format(" and [Nome] like '{0}'", filtro.Nome.ToSqlSearchKey());
                 if (!string.IsNullOrWhiteSpace(filtro.Descricao)) where += string.Format(" and [Descricao] like '{0}'", filtro.Descricao.ToSqlSearchKey());
                 if (filtro.Ativo.HasValue) where += string.Format(" and [Ativo] = '{0}'", filtro.Ativo.Value);
-                if (filtro.TipoMovimentacao.HasValue) where += string.Format(" and [TipoMovimentacao] = '{0}'", filtro.TipoMovimentacao.Value);
+                if (filtro.TipoMovimentacao.HasValue) where += string.Format(" and [TipoMovimentacao] = '{0}'", (int)filtro.TipoMovimentacao.Value);
             }
 
             if (!string.IsNullOrWhiteSpace(where))

@@ -119,6 +119,25 @@ namespace ralmelio.tests.Api
         }
 
         [Fact]
+        public void ComposicaoImposto_FromTheCoreWithoutItems_IsSavedAtTheStore()
+        {
+            var id = Guid.NewGuid();
+            var code = "N" + id.ToString("N").Substring(0, 8);
+            var natureza = Guid.NewGuid();
+            site.Execute("insert into [Object] ([ID], [ClassID], [Code], [Name], [Active]) values (@p0, @p1, @p2, @p2, 1)", natureza, ralmelio.data.Classe.Get("TaxOperation"), code);
+            site.Execute("insert into [TaxOperation] ([ID]) values (@p0)", natureza);
+            var saved = site.Post<ItemChange<ComposticaoImposto>>("/ComposicaoImposto/SaveAsync", new ItemChange<ComposticaoImposto>
+            {
+                EntityID = id,
+                ChangeKind = ChangeKind.Insert,
+                Entity = new ComposticaoImposto { ID = id, Codigo = code, Nome = "Composição " + code, Criterios = new ComposticaoImpostoCriterios { NaturezaOperacao = new NaturezaOperacao { Codigo = code } } },
+                SyncIdentification = new ServicoIntegracaoOrigemDestino { Tipo = ServicoIntegracaoTipoOrigemDestino.Loja, Codigo = "L1", RegistrosPacote = 10 },
+            });
+            Assert.True(saved.StatusProcess == StatusProcess.Success, saved.ErrorMessage);
+            Assert.Equal(ralmelio.data.Classe.Get("TaxComposition"), saved.ClassID);
+        }
+
+        [Fact]
         public void VendaVarejo_DeleteAsync_RemovesTheSale()
         {
             var id = SaleAtTheStore();

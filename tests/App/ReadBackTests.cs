@@ -26,9 +26,10 @@ namespace ralmelio.tests.App
         public void Colecao_NaturezaOperacao_PedidoVarejo_ReadBackWhatWasSaved()
         {
             var chave = Chave("C");
-            site.Ok("/Colecao/Save", new { item = new { Nome = chave + " A", Ativo = true, Temporada = 0 } });
+            var colecao = site.Ok("/Colecao/Save", new { item = new { Nome = chave + " A", Ativo = true, Temporada = 0, CanalVenda = new { Catalogo = true } } })["ID"];
             site.Ok("/Colecao/Save", new { item = new { Nome = chave + " B", Ativo = true, Temporada = 0 } });
             Assert.Equal(2, site.Ok("/Colecao/Count", new { chaves = chave, temporada = 0 }).Value<int>());
+            Assert.True(site.Ok("/Colecao/Get", new { id = colecao })["CanalVenda"].Value<bool>("Catalogo"));
 
             var natureza = (JObject)site.Ok("/NaturezaOperacao/PrepareNew");
             natureza["Nome"] = chave;
@@ -37,18 +38,22 @@ namespace ralmelio.tests.App
             var id = site.Ok("/NaturezaOperacao/Save", new { item = natureza })["ID"];
             Assert.Equal(1, site.Ok("/NaturezaOperacao/Get", new { id })["Mercado"].Value<int>());
 
+            var empresa = (JObject)site.Ok("/Empresa/PrepareNew");
+            empresa["Codigo"] = empresa["Nome"] = empresa["RazaoSocial"] = chave;
+            var filial = site.Ok("/Empresa/Save", new { item = empresa })["ID"];
             var pedido = Guid.NewGuid();
             site.Ok("/PedidoVarejo/Save", new
             {
                 item = new
                 {
-                    ID = pedido, Nome = chave, Emissao = DateTime.Today, Status = 0, Filial = new { Empresa = new { ID = Guid.NewGuid() } },
+                    ID = pedido, Nome = chave, Emissao = DateTime.Today, Status = 0, Filial = new { Empresa = new { ID = filial } },
                     Itens = new[] { new { Sequencia = 1, Quantidade = 1, ValorTotal = 80m }, new { Sequencia = 2, Quantidade = 1, ValorTotal = 30m } },
                     Pagamentos = new[] { new { Parcela = 1, Tipo = 0, Valor = 110m, Vencimento = DateTime.Today } },
                 }
             });
             var pagamentos = site.Ok("/PedidoVarejo/GetAllPagamento", new { filtro = new { PedidoVarejo = new { ID = pedido } } });
             Assert.Equal(new[] { 110m }, pagamentos.Select(a => a.Value<decimal>("Valor")));
+            Assert.Equal(1, site.Ok("/PedidoVarejo/Count", new { filtro = new { Filial = new { Empresa = new { Codigo = chave } } } }).Value<int>());
 
             var salvo = site.Ok("/PedidoVarejo/Get", new { id = pedido });
             ((JArray)salvo["Itens"]).Add(JObject.FromObject(new { Sequencia = 3, Quantidade = 1, ValorTotal = 10m }));

@@ -120,14 +120,14 @@ namespace ralmelio.tests.App
             Empresa("PrepareNewFornecedor", emitente);
             Empresa("PrepareNewFilial", destinatario);
             Func<int, string> det = n => FormattableString.Invariant($@"<det nItem=""{n}""><prod><cProd>C{numero}{n}</cProd><cEAN>SEM GTIN</cEAN><xProd>Camiseta {n}</xProd><NCM>61091000</NCM><CFOP>5102</CFOP>
-                <uCom>UN</uCom><qCom>{n}.0000</qCom><vUnCom>5.2500</vUnCom><vProd>{5.25m * n:0.00}</vProd><cEANTrib>SEM GTIN</cEANTrib><uTrib>UN</uTrib><qTrib>{n}.0000</qTrib><vUnTrib>5.2500</vUnTrib></prod>
+                <uCom>UN</uCom><qCom>{n - 0.5m:0.0000}</qCom><vUnCom>5.2500</vUnCom><vProd>{5.25m * n:0.00}</vProd><cEANTrib>SEM GTIN</cEANTrib><uTrib>UN</uTrib><qTrib>{n}.0000</qTrib><vUnTrib>5.2500</vUnTrib></prod>
                 <imposto><ICMS><ICMS00><orig>0</orig><CST>00</CST><vBC>{5.25m * n:0.00}</vBC><pICMS>20.00</pICMS><vICMS>{1.05m * n:0.00}</vICMS></ICMS00></ICMS>
                 <IPI><cEnq>999</cEnq><IPINT><CST>53</CST></IPINT></IPI><PIS><PISNT><CST>07</CST></PISNT></PIS><COFINS><COFINSNT><CST>07</CST></COFINSNT></COFINS></imposto></det>");
             var xml = $@"<?xml version=""1.0"" encoding=""UTF-8""?><nfeProc xmlns=""http://www.portalfiscal.inf.br/nfe"" versao=""4.00""><NFe><infNFe Id=""NFe{numero}"" versao=""4.00"">
                 <ide><cNF>{codigo}</cNF><natOp>Venda</natOp><mod>55</mod><serie>1</serie><nNF>{numero}</nNF><dhEmi>{DateTime.Today:yyyy-MM-dd}T10:00:00-03:00</dhEmi><tpNF>1</tpNF><cMunFG>3550308</cMunFG><tpImp>1</tpImp><tpEmis>1</tpEmis><tpAmb>2</tpAmb><finNFe>1</finNFe><indFinal>0</indFinal></ide>
                 <emit><CNPJ>{emitente}</CNPJ><xNome>Fornecedor</xNome><CRT>3</CRT></emit><dest><CNPJ>{destinatario}</CNPJ><xNome>Loja</xNome></dest>{det(1)}{det(2)}
-                <total><ICMSTot><vBC>15.75</vBC><vICMS>3.15</vICMS><vProd>15.75</vProd><vFrete>0.00</vFrete><vSeg>0.00</vSeg><vDesc>0.00</vDesc><vNF>15.75</vNF></ICMSTot></total>
-                <transp><modFrete>9</modFrete><transporta><xNome>Transportadora</xNome></transporta><vol><qVol>1</qVol><esp>Caixa</esp><marca>M</marca><pesoL>1</pesoL><pesoB>1</pesoB></vol></transp>
+                <total><ICMSTot><vBC>15.75</vBC><vICMS>3.15</vICMS><vProd>15.75</vProd><vFrete>0.00</vFrete><vSeg>0.00</vSeg><vDesc>0.75</vDesc><vNF>15.00</vNF></ICMSTot></total>
+                <transp><modFrete>9</modFrete></transp>
                 </infNFe></NFe><protNFe versao=""4.00""><infProt><tpAmb>2</tpAmb><chNFe>3526{emitente}55001{numero.PadLeft(9, '0')}1{codigo}0</chNFe><dhRecbto>{DateTime.Today:yyyy-MM-dd}T10:01:00-03:00</dhRecbto><nProt>1{numero}</nProt><cStat>100</cStat></infProt></protNFe></nfeProc>";
 
             // The entry screen posts the chosen nature with the XML file (multipart form, as a file input sends it).
@@ -145,15 +145,16 @@ namespace ralmelio.tests.App
             var nota = site.Ok("/NotaFiscal/Get", new { id = json["Data"]["NotaFiscal"]["ID"] });
             Assert.Equal(numero, nota.Value<string>("Codigo"));
             Assert.Equal(2, ((JArray)nota["Itens"]).Count);
-            Assert.Equal(15.75m, nota.Value<decimal>("ValorTotal"));
+            // vNF, net of the discount; no carrier or volume section
+            Assert.Equal(15.00m, nota.Value<decimal>("ValorTotal"));
             foreach (var item in nota["Itens"])
             {
                 Assert.Equal(new[] { "1:5", "2:1", "5:5", "6:5" },
                     item["Impostos"].Select(a => a["Imposto"].Value<string>("Codigo") + ":" + a.Value<int>("Incidencia")).OrderBy(a => a));
-                // The XML's decimals (qCom 2.0000, vUnCom 5.2500, vProd 10.50, pICMS 20.00) read back as written.
+                // The XML's decimals (qCom 1.5000, vUnCom 5.2500, vProd 10.50, pICMS 20.00) read back as written.
                 var n = item.Value<int>("Sequencia");
                 var icms = item["Impostos"].Single(a => a["Imposto"].Value<string>("Codigo") == "1");
-                Assert.Equal(new object[] { (double)n, 5.25m, 5.25m * n, 20f, 1.05m * n },
+                Assert.Equal(new object[] { n - 0.5, 5.25m, 5.25m * n, 20f, 1.05m * n },
                     new object[] { item.Value<double>("Quantidade"), item.Value<decimal>("PrecoUnitario"), item.Value<decimal>("ValorTotal"), icms.Value<float>("Aliquota"), icms.Value<decimal>("Valor") });
             }
         }

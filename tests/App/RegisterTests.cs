@@ -170,6 +170,17 @@ namespace ralmelio.tests.App
         }
 
         [Fact]
+        public void CategoriaFinanceira_Delete_TakesItsSubcategoryAndTheSubcategorysOwn()
+        {
+            var k = Chave();
+            Guid? superior = null;
+            foreach (var nivel in new[] { "A", "B", "C" })
+                superior = (Guid)site.Ok("/CategoriaFinanceira/Save", new { item = new { Codigo = nivel + k, Nome = $"Nivel {nivel} {k}", Tipo = 1, CategoriaSuperior = superior == null ? null : new { ID = superior } } })["ID"];
+            site.Ok("/CategoriaFinanceira/Delete", new { id = site.Ok("/CategoriaFinanceira/GetAll", new { chaves = "A" + k }).Single()["ID"] });
+            Assert.Equal(0, site.Ok("/CategoriaFinanceira/Count", new { chaves = "Nivel " + k }).Value<int>());
+        }
+
+        [Fact]
         public void Lists_MercadoFilterAndKeysWithNullParts_FindTheirItems()
         {
             var k = Chave();

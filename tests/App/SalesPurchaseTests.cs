@@ -161,6 +161,10 @@ namespace ralmelio.tests.App
             cartao = (JObject)site.Ok("/CartaoReceber/Get", new { id = cartao["ID"] });
             Assert.Equal(105.50m, cartao.Value<decimal>("ValorEmAberto"));
             Assert.Equal(105.50m, cartao["Parcelas"].Sum(a => a.Value<decimal>("ValorEmAberto")));
+
+            // with instalment 02 marked deleted, the one added follows 03
+            cartao["Parcelas"].Single(a => a.Value<string>("Parcela") == "02")["Deleted"] = true;
+            Assert.Equal("04", site.Ok("/CartaoReceber/PrepareNewParcelaCartaoReceber", new { item = cartao })["Parcelas"].Last().Value<string>("Parcela"));
         }
     }
 }

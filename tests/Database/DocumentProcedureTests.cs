@@ -154,16 +154,20 @@ namespace ralmelio.tests.Database
             var terminal = new entities.Terminal { ID = Guid.NewGuid(), Codigo = "T2" };
             Sql("insert into [BusinessUnit] ([ID], [StoreCode]) values (@p0, @p1)", filial.Empresa.ID, loja);
             Sql("insert into [cashregister] ([ID], [Code], [BusinessUnitID]) values (@p0, @p1, @p2)", terminal.ID, terminal.Codigo, filial.Empresa.ID);
+            var operador = Guid.NewGuid();
+            Sql("insert into [Object] ([ID], [Code], [Name]) values (@p0, @p1, @p1)", operador, "O" + loja);
             var biz = new ralmelio.biz.LancamentoCaixa { Credentials = Admin };
             Func<entities.LancamentoCaixa> novo = () => new entities.LancamentoCaixa
             {
                 ID = Guid.NewGuid(), Filial = filial, Terminal = terminal, Emissao = new DateTime(2026, 5, 6, 9, 30, 0), Valor = 10m,
-                OperadorCaixa = new entities.Vendedor { Contato = new entities.Contato { ID = Guid.NewGuid() } },
+                OperadorCaixa = new entities.Vendedor { Contato = new entities.Contato { ID = operador } },
                 Tipo = new entities.TipoLancamentoCaixa { ID = Guid.NewGuid() },
             };
 
             Assert.Equal(loja + "T2202605060001", biz.SaveByExternalKey(novo()).Codigo);
             Assert.Equal(loja + "T2202605060002", biz.SaveByExternalKey(novo()).Codigo);
+            // the list filtered by the operator's code
+            Assert.Equal(2, biz.GetAll(null, new entities.LancamentoCaixa { OperadorCaixa = new entities.Vendedor { Contato = new entities.Contato { Codigo = "O" + loja } } }).Count);
         }
 
         [Fact]

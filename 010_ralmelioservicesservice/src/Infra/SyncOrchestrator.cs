@@ -56,9 +56,10 @@ namespace ralmelio.services.service.Infra
 
             if (sourceChanges.Any())
             {
-                // A direct cast that succeeds only when TSource and TDest are the same type;
-                // otherwise it throws InvalidCastException. No converter is applied.
-                var destinationChanges = (IEnumerable<ItemChange<TDest>>)(object)sourceChanges;
+                // The configured converter turns each source change into a destination change, once
+                // (ToList), as both passes below read the same items. Without one, source and
+                // destination must be the same type.
+                var destinationChanges = SourceDataConverter?.Convert(sourceChanges).ToList() ?? (IEnumerable<ItemChange<TDest>>)(object)sourceChanges;
                 sincronizationState.Items = DestinationProvider.SaveChanges(destinationChanges);
 
                 //Armazena itens processados com sucesso que serão enviados ao destino de finalização
