@@ -239,7 +239,7 @@ namespace ralmelio.data
             {
                 if (filtro.Filial != null)
                 {
-                    if (filtro.Filial.Empresa?.ID != null && filtro.Filial.Empresa.ID != Guid.Empty)
+                    if ((filtro.Filial.Empresa?.ID).ToHasValue())
                         where += $" and [Filial.Empresa.ID] = '{filtro.Filial.Empresa.ID}'";
 
                     if (!string.IsNullOrWhiteSpace(filtro.Filial.Empresa?.Codigo))
